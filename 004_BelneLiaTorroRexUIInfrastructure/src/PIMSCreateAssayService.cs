@@ -1,0 +1,47 @@
+using BelneLia.TorroRex.Infrastructure;
+
+namespace BelneLia.TorroRex.UI.Infrastructure
+{
+    /// <summary>
+    /// Assay service for planning cases: differs from the simulation service only in turning
+    /// cold-property consistency on and using shifting method 0.
+    /// </summary>
+    public class PIMSCreateAssayService : IValvariaCreateAssayService
+    {
+        #region IValvariaCreateAssayService Members
+
+        public IValvariaAssay CreateAssay(IValvariaCase curcase, string name)
+        {
+            // Stays null when no case is given or the case cannot create the assay, so callers
+            // must check the result.
+            IValvariaAssay result=null;
+            if (curcase != null)
+            {
+                result= curcase.CreateAssay(name);
+                if (result != null)
+                {
+                    result.AdvSetting.IsColdPropertyConsistency = true;
+                    result.AdvSetting.IsPureCompConsistency = false;
+                    result.AdvSetting.ShiftingMethod = 0;
+                }
+            }
+            return result;
+        }
+
+        public IValvariaAssay CopyAssayToCase(IValvariaAssayLibrary selectLib, string assaylibraryname, IValvariaCase curcase, string assaycasename)
+        {
+            // selectLib is dereferenced without a null check, unlike curcase in CreateAssay.
+            var result= selectLib.CopyAssayToCase(assaylibraryname, curcase, assaycasename);
+            if (result != null)
+            {
+                result.AdvSetting.IsColdPropertyConsistency = true;
+                result.AdvSetting.IsPureCompConsistency = false;
+                result.AdvSetting.ShiftingMethod = 0;
+            }
+            return result;
+        }
+
+
+        #endregion
+    }
+}

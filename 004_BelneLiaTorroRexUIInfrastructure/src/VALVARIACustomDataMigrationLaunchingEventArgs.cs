@@ -1,0 +1,15 @@
+using System;
+
+namespace BelneLia.TorroRex.UI.Infrastructure
+{
+    /// <summary>
+    /// Has no data; the event itself is the whole message.
+    /// </summary>
+    public class VALVARIACustomDataMigrationLaunchingEventArgs : EventArgs
+    {
+        public VALVARIACustomDataMigrationLaunchingEventArgs()
+			: base()
+        {
+        }
+    }
+}

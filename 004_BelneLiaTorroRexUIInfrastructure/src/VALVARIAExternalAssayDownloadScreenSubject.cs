@@ -1,0 +1,13 @@
+using BelneLia.TorroRex.Infrastructure;
+
+namespace BelneLia.TorroRex.UI.Infrastructure
+{
+    public class VALVARIAExternalAssayDownloadScreenSubject : VALVARIAScreenSubject
+    {
+        public VALVARIAExternalAssayDownloadScreenSubject()
+        {
+            // A literal key, not taken from VALVARIAScreenFactoryKeys like most subjects.
+            ScreenFactoryKey = "VALVARIAExternalAssayDownloadScreenFactory";
+        }
+    }
+}

@@ -1,0 +1,3 @@
+namespace BelneLia.TorroRex.UI.Infrastructure {
+    public delegate void ValidationEventHandler(object sender, ValidationEventArgs e);
+}

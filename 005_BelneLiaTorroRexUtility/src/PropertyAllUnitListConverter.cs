@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Data;
+using System.Globalization;
+using VALVARIALocalization = BelneLia.TorroRex.Localization;
+
+namespace BelneLia.TorroRex.Utility
+{
+    /// <summary>
+    /// Convert DataTag's property to the list of unit names of its unit dimension.
+    /// </summary>
+    public class PropertyAllUnitListConverter : IValueConverter
+    {
+        /// <summary>
+        /// Returns an empty list, never null, when the value is not a tag, has no property, or the
+        /// dimension is not found. The order of the names follows the dimension's values.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Collect unit names from the property's unit dimension
+            List<string> unitList = new List<string>();
+            VALVARIADataTag tag = value as VALVARIADataTag;
+            if (tag != null)
+            {
+                if (tag.Property != null)
+                {
+                    // The dimension is looked up by name in the tag's unit table, so UnitTable
+                    // must be set whenever Property is set.
+                    var dim = tag.UnitTable.FindDimension(tag.Property.UnitDimensionName);
+                    if (dim != null)
+                    {
+                        foreach (var v in dim.Values)
+                        {
+                            unitList.Add(v.Name);
+                        }
+                    }
+                }
+            }
+            return unitList;
+        }
+
+        /// <summary>
+        /// Display only: writing back returns UnsetValue, so the binding source is left unchanged.
+        /// </summary>
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return DependencyProperty.UnsetValue;
+        }
+    }
+
+    public class PropertyCurrentSelectedUnitConverter : IValueConverter
+    {
+        /// <summary>
+        /// Prefers the unit on the cut property and falls back to the view model's selected item.
+        /// The result is an empty string when the value is not a tag.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Find Current selected unit from DataTag
+            string selectedUnit = string.Empty;
+            VALVARIADataTag tag = value as VALVARIADataTag;
+            
+            if (tag != null)
+            {
+                // The cast result is used without a null check, so the tag's CustomizedObject has
+                // to be an VALVARIACutPropertyVM.
+                VALVARIACutPropertyVM vm = tag.CustomizedObject as VALVARIACutPropertyVM;
+                // Only CutProperty is null-checked, so its Property must be set whenever
+                // CutProperty is.
+                if (vm.CutProperty != null && vm.CutProperty.Property.UnitValue != null)
+                {
+                    selectedUnit = vm.CutProperty.Property.UnitValue.Name;
+                }
+                else
+                {
+                    selectedUnit = vm.PropUnitSelectItem;
+                }
+            }
+            return selectedUnit;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return DependencyProperty.UnsetValue;
+        }
+    }
+   
+}
