@@ -10,7 +10,6 @@ using System.Linq;
 using BelneLia.TorroRex.Localization;
 using Microsoft.Practices.Composite.Presentation.Regions;
 using System.Collections.Generic;
-using Infrastructure;
 
 namespace BelneLia.TorroRex.LibraryMigration
 {

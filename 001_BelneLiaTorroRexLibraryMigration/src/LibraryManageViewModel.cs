@@ -857,9 +857,9 @@ namespace BelneLia.TorroRex.LibraryMigration
             var configpath = Path.Combine( UnityContainer.Resolve<IValvariaOptions>().CustomerPath , "V12", "libraryconfiguration.xml");
             foreach (LibraryConfig cfg in VALVARIALibraryConfiguration.Libraries)
             {
-                // Configuration entries whose library key equals this config's ID receive the new
+                // Configuration entries whose library key equals this config's key receive the new
                 // privilege and access before the file is saved.
-                if (object.Equals((VALVARIAUtility.GetCustomAssayLibraryKeyByFilePath(assaylibrarymanager, cfg.FilePath, cfg.FileName)), config.ID))
+                if (object.Equals((VALVARIAUtility.GetCustomAssayLibraryKeyByFilePath(assaylibrarymanager, cfg.FilePath, cfg.FileName)), key))
                 {
                     cfg.OtherPartPrivilege = config.OtherPartPrivilege;
                     cfg.Access = config.Access;
@@ -1053,7 +1053,7 @@ namespace BelneLia.TorroRex.LibraryMigration
                         if ((config.FileAttribute & (int)FileAttributes.ReadOnly) != (int)FileAttributes.ReadOnly)
                         {
                             config.Access = (int)PrivilegeStringHelper.GetAccessType(config.OtherPartPrivilege);
-                            assaylibrarymanager.SetUserLibraryPrivilege(config.FileName, config.OtherPartPrivilege);
+                            assaylibrarymanager.SetUserLibraryPrivilege(key, config.OtherPartPrivilege);
                         }
                         else
                         {

@@ -31,7 +31,8 @@ namespace BelneLia.TorroRex.UI.Infrastructure {
         /// </summary>
         ImageAndTextNormal = 1,
         ImageAndTextLarge,
-        ImageOnly
+        ImageOnly,
+        Middle = ImageAndTextNormal
     }
 
 }

@@ -6,6 +6,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
     public enum ControlType
     {
         Button = 0,
-        Checkbox = 1
+        Checkbox = 1,
+        Normal = Button
     }
 }

@@ -1,5 +1,4 @@
 using BelneLia.TorroRex.Infrastructure;
-using BelneLia.TorroRex.Infrastructure.Context;
 using BelneLia.TorroRex.Localization;
 using BelneLia.TorroRex.UI.Infrastructure;
 using Microsoft.Practices.Composite.Events;

@@ -82,6 +82,19 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// The assay is FPChanged
         /// </summary>
         FPChanged,
+        PropertyChanged,
+        PropertySheetChanged,
+        TBPCurveChanged,
+        EditorSettingChanged,
+        ColorChanged,
+        Modify,
+        Save,
+        Replace,
+        Renamed = Rename,
+        Deleted = Delete,
+        AssayDeleted = Delete,
+        REMOVED = Delete,
+        Added = NewAdded,
     }
 
     /// <summary>

@@ -5,8 +5,6 @@ using System.Windows;
 using BelneLia.Visualisation.CommonShell;
 using Infragistics.Windows.Ribbon;
 using Infragistics.Windows.DockManager;
-using BelneLia.TorroRex.UI.Localization;
-using BelneLia.Visualisation.Controls.Support.Wpf;
 using Microsoft.Practices.Unity;
 using BelneLia.TorroRex.Infrastructure;
 using System.ComponentModel;

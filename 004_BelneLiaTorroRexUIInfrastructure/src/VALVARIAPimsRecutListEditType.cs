@@ -16,5 +16,8 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             NotUpdateAllPimsCrudes = 7,
             UserSetupWizad = 8,
             InformScreenRefresh = 9,
+            Add, Update, ChangeNeeded, ChangeUnneeded, ChangePropertyCode, CrudeDeleted, EditAssay, PropertyDetailChanged,
+            PublishNextStep, ReloadRemapData, RemapCrude, SavePimsRecutResultNeeded, MoveFromCutCrudesBuyListToActiveRecutList,
+            UserSetupWizard = UserSetupWizad,
         }
 }

@@ -6,6 +6,9 @@ namespace BelneLia.TorroRex.UI.Infrastructure
     public enum VALVARIAPimsRecutSetupAssayMapUpdatedType
     {
         Add= 0,
-        Delete
+        Delete,
+        Create,
+        AddAssay = Add,
+        Del = Delete
     }
 }

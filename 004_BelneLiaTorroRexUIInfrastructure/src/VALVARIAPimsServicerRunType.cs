@@ -7,6 +7,9 @@ namespace BelneLia.TorroRex.UI.Infrastructure
     {
         Pims = 0,
         Standalone,
-        FMB
+        FMB,
+        Host,
+        Local,
+        AztecPIMS
     }
 }

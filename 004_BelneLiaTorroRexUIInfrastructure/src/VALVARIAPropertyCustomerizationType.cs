@@ -10,6 +10,11 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             AddnewMethod = 2,
             UpdateIndependentPropertyOfMethod = 3,
             RemoveProperty = 4,
-            RemoveMethod = 5
+            RemoveMethod = 5,
+            PropertyAdded,
+            PropertyUpdate,
+            NameChanged,
+            AddPropertyToFormula,
+            RemovePropertyFromFormula
         }
 }

@@ -20,6 +20,14 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         [EnumMember(Value = "Ls")]
         Loss,
         [EnumMember(Value = "Ig")]
-        Ignore
+        Ignore,
+        [EnumMember(Value = "LSR")]
+        LSR,
+        [EnumMember(Value = "HSR")]
+        HSR,
+        [EnumMember(Value = "A_Ave")]
+        A_Ave,
+        [EnumMember(Value = "A_Real")]
+        A_Real
     }
 }

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Data; // for data binding
 using System.Windows.Media;
 using BelneLia.Visualisation.CommonShell;
-using BelneLia.Visualisation.CommonShell.Wpf;
 using System.Windows;
 
 namespace BelneLia.TorroRex.UI.Infrastructure

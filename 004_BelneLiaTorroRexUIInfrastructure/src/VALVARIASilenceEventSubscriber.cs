@@ -1,11 +1,4 @@
 using BelneLia.TorroRex.Infrastructure;
-using BelneLia.TorroRex.UI.Infrastructure.Event.Metadata;
-using BelneLia.TorroRex.UI.Infrastructure.Event.Database;
-using BelneLia.TorroRex.UI.Infrastructure.Event.AssayImport;
-using BelneLia.TorroRex.UI.Infrastructure.Event.AssayExport;
-using BelneLia.TorroRex.UI.Infrastructure.Event.Calculator;
-using BelneLia.TorroRex.UI.Infrastructure.Event.Utility;
-using BelneLia.TorroRex.UI.Infrastructure.Event.Misc;
 
 using Microsoft.Practices.Composite.Events;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BelneLia.TorroRex.UI.Localization;
 
 namespace BelneLia.TorroRex.UI.Infrastructure
 {

@@ -1,4 +1,3 @@
-using BelneLia.TorroRex.Datalayers;
 using BelneLia.TorroRex.Infrastructure;
 using System;
 using System.Collections.Specialized;

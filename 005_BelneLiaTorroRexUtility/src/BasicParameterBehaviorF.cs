@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BelneLia.TorroRex.Infrastructure;
 using Microsoft.Practices.Unity;
-using Infragistics.Controls.Grids;
-using Infragistics.Controls.Schedules;
 using BelneLia.TorroRex.Localization;
 using System.Windows;
 

@@ -7,7 +7,7 @@ using BelneLia.TorroRex.UI.Infrastructure;
 
 namespace BelneLia.TorroRex.Utility
 {
-    public class HorizontalAdorning
+    public class HorizontalAdorning : ICalculatePosition
     {
         /// <summary>
         /// Returns the adorner's top-left point in grid coordinates, beside the cell: right of it

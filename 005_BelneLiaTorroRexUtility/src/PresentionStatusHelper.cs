@@ -1,5 +1,4 @@
 using System.Windows.Media.Effects;
-using VALVARIA.UI.Infrastructure.View;
 
 //WPF UI validation is weak, I need provide some control to indicate status, such as error, warning, optional
 namespace BelneLia.TorroRex.Utility

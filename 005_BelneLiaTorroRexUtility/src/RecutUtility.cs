@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using DataTable = System.Data.DataTable;
+using DataRow = System.Data.DataRow;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;

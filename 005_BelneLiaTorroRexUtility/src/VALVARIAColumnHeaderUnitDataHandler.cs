@@ -34,7 +34,7 @@ namespace BelneLia.TorroRex.Utility
                 return false;
             }
 
-            IValvariaProperty property = currentatg.PropertyParameter;
+            IValvariaProperty property = currentatg.Property;
             // If the current unit of the dropdown is not equal to the selected unit.
             IValvariaUnitValue unitvalue = null;
             bool currenttemperature = false;

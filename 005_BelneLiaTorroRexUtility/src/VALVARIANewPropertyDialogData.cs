@@ -11,7 +11,6 @@ using Microsoft.Practices.Composite.Presentation.Events;
 using System.ComponentModel;
 using BelneLia.TorroRex.Localization;
 using System.Windows;
-using BelneLia.Aam.Infrastructure;
 using System.Reflection;
 
 namespace BelneLia.TorroRex.Utility

@@ -6,9 +6,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Microsoft.Practices.Unity;
-using VALVARIA.Services;
-using VALVARIA.Utility;
-using VALVARIA.Infrastructure;
 
 namespace BelneLia.TorroRex.Utility
 {

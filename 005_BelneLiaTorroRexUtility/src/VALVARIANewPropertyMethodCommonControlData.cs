@@ -1,10 +1,6 @@
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.Localization;
 using BelneLia.TorroRex.UI.Infrastructure;
-using BelneLia.TorroRex.UI.Interface;
-using BelneLia.TorroRex.UI.ViewModels.GlobalSettings;
-using BelneLia.TorroRex.UI.Views.Basic;
-using BelneLia.TorroRex.UI.Views.CaseBase;
 using Infragistics.Windows.Editors;
 using Infragistics.Windows.Ribbon;
 using Microsoft.Practices.Composite.Presentation.Commands;

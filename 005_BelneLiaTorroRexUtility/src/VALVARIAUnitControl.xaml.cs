@@ -7,8 +7,6 @@ using System.Windows.Controls;
 using BelneLia.TorroRex.GridControls;
 using BelneLia.TorroRex.GridControls.Bindings;
 using BelneLia.TorroRex.Infrastructure;
-using BelneLia.TorroRex.UI.Infrastructure.EventArguments;
-using BelneLia.TorroRex.Presentation.View;
 
 namespace BelneLia.TorroRex.Utility
 {

@@ -5,7 +5,6 @@ using BelneLia.TorroRex.GridControls.Bindings;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.UI.Infrastructure;
 using System.Windows.Controls;
-using BelneLia.TorroRex.Presentation.View;
 
 namespace BelneLia.TorroRex.Utility
 {

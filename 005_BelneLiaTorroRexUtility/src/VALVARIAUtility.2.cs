@@ -7,7 +7,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
-using VALVARIA.Localization;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.UI.Infrastructure.Events;

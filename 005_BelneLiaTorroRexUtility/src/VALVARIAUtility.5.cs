@@ -1,9 +1,6 @@
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.Localization;
-using BelneLia.TorroRex.UI.Controllers;
 using BelneLia.TorroRex.UI.Infrastructure;
-using BelneLia.TorroRex.UI.ViewModels;
-using BelneLia.TorroRex.UI.Views;
 using BelneLia.Visualisation.Controls.Plot;
 using Microsoft.Practices.Unity;
 using System;
@@ -487,7 +484,7 @@ namespace BelneLia.TorroRex.Utility
                 MethodName = methodElements[0],
                 FormulaString = methodElements[1],
                 EngineFormulaString = methodElements[2],
-                IndependentProperties = new List<VALVARIAPropertyInformation>()
+                IndependentProperties = new List<VALVARIAPropertyInstanceInformation>()
             };
 
             for (int i = 3; i < methodElements.Count(); i++)
@@ -521,7 +518,7 @@ namespace BelneLia.TorroRex.Utility
                 {
                     method = parameterdetail[4].Trim();
                 }
-                VALVARIAPropertyInformation information = new VALVARIAPropertyInformation
+                VALVARIAPropertyInstanceInformation information = new VALVARIAPropertyInstanceInformation
                 {
                     PropertyName = propertyName,
                     PropertyUnit = propertyUnit,
@@ -541,21 +538,21 @@ namespace BelneLia.TorroRex.Utility
             IValvariaViewModel autoNavigateModel = null;
             // The branches are tested in order. The first two cover every VALVARIAAssayViewModel, so
             // the back-blend branches apply only to other view model types.
-            if (string.Equals(assaymodel.Type, typeof(VALVARIAAssayViewModel).Name) && assay.Description.Status == ValvariaAssayStatus.NotCharacterized)
+            if (string.Equals(assaymodel.Type, "VALVARIAAssayViewModel") && assay.Description.Status == ValvariaAssayStatus.NotCharacterized)
             {
-                autoNavigateModel = assaymodel.Children.ToList().Find(x => string.Equals(x.Type, typeof(ValvariaCharacterizationViewModel).Name));
+                autoNavigateModel = assaymodel.Children.ToList().Find(x => string.Equals(x.Type, "ValvariaCharacterizationViewModel"));
             }
-            else if (string.Equals(assaymodel.Type, typeof(VALVARIAAssayViewModel).Name) && assay.Description.Status != ValvariaAssayStatus.NotCharacterized)
+            else if (string.Equals(assaymodel.Type, "VALVARIAAssayViewModel") && assay.Description.Status != ValvariaAssayStatus.NotCharacterized)
             {
-                autoNavigateModel = assaymodel.Children.ToList().Find(x => string.Equals(x.Type, typeof(VALVARIAInputViewModel).Name));
+                autoNavigateModel = assaymodel.Children.ToList().Find(x => string.Equals(x.Type, "VALVARIAInputViewModel"));
             }
             else if (assay.IsBackBlend && assay.Description.Status != ValvariaAssayStatus.NotCharacterized)
             {
-                autoNavigateModel = assaymodel.Children.ToList().Find(x => string.Equals(x.Type, typeof(BackBlendingViewModel).Name));
+                autoNavigateModel = assaymodel.Children.ToList().Find(x => string.Equals(x.Type, "BackBlendingViewModel"));
             }
             else if (assay.IsBackBlend && assay.Description.Status == ValvariaAssayStatus.NotCharacterized)
             {
-                autoNavigateModel = assaymodel.Children.ToList().Find(x => string.Equals(x.Type, typeof(BackBlendingConventionalResultViewModel).Name));
+                autoNavigateModel = assaymodel.Children.ToList().Find(x => string.Equals(x.Type, "BackBlendingConventionalResultViewModel"));
             }
 
             // When no matching child exists, navigation falls back to the assay view model itself.
@@ -594,7 +591,7 @@ namespace BelneLia.TorroRex.Utility
                     if (specBranch!=null)
                     {
                         //Find redux VM under specific branch
-                        findredux = specBranch.Children.FirstOrDefault(x => x.Type == typeof(VALVARIAReCutViewModel).Name);
+                        findredux = specBranch.Children.FirstOrDefault(x => x.Type == "VALVARIAReCutViewModel");
                     }
                 }
             }
@@ -639,7 +636,7 @@ namespace BelneLia.TorroRex.Utility
 
         private static IValvariaViewModel FindAssaysViewModel(IUnityContainer container)
         {
-            IValvariaViewModel assaysModel = container.Resolve<IValvariaDocument>().GetCurrentCaseModel().Children.FirstOrDefault(x => x.Type == typeof(VALVARIAAssaysViewModel).Name);
+            IValvariaViewModel assaysModel = container.Resolve<IValvariaDocument>().GetCurrentCaseModel().Children.FirstOrDefault(x => x.Type == "VALVARIAAssaysViewModel");
             return assaysModel;
         }
 

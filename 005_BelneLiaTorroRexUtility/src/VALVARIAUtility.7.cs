@@ -236,7 +236,7 @@ namespace BelneLia.TorroRex.Utility
             win.SetContent(utility);
             // Owning the dialog by the main window keeps it modal over the application.
             win.Owner = Application.Current.MainWindow;
-            win.CollapseButton(GenericWndButtonType.Help, Visibility.Collapsed);
+            win.CollapseButton((int)GenericWndButtonType.Help, Visibility.Collapsed);
             win.SetHelpId("824");
             win.ShowDialog();
         }

@@ -30,6 +30,30 @@ namespace BelneLia.TorroRex.Utility
         /// The none
         /// </summary>
         None = 0,
+        /// <summary>
+        /// The apply
+        /// </summary>
+        Apply = 16,
+        /// <summary>
+        /// The finish
+        /// </summary>
+        Finish = 32,
+        /// <summary>
+        /// The OK
+        /// </summary>
+        OK = 64,
+        /// <summary>
+        /// The data input
+        /// </summary>
+        DataInput = 128,
+        /// <summary>
+        /// Raised by a step that has finished its setup and moves the wizard on, as Next does.
+        /// </summary>
+        SetupComplete = 256,
+        /// <summary>
+        /// The close button of the wizard window's title bar
+        /// </summary>
+        CloseButton = 512,
     }
 
     /// <summary>

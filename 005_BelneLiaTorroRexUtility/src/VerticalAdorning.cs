@@ -7,7 +7,7 @@ using BelneLia.TorroRex.UI.Infrastructure;
 
 namespace BelneLia.TorroRex.Utility
 {
-    public class VerticalAdorning
+    public class VerticalAdorning : ICalculatePosition
     {
         /// <summary>
         /// Returns the adorner's top-left point in grid coordinates: below the cell when it fits,

@@ -35,5 +35,10 @@ namespace VALVARIA.DataGather
 
 
         public RibbonControlSize Size { set; get; }
+
+        public string TabItemDisplayName { get; set; }
+        public string GroupItemDisplayName { get; set; }
+        public string ControlItemDisplayName { get; set; }
+        public object CommandParameter { get; set; }
     }
 }

@@ -94,12 +94,13 @@ namespace VALVARIA.McPlotAutoGenerator
             if (_doc == null || _app == null)
                 return;
             object Nothing = Missing.Value;
-            // Close is given no save option, so whether later edits are saved depends on Word's
-            // default behaviour.
+            // The content is saved to the path fixed by SaveAs2 before Close, which is given no
+            // save option.
+            _doc.Save();
             _doc.Close(ref Nothing, ref Nothing, ref Nothing);
             _app.Quit(ref Nothing, ref Nothing, ref Nothing);
-            Marshal.ReleaseComObject(_doc);
-            Marshal.ReleaseComObject(_app);
+            if (Marshal.IsComObject(_doc)) Marshal.ReleaseComObject(_doc);
+            if (Marshal.IsComObject(_app)) Marshal.ReleaseComObject(_app);
         }
     }
 

@@ -1,0 +1,229 @@
+// Stands in for the host's assay engine API (BelneLia.TorroRex.Infrastructure): the enums the plug-ins use,
+// with only the members they name.
+namespace BelneLia.TorroRex.Infrastructure
+{
+
+    public enum ValvariaValueType
+    {
+        avtCalculated,
+        avtNotAvailable,
+        Bool,
+        Boolean,
+        Component,
+        Data,
+        DateTime,
+        Disabled,
+        Discrete,
+        Double,
+        DoubleType,
+        DoubleValue,
+        Empty,
+        EnumString,
+        Float,
+        Integer,
+        Interpolation,
+        LineupQuery,
+        ListOfValues,
+        MapOfValues,
+        None,
+        NormalProperties,
+        NotApplicable,
+        nValue,
+        Object,
+        Real,
+        RelativeValue,
+        RelativeVector,
+        SingleValue,
+        String,
+        string_,
+        StringLabel,
+        StringValue,
+        Undefined,
+        UndefinedValue,
+        Unknown,
+        Value,
+        ValvariaDouble,
+        valvariaEMPTY,
+        ValvariaEmpty,
+        valvariaINTEGER,
+        valvariaSTRING,
+        ValvariaString,
+        Vector,
+        wValue
+    }
+
+    public enum ValvariaValueState
+    {
+        Defined,
+        NotNeeded,
+        RawValid,
+        Specified,
+        Valid,
+        Value
+    }
+
+    public enum ValvariaAssayStatus
+    {
+        asNormal,
+        Base,
+        Blended,
+        Calculated,
+        CharacterizationFailure,
+        Characterized,
+        Edit,
+        Edited,
+        FluidPackage,
+        Inlined,
+        InputChange,
+        New,
+        Normal,
+        NotCharacterized,
+        OK,
+        Ready,
+        RechacterizationRecommended,
+        SampleReady,
+        Update,
+        valvariaInputComplete,
+        valvariaPartiallyCalculated
+    }
+
+    public enum ValvariaAssayType
+    {
+        Assay,
+        BlendAssay
+    }
+
+    public enum ValvariaDescriptionItemType
+    {
+        Additive,
+        AssayDate,
+        CharacterizationDate,
+        CharacterizationNote,
+        CharacterizationPerson,
+        Country,
+        CuttingPoint,
+        ID,
+        MeasureLabName,
+        Other,
+        PISMTag,
+        Region,
+        SampleDate,
+        SampleID,
+        SourceAssay,
+        Well
+    }
+
+    public enum ValvariaDisplayContext
+    {
+        Planning,
+        UserDefineProperties
+    }
+
+    public enum ValvariaPropertyClass
+    {
+        PIMSProperties
+    }
+
+    public enum ValvariaPropertyRange
+    {
+        Fixed,
+        FixedRange,
+        WholeCrude
+    }
+
+    public enum ValvariaRelative
+    {
+        Close,
+        CloseOpen,
+        None,
+        Open,
+        OpenClose
+    }
+
+    public enum ValvariaPimsIntegration_Action
+    {
+        Action_Add,
+        ACtion_Deactive,
+        ACtion_DoNotUpdate,
+        Action_DonotUse,
+        Action_Update
+    }
+
+    public enum ValvariaPimsIntegration_AssayStatus
+    {
+        AssayStatus_NotFound,
+        AssayStatus_NotReady,
+        AssayStatus_Ready
+    }
+
+    public enum VALVARIAPropertyDisplaySource
+    {
+        Assay,
+        SPGA,
+        Sulfur
+    }
+
+    public enum VALVARIACutCrudesPropertyCutMapMode
+    {
+        Adjust,
+        Normal
+    }
+
+    public enum VALVARIACutCrudesPropertyExcelFormulaUseType
+    {
+        NewPhysicalProperty,
+        No,
+        PreserveExcelFormula,
+        Star,
+        StarredYes,
+        Update,
+        Yes
+    }
+
+    public enum VALVARIACutCrudesTowerCutType
+    {
+        A_Ave,
+        A_Real,
+        BottomHeart,
+        Empty,
+        Feed,
+        HSR,
+        Ignored,
+        LightInitialPoint,
+        LossCut,
+        LSR,
+        Normal,
+        Product,
+        SideReboiled,
+        SideStripperHeart,
+        SideStripperTop,
+        SimulationCut,
+        SingularCut,
+        SMPSwingCut,
+        Swing,
+        SwingCut
+    }
+
+    public static class ValvariaResult
+    {
+        public enum ResultCode
+        {
+            ACTION_UNDEFINED = -1,
+            ASSAY_STATUS_UNDEFINED = -2
+        }
+    }
+}
+
+namespace BelneLia.TorroRex.Infrastructure.Interopt.AFAMPIMSHostWrapper
+{
+    public enum CreateMicroCutDataOptions
+    {
+        CreateDataInPIMS
+    }
+
+    public enum PimsAssayAction
+    {
+        Add,
+        Update
+    }
+}

@@ -1,0 +1,146 @@
+// Plain stand-in for the host engine: an in-memory case (its assays, current unit set and PIMS tables)
+// and a case manager that writes a case file as XML (the assays with their descriptions and bulk
+// values) and reads assays back from it.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace BelneLia.TorroRex.Infrastructure.InMemory
+{
+    public class InMemoryCase : IValvariaCase
+    {
+        private readonly InMemoryPropertyList _catalogue;
+
+        public InMemoryCase(InMemoryPropertyList catalogue, IValvariaUnitSet currentUnits)
+        {
+            _catalogue = catalogue;
+            CurrentUnits = currentUnits;
+        }
+
+        public Guid uuid { get; } = Guid.NewGuid();
+        public List<IValvariaAssay> Assays { get; } = new List<IValvariaAssay>();
+        public IValvariaUnitSet CurrentUnits { get; set; }
+        public bool IsDirty { get; set; }
+        public string FileName { get; set; }
+        public IValvariaPIMSTables PIMSTables { get; } = new InMemoryPIMSTables();
+        public string DefaultRefsysFP { get; set; }
+        public List<IValvariaAssayRefsys> FluidPackages { get; } = new List<IValvariaAssayRefsys>();
+
+        public IValvariaAssayRefsys FindFluidPackage(string name) => FluidPackages.FirstOrDefault(f => f.FluidPackageName == name);
+        public IValvariaAssay FindAssay(string name) => Assays.FirstOrDefault(a => a.Name == name);
+
+        /// <summary>Adds the assay at index, or at the end when index is outside the list.</summary>
+        public void AddAssay(IValvariaAssay assay, int index)
+        {
+            Assays.Insert(index >= 0 && index <= Assays.Count ? index : Assays.Count, assay);
+            IsDirty = true;
+        }
+
+        public IValvariaAssay CreateAssay(string name)
+        {
+            var assay = new InMemoryAssay(new InMemoryAssayDescription(name, _catalogue));
+            AddAssay(assay, -1);
+            return assay;
+        }
+
+        public IValvariaAssay CopyAssay(IValvariaAssay assay, string name, int index)
+        {
+            if (!(assay is InMemoryAssay source))
+            {
+                throw InMemoryEngine.NotHere("Copying an assay that is not an InMemoryAssay");
+            }
+            var copy = new InMemoryAssay(source.Description.CopyAs(name));
+            AddAssay(copy, index);
+            return copy;
+        }
+
+        public void RemoveAssay(string name) => RemoveAssay(FindAssay(name));
+
+        public void RemoveAssay(IValvariaAssay assay)
+        {
+            if (assay != null && Assays.Remove(assay))
+            {
+                IsDirty = true;
+            }
+        }
+
+        public IValvariaPropertyInstance CreatePropertyInstance(string propertyName)
+        {
+            IValvariaProperty property = _catalogue.Find(propertyName);
+            return property == null ? null : new InMemoryPropertyInstance(property, _catalogue.Units);
+        }
+
+        public void CheckOutTrackingKeyInCase() => throw InMemoryEngine.NotHere(nameof(CheckOutTrackingKeyInCase));
+    }
+
+    public class InMemoryCaseManager : IValvariaCaseManager
+    {
+        private readonly InMemoryPropertyList _catalogue;
+
+        public InMemoryCaseManager(InMemoryPropertyList catalogue) { _catalogue = catalogue; }
+
+        /// <summary>Saves to the file the case was last saved as.</summary>
+        public void SaveCase(IValvariaCase valvariaCase)
+        {
+            string fileName = (valvariaCase as InMemoryCase)?.FileName;
+            if (fileName == null)
+            {
+                throw new InvalidOperationException("The case has not been saved to a file yet.");
+            }
+            SaveCaseAs(valvariaCase, fileName, string.Empty);
+        }
+
+        public void SaveCaseAs(IValvariaCase valvariaCase, string fileName, string password)
+        {
+            Write(valvariaCase, fileName, valvariaCase.Assays);
+            if (valvariaCase is InMemoryCase inMemoryCase)
+            {
+                inMemoryCase.FileName = fileName;
+                inMemoryCase.IsDirty = false;
+            }
+        }
+
+        /// <summary>Writes the named assays of the case to a case file.</summary>
+        public void ExportCase(IValvariaCase valvariaCase, string fileName, List<string> assayNames, bool overwrite, string password)
+        {
+            if (!overwrite && File.Exists(fileName))
+            {
+                throw new IOException("The file " + fileName + " already exists.");
+            }
+            Write(valvariaCase, fileName, valvariaCase.Assays.Where(a => assayNames.Contains(a.Name)));
+        }
+
+        /// <summary>Reads the named assay from a case file into the case at index; with overwrite, an assay of that name in the case is replaced.</summary>
+        public IValvariaAssay ImportCaseGuid(IValvariaCase valvariaCase, string assayName, string fileName, int index, bool overwrite)
+        {
+            XElement element = XDocument.Load(fileName).Root.Elements("Assay").FirstOrDefault(a => (string)a.Attribute("Name") == assayName);
+            if (element == null)
+            {
+                return null;
+            }
+            if (overwrite)
+            {
+                valvariaCase.RemoveAssay(assayName);
+            }
+            var assay = new InMemoryAssay(InMemoryAssayDescription.FromXml(element, _catalogue));
+            ((InMemoryCase)valvariaCase).AddAssay(assay, index);
+            return assay;
+        }
+
+        private static void Write(IValvariaCase valvariaCase, string fileName, IEnumerable<IValvariaAssay> assays)
+        {
+            var root = new XElement("Case", new XAttribute("Id", valvariaCase.uuid));
+            foreach (IValvariaAssay assay in assays)
+            {
+                if (!(assay is InMemoryAssay inMemory))
+                {
+                    throw InMemoryEngine.NotHere("Saving an assay that is not an InMemoryAssay");
+                }
+                root.Add(inMemory.Description.ToXml());
+            }
+            new XDocument(root).Save(fileName);
+        }
+    }
+}

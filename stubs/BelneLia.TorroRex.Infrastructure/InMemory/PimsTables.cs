@@ -1,0 +1,190 @@
+// Plain stand-in for the host engine: the PIMS tables of an in-memory case. The tables keep the rows
+// they are given (crude setups, property infos, buy and crude-distillation rows, assay branches with
+// their cut-crudes lists) and the PIMS data as JSON strings per key. The recut engine behind a branch
+// (result list, towers, SCD calibration) is not part of the stand-in.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace BelneLia.TorroRex.Infrastructure.InMemory
+{
+    public class InMemoryPIMSTables : IValvariaPIMSTables
+    {
+        private readonly Dictionary<string, string> _json = new Dictionary<string, string>();
+
+        public List<IValvariaPIMSTableAssays> PIMSTableAssays { get; } = new List<IValvariaPIMSTableAssays>();
+        public List<IValvariaCutCrudesSetUp> SetupList { get; } = new List<IValvariaCutCrudesSetUp>();
+        public List<IValvariaCutCrudesPropertyInfo> PropInfoList { get; } = new List<IValvariaCutCrudesPropertyInfo>();
+        public List<IValvariaCutCrudesBuyTable> BuyTable { get; } = new List<IValvariaCutCrudesBuyTable>();
+        public List<IValvariaCutCrudesCrdDistTable> CrdDistTable { get; } = new List<IValvariaCutCrudesCrdDistTable>();
+        public Dictionary<string, int> DefaultSwingCutOption { get; } = new Dictionary<string, int>();
+
+        public IValvariaPIMSTableAssays CreatePIMSTableAssay(string name) => Add(PIMSTableAssays, new InMemoryPIMSTableAssays { PIMSTableAssayName = name });
+        public void RemovePIMSTableAssay(string name) => PIMSTableAssays.RemoveAll(a => a.PIMSTableAssayName == name);
+        public IValvariaCutCrudesSetUp CreateSetup(string crudeCode) => Add(SetupList, new InMemoryCutCrudesSetUp { PIMSCrudeCode = crudeCode });
+        public void RemoveSetup(string crudeCode) => SetupList.RemoveAll(s => s.PIMSCrudeCode == crudeCode);
+        public IValvariaCutCrudesPropertyInfo CreatePropertyInfo(string propertyCode, IValvariaCase valvariaCase) =>
+            Add(PropInfoList, new InMemoryCutCrudesPropertyInfo { PIMSPropertyCode = propertyCode });
+        public IValvariaCutCrudesBuyTable CreateBuyTable(string crudeCode) => Add(BuyTable, new InMemoryCutCrudesBuyTable { PIMSAssayCode = crudeCode });
+        public void RemoveBuyTable(string crudeCode) => BuyTable.RemoveAll(b => b.PIMSAssayCode == crudeCode);
+        public IValvariaCutCrudesCrdDistTable CreateCrdDistTable(string crudeCode, bool isFromPIMS) =>
+            Add(CrdDistTable, new InMemoryCutCrudesCrdDistTable { CrdDistName = crudeCode, IsFromPIMS = isFromPIMS });
+        public Dictionary<string, int> GetDefaultSwingCutOption() => new Dictionary<string, int>(DefaultSwingCutOption);
+        public string GetPIMSDataJson(string key) => _json.TryGetValue(key, out var json) ? json : null;
+        public void SetPIMSDataJson(string key, string json) => _json[key] = json;
+
+        internal static T Add<T, TList>(List<TList> list, T item) where T : TList
+        {
+            list.Add(item);
+            return item;
+        }
+    }
+
+    public class InMemoryPIMSTableAssays : IValvariaPIMSTableAssays
+    {
+        public string PIMSTableAssayName { get; set; }
+        public IValvariaCutCrudes CutCrudes { get; } = new InMemoryCutCrudes();
+        public Dictionary<string, int> PIMSTableExcelSheets { get; set; } = new Dictionary<string, int>();
+        public Dictionary<string, DateTime> PIMSTableExcelTime { get; set; } = new Dictionary<string, DateTime>();
+    }
+
+    public class InMemoryCutCrudes : IValvariaCutCrudes
+    {
+        public Guid uuid { get; } = Guid.NewGuid();
+        public List<IValvariaCutCrudesSetUp> SetupList { get; } = new List<IValvariaCutCrudesSetUp>();
+        public List<IValvariaCutCrudesCutInfo> CutInfoList { get; } = new List<IValvariaCutCrudesCutInfo>();
+        public List<IValvariaCutCrudesFracModelInfo> CrdFractionationList { get; } = new List<IValvariaCutCrudesFracModelInfo>();
+        public List<IValvariaCutCrudesPropertyInfo> PropInfoList { get; } = new List<IValvariaCutCrudesPropertyInfo>();
+        public List<IValvariaCutCrudesPureComp> PureCompList { get; } = new List<IValvariaCutCrudesPureComp>();
+        public List<IValvariaCutCrudesBuyTable> BuyTable { get; } = new List<IValvariaCutCrudesBuyTable>();
+        public List<IValvariaCutCrudesCrdDistTable> CrdDistTable { get; } = new List<IValvariaCutCrudesCrdDistTable>();
+        public Dictionary<string, Dictionary<string, bool>> PropertyCutTableDic { get; } = new Dictionary<string, Dictionary<string, bool>>();
+        public Dictionary<string, Dictionary<string, IValvariaPropertyCutTableInfo>> PropertyCutTableInfoDic { get; set; } = new Dictionary<string, Dictionary<string, IValvariaPropertyCutTableInfo>>();
+        public VALVARIACutCrudesPropertyCutMapMode PropertyCutMapMode { get; set; }
+        public Dictionary<string, int> UserPropertySwingCutOption { get; } = new Dictionary<string, int>();
+        public bool IsSharpSep { get; set; }
+
+        public IValvariaCutCrudesSetUp CreateSetup(string crudeCode) => InMemoryPIMSTables.Add(SetupList, new InMemoryCutCrudesSetUp { PIMSCrudeCode = crudeCode });
+        public IValvariaCutCrudesCutInfo CreateCutInfo(string cutCode) => CreateCutInfoAt(cutCode, CutInfoList.Count);
+
+        public IValvariaCutCrudesCutInfo CreateCutInfoAt(string cutCode, int index)
+        {
+            var info = new InMemoryCutCrudesCutInfo { PIMSCutCode = cutCode };
+            CutInfoList.Insert(Math.Min(Math.Max(index, 0), CutInfoList.Count), info);
+            return info;
+        }
+
+        public void RemoveCutInfo(string cutCode) => CutInfoList.RemoveAll(c => c.PIMSCutCode == cutCode);
+        public IValvariaCutCrudesFracModelInfo CreateFracModel(string cutCode) => CreateFracModelAt(cutCode, CrdFractionationList.Count);
+
+        public IValvariaCutCrudesFracModelInfo CreateFracModelAt(string cutCode, int index)
+        {
+            var info = new InMemoryCutCrudesFracModelInfo(cutCode);
+            CrdFractionationList.Insert(Math.Min(Math.Max(index, 0), CrdFractionationList.Count), info);
+            return info;
+        }
+
+        /// <summary>Adds a cell under PropertyCutTableInfoDic[cutCode][propertyCode].</summary>
+        public IValvariaPropertyCutTableInfo CreatePropertyCutTableInfo(string cutCode, string propertyCode)
+        {
+            if (!PropertyCutTableInfoDic.TryGetValue(cutCode, out var cells))
+            {
+                PropertyCutTableInfoDic[cutCode] = cells = new Dictionary<string, IValvariaPropertyCutTableInfo>();
+            }
+            return cells[propertyCode] = new InMemoryPropertyCutTableInfo();
+        }
+
+        /// <summary>A new table with one empty cell for each pair of outer and inner keys.</summary>
+        public Dictionary<string, Dictionary<string, IValvariaPropertyCutTableInfo>> CreatePropertyCutTableInfoDic(List<string> cutCodes, List<string> propertyCodes) =>
+            cutCodes.Distinct().ToDictionary(c => c, c => propertyCodes.Distinct().ToDictionary(p => p, p => (IValvariaPropertyCutTableInfo)new InMemoryPropertyCutTableInfo()));
+
+        public IValvariaCutCrudesResultList ResultList => throw InMemoryEngine.NotHere(nameof(ResultList));
+        public IValvariaCutCrudesTowerList TowerList => throw InMemoryEngine.NotHere(nameof(TowerList));
+        public IValvariaCutCrudesSCDCalib SCDCalib => throw InMemoryEngine.NotHere(nameof(SCDCalib));
+        public void InitializeSCDCalib() => throw InMemoryEngine.NotHere(nameof(InitializeSCDCalib));
+    }
+
+    public class InMemoryCutCrudesSetUp : IValvariaCutCrudesSetUp
+    {
+        public string PIMSCrudeCode { get; set; }
+        public string PIMSCrudeName { get; set; }
+        public List<string> AssayName { get; set; } = new List<string>();
+        public int Action { get; set; }
+        public int AssayStatus { get; set; }
+        public int Source { get; set; }
+        public List<int> Sources { get; set; } = new List<int>();
+        public string SelectedBranchLibName { get; set; }
+        public List<string> BranchLibNames { get; set; } = new List<string>();
+        public bool IsUsedInPIMSTable { get; set; }
+    }
+
+    public class InMemoryCutCrudesPropertyInfo : IValvariaCutCrudesPropertyInfo
+    {
+        public string PIMSPropertyCode { get; set; }
+        public string PIMSPropertyDesc { get; set; }
+        public string AssayManagerPropName { get; set; }
+        public IValvariaPropertyInstance AssayManagerPropInstance { get; set; }
+        public VALVARIACutCrudesPropertyExcelFormulaUseType ExcelFormulaUseType { get; set; }
+        public string FirstCutData { get; set; }
+        public bool IsFormulaPreserved { get; set; }
+        public bool IsFormulaUsedInPIMS { get; set; }
+        public bool IsFromPIMS { get; set; }
+    }
+
+    public class InMemoryCutCrudesBuyTable : IValvariaCutCrudesBuyTable
+    {
+        public string PIMSAssayCode { get; set; }
+        public string BuyTableText { get; set; }
+        public Dictionary<string, double> BuySpecify { get; set; } = new Dictionary<string, double>();
+        public bool IsFromPIMS { get; set; }
+        public bool IsDirty { get; private set; }
+        public void SetBuyTableDirty() => IsDirty = true;
+    }
+
+    public class InMemoryCutCrudesCrdDistTable : IValvariaCutCrudesCrdDistTable
+    {
+        public string CrdDistName { get; set; }
+        public string CrdDistText { get; set; }
+        public Dictionary<string, double> CrdDistConfig { get; set; } = new Dictionary<string, double>();
+        public bool IsFromPIMS { get; set; }
+    }
+
+    public class InMemoryCutCrudesCutInfo : IValvariaCutCrudesCutInfo
+    {
+        public string PIMSCutCode { get; set; }
+        public string PIMSCutDescription { get; set; }
+        public string TemperatureUnit { get; set; }
+        public double OldIBP { get; set; }
+        public double OldFBP { get; set; }
+        public double NewIBP { get; set; }
+        public double NewFBP { get; set; }
+        public double LossFraction { get; set; }
+        public double OldLossFraction { get; set; }
+        public bool IsPureComponent { get; set; }
+        public bool IsNonDistillationCut { get; set; }
+        public bool IsLossStream { get; set; }
+        public bool IsStarIFVT { get; set; }
+        public bool IsFromPIMS { get; set; }
+        public IValvariaCutCrudesCutInfo ParentCut { get; set; }
+    }
+
+    public class InMemoryCutCrudesFracModelInfo : IValvariaCutCrudesFracModelInfo
+    {
+        public InMemoryCutCrudesFracModelInfo(string cutCode) { PIMSCutCode = cutCode; }
+
+        public string PIMSCutCode { get; }
+        public string PIMSCutDescription { get; set; }
+        public double EffectiveCutPoint { get; set; }
+        public double SITop { get; set; } = double.NaN;
+        public double SIBottom { get; set; } = double.NaN;
+        public bool IsFromPIMS { get; set; }
+    }
+
+    public class InMemoryPropertyCutTableInfo : IValvariaPropertyCutTableInfo
+    {
+        public bool IsChecked { get; set; }
+        public double? AdjustmentValue { get; set; }
+        public string AdjustmentFormula { get; set; }
+        public Dictionary<string, string> IndependentPropertyInstanceDic { get; set; } = new Dictionary<string, string>();
+    }
+}
