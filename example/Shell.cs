@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using BelneLia.TorroRex.UI.Infrastructure;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Modularity;
+using BelneLia.Visualisation.CommonShell;
+using VALVARIA.Host;
 
 namespace VALVARIA.Example
 {
@@ -25,6 +28,8 @@ namespace VALVARIA.Example
             IUnityContainer container = new UnityContainer();
             container.RegisterInstance<IUnityContainer>(container);
             container.RegisterInstance<IEventAggregator>(new EventAggregator());
+            HostStandIns.Register(container, Path.Combine(
+                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "VALVARIA"));
             return container;
         }
 
@@ -42,9 +47,21 @@ namespace VALVARIA.Example
             return plugIns;
         }
 
-        public static Window CreateWindow(IEnumerable<IValvariaPlugIn> plugIns)
+        public static Window CreateWindow(IUnityContainer container, IEnumerable<IValvariaPlugIn> plugIns)
         {
             var panel = new WrapPanel();
+            var catalog = (ScreenFactoryCatalog)container.Resolve<IScreenFactoryCatalog>();
+            foreach (string key in catalog.ScreenFactoryKeys)
+            {
+                string screenKey = key;
+                var open = new Button { Content = screenKey, Margin = new Thickness(4) };
+                open.Click += (sender, e) => new Window { Title = screenKey, Content = catalog.CreateScreen(screenKey) }.Show();
+                panel.Children.Add(open);
+            }
+            foreach (object view in container.Resolve<ICommonShellViewRegistry>().GetContents(CommonShellRegions.NavigatorRegion, container))
+            {
+                panel.Children.Add(new ContentControl { Content = view });
+            }
             foreach (IValvariaPlugIn plugIn in plugIns)
             {
                 foreach (IValvariaPlugInCommand command in plugIn.GetUICommandList())
@@ -70,7 +87,7 @@ namespace VALVARIA.Example
         {
             IUnityContainer container = Shell.CreateContainer();
             var app = new Application();
-            app.Run(Shell.CreateWindow(Shell.LoadPlugIns(container)));
+            app.Run(Shell.CreateWindow(container, Shell.LoadPlugIns(container)));
         }
     }
 }
