@@ -10,13 +10,13 @@ namespace BelneLia.TorroRex.UI.Infrastructure
     /// </summary>
     public class RequestAdorningEditorRoutedEventArgs : RoutedEventArgs
     {
-        public RequestAdorningEditorRoutedEventArgs(RoutedEvent routedEvent, GridControlCell adornedCell)
+        public RequestAdorningEditorRoutedEventArgs(RoutedEvent routedEvent, IDataCell adornedCell)
             : base(routedEvent)
         {
             AdornedCell = adornedCell;
         }
 
-        public GridControlCell AdornedCell { get; private set; }
+        public IDataCell AdornedCell { get; private set; }
 
         public Control AdorningEditor { get; set; }
     }

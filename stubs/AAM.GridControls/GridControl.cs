@@ -71,7 +71,7 @@ namespace BelneLia.TorroRex.GridControls
         }
     }
 
-    /// <summary>The control that shows one cell; double-click or typing edits it.</summary>
+    /// <summary>The control that shows one cell; double-click or F2 edits it.</summary>
     public class GridControlCell : ContentControl
     {
         public static readonly DependencyProperty CellProperty = DependencyProperty.Register(
@@ -191,7 +191,8 @@ namespace BelneLia.TorroRex.GridControls
                 ComboBox combo = new ComboBox { ItemsSource = items.ToList(), SelectedItem = Cell.Value, IsEnabled = !Cell.IsReadOnly };
                 combo.SelectionChanged += (s, e) =>
                 {
-                    if (Cell != null && !Equals(Cell.Value, combo.SelectedItem) && GridControl.FindOwner(this).ValidateCell(Cell, combo.SelectedItem))
+                    GridControl grid = GridControl.FindOwner(this);
+                    if (Cell != null && !Equals(Cell.Value, combo.SelectedItem) && (grid == null || grid.ValidateCell(Cell, combo.SelectedItem)))
                     {
                         Cell.Value = combo.SelectedItem;
                     }
@@ -574,11 +575,7 @@ namespace BelneLia.TorroRex.GridControls
 
         internal static GridControl FindOwner(DependencyObject element)
         {
-            while (element != null && !(element is GridControl))
-            {
-                element = VisualTreeHelper.GetParent(element) ?? LogicalTreeHelper.GetParent(element);
-            }
-            return element as GridControl;
+            return FindParent<GridControl>(element);
         }
 
         private void BuildColumns()
@@ -741,7 +738,7 @@ namespace BelneLia.TorroRex.GridControls
         {
             while (element != null && !(element is T))
             {
-                element = element is Visual ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);
+                element = (element is Visual ? VisualTreeHelper.GetParent(element) : null) ?? LogicalTreeHelper.GetParent(element);
             }
             return element as T;
         }
