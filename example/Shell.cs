@@ -21,6 +21,9 @@ namespace VALVARIA.Example
         /// <summary>The module types of the parts in the build, in load order.</summary>
         public static readonly Type[] ModuleTypes =
         {
+            typeof(BelneLia.TorroRex.LibraryMigration.Module),
+            typeof(VALVARIA.McPlotAutoGenerator.Module),
+            typeof(VALVARIA.DataGather.Module),
         };
 
         public static IUnityContainer CreateContainer()

@@ -8,7 +8,6 @@ using Microsoft.Practices.Unity;
 using System.IO;
 using System.Linq;
 using BelneLia.TorroRex.Localization;
-using Microsoft.Practices.Composite.Presentation.Regions;
 using System.Collections.Generic;
 
 namespace BelneLia.TorroRex.LibraryMigration

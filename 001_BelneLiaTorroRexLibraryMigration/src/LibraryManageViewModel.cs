@@ -50,7 +50,7 @@ namespace BelneLia.TorroRex.LibraryMigration
         /// <summary>
         /// Filled by Unity property injection when the view model is resolved from the container.
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public virtual IEventAggregator EventAggregator { get; set; }
 
         public DataTable Table

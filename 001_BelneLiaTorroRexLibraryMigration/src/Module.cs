@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Composite.Logging;
 using Microsoft.Practices.Composite.Modularity;
-using Microsoft.Practices.Composite.Regions;
 
 using BelneLia.TorroRex.UI.Infrastructure;
 

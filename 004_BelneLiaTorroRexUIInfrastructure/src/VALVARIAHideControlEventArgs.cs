@@ -12,5 +12,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         public GridControlCell AdorningCell { get; set; }
 
         public bool isCommitChange { get; set; }
+
+        public System.Windows.Controls.Control AdorningControl { get; set; }
     }
 }

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 
 namespace BelneLia.TorroRex.Utility
 {
-    public class AssaySelectionGridControl : VALVARIACompositeEditorControl
+    public partial class AssaySelectionGridControl : VALVARIACompositeEditorControl
     {
         public AssaySelectionGridControl()
         {

@@ -40,7 +40,7 @@ namespace BelneLia.TorroRex.Utility
 
         void TextBox_EditModeStarted(object sender, Infragistics.Windows.Editors.Events.EditModeStartedEventArgs e)
         {
-          ((sender as XamTextEditor).SelectAll());
+          (sender as XamTextEditor).SelectAll();
         }
 
         private void CutTemperatureSetting_Loaded(object sender, RoutedEventArgs e)

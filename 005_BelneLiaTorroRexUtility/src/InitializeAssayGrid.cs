@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
 using BelneLia.TorroRex.Localization;

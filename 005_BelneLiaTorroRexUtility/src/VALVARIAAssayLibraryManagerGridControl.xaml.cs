@@ -15,7 +15,7 @@ using System.Windows.Input;
 
 namespace BelneLia.TorroRex.Utility
 {
-    public class VALVARIAAssayLibraryManagerGridControl : VALVARIACompositeEditorControl
+    public partial class VALVARIAAssayLibraryManagerGridControl : VALVARIACompositeEditorControl
     {
         public static readonly DependencyProperty ChangedPropertyNameProperty =
             DependencyProperty.Register("ChangedPropertyName", typeof(string), typeof(VALVARIAAssayLibraryManagerGridControl), new PropertyMetadata(null));
@@ -49,6 +49,7 @@ namespace BelneLia.TorroRex.Utility
         public VALVARIAAssayLibraryManagerGridControl()
         {
             InitializeCommand();
+            InitializeComponent();
 
             MainGrid.AllowRecordFiltering = true;
             MainGrid.FilterHeaderVisibility = Visibility.Visible;

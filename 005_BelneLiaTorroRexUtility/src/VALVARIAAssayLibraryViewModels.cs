@@ -182,6 +182,8 @@ namespace BelneLia.TorroRex.Utility
                     Tag = new VALVARIADataTag { DataType = Columns[i].IsAssayDescriptionProp ? VALVARIADataColumnType.PropDes : VALVARIADataColumnType.Property, CustomizedObject = Columns[i] }
                 });
             }
+            // A last, empty column whose header offers to add a column.
+            fields.Add(new BindingDataColumn("[" + Columns.Count + "]") { Header = string.Empty, IsReadOnly = true, Tag = new VALVARIADataTag { DataType = VALVARIADataColumnType.Blank } });
             BindingDataTable table = new BindingDataTable(fields);
             table.ItemsSource = RawData.DataRecords.Where(IsMatch).ToList();
             Table = table;

@@ -159,7 +159,7 @@ namespace BelneLia.TorroRex.Utility
             #endregion
 
             // A text that ParseDoubleByAam turns into NaN becomes null, and the caller rejects it.
-            double doubleData = cut.LowerTemperatureInString.ParseDoubleByAam();
+            double doubleData = cut.LowerTemperatureInString.ParseDoubleByGalvara();
 
             if (!Double.IsNaN(doubleData))
             {
@@ -180,7 +180,7 @@ namespace BelneLia.TorroRex.Utility
 
             #endregion
 
-            double doubleData = cut.UpperTemperatureInString.ParseDoubleByAam();
+            double doubleData = cut.UpperTemperatureInString.ParseDoubleByGalvara();
 
             if (!Double.IsNaN(doubleData))
             {

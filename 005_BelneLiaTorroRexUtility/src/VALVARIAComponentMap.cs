@@ -46,6 +46,8 @@ namespace BelneLia.TorroRex.Utility
     {
         private readonly Dictionary<string, ComponentPropertyValueAndUnit> _propertyData = new Dictionary<string, ComponentPropertyValueAndUnit>();
 
+        public ComponentPropertyValueAndUnit NormalBoilingPoint { get; set; }
+
         public void SetPropertyData(string propertyName, ComponentPropertyValueAndUnit data)
         {
             _propertyData[propertyName] = data;

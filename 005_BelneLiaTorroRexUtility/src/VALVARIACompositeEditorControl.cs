@@ -53,6 +53,10 @@ namespace BelneLia.TorroRex.Utility
 
         public ICommand AddNewColumnCommand { get; set; }
 
+        public ICommand RemoveCutCommand { get; set; }
+
+        public ICommand RemovePropertyCommand { get; set; }
+
         /// <summary>
         /// Binds the grid's data source to a path below this control, e.g. "ViewModel.Table".
         /// </summary>
@@ -212,7 +216,7 @@ namespace BelneLia.TorroRex.Utility
             {
                 return;
             }
-            RequestAdorningEditorRoutedEventArgs args = new RequestAdorningEditorRoutedEventArgs { AdornedCell = e.Cell.Cell };
+            RequestAdorningEditorRoutedEventArgs args = new RequestAdorningEditorRoutedEventArgs(null, e.Cell.Cell);
             MainGrid_RequestAdorningEditor(MainGrid, args);
             if (args.AdorningEditor != null)
             {

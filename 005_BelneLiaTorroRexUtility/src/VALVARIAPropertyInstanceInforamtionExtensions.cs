@@ -122,7 +122,7 @@ namespace BelneLia.TorroRex.Utility
                 return null;
             }
 
-            var value = propertyInstanceInfo.ParameterValue.ParseDoubleByAam();
+            var value = propertyInstanceInfo.ParameterValue.ParseDoubleByGalvara();
             if (double.IsNaN(value))
             {
                 return null;

@@ -107,7 +107,7 @@ namespace BelneLia.TorroRex.Utility
             // A float is widened to double here, so its text can gain extra digits.
             if (o is double || o is int || o is float)
             {
-                double v = o.ToString().ParseDoubleByAam();
+                double v = o.ToString().ParseDoubleByGalvara();
                 if (!double.IsNaN(v))
                 {
                     return v.ToString();
@@ -133,7 +133,7 @@ namespace BelneLia.TorroRex.Utility
                 return Convert.ToDouble(o);
             }
 
-            double v = o.ToString().ParseDoubleByAam();
+            double v = o.ToString().ParseDoubleByGalvara();
             if (!double.IsNaN(v))
             {
                 return v;

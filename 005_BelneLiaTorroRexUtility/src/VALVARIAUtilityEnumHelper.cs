@@ -124,6 +124,31 @@ namespace BelneLia.TorroRex.Utility
         /// <summary>
         /// Distillation property instance.
         /// </summary>
-        DistillationPropertyInstance
+        DistillationPropertyInstance,
+
+        // Used by the grids of the planning-model part.
+        Analysis,
+        DataTag,
+        DistillationMassColumn,
+        DistillationName,
+        DistillationPercent,
+        DistillationValueColumn,
+        Editable,
+        EmptyAdd,
+        FVT,
+        LabUOM,
+        NeedMapping,
+        OpenTower,
+        PropertyAndUnit,
+        PropertyAndUnitSelector,
+        PropertyColumn,
+        ReadOnly,
+        RealGravity,
+        String,
+        TBPCut,
+        Textbox,
+        Unit,
+        Value,
+        ValueAndLabUOM
     }
 }

@@ -119,3 +119,61 @@ namespace BelneLia.TorroRex.Utility
         public string ParaUnitValue { get; set; }
     }
 }
+
+namespace BelneLia.TorroRex.Utility
+{
+    /// <summary>
+    /// Which attributes of a property may not be edited, by property name. A property without
+    /// an entry has every attribute editable.
+    /// </summary>
+    public static class VALVARIAPropertyAttributeReadOnlyUtility
+    {
+        private static readonly Dictionary<string, VALVARIAPropertyAttributeReadOnlyConfig> _configs = new Dictionary<string, VALVARIAPropertyAttributeReadOnlyConfig>();
+
+        public static Dictionary<string, VALVARIAPropertyAttributeReadOnlyConfig> Configs
+        {
+            get { return _configs; }
+        }
+
+        public static bool GetProppertyAttributeReadOnlyValue(string propertyName, string attributeName)
+        {
+            VALVARIAPropertyAttributeReadOnlyConfig config;
+            return propertyName != null && _configs.TryGetValue(propertyName, out config) && config.GetAttributeReadOnlyValue(attributeName);
+        }
+    }
+
+    /// <summary>
+    /// A property name must have text and may not hold ':' or '@', which separate the fields of
+    /// stored property and method descriptions.
+    /// </summary>
+    public static class VALVARIAPropertyNameChecker
+    {
+        public static bool IsPropertyNameValid(string name)
+        {
+            return !string.IsNullOrWhiteSpace(name) && name.IndexOfAny(new[] { ':', '@' }) < 0;
+        }
+    }
+
+    /// <summary>
+    /// The methods defined for a property, which the edit-method dialog lists.
+    /// </summary>
+    public class VALVARIAPropertyMethodData
+    {
+        public VALVARIAPropertyMethodData()
+        {
+            UserMethodLst = new List<VALVARIAUserDefinedMethod>();
+        }
+
+        public List<VALVARIAUserDefinedMethod> UserMethodLst { get; set; }
+    }
+}
+
+namespace BelneLia.TorroRex.Utility
+{
+    /// <summary>
+    /// The name the calibration step's XAML gives the number spinner: it is SpinnerInput.
+    /// </summary>
+    public class SpinButton : SpinnerInput
+    {
+    }
+}

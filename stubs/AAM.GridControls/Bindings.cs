@@ -42,6 +42,13 @@ namespace BelneLia.TorroRex.GridControls.Bindings
         /// <summary>Where the value sits in a row's data item.</summary>
         public string BindingPath { get; private set; }
 
+        /// <summary>Callers set the width as a nullable value; null leaves the automatic width.</summary>
+        public new double? Width
+        {
+            get { return double.IsNaN(base.Width) ? (double?)null : base.Width; }
+            set { base.Width = value ?? double.NaN; }
+        }
+
         public BindingMode BindingMode
         {
             get { return (BindingMode)_bindingMode; }

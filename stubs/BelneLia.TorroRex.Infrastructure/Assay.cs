@@ -72,7 +72,13 @@ namespace BelneLia.TorroRex.Infrastructure
         int RegStatusFlag { get; }
         bool EnableRegression { get; }
         double[] MassFrac { get; }
-        Dictionary<string, double> ListRegData { get; }
+        Dictionary<string, IValvariaMCRegData> ListRegData { get; }
+    }
+
+    /// <summary>The regression result of one property in the molecular characterization.</summary>
+    public interface IValvariaMCRegData
+    {
+        double MCRegStdDev { get; }
     }
 
     public interface IValvariaAssayMCParamBase

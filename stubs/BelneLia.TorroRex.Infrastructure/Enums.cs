@@ -226,4 +226,13 @@ namespace BelneLia.TorroRex.Infrastructure.Interopt.AFAMPIMSHostWrapper
         Add,
         Update
     }
+
+    /// <summary>
+    /// Positions of the buttons of the host's generic window that a plug-in can take over:
+    /// Custom is the first (OK) button.
+    /// </summary>
+    public static class VALVARIAGenericWindowButtonType
+    {
+        public const int Custom = 0;
+    }
 }

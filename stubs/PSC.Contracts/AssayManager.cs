@@ -40,6 +40,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract
         void RefreshData();
         void EvaluateCrude();
         EvaluationResult GetEvaluationResult();
+        /// <summary>0: no micro-cut data, 1: micro cuts made by hand, 2: micro-cut data created by the host.</summary>
+        int GetCreateMicroCutData();
+        /// <summary>The plug-in is done with the service (closing, or stopping on an error).</summary>
+        void Exit(bool byError);
     }
 
     /// <summary>Result of the last spot-crude evaluation: reference case against evaluation case.</summary>
@@ -143,6 +147,14 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract
         public AssayExcelFiles GetAssayExcelFiles() { return Copy(_assayExcelFiles); }
         public IEnumerable<EntityBase> GetAssayLibrary() { return Copy(_assayLibrary); }
         public EvaluationResult GetEvaluationResult() { return Copy(_evaluationResult); }
+
+        /// <summary>The model's micro-cut setting, which the host seeds.</summary>
+        public int CreateMicroCutData { get; set; }
+        public int GetCreateMicroCutData() { return CreateMicroCutData; }
+
+        /// <summary>Null until the plug-in exits; then whether it ended by error.</summary>
+        public bool? ExitedByError { get; private set; }
+        public void Exit(bool byError) { ExitedByError = byError; Callback = null; }
 
         /// <summary>Takes the sent data into the model; the current branch must be one of the sent assays.</summary>
         public void UpdateAssays()

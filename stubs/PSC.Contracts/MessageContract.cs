@@ -5,7 +5,7 @@ namespace PSCMessageContract
     using System.Collections.Generic;
     using System.Runtime.Serialization;
 
-    public enum Severity { INFO }
+    public enum Severity { INFO, Informational, Warning, Error }
 
     [DataContract]
     public class Message

@@ -28,6 +28,7 @@ namespace VALVARIA.Host
             container.RegisterInstance<IScreenFactoryCatalog>(new ScreenFactoryCatalog());
             container.RegisterInstance<ICommonShellViewRegistry>(new CommonShellViewRegistry());
             container.RegisterInstance<IShellApplication>(new CommonShellApplication());
+            container.RegisterType<IValvariaPlotManager, VALVARIAPlotManager>("VALVARIAPlotManager", new ContainerControlledLifetimeManager());
         }
     }
 }

@@ -17,7 +17,6 @@ using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Utility;
 using BelneLia.Visualisation.Controls.Plot;
 using BelneLia.Visualisation.CommonShell;
-using BelneLia.Visualisation.CommonShell.Infrastructure.Wpf;
 using System.Diagnostics;
 
 namespace VALVARIA.McPlotAutoGenerator

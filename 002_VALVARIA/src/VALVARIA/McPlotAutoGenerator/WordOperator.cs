@@ -99,8 +99,8 @@ namespace VALVARIA.McPlotAutoGenerator
             _doc.Save();
             _doc.Close(ref Nothing, ref Nothing, ref Nothing);
             _app.Quit(ref Nothing, ref Nothing, ref Nothing);
-            if (Marshal.IsComObject(_doc)) Marshal.ReleaseComObject(_doc);
-            if (Marshal.IsComObject(_app)) Marshal.ReleaseComObject(_app);
+            Marshal.ReleaseComObject(_doc);
+            Marshal.ReleaseComObject(_app);
         }
     }
 
