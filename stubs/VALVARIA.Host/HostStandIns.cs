@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.Infrastructure.InMemory;
 using BelneLia.TorroRex.UI.Infrastructure;
+using BelneLia.TorroRex.Utility;
 using BelneLia.Visualisation.CommonShell;
 
 namespace VALVARIA.Host
@@ -29,6 +30,11 @@ namespace VALVARIA.Host
             container.RegisterInstance<ICommonShellViewRegistry>(new CommonShellViewRegistry());
             container.RegisterInstance<IShellApplication>(new CommonShellApplication());
             container.RegisterType<IValvariaPlotManager, VALVARIAPlotManager>("VALVARIAPlotManager", new ContainerControlledLifetimeManager());
+            container.RegisterType<IValvariaViewModel, VALVARIAWizardViewModel>("VALVARIAWizardViewModel");
+            container.RegisterType<IValvariaViewModel, VALVARIAAssayLibraryManagerViewModel>("VALVARIAAssayLibraryManagerViewModel");
+            container.RegisterType<IValvariaViewModel, VALVARIAPropertyFilterViewModel>("VALVARIAPropertyFilterViewModel");
+            container.RegisterType<IValvariaViewModel, VALVARIAAssaySelectionViewModel>("VALVARIAAssaySelectionViewModel");
+            VALVARIAGlobalObjectAccessor.Instance.UnityContainer = container;
         }
     }
 }
