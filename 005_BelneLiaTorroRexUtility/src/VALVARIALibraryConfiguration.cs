@@ -283,8 +283,10 @@ namespace BelneLia.TorroRex.Utility
             {
                 if (GetEngineLibraryObjectByLibraryName(lm, c.Name) != null)
                 {
+                    // The engine keys a custom library by its file path, a built-in one by name.
+                    string key = VALVARIAUtility.GetCustomAssayLibraryKeyByFilePath(lm, c.FilePath, c.FileName) ?? c.Name;
                     // The engine's stored rights win over the config value and overwrite it.
-                    string pr = lm.GetUserLibraryPrivilege(c.Name);
+                    string pr = lm.GetUserLibraryPrivilege(key);
                     if (!string.IsNullOrEmpty(pr))
                     {
                         c.OtherPartPrivilege = pr;
@@ -294,7 +296,7 @@ namespace BelneLia.TorroRex.Utility
                     {
                         // The engine has none but the config does, so the config value is pushed
                         // to the engine.
-                        lm.SetUserLibraryPrivilege(c.Name, c.OtherPartPrivilege);
+                        lm.SetUserLibraryPrivilege(key, c.OtherPartPrivilege);
                         continue;
                     }
                     else
@@ -314,7 +316,7 @@ namespace BelneLia.TorroRex.Utility
 
                             allPrivileges = PrivilegeStringHelper.AddLocalCreator(string.Empty, localUser);
                         }
-                        lm.SetUserLibraryPrivilege(c.Name, allPrivileges);
+                        lm.SetUserLibraryPrivilege(key, allPrivileges);
                         c.OtherPartPrivilege = allPrivileges;
                         continue;
                     }
