@@ -131,10 +131,10 @@ namespace BelneLia.TorroRex.Utility
                 XmlSerializer xz = new XmlSerializer(typeof(LibraryConfigs<LibraryConfig>));//不用修改！
                 XmlWriterSettings xmlWriterSettings = new XmlWriterSettings();
                 xmlWriterSettings.NewLineHandling = NewLineHandling.Replace;
-                // The writer is not flushed before the stream is closed, so buffered output can be
-                // lost.
+                // The writer is flushed before the stream is closed, so no buffered output is lost.
                 XmlWriter xmlwriter = XmlWriter.Create(fs, xmlWriterSettings);
                 xz.Serialize(xmlwriter, libraries);
+                xmlwriter.Flush();
                 fs.Close();
             }
             catch (Exception ex)

@@ -19,6 +19,7 @@ namespace BelneLia.TorroRex.GridControls.Bindings
     {
         private int _bindingMode = (int)System.Windows.Data.BindingMode.Default;
         private int _contentAlignment = (int)HorizontalAlignment.Stretch;
+        private int _headerAlignment = (int)HorizontalAlignment.Stretch;
 
         public BindingDataColumn(string bindingPath)
         {
@@ -73,6 +74,12 @@ namespace BelneLia.TorroRex.GridControls.Bindings
         {
             get { return (HorizontalAlignment)_contentAlignment; }
             set { _contentAlignment = (int)value; }
+        }
+
+        public HorizontalAlignment HeaderTextHorizontalAlignment
+        {
+            get { return (HorizontalAlignment)_headerAlignment; }
+            set { _headerAlignment = (int)value; }
         }
 
         /// <summary>Reads the value at the binding path of an item.</summary>

@@ -56,6 +56,8 @@ namespace BelneLia.TorroRex.Infrastructure
         IValvariaCutCrudesCutInfo CreateCutInfo(string cutCode);
         IValvariaCutCrudesCutInfo CreateCutInfoAt(string cutCode, int index);
         void RemoveCutInfo(string cutCode);
+        void RemoveSetup(string crudeCode);
+        void RemoveFracModel(string cutCode);
         IValvariaCutCrudesFracModelInfo CreateFracModel(string cutCode);
         IValvariaCutCrudesFracModelInfo CreateFracModelAt(string cutCode, int index);
         IValvariaPropertyCutTableInfo CreatePropertyCutTableInfo(string cutCode, string propertyCode);
@@ -158,12 +160,15 @@ namespace BelneLia.TorroRex.Infrastructure
         void Intialize(IEnumerable<string> propertyCodes, IEnumerable<string> cutCodes, IEnumerable<string> crudeCodes);
         void Remove(string propertyCode, string cutCode);
         void Clear();
+        IValvariaCutCrudesResult Create(string propertyCode, string cutCode);
+        IValvariaCutCrudesResult CreateAt(string propertyCode, string cutCode, int index);
     }
 
     public interface IValvariaCutCrudesResult
     {
         string PropertyCode { get; }
         string CutCode { get; }
+        string Description { get; set; }
         IValvariaCutCrudesResultValueList ValueList { get; }
     }
 
@@ -172,6 +177,7 @@ namespace BelneLia.TorroRex.Infrastructure
         IEnumerable<IValvariaCutCrudesResultValue> Values { get; }
         IValvariaCutCrudesResultValue Find(string crudeCode);
         IValvariaCutCrudesResultValue Create(string crudeCode, double? oldValue, double? newValue, double? diff);
+        void Remove(string crudeCode);
     }
 
     public interface IValvariaCutCrudesResultValue

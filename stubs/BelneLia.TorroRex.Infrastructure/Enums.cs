@@ -212,20 +212,6 @@ namespace BelneLia.TorroRex.Infrastructure
             ASSAY_STATUS_UNDEFINED = -2
         }
     }
-}
-
-namespace BelneLia.TorroRex.Infrastructure.Interopt.AFAMPIMSHostWrapper
-{
-    public enum CreateMicroCutDataOptions
-    {
-        CreateDataInPIMS
-    }
-
-    public enum PimsAssayAction
-    {
-        Add,
-        Update
-    }
 
     /// <summary>
     /// Positions of the buttons of the host's generic window that a plug-in can take over:
@@ -234,5 +220,19 @@ namespace BelneLia.TorroRex.Infrastructure.Interopt.AFAMPIMSHostWrapper
     public static class VALVARIAGenericWindowButtonType
     {
         public const int Custom = 0;
+    }
+}
+
+namespace BelneLia.TorroRex.Infrastructure.Interopt.AFAMPIMSHostWrapper
+{
+    public enum CreateMicroCutDataOptions
+    {
+        CreateDataInPIMS = 2
+    }
+
+    public enum PimsAssayAction
+    {
+        Add,
+        Update
     }
 }

@@ -75,6 +75,8 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
         }
 
         public void RemoveCutInfo(string cutCode) => CutInfoList.RemoveAll(c => c.PIMSCutCode == cutCode);
+        public void RemoveSetup(string crudeCode) => SetupList.RemoveAll(s => s.PIMSCrudeCode == crudeCode);
+        public void RemoveFracModel(string cutCode) => CrdFractionationList.RemoveAll(f => f.PIMSCutCode == cutCode);
         public IValvariaCutCrudesFracModelInfo CreateFracModel(string cutCode) => CreateFracModelAt(cutCode, CrdFractionationList.Count);
 
         public IValvariaCutCrudesFracModelInfo CreateFracModelAt(string cutCode, int index)
