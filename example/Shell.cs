@@ -7,6 +7,7 @@ using BelneLia.TorroRex.UI.Infrastructure;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Modularity;
 using BelneLia.Visualisation.CommonShell;
+using BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract;
 using VALVARIA.Host;
 
 namespace VALVARIA.Example
@@ -24,6 +25,7 @@ namespace VALVARIA.Example
             typeof(BelneLia.TorroRex.LibraryMigration.Module),
             typeof(VALVARIA.McPlotAutoGenerator.Module),
             typeof(VALVARIA.DataGather.Module),
+            typeof(BelneLia.TorroRex.PIMSHostWrapper.Module),
         };
 
         public static IUnityContainer CreateContainer()
@@ -36,8 +38,18 @@ namespace VALVARIA.Example
             return container;
         }
 
-        public static List<IValvariaPlugIn> LoadPlugIns(IUnityContainer container)
+        /// <summary>
+        /// startArgument is the program's start argument, handed to every plug-in as the shell does.
+        /// A PIMS host starts the program with its service address there; the stand-in PIMS service
+        /// is opened under that address on this machine.
+        /// </summary>
+        public static List<IValvariaPlugIn> LoadPlugIns(IUnityContainer container, string startArgument)
         {
+            if (!string.IsNullOrEmpty(startArgument))
+            {
+                AssayManagerEndpoint.Open(startArgument, new AssayManagerStandIn());
+                container.Resolve<IValvariaOptions>().AppStartArg = startArgument;
+            }
             foreach (Type moduleType in ModuleTypes)
             {
                 ((IModule)container.Resolve(moduleType)).Initialize();
@@ -45,7 +57,7 @@ namespace VALVARIA.Example
             var plugIns = new List<IValvariaPlugIn>(container.ResolveAll<IValvariaPlugIn>());
             foreach (IValvariaPlugIn plugIn in plugIns)
             {
-                plugIn.Initialize(null);
+                plugIn.Initialize(startArgument);
             }
             return plugIns;
         }
@@ -58,7 +70,7 @@ namespace VALVARIA.Example
             {
                 string screenKey = key;
                 var open = new Button { Content = screenKey, Margin = new Thickness(4) };
-                open.Click += (sender, e) => new Window { Title = screenKey, Content = catalog.CreateScreen(screenKey) }.Show();
+                open.Click += (sender, e) => ShowScreen(container, new ShowScreenEventArgs { ScreenFactoryKey = screenKey, PaneName = screenKey });
                 panel.Children.Add(open);
             }
             foreach (object view in container.Resolve<ICommonShellViewRegistry>().GetContents(CommonShellRegions.NavigatorRegion, container))
@@ -79,7 +91,18 @@ namespace VALVARIA.Example
                     });
                 }
             }
+            container.Resolve<IEventAggregator>().GetEvent<ShowScreenEvent>().Subscribe(args => ShowScreen(container, args));
             return new Window { Title = "VALVARIA", Content = panel, Width = 800, Height = 450 };
+        }
+
+        /// <summary>Shows a screen the catalog creates by its key, in a window of its own.</summary>
+        public static void ShowScreen(IUnityContainer container, ShowScreenEventArgs args)
+        {
+            ScreenDocumentControl screen = container.Resolve<IScreenFactoryCatalog>().CreateScreen(args.ScreenFactoryKey);
+            screen.InitializeScreen(container, args.ScreenSubject, new ScreenState());
+            var window = new Window { Title = args.PaneName, Content = screen };
+            window.Closing += (sender, e) => e.Cancel = !screen.Close();
+            window.Show();
         }
     }
 
@@ -90,7 +113,7 @@ namespace VALVARIA.Example
         {
             IUnityContainer container = Shell.CreateContainer();
             var app = new Application();
-            app.Run(Shell.CreateWindow(container, Shell.LoadPlugIns(container)));
+            app.Run(Shell.CreateWindow(container, Shell.LoadPlugIns(container, args.Length > 0 ? args[0] : null)));
         }
     }
 }

@@ -228,7 +228,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     if (reCutModel != null)
                     {
                         VALVARIACommandGeneralResult result = new VALVARIACommandGeneralResult();
-                        reCutModel.RunCommand("ChangeToUpdateAllPIMSTableService");
+                        reCutModel.RunCommand("ChangeToUpdateAllPIMSTableService", null);
                         // Marked Started before the update runs, so a Stop pressed meanwhile on
                         // the UI thread finds this branch and sends it the stop flag instead of
                         // marking it as never started.
@@ -561,7 +561,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 {
                     branchNamesCopy.Add(pair.Key, pair.Value);
                     IValvariaViewModel recutModel = GetRecutViewModelByBranchName(pair.Key);
-                    recutModel.RunCommand("ChangeFlagForStopProgress");
+                    recutModel.RunCommand("ChangeFlagForStopProgress", null);
                 }
                 else if (pair.Value == BranchStatus.Ready)
                 {
@@ -799,7 +799,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                                     VALVARIAPimsAssayBranchViewModel viewModel = branchModel as VALVARIAPimsAssayBranchViewModel;
                                     if (string.Equals(viewModel.Name, branchName))
                                     {
-                                        viewModel.GetChildByType("VALVARIAReCutPreviewViewModel").RunCommand("BuildBindingDataPreview");
+                                        viewModel.GetChildByType("VALVARIAReCutPreviewViewModel").RunCommand("BuildBindingDataPreview", null);
                                         return;
                                     }
                                 }
@@ -824,7 +824,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                                     VALVARIAPimsAssayBranchViewModel viewModel = branchModel as VALVARIAPimsAssayBranchViewModel;
                                     if (string.Equals(viewModel.Name, branchName))
                                     {
-                                        viewModel.RunCommand("UpdateExcelUI");
+                                        viewModel.RunCommand("UpdateExcelUI", null);
                                         // The branch is reported Completed only after its sheet
                                         // has been refreshed.
                                         this.SendMessage(VALVARIAPimsWrapperResource.TextCompleted, viewModel.Name, OperationType.UpdateBranchStatus);
@@ -841,7 +841,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     IValvariaViewModel recutModel = GetRecutViewModelByBranchName(curretBranchName);
                     if (recutModel != null)
                     {
-                        recutModel.RunCommand("BuildDataForSetup");
+                        recutModel.RunCommand("BuildDataForSetup", null);
                     }
                     break;
 
@@ -908,7 +908,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     recutModel = GetRecutViewModelByBranchName(name);
                     if (recutModel != null)
                     {
-                        recutModel.RunCommand("BuildPreviewWithoutCalculating");
+                        recutModel.RunCommand("BuildPreviewWithoutCalculating", null);
                     }
 
                     break;

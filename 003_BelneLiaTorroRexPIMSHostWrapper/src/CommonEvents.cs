@@ -52,6 +52,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
 
     // EventArgs for Missidfy Build PropertyMap
+    // Stands a second time in UI.Infrastructure (the fuller copy, which every caller here uses);
+    // this copy stays out of the build.
+#if VALVARIA_PIMS_OWN_BUILD_PROPERTY_MAP_EVENT
     public class VALVARIAPimsBuildPropertyMapEvent : RoutedCompositePresentationEvent<VALVARIAPimsBuildPropertyMapEventArgs>
     {
 
@@ -61,6 +64,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
     {
 
     }
+#endif
 
 
     //EventArgs for add assay to branches

@@ -1,4 +1,3 @@
-using BelneLia.TorroRex.PIMS;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;

@@ -195,7 +195,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 {
                     return VALVARIAPreDefineValue.PC;
                 }
-                dPIMSBoilingPoint = sTemp.ParseDoubleByAam();
+                dPIMSBoilingPoint = sTemp.ParseDoubleByGalvara();
             }
             else if (objectBoilingPoint is double)
             {

@@ -16,6 +16,14 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
     public class VALVARIACutCrudesCutMapGridControl : VALVARIACompositeEditorControl
     {
+        /// <summary>
+        /// Removes the cut of a row: the view model's "RemoveCut" command with the row's record.
+        /// </summary>
+        public System.Windows.Input.ICommand RemoveCutCommand
+        {
+            get { return new DelegateCommand<object>(record => ViewModel.RunCommand("RemoveCut", record)); }
+        }
+
         public static readonly DependencyProperty PureCompMaxBoilingPointProperty = DependencyProperty.Register("PureCompMaxBoilingPoint", typeof(double), typeof(VALVARIACutCrudesCutMapGridControl), new PropertyMetadata(Double.NaN, OnPureCompMaxBoilingPointPropertyChanged));
 
         public static readonly DependencyProperty TempUnitProperty = DependencyProperty.Register("TempUnit", typeof(string), typeof(VALVARIACutCrudesCutMapGridControl), new PropertyMetadata(null, OnTempUnitPropertyChanged));
@@ -902,7 +910,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 ((this.ViewModel as VALVARIACutCrudesCutMapViewModel).Parent as VALVARIACutCrudesWizardDefineCutPointsViewModel).OnIsCutMapChanged();
                 this.setColumnsTemplate();
 
-                ((this.ViewModel as VALVARIACutCrudesCutMapViewModel).SynchronizeCutTemperatureUnit(UnitName));
+                (this.ViewModel as VALVARIACutCrudesCutMapViewModel).SynchronizeCutTemperatureUnit(UnitName);
             }
         }
 

@@ -2415,14 +2415,14 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     var rowIndex = records.IndexOf(item);
 
                     assayInfo.AssayName = item[assayNameIndex] != null ? item[assayNameIndex].ToString() : null;
-                    List<string> assayNames = VALVARIAReCutViewModel.GetAssayNamesFromCell(mapCrudesTable.Rows[rowIndex][assayNameIndex]);
+                    List<string> assayNames = GetAssayNamesFromCell(mapCrudesTable.Rows[rowIndex][assayNameIndex]);
                     if (assayNames != null && assayNames.Count != 0)
                     {
                         assayInfo.AssayNames = assayNames.ToList();
                     }
                     
                     assayInfo.Source = item[dataSourceIndex] != null ? item[dataSourceIndex].ToString() : string.Empty;
-                    List<string> allSourceNames = VALVARIAReCutViewModel.GetAssayNamesFromCell(mapCrudesTable.Rows[rowIndex][dataSourceIndex]);
+                    List<string> allSourceNames = GetAssayNamesFromCell(mapCrudesTable.Rows[rowIndex][dataSourceIndex]);
                     if (allSourceNames != null)
                     {
                         assayInfo.Sources = allSourceNames.ToList();
@@ -2430,7 +2430,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
                     assayInfo.BranchLibName = item[branchLibNameIndex] != null ? item[branchLibNameIndex].ToString() : string.Empty;
 
-                    List<string> branchLibNames = VALVARIAReCutViewModel.GetAssayNamesFromCell(mapCrudesTable.Rows[rowIndex][branchLibNameIndex]);
+                    List<string> branchLibNames = GetAssayNamesFromCell(mapCrudesTable.Rows[rowIndex][branchLibNameIndex]);
                     if (branchLibNames != null)
                     {
                         assayInfo.BranchLibNames = branchLibNames.ToList();

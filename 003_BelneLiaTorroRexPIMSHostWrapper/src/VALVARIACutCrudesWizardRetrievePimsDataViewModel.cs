@@ -749,9 +749,14 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// <param name="deletedAssayUuids"></param>
         private void UpdateAssaysSummaryNodeStatus(List<Guid> deletedAssayUuids)
         {
-            // Remove  AssayViewModels
-            ValvariaDocument.RemoveAssayViewModels(deletedAssayUuids);
-            ValvariaDocument.UpdateAssaysSummaryNodeStatus();
+            // Remove  AssayViewModels: the document offers no such call, so the assays node of the
+            // case model drops them and shows its new status.
+            IValvariaViewModel assaysVM = ValvariaDocument.GetCurrentCaseModel().Children.FirstOrDefault(x => x.Type == "VALVARIAAssaysViewModel");
+            if (assaysVM != null)
+            {
+                assaysVM.Children.Where(v => v.GetDataObject() is IValvariaAssay && deletedAssayUuids.Contains(((IValvariaAssay)v.GetDataObject()).uuid)).ToList().ForEach(v => assaysVM.Children.Remove(v));
+                assaysVM.RaiseStatusChanged();
+            }
         }
         #endregion Start Over
 

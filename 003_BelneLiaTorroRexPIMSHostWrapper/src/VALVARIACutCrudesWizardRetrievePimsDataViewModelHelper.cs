@@ -10,11 +10,9 @@ using System.Windows;
 using PSCAssayContract;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Unity;
-using Microsoft.Practices.Composite.Regions;
 using Microsoft.Practices.Composite.Presentation.Events;
 using Infragistics.Windows.Ribbon;
 using Infragistics.Windows.DataPresenter;
-using Infragistics.Windows.DataPresenter.Events;
 using System.Threading;
 using System.Windows.Input;
 

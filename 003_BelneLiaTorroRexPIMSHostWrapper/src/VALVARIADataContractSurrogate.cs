@@ -10,7 +10,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
     /// Serialization surrogate that changes nothing on import or export except zero DateTime
     /// values, which it rewrites in place before serialising.
     /// </summary>
-    public class VALVARIADataContractSurrogate : IDataContractSurrogate
+    public class VALVARIADataContractSurrogate : ISerializationSurrogateProvider2
     {
         public object GetCustomDataToExport(Type clrType, Type dataContractType)
         {
@@ -22,7 +22,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             return null;
         }
 
-        public Type GetDataContractType(Type type)
+        public Type GetSurrogateType(Type type)
         {
             return type;
         }

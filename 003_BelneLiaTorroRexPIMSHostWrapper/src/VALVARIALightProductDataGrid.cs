@@ -15,8 +15,6 @@ using BelneLia.TorroRex.Localization;
 using System.Windows.Controls;
 using System.Xml.Serialization;
 
-using BelneLia.TorroRex.Plot;
-using BelneLia.TorroRex.Controls;
 
 
 namespace BelneLia.TorroRex.PIMSHostWrapper
@@ -277,12 +275,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 return null;
             }
 
-            // The value returned is the result holder itself cast to IValvariaProperty, not
-            // res.Result.
             VALVARIACommandGeneralResult res = new VALVARIACommandGeneralResult();
             this.ViewModel.RunCommand("GetTemperatureProperty", res);
 
-            return res as IValvariaProperty;
+            return res.Result as IValvariaProperty;
         }
 
         #endregion // Help methods

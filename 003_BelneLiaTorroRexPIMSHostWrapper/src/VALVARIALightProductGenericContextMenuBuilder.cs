@@ -3,10 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using BelneLia.TorroRex.GridControls.EventArgs;
 using BelneLia.TorroRex.GridControls;
-using BelneLia.TorroRex.Data;
 using BelneLia.TorroRex.Utility;
 using System;
-using BelneLia.TorroRex.Core;
 using BelneLia.TorroRex.Infrastructure;
 
 namespace BelneLia.TorroRex.PIMSHostWrapper
@@ -14,7 +12,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
     /// <summary>
     /// Prepends row remove and insert items to the grid's default context menu.
     /// </summary>
-    public class VALVARIALightProductGenericContextMenuBuilder : GenericContextMenuBuilder
+    public class VALVARIALightProductGenericContextMenuBuilder : GenericContextMenuBuilder, IGenericCntxMnuBuilder
     {
         public override void BuildMainGridDefaultContextMenu(object sender, DefaultContextMenuEventArgs e)
         {

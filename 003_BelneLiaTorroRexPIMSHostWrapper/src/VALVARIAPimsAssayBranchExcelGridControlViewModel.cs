@@ -144,7 +144,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 			if (RawData != null && RawData.DataRecords != null && RawData.DataRecords.Count == 1)
 			{
 				IValvariaOptions option = DataViewModel.UnityContainer.Resolve<IValvariaOptions>();
-				string path = option.PimsModelPath + "\\" + DataViewModel.Data.WorkbookName;
+				string path = DataViewModel.Data.GerExcelFilePath(option.PimsModelPath);
 				if (!File.Exists(path))
 				{
 					return;

@@ -263,7 +263,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             double val = double.NaN;
             if (objValue is string)
             {
-                val = (objValue as string).ParseDoubleByAam();
+                val = (objValue as string).ParseDoubleByGalvara();
             }
             else if (objValue is double)
             {

@@ -1293,7 +1293,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
             if (newCrude.Cost == null)
             {
-                newCrude.Cost = new DataValue();
+                newCrude.Cost = new PSCAssayContract.DataValue();
             }
             newCrude.Cost.Min = GetValue(buyInfo, Min);
             newCrude.Cost.Max = GetValue(buyInfo, Max);

@@ -19,7 +19,6 @@ using BelneLia.TorroRex.GridControls.Bindings;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.Localization;
 using BelneLia.TorroRex.UI.Infrastructure;
-using BelneLia.TorroRex.UI.Script;
 using BelneLia.TorroRex.Utility;
 using BelneLia.Visualisation.CommonShell;
 

@@ -136,22 +136,22 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 cutInfo.IsLossStream = false;
                 // Boiling points equal to the predefined empty marker are turned into NaN, so
                 // downstream code treats them as "no value" instead of as a number.
-                if (cutInfo.OldIBP.EqualsByAam(VALVARIAPreDefineValue.FEMPTY))
+                if (cutInfo.OldIBP.EqualsByGalvara(VALVARIAPreDefineValue.FEMPTY))
                 {
                     cutInfo.OldIBP = double.NaN;
                 }
 
-                if (cutInfo.OldFBP.EqualsByAam(VALVARIAPreDefineValue.FEMPTY))
+                if (cutInfo.OldFBP.EqualsByGalvara(VALVARIAPreDefineValue.FEMPTY))
                 {
                     cutInfo.OldFBP = double.NaN;
                 }
 
-                if (cutInfo.NewIBP.EqualsByAam(VALVARIAPreDefineValue.FEMPTY))
+                if (cutInfo.NewIBP.EqualsByGalvara(VALVARIAPreDefineValue.FEMPTY))
                 {
                     cutInfo.NewIBP = double.NaN;
                 }
 
-                if (cutInfo.NewFBP.EqualsByAam(VALVARIAPreDefineValue.FEMPTY))
+                if (cutInfo.NewFBP.EqualsByGalvara(VALVARIAPreDefineValue.FEMPTY))
                 {
                     cutInfo.NewFBP = double.NaN;
                 }

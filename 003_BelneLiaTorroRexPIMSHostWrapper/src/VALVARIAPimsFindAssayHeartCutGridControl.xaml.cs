@@ -3,7 +3,6 @@ using System.Windows;
 using BelneLia.TorroRex.GridControls;
 using BelneLia.TorroRex.GridControls.Bindings;
 using BelneLia.TorroRex.GridControls.EventArgs;
-using BelneLia.TorroRex.GridControls.Layout;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Utility;
 

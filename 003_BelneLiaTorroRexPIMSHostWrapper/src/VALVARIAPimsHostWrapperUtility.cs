@@ -13,7 +13,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
     using BelneLia.TorroRex.GridControls;
     using BelneLia.TorroRex.Infrastructure;
     using BelneLia.TorroRex.Localization;
-    using BelneLia.TorroRex.PIMSHostWrapper.ReCut.Infrastructure;
     using BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities;
     using BelneLia.TorroRex.UI.Infrastructure;
     using BelneLia.TorroRex.Utility;

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Composite.Regions;
 using Microsoft.Practices.Composite.Presentation.Events;
 using System.Reflection;
 

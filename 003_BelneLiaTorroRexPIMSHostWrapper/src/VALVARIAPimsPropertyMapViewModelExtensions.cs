@@ -1,5 +1,4 @@
 using BelneLia.TorroRex.UI.Infrastructure;
-using BelneLia.TorroRex.Utility.Extensions;
 namespace BelneLia.TorroRex.PIMSHostWrapper
 {
    public static class VALVARIAPimsPropertyMapViewModelExtensions

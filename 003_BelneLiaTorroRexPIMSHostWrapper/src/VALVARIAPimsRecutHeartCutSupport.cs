@@ -130,9 +130,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 }
                 else
                 {
-                    // Numeric text here goes through ParseDoubleByAam, not Double.TryParse as in
+                    // Numeric text here goes through ParseDoubleByGalvara, not Double.TryParse as in
                     // the string overload.
-                    engineBp = uiString.ParseDoubleByAam();
+                    engineBp = uiString.ParseDoubleByGalvara();
                 }
             }
 

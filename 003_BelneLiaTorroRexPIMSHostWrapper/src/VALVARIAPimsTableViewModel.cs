@@ -11,14 +11,11 @@ using Microsoft.Practices.Unity;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Localization;
-using BelneLia.TorroRex.GridControls.Infragistics.CellValuePresenter;
 using BelneLia.TorroRex.GridControls;
-using BelneLia.TorroRex.GridControls.Infragistics;
 using BelneLia.TorroRex.Utility;
 using System.ComponentModel;
 using System.Windows;
 using BelneLia.TorroRex.PIMSHostWrapper.AddAssaysHandler;
-using BelneLia.TorroRex.Utility.PIMSConverters;
 
 
 namespace BelneLia.TorroRex.PIMSHostWrapper
@@ -186,6 +183,15 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             var pimsPropertyMapViewModel = UnityContainer.Resolve<IValvariaViewModel>("VALVARIAPimsPropertyMapViewModel");
             pimsPropertyMapViewModel.Parent = (IValvariaViewModel)this;
             Children.Add(pimsPropertyMapViewModel);
+
+            // The buy and crude distillation tables are children too: the PIMS data retrieval
+            // refreshes their nodes here, and they send their tables back to PIMS.
+            foreach (string tableViewModelName in new[] { "VALVARIAPimsBuyTableViewModel", "VALVARIAPimsCrdDistlTableViewModel" })
+            {
+                var tableViewModel = UnityContainer.Resolve<IValvariaViewModel>(tableViewModelName);
+                tableViewModel.Parent = (IValvariaViewModel)this;
+                Children.Add(tableViewModel);
+            }
 
             var valvariaPimsSplitRateViewModel = UnityContainer.Resolve<IValvariaViewModel>("VALVARIAPimsAssayBranchesViewModel");
             valvariaPimsSplitRateViewModel.Parent = (IValvariaViewModel)this;

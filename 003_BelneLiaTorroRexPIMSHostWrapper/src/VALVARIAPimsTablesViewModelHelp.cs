@@ -23,8 +23,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             var servicer = UnityContainer.Resolve<IValvariaServicer>("VALVARIAServicer");
             var cmd = new VALVARIAServicerCommand();
             cmd.Name = "IntializePimsDataByFile";
-            cmd.Input.AddParameter<IValvariaDocument>(UnityContainer.Resolve<IValvariaDocument>());
-            cmd.Input.AddParameter<Infrastructure.IValvariaCase>(UnityContainer.Resolve<IValvariaDocument>().GetCurrentCase());
+            cmd.Input.AddParameter(UnityContainer.Resolve<IValvariaDocument>());
+            cmd.Input.AddParameter(UnityContainer.Resolve<IValvariaDocument>().GetCurrentCase());
             // The file names are passed in order after the document and case, so they must stay in
             // this order.
             cmd.Input.AddParameter("MyAssayExcelFiles.json");

@@ -28,7 +28,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// Any failure during setup is shown to the user in a message box instead of being
         /// rethrown, leaving the screen partly built.
         /// </summary>
-        public override void InitializeScreen(Microsoft.Practices.Unity.IUnityContainer container, ScreenSubject screenSubjectOpaque, ScreenState screenState)
+        public override void InitializeScreen(IUnityContainer container, ScreenSubject screenSubjectOpaque, ScreenState screenState)
         {
             try
             {

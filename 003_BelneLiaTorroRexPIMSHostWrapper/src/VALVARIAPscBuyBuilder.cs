@@ -218,7 +218,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
             // A fresh Crude is assumed to have no Cost, so one is always allocated before filling.
             if (newCrude.Cost == null)
-                newCrude.Cost = new DataValue();
+                newCrude.Cost = new PSCAssayContract.DataValue();
             newCrude.Cost.Min = GetValue(buyInfo, Min);
             newCrude.Cost.Max = GetValue(buyInfo, Max);
             newCrude.Cost.Fix = GetValue(buyInfo, Fix);

@@ -12,7 +12,6 @@ using BelneLia.TorroRex.GridControls.Bindings;
 using BelneLia.TorroRex.GridControls.EventArgs;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Utility;
-using BelneLia.TorroRex.Utility.Infrastructure;
 using BelneLia.TorroRex.Localization;
 
 namespace BelneLia.TorroRex.PIMSHostWrapper

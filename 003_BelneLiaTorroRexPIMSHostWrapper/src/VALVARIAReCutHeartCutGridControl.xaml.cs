@@ -69,6 +69,14 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         #endregion
 
 
+        /// <summary>
+        /// Removes the cut of a row: the view model's "RemoveCut" command with the row's record.
+        /// </summary>
+        public System.Windows.Input.ICommand RemoveCutCommand
+        {
+            get { return new DelegateCommand<object>(record => ViewModel.RunCommand("RemoveCut", record)); }
+        }
+
         #region IsLossCutCommand
         private static void OnIsLossCutCommandPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -213,8 +221,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                             // A failed loss fraction check sets Result to false but does not
                             // return, so the range and duplicate checks below still run and can
                             // show more messages.
-                            VALVARIATowerLossFractionValidation validator = new VALVARIATowerLossFractionValidation(e.Value);
-                            VALVARIATowerLossFractionValidationResult result = validator.Validate();
+                            VALVARIALossFractionValidation validator = new VALVARIALossFractionValidation(e.Value);
+                            VALVARIALossFractionValidationResult result = validator.Validate();
                             if (!result.IsValid)
                             {
                                 MessageBox.Show(result.InvalidMessage, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);

@@ -1,5 +1,6 @@
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.UI.Infrastructure;
+using BelneLia.TorroRex.Utility;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -8,10 +8,8 @@ using System.Windows;
 using Microsoft.Practices;
 using Microsoft.Practices.Unity;
 using BelneLia.TorroRex.Infrastructure;
-using BelneLia.TorroRex.Infrastructure.InfoDataContract;
 using BelneLia.TorroRex.Utility;
 using BelneLia.TorroRex.UI.Infrastructure;
-using BelneLia.CommonShell;
 using BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities;
 
 namespace BelneLia.TorroRex.PIMSHostWrapper
@@ -524,7 +522,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 int k = 0;
                 foreach (string tagName in CutTags)
                 {
-                    string theMode = AFAMPIMSServiceProxy.GetModeByBranchName(AssayBranchName);
+                    var theMode = AFAMPIMSServiceProxy.GetModeByBranchName(AssayBranchName);
 
                     // Pure Comp
                     double otheActualSCDYield = 0.000;

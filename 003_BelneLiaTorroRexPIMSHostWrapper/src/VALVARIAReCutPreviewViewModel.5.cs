@@ -13,7 +13,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
     using BelneLia.TorroRex.UI.Infrastructure;
     using BelneLia.TorroRex.Utility;
 
-    using VALVARIAUnitSystem = BelneLia.TorroRex.UI.Infrastructure.VALVARIAUnitSystem;
 
     public partial class VALVARIAReCutPreviewViewModel : VALVARIABasicViewModel
     {
@@ -825,7 +824,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// lookup only, which returns null when the cut is missing. The unit defaults to C. If
         /// several cuts share a name, the last one wins.
         /// </summary>
-        public IValvariaCutDescription CheckCut(IValvariaPropertiesForCutsTable table, string sTag, double IBP, double FBP, string TempUnit)
+        public IValvariaCutDescription CheckCut(IValvariaPropertiesForCutsTable table, string sTag, double IBP = double.NaN, double FBP = double.NaN, string TempUnit = null)
         {
             if (string.IsNullOrEmpty(TempUnit))
             {

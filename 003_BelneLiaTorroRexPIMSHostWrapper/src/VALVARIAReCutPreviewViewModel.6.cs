@@ -10,12 +10,10 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
-using BelneLia.TorroRex.Core.Support;
 using BelneLia.TorroRex.GridControls.Bindings;
 using BelneLia.TorroRex.GridControls;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.Localization;
-using BelneLia.TorroRex.PIMSHostWrapper.RecutRuleExecutor;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Utility;
 

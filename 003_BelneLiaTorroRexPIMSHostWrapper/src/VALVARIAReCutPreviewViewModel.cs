@@ -14,17 +14,11 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
-using Aspen.CommonServices.CommonShell.Infrastructure;
-using Aspen.CommonServices.CommonShell.Utilities;
-using BelneLia.Utility;
 using BelneLia.TorroRex.GridControls;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.Localization;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Utility;
-using CommonServices.AssayDataField;
-using CommonServices.Data;
-using Infragistics.Windows.Grids;
 using Microsoft.Practices.Composite.Presentation.Commands;
 using Microsoft.Practices.Unity;
 using PSCAssayContract;
@@ -275,7 +269,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             string assayName = assay.Name;
             // Paths are built by plain concatenation, so TempPath must end with a directory
             // separator.
-            string valvariaFilePath = entryFolder + assay.uuid.ToString() + ".valvaria";
+            string valvariaFilePath = entryFolder + assay.uuid.ToString() + "_" + AssayBranchName + ".valvaria";
             {
                 var documentService = _container.Resolve<IValvariaDocument>();
                 documentService.GetCurrentCase();

@@ -11,16 +11,8 @@ using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Infrastructure;
 using Microsoft.Practices.Composite.Events;
 using System.Windows;
-using BelneLia.TorroRex.PIMSHostWrapper.Events;
-using BelneLia.TorroRex.PIMSHostWrapper.Interface;
-using VALVARIA.UI.Infrastructure.Events;
-using BelneLia.TorroRex.PIMSHostWrapper.PimsContracts;
 using BelneLia.TorroRex.GridControls.Bindings;
 using System.Diagnostics.CodeAnalysis;
-using BelneLia.TorroRex.ReCut;
-using BelneLia.TorroRex.ReCut.Utilities;
-using VALVARIA.Utility;
-using BelneLia.TorroRex.Infrastructure.Attributes;
 namespace BelneLia.TorroRex.PIMSHostWrapper
 {
     public partial class VALVARIAReCutViewModel : VALVARIABasicViewModel, INotifyPropertyChanged, IItemFilter, IValvariaRecutSaveFormat, IValvariaRecutGeneratePreviewResults, IValvariaPlotData, IValvariaPlotsForRecut, IValvariaPlotForTargetAssays, IValvariaSaveRecutMappingData
@@ -130,7 +122,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 ifvt.Description = "Final(TBP) Cut, degF";
                 ifvt.StringValue = string.Empty;
                 ifvt.Value = VALVARIAPreDefineValue.PimsEmptyValue;
-                cut.AddPropertyToCut(ifvt);
+                cut.AddProperty(ifvt);
             }
         }
         #endregion
@@ -260,7 +252,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 // A real value passes through BlockMinus32766 before it is stored in the current
                 // mode's crude.
-                newVal = propertyValue.BlockMinus32766();   
+                newVal = ReCut.Utilities.ReCutUtilities.BlockMinus32766(propertyValue);   
                 SetNewPropertyValueToPims(crudeName, cutName, propTag, newVal);
             }
             else
@@ -438,8 +430,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {           
                 return;
             }
-            var assays       = assayMap.GetAssaysFromAssayTableOnPIMSDialog();
-            var properties   = propertyMap.GetPropertyFromPropertyTableOnPIMSDialog();
+            var assays       = ReCut.Utilities.ReCutUtilities.GetAssaysFromAssayTableOnPIMSDialog(assayMap);
+            var properties   = ReCut.Utilities.ReCutUtilities.GetPropertyFromPropertyTableOnPIMSDialog(propertyMap);
 
             // Unlike SaveRecutMapping, this merges into the mapping held by RecutService, so
             // entries for tags not in the dialog tables are kept.

@@ -11,7 +11,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
     using BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities;
     using BelneLia.TorroRex.UI.Infrastructure;
     using BelneLia.TorroRex.Utility;
-    using BelneLia.Visualisation.CommonShell.Infrastructure.Wpf;
     using PSCMessageContract;
     using static PSCMessageContract.Severity;
     using Microsoft.Practices.Composite.Events;

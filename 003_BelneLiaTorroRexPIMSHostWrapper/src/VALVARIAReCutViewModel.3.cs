@@ -1,4 +1,3 @@
-using Aspen.Controls;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Utility;
@@ -6,7 +5,6 @@ using info.lundin.math;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Unity;
 using PSCAssayContract;
-using StructureSupportLib;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

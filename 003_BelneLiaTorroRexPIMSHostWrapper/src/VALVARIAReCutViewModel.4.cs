@@ -3,17 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 
 using BelneLia.TorroRex.UI.Infrastructure;
-using BelneLia.TorroRex.Common.Model;
 using BelneLia.TorroRex.Utility;
 using BelneLia.TorroRex.Infrastructure;
-using BelneLia.Applications.SCDWrapper;
-using BelneLia.Applications.EnergySCDWrapper;
-using BelneLia.Applications.SCDManagedWrapper;
-using BelneLia.TorroRex.PIMSCommon;
 
-using LocalizeResources = BelneLia.TorroRex.Localization.LocalizeResources;
-using BelneLia.TorroRex.ExceptionHandling;
-using BelneLia.TorroRex.ServiceContract;
 
 namespace BelneLia.TorroRex.PIMSHostWrapper
 {

@@ -23,26 +23,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         IValvariaPlotForTargetAssays,
         IValvariaSaveRecutMappingData
     {
-        public const string EST = "EST";
-        private bool HasBeenRecut = false;
-
-        private List<IValvariaAssay> _inputChangedAssays;
-
-        private IValvariaPIMSTables PimsTable { get; }
-
-        public IValvariaCutCrudes CutCrudeObject { get; }
-
-        public VALVARIARecutOnDemandConfig RecutOnDemandConfig { get; }
-
         public override string Name
         {
             get;
             set;
         }
-
-        public IEventAggregator EventAggregator { get; set; }
-
-        public List<VALVARIAPimsCutCrudesSetupInfo> RecutList { set; get; }
 
         public string GetRecutReminderMsg()
         {

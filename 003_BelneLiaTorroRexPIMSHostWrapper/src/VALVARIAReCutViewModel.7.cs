@@ -1,5 +1,3 @@
-using VALVARIA.Utility;
-using AAM.GridControls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,7 +16,6 @@ using Microsoft.Win32;
 namespace BelneLia.TorroRex.PIMSHostWrapper
 {
     using Infrastructure;
-    using Presentation.Commands;
     using UI.Infrastructure;
 
 	public partial class VALVARIAReCutViewModel : VALVARIABasicViewModel, INotifyPropertyChanged, IItemFilter,
@@ -277,7 +274,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             // With the CreateDataInPIMS option, host data is refreshed and the micro-cut assay is
             // created before any crude or cut is built. This way the later steps read the updated
             // host state.
-            if (AFAMPIMSServiceProxy.GetCreateMicrocutData() == BelneLia.TorroRex.Infrastructure.Interopt.AFAMPIMSHostWrapper.CreateMicroCutDataOptions.CreateDataInPIMS)
+            if (AFAMPIMSServiceProxy.GetCreateMicrocutData() == (int)BelneLia.TorroRex.Infrastructure.Interopt.AFAMPIMSHostWrapper.CreateMicroCutDataOptions.CreateDataInPIMS)
             {
                 AFAMPIMSServiceProxy.RefreshData();
                 AFAMPIMSServiceProxy.CreateMicroCutAssay();
@@ -422,7 +419,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                             }
                             if (crude.Cost != null)
                             {
-                                _crude.Cost = new DataValue();
+                                _crude.Cost = new PSCAssayContract.DataValue();
                                 _crude.Cost.Fix = crude.Cost.Fix;
                                 _crude.Cost.IPrice = crude.Cost.IPrice;
                                 _crude.Cost.Min = crude.Cost.Min;
@@ -658,7 +655,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 if (!updateOrAddCrudeCode.Contains(setup.PIMSCrudeCode))
                 {
-                    if (setup.Action == BelneLia.TorroRex.Infrastructure.Interopt.AFAMPIMSHostWrapper.PimsAssayAction.Update || setup.Action == BelneLia.TorroRex.Infrastructure.Interopt.AFAMPIMSHostWrapper.PimsAssayAction.Add)
+                    if (setup.Action == (int)BelneLia.TorroRex.Infrastructure.Interopt.AFAMPIMSHostWrapper.PimsAssayAction.Update || setup.Action == (int)BelneLia.TorroRex.Infrastructure.Interopt.AFAMPIMSHostWrapper.PimsAssayAction.Add)
                     {
                         updateOrAddCrudeCode.Add(setup.PIMSCrudeCode);
                     }

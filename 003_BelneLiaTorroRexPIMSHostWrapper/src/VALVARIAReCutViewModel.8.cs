@@ -1,7 +1,6 @@
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities;
 using BelneLia.TorroRex.UI.Infrastructure;
-using BelneLia.TorroRex.UI.Infrastructure.Services;
 using BelneLia.TorroRex.Utility;
 using Microsoft.Practices.Unity;
 using PSCAssayContract;

@@ -10,34 +10,13 @@ using Microsoft.Practices.Composite.Presentation.Commands;
 using FlexCel.Core;
 using Infragistics.Documents.Excel;
 
-using PSCMessageContract.PageModel;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.UI.Infrastructure;
-using BelneLia.TorroRex.Infrastructure.Contracts.UI;
-using BelneLia.TorroRex.Infrastructure.Workbooks;
 using BelneLia.TorroRex.Utility;
-using BelneLia.TorroRex.Utility.Cache;
-using BelneLia.TorroRex.Utility.Service.Assay;
-using BelneLia.TorroRex.ViewModel;
-using BelneLia.TorroRex.Common.Service;
 using BelneLia.TorroRex.Localization;
-using BelneLia.TorroRex.Session;
-using BelneLia.TorroRex.PIMSHostWrapper.CrudeProperty;
-using BelneLia.TorroRex.Runtime.Service;
-using BelneLia.TorroRex.PIMSHostWrapper.AddAssays;
 using BelneLia.TorroRex.PIMSHostWrapper.AddAssaysHandler;
-using BelneLia.TorroRex.UI.Models;
 using System.ServiceModel;
-using BelneLia.TorroRex.Utility.Services;
-using BelneLia.TorroRex.Utility.CommonInterface;
-using BelneLia.TorroRex.Utility.Serialization;
-using BelneLia.TorroRex.PIMSHostWrapper.AddProperties;
-using BelneLia.TorroRex.UI.Infrastructure.Extensions;
 using PSCCase;
-using BelneLia.TorroRex.UI.Infrastructure.AssayBlendingReport;
-using BelneLia.TorroRex.PIMSHostWrapper.Data;
-using BelneLia.TorroRex.Infrastructure.Utility;
-using BelneLia.TorroRex.Utility.Serialization.InputSaveFormat.Databook;
 using PSCAssayContract;
 
 namespace BelneLia.TorroRex.PIMSHostWrapper
@@ -196,11 +175,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// The service to update pims table
         /// </summary>
         private IValvariaRecutUpdatePIMSTableService _service;
-
-        /// <summary>
-        /// There is no assays exist in cut structure object
-        /// </summary>
-        private bool _pimsNoAssaysExist;
 
         /// <summary>
         /// The default format has been changed

@@ -18,19 +18,10 @@ using BelneLia.TorroRex.Infrastructure;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Unity;
 using Infragistics.Windows.Editors.Events;
-using InfragisticsWPF.Controls.Editors;
 using BelneLia.TorroRex.UI.Infrastructure;
-using BelneLia.TorroRex.UI.Services;
-using BelneLia.TorroRex.UI.Support;
 using BelneLia.TorroRex.Utility;
 using BelneLia.TorroRex.Localization;
-using BelneLia.TorroRex.CaseManager.DataAccess;
 using BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities;
-using BelneLia.TorroRex.Services.DataAccess.BlendOptions;
-using BelneLia.TorroRex.Services.Utilities;
-using BelneLia.TorroRex.Services.Infrastructure;
-using BelneLia.TorroRex.CaseManager.Infrastructure;
-using BelneLia.TorroRex.UI.Manager;
 using PSCAssayContract;
 
 

@@ -305,7 +305,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 ++offset;
 
                 List<string> resultRowHeaders = model.GetEconomicSummaryRowHeader();
-                ObservableCollection<VALVARIADataRecord> sourcedata = model.EconomicSummaryRawData.DataRecords;
+                ObservableCollection<VALVARIADataRecord> sourcedata = new ObservableCollection<VALVARIADataRecord>(model.EconomicSummaryRawData.DataRecords);
 
                 ////to remove the first column which is used for record the first column's color
                 sourcedata.RemoveAt(0);

@@ -824,7 +824,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         #region Events
 
         #region Event Aggregator
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public IEventAggregator EventAggregator
         {
             get

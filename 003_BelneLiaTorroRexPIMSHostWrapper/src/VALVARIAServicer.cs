@@ -467,7 +467,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 if (crudesSetup == null)
                 {
                     crudesSetup = afacase.PIMSTables.CreateSetup(assay.Tag);
-                    afacase.PIMSTables.SetupList.Add(crudesSetup);
                 }
                 crudesSetup.PIMSCrudeName = assay.AssayName;
                 crudesSetup.Source = VALVARIARecutUIEngineService.Setup.GetEngineAssaySourceFromUI(assay.AssaySource);

@@ -1,6 +1,5 @@
 using BelneLia.TorroRex.Localization;
 using BelneLia.TorroRex.UI.Infrastructure;
-using BelneLia.TorroRex.UI.Infrastructure.Common;
 using BelneLia.TorroRex.Utility;
 using Infragistics;
 using Infragistics.Controls.Editors;

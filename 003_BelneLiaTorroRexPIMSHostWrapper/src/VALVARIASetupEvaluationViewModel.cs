@@ -1548,7 +1548,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             VALVARIADataRecord r_0 = new VALVARIADataRecord();
             VALVARIADataTag TagAPI = new VALVARIADataTag
             {
-                DataType = VALVARIADataColumnType.PropertyColumn,
+                DataType = VALVARIADataColumnType.Property,
                 Property = proplist.Find("StdLiquidDensity")
             };
             //docked issue bug:DOCKED-3213
@@ -1578,7 +1578,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             VALVARIADataRecord r_1 = new VALVARIADataRecord();
             VALVARIADataTag TagSUL = new VALVARIADataTag
             {
-                DataType = VALVARIADataColumnType.PropertyColumn,
+                DataType = VALVARIADataColumnType.Property,
                 Property = proplist.Find("SulfurByWt")
             };
             //docked issue bug:DOCKED-3213
@@ -1606,7 +1606,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             VALVARIADataRecord r_2 = new VALVARIADataRecord();
             VALVARIADataTag TagVISC = new VALVARIADataTag
             {
-                DataType = VALVARIADataColumnType.PropertyColumn,
+                DataType = VALVARIADataColumnType.Property,
                 Property = proplist.Find("KinematicViscosity")
             };
             //docked issue bug:DOCKED-3213
@@ -1634,7 +1634,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             VALVARIADataRecord r_3 = new VALVARIADataRecord();
             VALVARIADataTag TagTAN = new VALVARIADataTag
             {
-                DataType = VALVARIADataColumnType.PropertyColumn,
+                DataType = VALVARIADataColumnType.Property,
                 Property = proplist.Find("TotalAcidNumber")
             };
             //docked issue bug:DOCKED-3213
@@ -1662,7 +1662,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             VALVARIADataRecord r_4 = new VALVARIADataRecord();
             VALVARIADataTag TagPP = new VALVARIADataTag
             {
-                DataType = VALVARIADataColumnType.PropertyColumn,
+                DataType = VALVARIADataColumnType.Property,
                 Property = proplist.Find("PourPoint")
             };
 
@@ -1979,10 +1979,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             // The work runs in RunEvaluationInWorkThread under the progress window keyed by SceId.
             // The value returned is whatever IsEvaluationSuccessful holds when ShowProgressWindow
             // returns.
-            VALVARIAProgressWindowHelper.Initialize(SceId, UnityContainer);
-            VALVARIAProgressWindowHelper.InitializeProgressWindow(SceId, VALVARIABasicScreensResource.Msg_SCERunEvaluation);
-            VALVARIAProgressWindowHelper.StartWorkThread(SceId, RunEvaluationInWorkThread);
-            VALVARIAProgressWindowHelper.ShowProgressWindow(SceId);
+            VALVARIAProgressWindowHelp.Initialize();
+            VALVARIAProgressWindowHelp.InitializeProgressWindow(VALVARIABasicScreensResource.Msg_SCERunEvaluation);
+            VALVARIAProgressWindowHelp.StartWorkThread(RunEvaluationInWorkThread);
+            VALVARIAProgressWindowHelp.ShowProgressWindow();
 
             return IsEvaluationSuccessful;
         }
@@ -2002,11 +2002,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             if (AFAMPIMSServiceProxy.Proxy == null)
             {
                 IsEvaluationSuccessful = false;
-                VALVARIAProgressWindowHelper.CloseProgressWindow(SceId);
+                VALVARIAProgressWindowHelp.CloseProgressWindow();
                 return;
             }
 
-            VALVARIAProgressWindowHelper.RefreshProgress(SceId, VALVARIAPimsWrapperResource.TextInitalizingSpotCrudeEvaluation);
+            VALVARIAProgressWindowHelp.RefreshProgress(VALVARIAPimsWrapperResource.TextInitalizingSpotCrudeEvaluation);
             Assays _assaysData = new Assays();
             DistillationUnits _distilUnitData = new DistillationUnits();
             Supplies _suppliesData = new Supplies();
@@ -2026,7 +2026,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 {
                     if (!view.IsServiceDataReady())
                     {
-                        VALVARIAProgressWindowHelper.RefreshProgress(SceId, VALVARIABasicScreensResource.MsgWaitForRetrieveData);
+                        VALVARIAProgressWindowHelp.RefreshProgress(VALVARIABasicScreensResource.MsgWaitForRetrieveData);
                         AFAMPIMSServiceProxy.Proxy.RefreshData();
                     }
                     view.BackupPimsServiceData();
@@ -2047,7 +2047,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 List<global::PSCAssayContract.Crude> selectedCrude = new List<global::PSCAssayContract.Crude>();
                 Supply supply = new Supply();
                 global::PSCAssayContract.Crude crude = new global::PSCAssayContract.Crude();
-                DataValue cost = new DataValue();
+                PSCAssayContract.DataValue cost = new PSCAssayContract.DataValue();
                 crude.Name = this.PIMSCode;
                 crude.Description = this.CrudeDescription;
                 // Quantity goes into Fix and price into Value. double.Parse uses the current
@@ -2107,10 +2107,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 }
                 #endregion
 
-                VALVARIAProgressWindowHelper.RefreshProgress(SceId, VALVARIABasicScreensResource.ProgressTextContentEvaSetData);
+                VALVARIAProgressWindowHelp.RefreshProgress(VALVARIABasicScreensResource.ProgressTextContentEvaSetData);
                 AFAMPIMSServiceProxy.SetContractData(_assaysData, _distilUnitData, _suppliesData, _caseInfoData, _PeriodData);
 
-                VALVARIAProgressWindowHelper.RefreshProgress(SceId, VALVARIABasicScreensResource.ProgressTextContentEvaRun);
+                VALVARIAProgressWindowHelp.RefreshProgress(VALVARIABasicScreensResource.ProgressTextContentEvaRun);
                 AFAMPIMSServiceProxy.Proxy.SetCurrentAssay(ValvariaOptions.CurrentPimsBranch);
                 AFAMPIMSServiceProxy.Proxy.EvaluateCrude();
 
@@ -2135,28 +2135,28 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 {
                     MessageBox.Show(VALVARIABasicScreensResource.MsgSCEInputError, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
                     IsEvaluationSuccessful = false;
-                    VALVARIAProgressWindowHelper.CloseProgressWindow(SceId);
+                    VALVARIAProgressWindowHelp.CloseProgressWindow();
                     return;
                 }
                 if (AFAMPIMSServiceProxy.CallBack.isErrorDB)
                 {
                     MessageBox.Show(VALVARIABasicScreensResource.MsgSCEOutputError, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
                     IsEvaluationSuccessful = false;
-                    VALVARIAProgressWindowHelper.CloseProgressWindow(SceId);
+                    VALVARIAProgressWindowHelp.CloseProgressWindow();
                     return;
                 }
                 if (AFAMPIMSServiceProxy.CallBack.isErrorSolve)
                 {
                     MessageBox.Show(VALVARIABasicScreensResource.MsgSCESolveFailure, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
                     IsEvaluationSuccessful = false;
-                    VALVARIAProgressWindowHelper.CloseProgressWindow(SceId);
+                    VALVARIAProgressWindowHelp.CloseProgressWindow();
                     return;
                 }
 
                 // Initial the data for results
                 AFAMPIMSServiceProxy.InitializeResults();
 
-                VALVARIAProgressWindowHelper.RefreshProgress(SceId, "Spot crude evaluation completed.");
+                VALVARIAProgressWindowHelp.RefreshProgress("Spot crude evaluation completed.");
             }
             catch (Exception e)
             {
@@ -2166,7 +2166,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 MessageBox.Show(e.Message, VALVARIAShellResource.Shell_ProductName);
 
                 IsEvaluationSuccessful = false;
-                VALVARIAProgressWindowHelper.CloseProgressWindow(SceId);
+                VALVARIAProgressWindowHelp.CloseProgressWindow();
                 return;
             }
 
@@ -2175,7 +2175,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             UpdateDataSourceForExportToExcel();
 
             IsEvaluationSuccessful = true;
-            VALVARIAProgressWindowHelper.CloseProgressWindow(SceId);
+            VALVARIAProgressWindowHelp.CloseProgressWindow();
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using BelneLia.Visualisation.CommonShell;
 using BelneLia.TorroRex.Utility;
-using BelneLia.TorroRex.CaseOperationMgr;
 
 using System;
 using System.Collections.Generic;

@@ -67,9 +67,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
         private void MainGrid_GridCellValidation(object? sender, CellValueValidateEventArgs e)
         {
-            VALVARIATowerLossFractionValidation validator = new VALVARIATowerLossFractionValidation(e.Value);
+            VALVARIALossFractionValidation validator = new VALVARIALossFractionValidation(e.Value);
 
-            VALVARIATowerLossFractionValidationResult validationResult = validator.Validate();
+            VALVARIALossFractionValidationResult validationResult = validator.Validate();
 
             // A rejected value shows a warning, and e.Result is set to false only when validation
             // fails. Valid values leave the result untouched.

@@ -84,7 +84,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         return;
                     var previewVM = ViewModel.GetChildByType("VALVARIAReCutPreviewViewModel");
                     if(previewVM != null)
-                        previewVM.RunCommand("BuildBindingDataPreviewAndSetTable");
+                        previewVM.RunCommand("BuildBindingDataPreviewAndSetTable", null);
                     var eventArgs = new VALVARIAPimsHandleCurrentBranchRecutListEventArgs();
                     eventArgs.HandleType = VALVARIAPimsRecutListEditType.PublishNextStep;
                     eventArgs.CurrentBranchName = ValvariaOptions.CurrentPimsBranch;

@@ -21,5 +21,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         public Guid PropertyID { get; private set; }
 
         public VALVARIAPropertyCustomerizationType ChangeType { get; private set; }
+
+        public string PropertyName { get; set; }
     }
 }

@@ -33,10 +33,26 @@ namespace BelneLia.TorroRex.Utility
     /// <summary>
     /// A property value of a component with the unit it is given in.
     /// </summary>
-    public class ComponentPropertyValueAndUnit
+    public class ComponentPropertyValueAndUnit : System.ComponentModel.INotifyPropertyChanged
     {
+        private string _unit;
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
         public object Value { get; set; }
-        public string Unit { get; set; }
+
+        public string Unit
+        {
+            get { return _unit; }
+            set
+            {
+                _unit = value;
+                if (PropertyChanged != null)
+                {
+                    PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs("Unit"));
+                }
+            }
+        }
     }
 
     /// <summary>

@@ -134,6 +134,7 @@ namespace BelneLia.TorroRex.Utility
         DistillationPercent,
         DistillationValueColumn,
         Editable,
+        Editable_Component,
         EmptyAdd,
         FVT,
         LabUOM,

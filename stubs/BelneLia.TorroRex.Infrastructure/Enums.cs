@@ -142,11 +142,11 @@ namespace BelneLia.TorroRex.Infrastructure
 
     public enum ValvariaPimsIntegration_Action
     {
-        Action_Add,
-        ACtion_Deactive,
-        ACtion_DoNotUpdate,
-        Action_DonotUse,
-        Action_Update
+        Action_Update = 0,
+        ACtion_DoNotUpdate = 1,
+        ACtion_Deactive = 2,
+        Action_Add = 3,
+        Action_DonotUse = 4
     }
 
     public enum ValvariaPimsIntegration_AssayStatus

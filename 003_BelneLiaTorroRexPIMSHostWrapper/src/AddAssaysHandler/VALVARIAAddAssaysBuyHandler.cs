@@ -1,6 +1,5 @@
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.Localization;
-using BelneLia.TorroRex.UI.Infrastructure.Utility;
 using System.Linq;
 
 namespace BelneLia.TorroRex.PIMSHostWrapper.AddAssaysHandler

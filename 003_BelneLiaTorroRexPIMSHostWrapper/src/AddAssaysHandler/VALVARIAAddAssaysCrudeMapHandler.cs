@@ -1,5 +1,4 @@
 using BelneLia.TorroRex.Infrastructure;
-using BelneLia.TorroRex.UI.Infrastructure.Utility;
 
 namespace BelneLia.TorroRex.PIMSHostWrapper.AddAssaysHandler
 {

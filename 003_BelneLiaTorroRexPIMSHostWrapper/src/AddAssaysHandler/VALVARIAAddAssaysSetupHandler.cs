@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using BelneLia.TorroRex.Infrastructure;
-using BelneLia.TorroRex.UI.Infrastructure.Utility;
 using System.Linq;
 using BelneLia.TorroRex.UI.Infrastructure;
 

@@ -15,6 +15,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
     using Utility;
     using Localization;
     using System.Windows.Media;
+    using VALVARIAProperty = BelneLia.TorroRex.PIMSHostWrapper.VALVARIAProperty;
+    using VALVARIACutDescriptionInformation = BelneLia.TorroRex.PIMSHostWrapper.VALVARIACutDescriptionInformation;
 
     /// <summary>
     ///   Define utility method for Replace cut.
@@ -1026,11 +1028,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
         /// </summary>
         /// <param name="table"> The VALVARIA table.</param>
         /// <returns> A datatable.</returns>
-        public static DataTable ViewDataInAssayTable(IValvariaPropertiesForCutsTable table)
+        public static System.Data.DataTable ViewDataInAssayTable(IValvariaPropertiesForCutsTable table)
         {
             // This builds a text-only debug view in which every cell holds the value and its value
             // type joined by a comma.
-            DataTable dt = new DataTable();
+            System.Data.DataTable dt = new System.Data.DataTable();
 
             // add column
             dt.Columns.Add("Cut", typeof(string));
@@ -1042,7 +1044,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
                 dt.Columns.Add(display, typeof(string));
             }
 
-            DataRow dr = dt.NewRow();
+            System.Data.DataRow dr = dt.NewRow();
             // Row 0 is a header row of labels. Column 0 is "Cut", so property columns are offset
             // by one.
             dr[0] = "Cut";
@@ -1192,7 +1194,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
                     // collections must therefore stay in the same order.
                     int index = assayDataCollection.IndexOf(assayRecord);
 
-                    ContentWrapper crudeNameCellContentWrapper = assaysTable.Rows[index][CrudeName];
+                    IDataCell crudeNameCellContentWrapper = assaysTable.Rows[index][CrudeName];
                     List<string> existingAssayNames = VALVARIAReCutViewModel.GetAssayNamesFromCell(crudeNameCellContentWrapper);
                     AFAMUIAssay tempAssay = new AFAMUIAssay()
                     {
