@@ -181,7 +181,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
             set
             {
-                _table.ClearByAam();
+                _table.ClearByGalvara();
                 _table = value;
 
                 RaisePropertyChanged("Table");

@@ -69,7 +69,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 if (_table != null)
                 {
-                    _table.ClearByAam();
+                    _table.ClearByGalvara();
                 }
                 _table = value;
                 RaisePropertyChanged("Table");

@@ -551,12 +551,12 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
             if (ValvariaTemplate.PreviewForExport != null)
             {
-                ValvariaTemplate.PreviewForExport.ClearByAam();
+                ValvariaTemplate.PreviewForExport.ClearByGalvara();
                 ValvariaTemplate.PreviewForExport = null;
             }
             if (ValvariaTemplate.SwingCutMap != null)
             {
-                ValvariaTemplate.SwingCutMap.ClearByAam();
+                ValvariaTemplate.SwingCutMap.ClearByGalvara();
                 ValvariaTemplate.SwingCutMap = null;
             }
         }

@@ -557,7 +557,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 // Clear the displayed rows and detach the list before the table is dropped, so the
                 // grid holds no references to the old items.
-                bindingDataTable.ClearByAam(); //Also clear the displaying binding data table
+                bindingDataTable.ClearByGalvara(); //Also clear the displaying binding data table
                 bindingDataTable.ItemsSource = null;
             }
 

@@ -429,11 +429,6 @@ namespace BelneLia.TorroRex.GridControls
             Rows.Clear();
         }
 
-        /// <summary>Removes every row.</summary>
-        public void ClearByAam()
-        {
-            Rows.Clear();
-        }
 
         /// <summary>A new row of this table; it is not added.</summary>
         public DataRow NewRow()
@@ -441,4 +436,5 @@ namespace BelneLia.TorroRex.GridControls
             return new DataRow { DataTable = this };
         }
     }
+
 }

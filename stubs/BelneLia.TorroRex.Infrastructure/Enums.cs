@@ -174,8 +174,9 @@ namespace BelneLia.TorroRex.Infrastructure
         NewPhysicalProperty,
         No,
         PreserveExcelFormula,
-        Star,
         StarredYes,
+        // The same "Yes*" use type under its short name.
+        Star = StarredYes,
         Update,
         Yes
     }
