@@ -165,7 +165,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 return;
             }
 
-            assays.Add(new Mode { Name = "MICROCUT", Crudes = new List<Crude>() });
+            assays.Add(new Mode { Name = "MICROCUT", Updated = DateTime.Now, Crudes = new List<Crude>() });
             SetPimsAssays(assays);
         }
         #endregion
@@ -330,7 +330,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 return;
             }
 
-            Mode mode = new Mode { Name = mapping.BranchName, Crudes = new List<Crude>() };
+            Mode mode = new Mode { Name = mapping.BranchName, Updated = DateTime.Now, Crudes = new List<Crude>() };
             if (mapping.CrudeMap != null && mapping.CrudeMap.Items != null)
             {
                 foreach (VALVARIAServiceCrudeMapItem crudeItem in mapping.CrudeMap.Items)

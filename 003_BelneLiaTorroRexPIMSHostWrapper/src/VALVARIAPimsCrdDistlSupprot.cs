@@ -1,8 +1,8 @@
 namespace BelneLia.TorroRex.PIMSHostWrapper
 {
     /// <summary>
-    /// Names of the crude distillation table: a row name is a tower prefix followed by the crude
-    /// tag, e.g. "ATMABC" is crude ABC on the atmospheric tower.
+    /// Row-name prefixes of the crude distillation table: EST + crude tag for an estimated crude,
+    /// ATM or VAC + utility name for a tower utility.
     /// </summary>
     public static class VALVARIAPimsCrdDistlSupprot
     {
@@ -11,23 +11,16 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         public const string EST = "EST";
 
         /// <summary>
-        /// The crude tag of a row name, without its ATM, VAC or EST prefix. A name without one of
-        /// these prefixes is returned as it is.
+        /// The crude tag of an estimated-crude row name ("EST" + crude tag). Tower and utility rows
+        /// (ATM, VAC) carry no crude, so any other name gives an empty tag.
         /// </summary>
         public static string GetCrudeTag(string crdDistlName)
         {
-            if (string.IsNullOrEmpty(crdDistlName))
+            if (string.IsNullOrEmpty(crdDistlName) || !crdDistlName.StartsWith(EST))
             {
-                return crdDistlName;
+                return string.Empty;
             }
-            foreach (string prefix in new[] { ATM, VAC, EST })
-            {
-                if (crdDistlName.StartsWith(prefix))
-                {
-                    return crdDistlName.Substring(prefix.Length);
-                }
-            }
-            return crdDistlName;
+            return crdDistlName.Substring(EST.Length);
         }
     }
 }
