@@ -1,7 +1,7 @@
 // Plain stand-in for the host engine: the PIMS tables of an in-memory case. The tables keep the rows
 // they are given (crude setups, property infos, buy and crude-distillation rows, assay branches with
-// their cut-crudes lists) and the PIMS data as JSON strings per key. The recut engine behind a branch
-// (result list, towers, SCD calibration) is not part of the stand-in.
+// their cut-crudes lists, the branch's towers with the type of each cut) and the PIMS data as JSON strings
+// per key. The recut engine behind a branch (result list, SCD calibration) is not part of the stand-in.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -101,7 +101,7 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
             cutCodes.Distinct().ToDictionary(c => c, c => propertyCodes.Distinct().ToDictionary(p => p, p => (IValvariaPropertyCutTableInfo)new InMemoryPropertyCutTableInfo()));
 
         public IValvariaCutCrudesResultList ResultList => throw InMemoryEngine.NotHere(nameof(ResultList));
-        public IValvariaCutCrudesTowerList TowerList => throw InMemoryEngine.NotHere(nameof(TowerList));
+        public IValvariaCutCrudesTowerList TowerList { get; } = new InMemoryCutCrudesTowerList();
         public IValvariaCutCrudesSCDCalib SCDCalib => throw InMemoryEngine.NotHere(nameof(SCDCalib));
         public void InitializeSCDCalib() => throw InMemoryEngine.NotHere(nameof(InitializeSCDCalib));
     }
@@ -188,5 +188,36 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
         public double? AdjustmentValue { get; set; }
         public string AdjustmentFormula { get; set; }
         public Dictionary<string, string> IndependentPropertyInstanceDic { get; set; } = new Dictionary<string, string>();
+    }
+
+    /// <summary>The towers of a branch, by name, each with its cuts and what they are in the tower.</summary>
+    public class InMemoryCutCrudesTowerList : IValvariaCutCrudesTowerList
+    {
+        private readonly List<IValvariaCutCrudesTower> _towers = new List<IValvariaCutCrudesTower>();
+
+        public IEnumerable<IValvariaCutCrudesTower> Towers => _towers;
+        public IValvariaCutCrudesTower Find(string name) => _towers.FirstOrDefault(t => t.Name == name);
+        public IValvariaCutCrudesTower Create(string name) => InMemoryPIMSTables.Add(_towers, new InMemoryCutCrudesTower(name));
+        public void Remove(IValvariaCutCrudesTower tower) => _towers.Remove(tower);
+    }
+
+    public class InMemoryCutCrudesTower : IValvariaCutCrudesTower, IValvariaCutCrudesTowerCutList
+    {
+        private readonly List<IValvariaCutCrudesTowerCut> _cuts = new List<IValvariaCutCrudesTowerCut>();
+
+        public InMemoryCutCrudesTower(string name) { Name = name; }
+
+        public string Name { get; }
+        public IValvariaCutCrudesTowerCutList CutList => this;
+        public IEnumerable<IValvariaCutCrudesTowerCut> Cuts => _cuts;
+        public IValvariaCutCrudesTowerCut Find(string name) => _cuts.FirstOrDefault(c => c.Name == name);
+        public IValvariaCutCrudesTowerCut Create(string name) => InMemoryPIMSTables.Add(_cuts, new InMemoryCutCrudesTowerCut { Name = name });
+        public void Remove(IValvariaCutCrudesTowerCut cut) => _cuts.Remove(cut);
+    }
+
+    public class InMemoryCutCrudesTowerCut : IValvariaCutCrudesTowerCut
+    {
+        public string Name { get; set; }
+        public VALVARIACutCrudesTowerCutType Type { get; set; }
     }
 }

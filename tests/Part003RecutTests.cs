@@ -1,0 +1,303 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BelneLia.TorroRex.Infrastructure;
+using BelneLia.TorroRex.Infrastructure.InMemory;
+using BelneLia.TorroRex.PIMSHostWrapper;
+using BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract;
+using BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities;
+using BelneLia.TorroRex.UI.Infrastructure;
+using PSCAssayContract;
+using Xunit;
+
+namespace VALVARIA.Tests
+{
+    /// <summary>The component list is the host's; the recut only asks it for display names.</summary>
+    internal class NoComponents : IValvariaComponentList
+    {
+        public IEnumerable<IValvariaComponent> Components => Enumerable.Empty<IValvariaComponent>();
+        public IEnumerable<string> ComponentNames => Enumerable.Empty<string>();
+        public IEnumerable<string> Groups => Enumerable.Empty<string>();
+        public IEnumerable<IValvariaComponent> ComponentsByGroup(string group) => Enumerable.Empty<IValvariaComponent>();
+        public IValvariaComponent FindComponent(string name) => null;
+        public string GetComponentNameByDisplayName(string displayName) => null;
+    }
+
+    /// <summary>PSC data as PIMS sends it.</summary>
+    internal static class Pims
+    {
+        public static Property P(string name, double value) => new Property { Name = name, Value = value };
+
+        public static Cut Cut(string name, params Property[] properties) => new Cut { Name = name, Properties = properties.ToList() };
+
+        public static Crude Crude(string name, params Cut[] cuts) => new Crude { Name = name, Cuts = cuts.ToList() };
+
+        public static Mode Mode(string name, params Crude[] crudes) => new Mode { Name = name, Crudes = crudes.ToList() };
+    }
+
+    [Collection("PIMS proxy")]
+    public class Part003RecutTests : IDisposable
+    {
+        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+
+        public Part003RecutTests()
+        {
+            PimsHost.ResetProxy();
+        }
+
+        public void Dispose()
+        {
+            PimsHost.ResetProxy();
+            Directory.Delete(_folder, true);
+        }
+
+        private static string Bp(double value) => value.ToString("#0.0000");
+
+        [Fact]
+        public void CutsFromPimsAreSortedIntoJoinedRangesWithTheirBalanceCuts()
+        {
+            var host = new PimsHost(_folder);
+            host.Container.RegisterInstance<IValvariaComponentList>(new NoComponents());
+            AFAMPIMSServiceProxy.SetPimsAssays(new Assays
+            {
+                Pims.Mode("BR1",
+                    Pims.Crude("AAA",
+                        Pims.Cut("NC4", Pims.P("VBAL", 0.01), Pims.P("IVT", -0.5)),
+                        Pims.Cut("HN1", Pims.P("VBAL", 0.2), Pims.P("IVT", 80), Pims.P("FVT", 150)),
+                        Pims.Cut("LN1", Pims.P("VBAL", 0.1), Pims.P("*IVT", 30), Pims.P("*FVT", 80)),
+                        Pims.Cut("RES", Pims.P("WBAL", 0.5), Pims.P("IVT", 150), Pims.P("FVT", 600)),
+                        Pims.Cut("D1", Pims.P("DBAL", 0.05), Pims.P("IVT", 80), Pims.P("FVT", 110)),
+                        Pims.Cut("D2", Pims.P("DBAL", 0.15), Pims.P("IVT", 110), Pims.P("FVT", 150)),
+                        Pims.Cut("GAS", Pims.P("VBAL", 0.01)),
+                        Pims.Cut("XX", Pims.P("ISPG", 0.9), Pims.P("IVT", 10))),
+                    Pims.Crude("BBB", Pims.Cut("LN1", Pims.P("VBAL", 0.1), Pims.P("IVT", 35), Pims.P("FVT", 85)))),
+                Pims.Mode("BR2", Pims.Crude("CCC", Pims.Cut("X1", Pims.P("VBAL", 1), Pims.P("IVT", 20), Pims.P("FVT", 40))))
+            });
+            var service = new RecutService(host.Container, host.Events) { BindBranchName = "BR1" };
+
+            List<AFAMUICut> cuts = service.GetUICutFromPIMSFile("C");
+
+            // PIMS order is kept; balance cuts go under the wide cut that holds them, and a cut
+            // without cut points comes last, left out.
+            Assert.Equal(new[] { "HN1", "LN1", "RES", "GAS" }, cuts.Select(c => c.Tag));
+            AFAMUICut hn1 = cuts[0], ln1 = cuts[1], res = cuts[2], gas = cuts[3];
+            Assert.Equal((Bp(-0.5), Bp(80)), (ln1.NewIBP, ln1.NewFBP));
+            Assert.Equal((Bp(80), Bp(150)), (hn1.NewIBP, hn1.NewFBP));
+            Assert.Equal((Bp(150), "FBP"), (res.NewIBP, res.NewFBP));
+            Assert.True(res.IsLastCut);
+            Assert.False(gas.IsInculded);
+            Assert.True(new[] { hn1, ln1, res }.All(c => c.IsInculded && c.IsFromPIMS));
+            Assert.Equal(new[] { "D1", "D2" }, hn1.DBALCuts.Select(c => c.Tag));
+            Assert.Equal(new[] { (Bp(80), Bp(110)), (Bp(110), Bp(150)) }, hn1.DBALCuts.Select(c => (c.NewIBP, c.NewFBP)));
+            Assert.All(hn1.DBALCuts, c => Assert.Same(hn1, c.DeferredCut));
+        }
+
+        [Fact]
+        public void MappedCutsTakeTheBalanceCutsInsideTheirRangeAndLeaveTheLossCutOut()
+        {
+            AFAMUICut Cut(string tag, string ibp, string fbp, bool dbal = false) =>
+                new AFAMUICut { Tag = tag, OldIBP = ibp, NewIBP = ibp, OldFBP = fbp, NewFBP = fbp, IsDBALCut = dbal };
+            var wide = Cut("HN1", "80", "150");
+            var cuts = new List<AFAMUICut>
+            {
+                Cut("RES", "150", "600"), wide, Cut("LN1", "30", "80"),
+                Cut("D2", "110", "150", true), Cut("D1", "80", "110", true), Cut("D9", "140", "200", true), Cut("LOSS", "30", "600")
+            };
+
+            List<AFAMUICut> sorted = ReCutUtilities.SortedCutsWithCutMappingInput(cuts, string.Empty, new MappingCut { Tag = "LOSS" });
+
+            Assert.Equal(new[] { "LN1", "HN1", "RES", "D9" }, sorted.Select(c => c.Tag));
+            Assert.Equal(new[] { "D1", "D2" }, wide.DBALCuts.Select(c => c.Tag));
+            Assert.Null(ReCutUtilities.SortedCutsWithCutMappingInput(new List<AFAMUICut> { Cut("LOSS", "30", "600") }, string.Empty, new MappingCut { Tag = "LOSS" }));
+        }
+
+        [Fact]
+        public void PimsAndEngineTagsConvertBothWays()
+        {
+            Assert.Equal("API", ReCutUtilities.GetValvariaPropertyTagFromPimsPropertyTag("IAPI"));
+            Assert.Equal("IBP", ReCutUtilities.GetValvariaPropertyTagFromPimsPropertyTag("IBP"));
+            Assert.Equal("VBAL", ReCutUtilities.GetValvariaPropertyTagFromPimsPropertyTag("VBAL"));
+            Assert.Equal("IAPI", ReCutUtilities.GetPimsPropertyTagFromValvariaPropertyTag("API"));
+            Assert.Equal(new[] { "WBAL", "VBAL", "DBAL" }, new[] { "WBAL", "VBAL", "DBAL" }.Select(ReCutUtilities.GetPimsPropertyTagFromValvariaPropertyTag));
+            Assert.Null(ReCutUtilities.GetPimsPropertyTagFromValvariaPropertyTag(null));
+            Assert.Equal("SPG", ReCutUtilities.GetValvariaPropertyTagFromPimsPropertyTag(ReCutUtilities.GetPimsPropertyTagFromValvariaPropertyTag("SPG")));
+        }
+
+        [Fact]
+        public void PimsNumbersAndBoilingPointsAreRead()
+        {
+            Assert.Equal(12.5, ReCutUtilities.ParseDoubleFromString(12.5.ToString()));
+            Assert.True(double.IsNaN(ReCutUtilities.ParseDoubleFromString("FBP")));
+            Assert.True(double.IsNaN(ReCutUtilities.ParseDoubleFromString(null)));
+            Assert.Equal(1e30, ReCutUtilities.BlockMinus32766(-32766));
+            Assert.Equal(-32765, ReCutUtilities.BlockMinus32766(-32765));
+            Assert.Equal(VALVARIAPreDefineValue.PC, PimsRecutHelper.ParseBoilingPoint("PC"));
+            Assert.Equal(350.0, PimsRecutHelper.ParseBoilingPoint(350.0));
+            Assert.True(double.IsNaN(PimsRecutHelper.ParseBoilingPoint(350)));
+        }
+
+        [Fact]
+        public void LossCutsAreFoundByCodeAndTheirFractionsChecked()
+        {
+            var cutCrudes = new InMemoryCutCrudes();
+            cutCrudes.CreateCutInfo("LN1");
+            cutCrudes.CreateCutInfo("LOSS").IsLossStream = true;
+            Assert.True(PimsRecutHelper.IsLossCut("LOSS", cutCrudes));
+            Assert.False(PimsRecutHelper.IsLossCut("LN1", cutCrudes));
+            Assert.False(PimsRecutHelper.IsLossCut("NONE", cutCrudes));
+
+            Assert.True(new VALVARIALossFractionValidation(0.01.ToString()).Validate().IsValid);
+            Assert.True(new VALVARIALossFractionValidation(0.0).Validate().IsValid);
+            Assert.True(new VALVARIALossFractionValidation(0.02 + VALVARIAPreDefineValue.TOL / 2).Validate().IsValid);
+            var tooLarge = new VALVARIALossFractionValidation(0.03).Validate();
+            Assert.False(tooLarge.IsValid);
+            Assert.Contains("less than 0.02", tooLarge.InvalidMessage);
+            Assert.Contains("positive", new VALVARIALossFractionValidation(-0.01).Validate().InvalidMessage);
+            Assert.Contains("(abc)", new VALVARIALossFractionValidation("abc").Validate().InvalidMessage);
+            Assert.False(new VALVARIALossFractionValidation(1).Validate().IsValid);
+            Assert.False(new VALVARIALossFractionValidation(null).Validate().IsValid);
+        }
+
+        private static List<IValvariaCutCrudesCutInfo> CutInfos(params (string code, double ivt, double fvt)[] cuts)
+        {
+            var cutCrudes = new InMemoryCutCrudes();
+            foreach (var (code, ivt, fvt) in cuts)
+            {
+                IValvariaCutCrudesCutInfo info = cutCrudes.CreateCutInfo(code);
+                info.NewIBP = ivt;
+                info.NewFBP = fvt;
+            }
+            return cutCrudes.CutInfoList;
+        }
+
+        private static IValvariaCutCrudesTower Tower(IValvariaCutCrudesTowerList towers, string name, params (string cut, VALVARIACutCrudesTowerCutType type)[] cuts)
+        {
+            IValvariaCutCrudesTower tower = towers.Create(name);
+            foreach (var (cut, type) in cuts)
+            {
+                tower.CutList.Create(cut).Type = type;
+            }
+            return tower;
+        }
+
+        [Fact]
+        public void TowerFeedsAndProductsMustJoinAndSpanTheFeeds()
+        {
+            const VALVARIACutCrudesTowerCutType Feed = VALVARIACutCrudesTowerCutType.Feed, Product = VALVARIACutCrudesTowerCutType.Product, Swing = VALVARIACutCrudesTowerCutType.Swing;
+            var infos = CutInfos(("LN", VALVARIAPreDefineValue.IBP, 80), ("HN", 80, 150), ("KE", 150, 250), ("RES", 250, VALVARIAPreDefineValue.FBP),
+                ("F1", 80, 150), ("F2", 150, 250), ("GAP", 260, 300), ("SW", 140, 160), ("C4", VALVARIAPreDefineValue.PC, 0));
+            infos.Single(i => i.PIMSCutCode == "C4").IsPureComponent = true;
+            var towers = new InMemoryCutCrudesTowerList();
+
+            var whole = Tower(towers, "T1", ("F1", Feed), ("F2", Feed), ("LN", Product), ("HN", Product), ("KE", Product), ("RES", Product));
+            Assert.True(whole.IsFeeOrProductTempContiguous(Feed, infos));
+            Assert.True(whole.IsProductAndSwingTempContiguous(Product, infos));
+            Assert.True(whole.ProductTempsSpanIvt2Fvt(infos));
+
+            var holed = Tower(towers, "T2", ("F1", Feed), ("GAP", Feed), ("HN", Product), ("KE", Product));
+            Assert.False(holed.IsFeeOrProductTempContiguous(Feed, infos));
+            Assert.True(holed.IsProductAndSwingTempContiguous(Product, infos));
+            Assert.False(holed.ProductTempsSpanIvt2Fvt(infos));
+            Assert.False(holed.ProductTempSpanFeedTemp(infos));
+
+            Assert.True(Tower(towers, "T3", ("F1", Feed), ("F2", Feed), ("HN", Product), ("KE", Product)).ProductTempSpanFeedTemp(infos));
+            Assert.False(Tower(towers, "T4", ("F1", Feed)).ProductTempSpanFeedTemp(infos));
+            // A pure component product stands for the start of the range.
+            Assert.True(Tower(towers, "T5", ("C4", Product), ("HN", Product), ("KE", Product), ("RES", Product)).ProductTempsSpanIvt2Fvt(infos));
+            // Products with a hole, and a swing cut overlapping the products.
+            Assert.False(Tower(towers, "T6", ("LN", Product), ("KE", Product), ("RES", Product)).IsProductAndSwingTempContiguous(Product, infos));
+            Assert.False(Tower(towers, "T7", ("LN", Product), ("HN", Product), ("SW", Swing), ("KE", Product)).IsProductAndSwingTempContiguous(Product, infos));
+        }
+
+        [Fact]
+        public void CutsAreCheckedAcrossTheTowers()
+        {
+            const VALVARIACutCrudesTowerCutType Feed = VALVARIACutCrudesTowerCutType.Feed, Product = VALVARIACutCrudesTowerCutType.Product,
+                Ignored = VALVARIACutCrudesTowerCutType.Ignored, Empty = VALVARIACutCrudesTowerCutType.Empty;
+            var infos = CutInfos(("LN", 30, 80), ("HN", 80, 150), ("KE", 150, 250), ("OFF", 0, 30));
+            IValvariaCutCrudesCutInfo ln = infos[0], hn = infos[1], ke = infos[2], off = infos[3];
+            var towers = new InMemoryCutCrudesTowerList();
+            var t1 = Tower(towers, "T1", ("LN", Product), ("HN", Product), ("KE", Ignored), ("OFF", Empty));
+            var t2 = Tower(towers, "T2", ("LN", Empty), ("HN", Product), ("KE", Feed), ("OFF", Empty));
+
+            Assert.True(ln.ProductNotBelongToMultiTowers(towers));
+            Assert.False(hn.ProductNotBelongToMultiTowers(towers));
+            Assert.True(off.IsCutEmptyInTowers(towers));
+            Assert.False(ln.IsCutEmptyInTowers(towers));
+            Assert.False(ke.IgnoredCutNotBelongToFeedOfOtherTowers(towers));
+            Assert.True(ke.IgnoredCutNotBelongToProductOfOtherTowers(towers));
+            Assert.True(ke.IgnoredCutNotBelongToMultiTowers(towers));
+            t2.CutList.Find("KE").Type = Ignored;
+            Assert.False(ke.IgnoredCutNotBelongToMultiTowers(towers));
+
+            // IsTowerEmpty is true when the tower holds a cut that is not empty.
+            Assert.True(t1.IsTowerEmpty());
+            Assert.False(Tower(towers, "T3", ("LN", Empty)).IsTowerEmpty());
+            Assert.True(Tower(towers, "T4", ("LN", Ignored), ("HN", Empty)).IsOnlyIngoredCutInTower());
+            Assert.False(t1.IsOnlyIngoredCutInTower());
+            Assert.True(t1.CutExists("KE"));
+            Assert.False(t1.CutExists("XX"));
+            Assert.False(t1.CutExists(null));
+        }
+
+        [Fact]
+        public void OldValuesComeFromPimsAndALossCutGivesItsLossFractionForTheBalances()
+        {
+            var units = InMemoryUnitTable.CreateSI(new Dictionary<string, string> { { "Temperature", "K" } });
+            var catalogue = new InMemoryPropertyList(units);
+            catalogue.Add(new InMemoryProperty("Volume yield"));
+            var valvariaCase = new InMemoryCase(catalogue, units.UnitSets.First());
+            IValvariaAssay assay = valvariaCase.CreateAssay("Crude A");
+            valvariaCase.PIMSTables.CreatePropertyInfo("VBAL", valvariaCase).AssayManagerPropInstance = valvariaCase.CreatePropertyInstance("Volume yield");
+            var cutCrudes = new InMemoryCutCrudes();
+            IValvariaCutCrudesCutInfo loss = cutCrudes.CreateCutInfo("LOSS");
+            loss.IsLossStream = true;
+            loss.LossFraction = 0.004;
+            cutCrudes.CreatePropertyCutTableInfo("LN1", "SPG").IsChecked = true;
+            var mode = Pims.Mode("BR1", Pims.Crude("AAA", Pims.Cut("LN1", Pims.P("ISPG", 0.72), Pims.P("VBAL", 0.1))));
+            var getter = new VALVARIAReCutPropertyValueGetter(new UnityContainer(), valvariaCase, cutCrudes);
+
+            Assert.Equal(0.72, getter.GetCutPropertyValue(mode, "AAA", "LN1", "SPG"));
+            Assert.Equal(0.1, getter.GetCutPropertyValue(mode, "AAA", "LN1", "VBAL"));
+            Assert.Null(getter.GetCutPropertyValue(mode, "AAA", "LN1", "SUL"));
+            Assert.Null(getter.GetCutPropertyValue(mode, "BBB", "LN1", "SPG"));
+            Assert.Equal(0.004, getter.GetCutPropertyValue(assay, "LOSS", "VBAL"));
+            Assert.Null(getter.GetCutPropertyValue(assay, "LOSS", "SPG"));
+            Assert.True(getter.IsCutPropertyChecked("LN1", "SPG"));
+            Assert.False(getter.IsCutPropertyChecked("LN1", "VBAL"));
+            Assert.Equal(new[] { "VBAL" }, getter.MappedPropertyTags);
+            Assert.Equal(0.1, getter.GetDiff(10, 11).Value, 12);
+            Assert.Null(getter.GetDiff(0, 1));
+            Assert.Equal(0, getter.GetDiff(0, 0));
+            Assert.Null(getter.GetDiff(null, 1));
+        }
+
+        [Fact]
+        public void AssaysWrittenBackBecomeThePlanningModelOnlyForTheCurrentBranch()
+        {
+            var planning = new AssayManagerStandIn();
+            planning.SetAssays(new Assays { Pims.Mode("BR1", Pims.Crude("AAA", Pims.Cut("LN1", Pims.P("VBAL", 0.1)))) });
+            planning.SetCurrentAssay("BR1");
+            planning.UpdateAssays();
+            AssayManagerEndpoint.Open("recut-test", planning);
+            Assert.True(AFAMPIMSServiceProxy.InitializeServiceProxy("recut-test"));
+
+            // The recut writes the assays back, asks PIMS to take them and waits for its answer.
+            AFAMPIMSServiceProxy.Proxy.SetAssays(new Assays { Pims.Mode("BR1", Pims.Crude("AAA", Pims.Cut("LN1", Pims.P("VBAL", 0.12)))) });
+            AFAMPIMSServiceProxy.Proxy.SetCurrentAssay("NOBRANCH");
+            AFAMPIMSServiceProxy.Proxy.UpdateAssays();
+            Assert.True(AFAMPIMSServiceProxy.CallBack.isReadyAssayManager && AFAMPIMSServiceProxy.CallBack.isError);
+            Assert.True(AFAMPIMSServiceProxy.RefreshData());
+            Assert.Equal(0.1, AFAMPIMSServiceProxy.GetPscAssays().Single().Crudes[0].Cuts[0].Properties[0].Value);
+
+            AFAMPIMSServiceProxy.Proxy.SetAssays(new Assays { Pims.Mode("BR1", Pims.Crude("AAA", Pims.Cut("LN1", Pims.P("VBAL", 0.12)))) });
+            AFAMPIMSServiceProxy.Proxy.SetCurrentAssay("BR1");
+            AFAMPIMSServiceProxy.Proxy.UpdateAssays();
+            Assert.True(AFAMPIMSServiceProxy.CallBack.isReadyAssayManager);
+            Assert.False(AFAMPIMSServiceProxy.CallBack.isError);
+            Assert.True(AFAMPIMSServiceProxy.RefreshData());
+            Assert.Equal(0.12, AFAMPIMSServiceProxy.GetPscAssays().Single().Crudes[0].Cuts[0].Properties[0].Value);
+        }
+    }
+}

@@ -1,0 +1,206 @@
+using System;
+using System.IO;
+using System.Linq;
+using BelneLia.TorroRex.Infrastructure;
+using BelneLia.TorroRex.Infrastructure.InMemory;
+using BelneLia.TorroRex.PIMSHostWrapper;
+using BelneLia.TorroRex.UI.Infrastructure;
+using BelneLia.TorroRex.Utility;
+using Microsoft.Practices.Composite.Events;
+using PSCAssayContract;
+using VALVARIA.Host;
+using Xunit;
+
+namespace VALVARIA.Tests
+{
+    [Collection("PIMS proxy")]
+    public class Part003WizardTests : IDisposable
+    {
+        /// <summary>The recut view model the micro-cut page asks for its branch.</summary>
+        internal class BranchParent : VALVARIABasicViewModel
+        {
+            public IValvariaCutCrudes CutCrudes;
+
+            public override void RunCommand(string commandname, object args)
+            {
+                if (commandname == "GetCutCrudeObjectOfCurrentBranch")
+                {
+                    ((VALVARIACommandGeneralResult)args).Result = CutCrudes;
+                }
+            }
+        }
+
+        public Part003WizardTests()
+        {
+            PimsHost.ResetProxy();
+        }
+
+        public void Dispose()
+        {
+            PimsHost.ResetProxy();
+        }
+
+        [Fact]
+        public void BothBalanceKindsAreFoundAcrossCrudesAndBranches()
+        {
+            Assert.False(VALVARIAPimsDataChecker.ExistVbalWbal());
+            AFAMPIMSServiceProxy.SetPimsAssays(new Assays
+            {
+                Pims.Mode("BR1", Pims.Crude("AAA", Pims.Cut("LN1", Pims.P("VBAL", 0.1)))),
+                Pims.Mode("BR2", Pims.Crude("BBB", Pims.Cut("LN1", Pims.P("WBAL", 0.1))))
+            });
+            Assert.True(VALVARIAPimsDataChecker.ExistVbalWbal());
+
+            AFAMPIMSServiceProxy.SetPimsAssays(new Assays { Pims.Mode("BR1", Pims.Crude("AAA", Pims.Cut("LN1", Pims.P("VBAL", 0.1), Pims.P("DBAL", 0.1)))) });
+            Assert.False(VALVARIAPimsDataChecker.ExistVbalWbal());
+        }
+
+        [Fact]
+        public void CrudeTagsMayNotRepeatWithinABranch()
+        {
+            Assert.False(VALVARIAPimsDataChecker.ExistDuplicatedCrudeTags());
+            AFAMPIMSServiceProxy.SetPimsAssays(new Assays { Pims.Mode("BR1", Pims.Crude("C1"), Pims.Crude("c1"), Pims.Crude(""), Pims.Crude("")), Pims.Mode("BR2", Pims.Crude("C1")) });
+            Assert.False(VALVARIAPimsDataChecker.ExistDuplicatedCrudeTags());
+
+            AFAMPIMSServiceProxy.SetPimsAssays(new Assays { Pims.Mode("BR1", Pims.Crude("C2")), Pims.Mode("BR2", Pims.Crude("C1"), Pims.Crude("C2"), Pims.Crude("C1")) });
+            Assert.True(VALVARIAPimsDataChecker.ExistDuplicatedCrudeTags());
+        }
+
+        [Fact]
+        public void PropertyTagsRepeatedInACutAreReportedPerCut()
+        {
+            string message = "untouched";
+            Assert.False(VALVARIAPimsDataChecker.ExistDuplicatedPropertyTags(ref message));
+            Assert.Equal("untouched", message);
+
+            AFAMPIMSServiceProxy.SetPimsAssays(new Assays
+            {
+                Pims.Mode("BR1",
+                    Pims.Crude("AAA", Pims.Cut("X", Pims.P("ISPG", 1), Pims.P("ISPG", 2), Pims.P("IVT", 1), Pims.P("IVT", 2)), Pims.Cut("Y", Pims.P("ISPG", 1), Pims.P("ISUL", 1))),
+                    Pims.Crude("BBB", Pims.Cut("X", Pims.P("ISUL", 1), Pims.P("ISUL", 2), Pims.P("ISUL", 3)))),
+                Pims.Mode("BR2", Pims.Crude("CCC", Pims.Cut("Z", Pims.P("*IFVT", 1), Pims.P("*IFVT", 2))))
+            });
+            Assert.True(VALVARIAPimsDataChecker.ExistDuplicatedPropertyTags(ref message));
+            Assert.Contains("Cut duplicate property error X ISPG,ISUL", message);
+            Assert.DoesNotContain("error Y", message);
+            Assert.DoesNotContain("IVT", message);
+            Assert.DoesNotContain("BR2", message);
+
+            AFAMPIMSServiceProxy.SetPimsAssays(new Assays { Pims.Mode("BR2", Pims.Crude("CCC", Pims.Cut("Z", Pims.P("FBP", 1), Pims.P("FBP", 2)))) });
+            Assert.False(VALVARIAPimsDataChecker.ExistDuplicatedPropertyTags(ref message));
+            Assert.Equal(string.Empty, message);
+        }
+
+        [Fact]
+        public void ASingleCutNeedsACodeAndItsComponentOrANumericFvt()
+        {
+            var single = new AddASingleCutViewModel(new UnityContainer());
+            int canExecuteChanges = 0;
+            single.AddASingleCutCommand.CanExecuteChanged += (s, e) => canExecuteChanges++;
+
+            single.NewFvtText = 350.ToString();
+            Assert.False(single.IsValid);
+            single.CutCode = " MC1 ";
+            Assert.True(single.IsValid);
+            single.NewFvtText = "abc";
+            Assert.False(single.IsValid);
+            Assert.True(double.IsNaN(single.NewFvt));
+            single.IsPureComponent = true;
+            Assert.False(single.IsValid);
+            single.SelectedComponentName = "Propane";
+            Assert.True(single.AddASingleCutCommand.CanExecute(null));
+            single.AddASingleCutCommand.Execute(null);
+            Assert.Equal("MC1", single.CutCode);
+            Assert.True(canExecuteChanges > 0);
+        }
+
+        [Fact]
+        public void MicroCutCodesAndPureComponentsMayNotRepeat()
+        {
+            var cutCrudes = new InMemoryCutCrudes();
+            IValvariaCutCrudesCutInfo c3 = cutCrudes.CreateCutInfo("C3");
+            c3.IsPureComponent = true;
+            c3.PIMSCutDescription = "Propane";
+            IValvariaCutCrudesCutInfo mc1 = cutCrudes.CreateCutInfo("MC1");
+            mc1.PIMSCutDescription = "Butane cut";
+            var page = new VALVARIACutInfoOfMicroCutViewModel(new EventAggregator()) { Parent = new BranchParent { CutCrudes = cutCrudes } };
+
+            object Ask(string command, object parameter)
+            {
+                var result = new VALVARIACommandGeneralResult { Parameter = parameter };
+                page.RunCommand(command, result);
+                return result.Result;
+            }
+
+            Assert.Equal(true, Ask("HasDuplicateCutCode", "MC1"));
+            Assert.Equal(false, Ask("HasDuplicateCutCode", "MC2"));
+            Assert.Equal(true, Ask("HasDuplicatePureComponent", "Propane"));
+            Assert.Equal(false, Ask("HasDuplicatePureComponent", "Butane cut"));
+            Assert.Same(mc1, Ask("GetNextCutInfo", c3));
+            Assert.Null(Ask("GetNextCutInfo", mc1));
+        }
+    }
+
+    /// <summary>The finder reads the global container and the library configuration.</summary>
+    [Collection("Library configuration")]
+    public class Part003AssayFinderTests : IDisposable
+    {
+        /// <summary>The host's assay node keeps its assay.</summary>
+        internal class AssayNode : VALVARIABasicViewModel
+        {
+            private object _assay;
+
+            public override void SetDataObject(object data) { _assay = data; }
+
+            public override object GetDataObject() { return _assay; }
+        }
+
+        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+
+        public void Dispose()
+        {
+            VALVARIALibraryConfiguration.Libraries = null;
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void CrudesAreFoundInTheCaseOrCopiedFromTheirLibrary()
+        {
+            var container = new UnityContainer();
+            HostStandIns.Register(container, _folder);
+            container.RegisterType<IValvariaViewModel, AssayNode>("VALVARIAAssayViewModel");
+            var document = (HostDocument)container.Resolve<IValvariaDocument>();
+            var caseModel = new VALVARIABasicViewModel { Type = VALVARIAViewModelTypes.VALVARIACaseViewModel };
+            var assaysNode = new VALVARIABasicViewModel { Type = "VALVARIAAssaysViewModel", Parent = caseModel };
+            caseModel.Children.Add(assaysNode);
+            document.AddModel(caseModel);
+            IValvariaCase valvariaCase = document.GetCurrentCase();
+            IValvariaAssay inCase = valvariaCase.CreateAssay("Crude A");
+            var catalogue = (InMemoryPropertyList)container.Resolve<IValvariaPropertyList>();
+            var library = new InMemoryAssayLibrary("Crudes2020");
+            library.AddAssay(new InMemoryAssayDescription("Arab Light", catalogue));
+            ((InMemoryAssayLibraryManager)container.Resolve<IValvariaAssayLibraryManager>()).AddBuiltInLibrary("Crudes2020", library);
+            VALVARIALibraryConfiguration.Libraries = new LibraryConfigs<LibraryConfig>
+            {
+                new LibraryConfig { Name = "Crudes2020", LibraryText = "Crudes 2020", FileName = "Crudes2020", IsBuildIn = true }
+            };
+            var finder = new VALVARIAPimsAssayFinder();
+
+            Assert.Same(inCase, finder.FindAssay("AAA", "Crude A", VALVARIAPimsAssayFinder.CurrentModelSource, null));
+            Assert.Same(inCase, finder.FindAssay("AAA", "Crude A", VALVARIAPimsAssayFinder.None, null));
+            Assert.Null(finder.FindAssay("AAA", "crude a", VALVARIAPimsAssayFinder.CurrentModelSource, null));
+
+            IValvariaAssay copied = finder.FindAssay("ARL", "Arab Light", VALVARIAPimsAssayFinder.FromLibrarySource, "Crudes 2020");
+            Assert.Same(copied, valvariaCase.FindAssay("Arab Light"));
+            Assert.Equal("Crudes 2020", copied.Description.FromSource);
+            Assert.Same(copied, assaysNode.Children.Single().GetDataObject());
+
+            // Finding it again replaces the copy in the case and in the navigation pane.
+            IValvariaAssay again = finder.FindAssay("ARL", "Arab Light", VALVARIAPimsAssayFinder.FromLibrarySource, "Crudes 2020");
+            Assert.Equal(new[] { "Crude A", "Arab Light" }, valvariaCase.Assays.Select(a => a.Name));
+            Assert.Same(again, assaysNode.Children.Single().GetDataObject());
+
+            Assert.Null(finder.FindAssay("ARL", "Arab Light", VALVARIAPimsAssayFinder.FromLibrarySource, "No such library"));
+        }
+    }
+}
