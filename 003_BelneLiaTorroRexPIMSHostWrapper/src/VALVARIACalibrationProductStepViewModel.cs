@@ -24,22 +24,23 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// </summary>
         private readonly List<IValvariaPropertyInstance> _removed = new List<IValvariaPropertyInstance>();
 
-        protected VALVARIACalibrationProductStepViewModel()
+        /// <summary>
+        /// The settings command that gives the tower's product table, and the column tag type of
+        /// the name column and of the cut columns.
+        /// </summary>
+        private readonly string _productTableCommand;
+        private readonly VALVARIADataColumnType _nameColumnType;
+        private readonly VALVARIADataColumnType _cutColumnType;
+
+        protected VALVARIACalibrationProductStepViewModel(string type, string stepTitle, string productTableCommand, VALVARIADataColumnType nameColumnType, VALVARIADataColumnType cutColumnType)
         {
+            Type = type;
+            TextStepTitle = stepTitle;
+            _productTableCommand = productTableCommand;
+            _nameColumnType = nameColumnType;
+            _cutColumnType = cutColumnType;
             RawData.PropertyChanged += RawData_PropertyChanged;
         }
-
-        /// <summary>
-        /// The settings command that gives the tower's product table.
-        /// </summary>
-        protected abstract string ProductTableCommand { get; }
-
-        /// <summary>
-        /// Column tag type of the name column and of the cut columns.
-        /// </summary>
-        protected abstract VALVARIADataColumnType NameColumnType { get; }
-
-        protected abstract VALVARIADataColumnType CutColumnType { get; }
 
         /// <summary>
         /// The row tag type of a property instance's row.
@@ -51,11 +52,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// </summary>
         protected abstract string RowName(IValvariaPropertyInstance instance);
 
-        public IValvariaViewModel SettingViewModel
-        {
-            get { return Parent == null ? null : Parent.GetDataObject() as IValvariaViewModel; }
-        }
-
         public IValvariaCase ValvariaCase
         {
             get { return UnityContainer.Resolve<IValvariaDocument>().GetCurrentCase(); }
@@ -63,16 +59,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
         public IValvariaPropertiesForCutsTable ProductTable
         {
-            get
-            {
-                if (SettingViewModel == null || string.IsNullOrEmpty(CurrentTower))
-                {
-                    return null;
-                }
-                VALVARIACommandGeneralResult result = new VALVARIACommandGeneralResult { Parameter = CurrentTower };
-                SettingViewModel.RunCommand(ProductTableCommand, result);
-                return result.Result as IValvariaPropertiesForCutsTable;
-            }
+            get { return VALVARIACalibrationTowerTable.Ask(this, _productTableCommand, CurrentTower) as IValvariaPropertiesForCutsTable; }
         }
 
         public override void BuildData()
@@ -80,7 +67,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             IValvariaPropertiesForCutsTable productTable = ProductTable;
             List<BindingDataColumn> columns = new List<BindingDataColumn>
             {
-                CreateColumn(0, string.Empty, DataRow.StringType, new VALVARIADataTag { DataType = NameColumnType, Case = ValvariaCase })
+                CreateColumn(0, string.Empty, DataRow.StringType, new VALVARIADataTag { DataType = _nameColumnType, Case = ValvariaCase })
             };
             RawData.PropertyChanged -= RawData_PropertyChanged;
             RawData.Clear();
@@ -90,7 +77,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 for (int i = 0; i < cuts.Count; i++)
                 {
                     columns.Add(CreateColumn(i + 1, cuts[i].Name, DataRow.DoubleType,
-                        new VALVARIADataTag { DataType = CutColumnType, CutDescription = cuts[i], Case = ValvariaCase }));
+                        new VALVARIADataTag { DataType = _cutColumnType, CutDescription = cuts[i], Case = ValvariaCase }));
                 }
                 AddLeadingRows(productTable, cuts);
                 foreach (IValvariaPropertyInstance instance in ShownInstances(productTable))
@@ -116,19 +103,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             VALVARIACommandGeneralResult result = args as VALVARIACommandGeneralResult;
             switch (commandname)
             {
-                case "GetTowers":
-                    if (SettingViewModel != null)
-                    {
-                        SettingViewModel.RunCommand("GetTowers", args);
-                    }
-                    break;
-                case "SetCurrentTower":
-                    CurrentTower = args as string;
-                    break;
-                case "UpdateContext":
-                    CurrentTower = args as string;
-                    BuildData();
-                    break;
                 case "GetCase":
                     if (result != null)
                     {
@@ -173,7 +147,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     BuildData();
                     break;
                 default:
-                    RunStepCommand(commandname, args);
+                    if (!VALVARIACalibrationTowerTable.RunTowerCommand(this, commandname, args))
+                    {
+                        RunStepCommand(commandname, args);
+                    }
                     break;
             }
         }
@@ -212,6 +189,20 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             tag.PropertyParameter.Record = record;
             record.Tag = tag;
             return record;
+        }
+
+        /// <summary>
+        /// An empty row of the given type below the property rows.
+        /// </summary>
+        protected void AddBlankRow(VALVARIADataColumnType rowType)
+        {
+            VALVARIADataRecord blank = CreateRecord(null, rowType);
+            blank.DataColumns.Add(string.Empty);
+            for (int i = 1; i < Table.Columns.Count; i++)
+            {
+                blank.DataColumns.Add(null);
+            }
+            RawData.DataRecords.Add(blank);
         }
 
         /// <summary>

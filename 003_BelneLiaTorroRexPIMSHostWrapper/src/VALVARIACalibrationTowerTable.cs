@@ -44,6 +44,32 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             return result.Result;
         }
 
+        /// <summary>
+        /// The tower commands the steps share: the tower list comes from the settings, and the
+        /// current tower is set ("UpdateContext" builds the data again). False for other commands.
+        /// </summary>
+        public static bool RunTowerCommand(VALVARIACalibrationStepBasicViewModel step, string commandname, object args)
+        {
+            switch (commandname)
+            {
+                case "GetTowers":
+                    VALVARIACalibrationSettingViewModel settings = Settings(step);
+                    if (settings != null)
+                    {
+                        settings.RunCommand(commandname, args);
+                    }
+                    return true;
+                case "SetCurrentTower":
+                    step.CurrentTower = args as string;
+                    return true;
+                case "UpdateContext":
+                    step.CurrentTower = args as string;
+                    step.BuildData();
+                    return true;
+            }
+            return false;
+        }
+
         public static BindingDataTable Build(VALVARIADataCollection rawData, IEnumerable<string> headers, IEnumerable<bool> readOnly)
         {
             List<BindingDataColumn> columns = new List<BindingDataColumn>();

@@ -65,17 +65,16 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         CalibrationResult = result.Result;
                     }
                     break;
-                case "SetCurrentTower":
-                    CurrentTower = args as string;
-                    break;
                 case "UpdateContext":
-                    CurrentTower = args as string;
-                    BuildData();
+                    VALVARIACalibrationTowerTable.RunTowerCommand(this, commandname, args);
                     foreach (IValvariaViewModel child in Children)
                     {
                         child.RunCommand("SetCurrentTower", CurrentTower);
                         child.BuildData();
                     }
+                    break;
+                default:
+                    VALVARIACalibrationTowerTable.RunTowerCommand(this, commandname, args);
                     break;
             }
         }

@@ -29,23 +29,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
         public override void RunCommand(string commandname, object args)
         {
-            switch (commandname)
-            {
-                case "GetTowers":
-                    VALVARIACalibrationSettingViewModel settings = VALVARIACalibrationTowerTable.Settings(this);
-                    if (settings != null)
-                    {
-                        settings.RunCommand(commandname, args);
-                    }
-                    break;
-                case "SetCurrentTower":
-                    CurrentTower = args as string;
-                    break;
-                case "UpdateContext":
-                    CurrentTower = args as string;
-                    BuildData();
-                    break;
-            }
+            VALVARIACalibrationTowerTable.RunTowerCommand(this, commandname, args);
         }
 
         public override void BuildData()

@@ -18,24 +18,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         private int _blankRows = 1;
 
         public VALVARIAHeavyProductStepViewModel()
+            : base("VALVARIAHeavyProductStepViewModel", VALVARIAPimsWrapperResource.PaneItemEnterHeavyProductData,
+                "GetCurrentTowerHeavyProductTable", VALVARIADataColumnType.DataTag, VALVARIADataColumnType.DistillationValueColumn)
         {
-            Type = "VALVARIAHeavyProductStepViewModel";
-            TextStepTitle = VALVARIAPimsWrapperResource.PaneItemEnterHeavyProductData;
-        }
-
-        protected override string ProductTableCommand
-        {
-            get { return "GetCurrentTowerHeavyProductTable"; }
-        }
-
-        protected override VALVARIADataColumnType NameColumnType
-        {
-            get { return VALVARIADataColumnType.DataTag; }
-        }
-
-        protected override VALVARIADataColumnType CutColumnType
-        {
-            get { return VALVARIADataColumnType.DistillationValueColumn; }
         }
 
         protected override VALVARIADataColumnType RowType(IValvariaPropertyInstance instance)
@@ -53,13 +38,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             base.BuildData();
             for (int n = 0; n < _blankRows; n++)
             {
-                VALVARIADataRecord blank = CreateRecord(null, VALVARIADataColumnType.DistillationPercent);
-                blank.DataColumns.Add(string.Empty);
-                for (int i = 1; i < Table.Columns.Count; i++)
-                {
-                    blank.DataColumns.Add(null);
-                }
-                RawData.DataRecords.Add(blank);
+                AddBlankRow(VALVARIADataColumnType.DistillationPercent);
             }
         }
 

@@ -17,24 +17,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         private const string CompositionProperty = "MassComposition";
 
         public VALVARIALightProductStepViewModel()
+            : base("VALVARIALightProductStepViewModel", VALVARIAPimsWrapperResource.PaneItemEnterLightProductData,
+                "GetCurrentTowerLightProductTable", VALVARIADataColumnType.Blank, VALVARIADataColumnType.Analysis)
         {
-            Type = "VALVARIALightProductStepViewModel";
-            TextStepTitle = VALVARIAPimsWrapperResource.PaneItemEnterLightProductData;
-        }
-
-        protected override string ProductTableCommand
-        {
-            get { return "GetCurrentTowerLightProductTable"; }
-        }
-
-        protected override VALVARIADataColumnType NameColumnType
-        {
-            get { return VALVARIADataColumnType.Blank; }
-        }
-
-        protected override VALVARIADataColumnType CutColumnType
-        {
-            get { return VALVARIADataColumnType.Analysis; }
         }
 
         protected override VALVARIADataColumnType RowType(IValvariaPropertyInstance instance)
@@ -51,13 +36,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         {
             base.BuildData();
             // The last row takes a new component.
-            VALVARIADataRecord blank = CreateRecord(null, VALVARIADataColumnType.Blank);
-            blank.DataColumns.Add(string.Empty);
-            for (int i = 1; i < Table.Columns.Count; i++)
-            {
-                blank.DataColumns.Add(null);
-            }
-            RawData.DataRecords.Add(blank);
+            AddBlankRow(VALVARIADataColumnType.Blank);
         }
 
         protected override void RunStepCommand(string commandname, object args)

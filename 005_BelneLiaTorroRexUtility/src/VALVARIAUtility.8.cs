@@ -70,7 +70,6 @@ namespace BelneLia.TorroRex.Utility
         /// </summary>
         public static bool GetCmdParamForRemoveEntireRowFunc(object sender, DefaultContextMenuEventArgs e, out object param)
         {
-            param = null;
             GridControl grid = e.GridControl ?? sender as GridControl;
             List<DataRow> rows = new List<DataRow>();
             if (grid != null)
@@ -85,22 +84,7 @@ namespace BelneLia.TorroRex.Utility
             {
                 rows.Add((DataRow)e.SourceCell.DataContext);
             }
-
-            List<object> instances = new List<object>();
-            foreach (DataRow row in rows)
-            {
-                VALVARIADataTag tag = VALVARIAGridCellHelp.GetTagFromRow(row);
-                if (tag != null && tag.PropertyInstance != null && !instances.Contains(tag.PropertyInstance))
-                {
-                    instances.Add(tag.PropertyInstance);
-                }
-            }
-            if (instances.Count == 0)
-            {
-                return false;
-            }
-            param = instances;
-            return true;
+            return ToCmdParam(rows.Select(VALVARIAGridCellHelp.GetTagFromRow).Where(tag => tag != null).Select(tag => (object)tag.PropertyInstance), out param);
         }
 
         /// <summary>
@@ -109,7 +93,6 @@ namespace BelneLia.TorroRex.Utility
         /// </summary>
         public static bool GetCmdParamForRemoveEntireClmFunc(object sender, DefaultContextMenuEventArgs e, out object param)
         {
-            param = null;
             GridControl grid = e.GridControl ?? sender as GridControl;
             List<DataColumn> columns = grid == null ? new List<DataColumn>() : grid.SelectedColumns.ToList();
             if (columns.Count == 0)
@@ -121,22 +104,17 @@ namespace BelneLia.TorroRex.Utility
                     columns.Add(column);
                 }
             }
+            return ToCmdParam(columns.Select(VALVARIAGridCellHelp.GetTagFromColumn).Where(tag => tag != null).Select(tag => (object)tag.CutDescription), out param);
+        }
 
-            List<object> cuts = new List<object>();
-            foreach (DataColumn column in columns)
-            {
-                VALVARIADataTag tag = VALVARIAGridCellHelp.GetTagFromColumn(column);
-                if (tag != null && tag.CutDescription != null && !cuts.Contains(tag.CutDescription))
-                {
-                    cuts.Add(tag.CutDescription);
-                }
-            }
-            if (cuts.Count == 0)
-            {
-                return false;
-            }
-            param = cuts;
-            return true;
+        /// <summary>
+        /// The items that are set, each once, as a command parameter; false when there is none.
+        /// </summary>
+        private static bool ToCmdParam(IEnumerable<object> items, out object param)
+        {
+            List<object> distinct = items.Where(x => x != null).Distinct().ToList();
+            param = distinct.Count == 0 ? null : distinct;
+            return distinct.Count > 0;
         }
 
         /// <summary>
