@@ -67,10 +67,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
             set
             {
-                if (_table != null)
-                {
-                    _table.ClearByGalvara();
-                }
+                _table.ClearByGalvara();
                 _table = value;
                 RaisePropertyChanged("Table");
             }

@@ -66,14 +66,6 @@ namespace Microsoft.Practices.Composite.Events
                 _subscriptions.RemoveAll(s => match(s.Value));
             }
         }
-
-        public virtual bool Contains(SubscriptionToken token)
-        {
-            lock (_subscriptions)
-            {
-                return _subscriptions.Exists(s => s.Key == token);
-            }
-        }
     }
 
     /// <summary>Creates each event type once and hands the same object to every caller.</summary>
@@ -168,11 +160,6 @@ namespace Microsoft.Practices.Composite.Presentation.Events
         public virtual void Unsubscribe(Action<TPayload> subscriber)
         {
             RemoveWhere(s => Equals(((Subscription)s).Action, subscriber));
-        }
-
-        public virtual bool Contains(Action<TPayload> subscriber)
-        {
-            return GetSubscriptions().Exists(s => Equals(((Subscription)s).Action, subscriber));
         }
     }
 }
