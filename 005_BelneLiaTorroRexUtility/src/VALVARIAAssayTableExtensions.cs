@@ -158,7 +158,7 @@ namespace BelneLia.TorroRex.Utility
 
             #endregion
 
-            // A text that ParseDoubleByAam turns into NaN becomes null, and the caller rejects it.
+            // A text that ParseDoubleByGalvara turns into NaN becomes null, and the caller rejects it.
             double doubleData = cut.LowerTemperatureInString.ParseDoubleByGalvara();
 
             if (!Double.IsNaN(doubleData))

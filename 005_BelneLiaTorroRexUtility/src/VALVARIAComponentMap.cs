@@ -64,11 +64,6 @@ namespace BelneLia.TorroRex.Utility
 
         public ComponentPropertyValueAndUnit NormalBoilingPoint { get; set; }
 
-        public void SetPropertyData(string propertyName, ComponentPropertyValueAndUnit data)
-        {
-            _propertyData[propertyName] = data;
-        }
-
         public bool ContainPropertyData(string propertyName)
         {
             return _propertyData.ContainsKey(propertyName);

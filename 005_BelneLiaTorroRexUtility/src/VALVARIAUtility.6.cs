@@ -90,7 +90,7 @@ namespace BelneLia.TorroRex.Utility
 
         /// <summary>
         /// Strings pass through unchanged. Boxed double, int and float values are reformatted
-        /// through ParseDoubleByAam. Any other type, and any number that parses to NaN, gives null.
+        /// through ParseDoubleByGalvara. Any other type, and any number that parses to NaN, gives null.
         /// </summary>
         public static string GetStringFromObject(object o)
         {

@@ -167,13 +167,3 @@ namespace BelneLia.TorroRex.Utility
         public List<VALVARIAUserDefinedMethod> UserMethodLst { get; set; }
     }
 }
-
-namespace BelneLia.TorroRex.Utility
-{
-    /// <summary>
-    /// The name the calibration step's XAML gives the number spinner: it is SpinnerInput.
-    /// </summary>
-    public class SpinButton : SpinnerInput
-    {
-    }
-}

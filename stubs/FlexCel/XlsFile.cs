@@ -51,11 +51,6 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public int SheetCount
-        {
-            get { return _workbook == null ? 0 : _workbook.NumberOfSheets; }
-        }
-
         public string GetSheetName(int sheetIndex)
         {
             return _workbook.GetSheetName(sheetIndex - 1);

@@ -591,7 +591,7 @@ namespace Infragistics.Documents.Excel
                     cells.Add(_sheet.Rows[r].Cells[c]);
                 }
             }
-            WorksheetMergedCellsRegion region = new WorksheetMergedCellsRegion(firstRow, firstColumn, lastRow, lastColumn, cells);
+            WorksheetMergedCellsRegion region = new WorksheetMergedCellsRegion(cells);
             _regions.Add(region);
             return region;
         }
@@ -610,22 +610,10 @@ namespace Infragistics.Documents.Excel
     /// <summary>A block of merged cells; its format applies to each of them.</summary>
     public class WorksheetMergedCellsRegion
     {
-        internal WorksheetMergedCellsRegion(int firstRow, int firstColumn, int lastRow, int lastColumn, IEnumerable<WorksheetCell> cells)
+        internal WorksheetMergedCellsRegion(IEnumerable<WorksheetCell> cells)
         {
-            FirstRow = firstRow;
-            FirstColumn = firstColumn;
-            LastRow = lastRow;
-            LastColumn = lastColumn;
             CellFormat = new CellFormatSettings(cells);
         }
-
-        public int FirstRow { get; private set; }
-
-        public int FirstColumn { get; private set; }
-
-        public int LastRow { get; private set; }
-
-        public int LastColumn { get; private set; }
 
         public CellFormatSettings CellFormat { get; private set; }
     }

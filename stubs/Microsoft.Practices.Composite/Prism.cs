@@ -233,8 +233,6 @@ namespace Microsoft.Practices.Composite.Modularity
     public sealed class ModuleAttribute : Attribute
     {
         public string ModuleName { get; set; }
-
-        public bool OnDemand { get; set; }
     }
 }
 
