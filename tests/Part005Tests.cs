@@ -3,7 +3,9 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
+using BelneLia.TorroRex.GridControls.Filter;
 using BelneLia.TorroRex.Infrastructure;
+using BelneLia.TorroRex.Infrastructure.InMemory;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Utility;
 using FlexCel.XlsAdapter;
@@ -174,6 +176,58 @@ namespace VALVARIA.Tests
             notes.CalculateIndexes();
             Assert.False(notes.IsBelneLiaFormat);
             Assert.Single(notes.ErrorMessages);
+        }
+
+        [Fact]
+        public void AssaySearchListsBuiltInAndUserLibrariesByNameAndFiltersOnPropertyValues()
+        {
+            var container = new UnityContainer();
+            HostStandIns.Register(container, _folder);
+            var catalogue = (InMemoryPropertyList)container.Resolve<IValvariaPropertyList>();
+            catalogue.Add(new InMemoryProperty("SulfurByWt") { UnitDimensionName = "Fraction" });
+            var manager = (InMemoryAssayLibraryManager)container.Resolve<IValvariaAssayLibraryManager>();
+            var builtIn = new InMemoryAssayLibrary("Crudes");
+            manager.AddBuiltInLibrary("CrudesFile", builtIn);
+            manager.CreateUserLibrary(_folder, "Mine");
+            var user = (InMemoryAssayLibrary)manager.UserLibraries.Values.Single();
+            foreach (var (library, assay, sulfur) in new[] { (builtIn, "Arab Light", 1.8), (builtIn, "Maya", 3.4), (user, "Basrah", 2.9), (user, "Brent", 0.4) })
+            {
+                var description = new InMemoryAssayDescription(assay, catalogue);
+                description.SetBulkValue("SulfurByWt", sulfur);
+                library.AddAssay(description);
+            }
+            VALVARIALibraryConfiguration.Libraries = new LibraryConfigs<LibraryConfig>
+            {
+                new LibraryConfig { Name = "Crudes 2020", LibraryText = "Crudes library", FileName = "CrudesFile", IsBuildIn = true, IsLoaded = true },
+                new LibraryConfig { Name = "Mine", LibraryText = "My library", FileName = "Mine", FilePath = _folder, IsLoaded = true }
+            };
+            // As the search control gets it; a property column is added through the grid's commands.
+            var search = (VALVARIAAssayLibraryManagerViewModel)container.Resolve<IValvariaViewModel>("VALVARIAAssayLibraryManagerViewModel");
+            var created = new VALVARIACommandGeneralResult();
+            search.RunCommand("CreateNewCutPropertyVM", created);
+            var column = (VALVARIALimitedCutPropertyVM)created.Result;
+            column.PropSelectItem = "Sulfur";
+            column.PropRealName = "SulfurByWt";
+            search.RunCommand("AddNewCutProperty", new VALVARIACommandGeneralResult { Parameter = column });
+
+            Assert.Equal(new[] { "Arab Light|Crudes 2020|1.8", "Maya|Crudes 2020|3.4", "Basrah|Mine|2.9", "Brent|Mine|0.4" },
+                search.RawData.DataRecords.Select(r => r[0] + "|" + r[1] + "|" + r[4]));
+            // The find-crude screen gets the library by the name in the Library column.
+            Assert.Same(user, VALVARIALibraryConfiguration.GetEngineLibraryObjectByLibraryName(manager, (string)search.RawData.DataRecords[2][1]));
+
+            search.Conditions.Add(new VALVARIAItemFilterCondition { FieldName = "SulfurByWt", DataType = typeof(double), Operator = DataColumnFilterOperator.GreaterThan, Operand = 2.0 });
+            search.ApplyFilter();
+            Assert.Equal(new[] { "Maya", "Basrah" }, ((BelneLia.TorroRex.GridControls.Bindings.BindingDataTable)search.Table).ItemsSource.Cast<VALVARIADataRecord>().Select(r => r[0]));
+
+            search.SelectedLibrary = "My library";
+            search.BuildData();
+            Assert.Equal(new[] { "Basrah" }, ((BelneLia.TorroRex.GridControls.Bindings.BindingDataTable)search.Table).ItemsSource.Cast<VALVARIADataRecord>().Select(r => r[0]));
+
+            // The grid saves its columns on closing; the next search starts with them.
+            search.RunCommand("SaveCutPropertyOptions", null);
+            var columns = new VALVARIACommandGeneralResult();
+            container.Resolve<IValvariaViewModel>("VALVARIAAssayLibraryManagerViewModel").RunCommand("GetCutPropertys", columns);
+            Assert.Contains(column, (System.Collections.Generic.List<VALVARIALimitedCutPropertyVM>)columns.Result);
         }
     }
 }

@@ -102,11 +102,11 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         private const uint DSOP_SCOPE_FLAG_STARTING_SCOPE = 0x1;
         private const uint DSOP_FILTER_USERS = 0x2;
         private const uint DSOP_FILTER_WELL_KNOWN_PRINCIPALS = 0x8;
-        private const uint DSOP_FILTER_UNIVERSAL_GROUPS_SE = 0x100;
-        private const uint DSOP_FILTER_GLOBAL_GROUPS_SE = 0x400;
-        private const uint DSOP_FILTER_DOMAIN_LOCAL_GROUPS_SE = 0x1000;
+        private const uint DSOP_FILTER_UNIVERSAL_GROUPS_SE = 0x20;
+        private const uint DSOP_FILTER_GLOBAL_GROUPS_SE = 0x80;
+        private const uint DSOP_FILTER_DOMAIN_LOCAL_GROUPS_SE = 0x200;
         private const uint DSOP_DOWNLEVEL_FILTER_USERS = 0x80000001;
-        private const uint DSOP_DOWNLEVEL_FILTER_WORLD = 0x80000080;
+        private const uint DSOP_DOWNLEVEL_FILTER_WORLD = 0x80000010;
         private const uint DSOP_FLAG_MULTISELECT = 0x1;
 
         [ComImport]

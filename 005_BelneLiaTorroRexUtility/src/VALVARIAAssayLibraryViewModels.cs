@@ -244,7 +244,8 @@ namespace BelneLia.TorroRex.Utility
                 }
             }
             IValvariaPropertyInstance instance = description.DetailProperties == null ? null
-                : description.DetailProperties.PropertyInstances.FirstOrDefault(p => p.Property != null && p.Property.Name == column.PropRealName);
+                : description.DetailProperties.PropertyInstances.FirstOrDefault(p => p.Property != null && p.Property.Name == column.PropRealName)
+                    ?? description.DetailProperties.CreatePropertyInstance(column.PropRealName);
             IValvariaPropertyValue value = instance == null ? null : description.DetailBulkValue(instance);
             if (value == null) return null;
             IValvariaUnitValue unit = instance.UnitDimension == null || string.IsNullOrEmpty(column.PropUnitSelectItem) ? null : instance.UnitDimension.FindValue(column.PropUnitSelectItem);
@@ -253,16 +254,26 @@ namespace BelneLia.TorroRex.Utility
     }
 
     /// <summary>
-    /// The library manager's assay list: the built-in libraries named in the library
-    /// configuration and the user libraries, or only SelectedLibrary. Property and description
-    /// columns can be added, changed and removed through RunCommand.
+    /// The library manager's assay list: the loaded libraries of the library configuration,
+    /// built-in and user, by their configured name, or only SelectedLibrary. Property and
+    /// description columns can be added, changed and removed through RunCommand; a new list
+    /// starts with the columns and widths the last one saved (SaveCutPropertyOptions).
     /// </summary>
     public class VALVARIAAssayLibraryManagerViewModel : VALVARIAAssayLibraryBasicViewModel
     {
+        private static List<VALVARIALimitedCutPropertyVM> _savedColumns;
+        private static Dictionary<int, double> _savedWidths;
+
         public VALVARIAAssayLibraryManagerViewModel()
         {
             Type = "VALVARIAAssayLibraryManagerViewModel";
             SelectedAssays = new List<string>();
+            if (_savedColumns != null)
+            {
+                Columns.Clear();
+                Columns.AddRange(_savedColumns);
+                ColumnWidthSetting = _savedWidths;
+            }
         }
 
         /// <summary>
@@ -278,12 +289,8 @@ namespace BelneLia.TorroRex.Utility
             Dictionary<string, IValvariaAssayLibrary> libraries = new Dictionary<string, IValvariaAssayLibrary>();
             foreach (string name in VALVARIALibraryConfiguration.GetAllLibraryNames())
             {
-                IValvariaAssayLibrary library = manager.GetBuiltInLibraryByName(name);
+                IValvariaAssayLibrary library = VALVARIALibraryConfiguration.GetEngineLibraryObjectByLibraryName(manager, name);
                 if (library != null) libraries[name] = library;
-            }
-            foreach (KeyValuePair<string, IValvariaAssayLibrary> user in manager.UserLibraries)
-            {
-                libraries[user.Key] = user.Value;
             }
             if (string.IsNullOrEmpty(SelectedLibrary) || SelectedLibrary == VALVARIABasicScreensResource.TextAllLibrarySource)
             {
@@ -364,6 +371,10 @@ namespace BelneLia.TorroRex.Utility
                     if (unitColumn == null) break;
                     unitColumn.PropUnitSelectItem = (string)complex.Parameters[1];
                     BuildData();
+                    break;
+                case "SaveCutPropertyOptions":
+                    _savedColumns = Columns.ToList();
+                    _savedWidths = ColumnWidthSetting;
                     break;
                 default:
                     base.RunCommand(commandname, args);
