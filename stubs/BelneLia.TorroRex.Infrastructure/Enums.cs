@@ -79,12 +79,14 @@ namespace BelneLia.TorroRex.Infrastructure
         Normal,
         NotCharacterized,
         OK,
-        Ready,
         RechacterizationRecommended,
         SampleReady,
         Update,
         valvariaInputComplete,
-        valvariaPartiallyCalculated
+        valvariaPartiallyCalculated,
+        // The plug-ins call a characterized assay Ready (recut, PIMS setup) or Characterized
+        // (characterize step, micro-cut selection): one status under both names.
+        Ready = Characterized
     }
 
     public enum ValvariaAssayType
@@ -231,9 +233,13 @@ namespace BelneLia.TorroRex.Infrastructure.Interopt.AFAMPIMSHostWrapper
         CreateDataInPIMS = 2
     }
 
+    /// <summary>The engine's action values, as the crude setups store them (ValvariaPimsIntegration_Action).</summary>
     public enum PimsAssayAction
     {
-        Add,
-        Update
+        Update = 0,
+        DoNotUpdate = 1,
+        Deactive = 2,
+        Add = 3,
+        DonotUse = 4
     }
 }

@@ -1,6 +1,11 @@
 // Plain stand-in for the host engine: an in-memory case (its assays, current unit set and PIMS tables)
-// and a case manager that writes a case file as XML (the assays with their descriptions and bulk
-// values) and reads assays back from it.
+// and a case manager that writes a case file as XML and reads assays back from it. The file holds the
+// assays (description, bulk values, TBP and cut data, and their micro-cuts) and the cut map of each
+// PIMS branch, in the form the recut worker (stubs/VALVARIATaskWorker) reads:
+//   <Case><Branch Name=".."><Cut Tag=".." FBP=".." SITop=".." SIBottom=".."/>...</Branch>
+//         <Assay Name=".." ...><MicroCut Lower=".." Upper=".."><Property Tag=".." Value=".."/>...</MicroCut>...</Assay></Case>
+// Temperatures are in K. A micro-cut carries WBAL and VBAL (its mass and volume yields, %) and the
+// value of each property the PIMS property map maps, under its PIMS code, in the mapped instance's unit.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,6 +40,10 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
         public void AddAssay(IValvariaAssay assay, int index)
         {
             Assays.Insert(index >= 0 && index <= Assays.Count ? index : Assays.Count, assay);
+            if (assay is InMemoryAssay inMemory)
+            {
+                inMemory.Case = this;
+            }
             IsDirty = true;
         }
 
@@ -72,7 +81,10 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
             return property == null ? null : new InMemoryPropertyInstance(property, _catalogue.Units);
         }
 
-        public void CheckOutTrackingKeyInCase() => throw InMemoryEngine.NotHere(nameof(CheckOutTrackingKeyInCase));
+        /// <summary>The in-memory case keeps no tracking keys, so there is none to check out.</summary>
+        public void CheckOutTrackingKeyInCase()
+        {
+        }
     }
 
     public class InMemoryCaseManager : IValvariaCaseManager
@@ -129,7 +141,7 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
             return assay;
         }
 
-        private static void Write(IValvariaCase valvariaCase, string fileName, IEnumerable<IValvariaAssay> assays)
+        private void Write(IValvariaCase valvariaCase, string fileName, IEnumerable<IValvariaAssay> assays)
         {
             var root = new XElement("Case", new XAttribute("Id", valvariaCase.uuid));
             foreach (IValvariaAssay assay in assays)
@@ -138,9 +150,58 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
                 {
                     throw InMemoryEngine.NotHere("Saving an assay that is not an InMemoryAssay");
                 }
-                root.Add(inMemory.Description.ToXml());
+                XElement element = inMemory.Description.ToXml();
+                element.Add(MicroCuts(inMemory, valvariaCase.PIMSTables));
+                root.Add(element);
+            }
+            foreach (IValvariaPIMSTableAssays branch in valvariaCase.PIMSTables.PIMSTableAssays)
+            {
+                root.Add(new XElement("Branch", new XAttribute("Name", branch.PIMSTableAssayName ?? string.Empty), CutMap(branch.CutCrudes)));
             }
             new XDocument(root).Save(fileName);
+        }
+
+        /// <summary>The distillation cuts of the branch's cut map, each with its new FVT and, when set, its
+        /// separation indexes (pure-component, non-distillation, loss and balance sub-cuts left out).</summary>
+        private IEnumerable<XElement> CutMap(IValvariaCutCrudes cutCrudes)
+        {
+            IValvariaUnitDimension temperature = _catalogue.Units.FindDimension("Temperature");
+            foreach (IValvariaCutCrudesCutInfo cut in cutCrudes.CutInfoList.Where(c => !c.IsPureComponent && !c.IsNonDistillationCut && !c.IsLossStream && c.ParentCut == null))
+            {
+                IValvariaUnitValue unit = temperature?.FindValue(string.IsNullOrEmpty(cut.TemperatureUnit) ? "C" : cut.TemperatureUnit);
+                var element = new XElement("Cut", new XAttribute("Tag", cut.PIMSCutCode), new XAttribute("FBP", unit == null ? cut.NewFBP : unit.ConvertToSI(cut.NewFBP)));
+                IValvariaCutCrudesFracModelInfo fractionation = cutCrudes.CrdFractionationList.FirstOrDefault(f => f.PIMSCutCode == cut.PIMSCutCode);
+                if (fractionation != null && !double.IsNaN(fractionation.SITop) && !double.IsNaN(fractionation.SIBottom))
+                {
+                    element.Add(new XAttribute("SITop", fractionation.SITop), new XAttribute("SIBottom", fractionation.SIBottom));
+                }
+                yield return element;
+            }
+        }
+
+        private static IEnumerable<XElement> MicroCuts(InMemoryAssay assay, IValvariaPIMSTables pimsTables)
+        {
+            IValvariaPropertiesForCutsTable microCuts = assay.MicroCuts;
+            var tags = new List<(string Tag, IValvariaPropertyInstance Mapped)>
+            {
+                ("WBAL", microCuts.Properties.PropertyInstancesForProperty("CutYieldByWt").FirstOrDefault()),
+                ("VBAL", microCuts.Properties.PropertyInstancesForProperty("CutYieldByVol").FirstOrDefault())
+            };
+            tags.AddRange(pimsTables.PropInfoList.Where(p => p.AssayManagerPropInstance != null && p.PIMSPropertyCode != "WBAL" && p.PIMSPropertyCode != "VBAL")
+                .Select(p => (p.PIMSPropertyCode, p.AssayManagerPropInstance)));
+            foreach (IValvariaCutDescription cut in microCuts.Cuts.Cuts)
+            {
+                var element = new XElement("MicroCut", new XAttribute("Lower", cut.LowerTemperature.ValueSI), new XAttribute("Upper", cut.UpperTemperature.ValueSI));
+                foreach (var (tag, mapped) in tags.Where(t => t.Mapped != null))
+                {
+                    IValvariaPropertyValue value = assay.CutProperty(mapped, cut);
+                    if (value != null)
+                    {
+                        element.Add(new XElement("Property", new XAttribute("Tag", tag), new XAttribute("Value", value.GetValueInUnits(mapped.UnitValue))));
+                    }
+                }
+                yield return element;
+            }
         }
     }
 }

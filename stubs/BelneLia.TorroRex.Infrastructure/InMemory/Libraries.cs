@@ -1,7 +1,10 @@
 // Plain stand-in for the host engine: in-memory assay libraries and the library manager. A library
 // file (.aal) is a small XML file this stand-in writes and reads: the library's privilege string and
-// its assay descriptions with their bulk values. User libraries are keyed by the full path of their
-// file; built-in libraries are the ones the host adds, by name.
+// its assay descriptions with their bulk values, TBP and cut data (see Assays.cs). A library file may
+// also define properties the engine's catalogue lacks:
+//   <Property Name=".." Group=".." Description=".." Dimension=".." ParameterName=".." ParameterType=".."/>
+// (Dimension names a dimension of the unit table; values are kept in its SI unit). User libraries are
+// keyed by the full path of their file; built-in libraries are the ones the host adds, by name.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -77,6 +80,20 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
         {
             XElement root = XDocument.Load(filePath).Root;
             var library = new InMemoryAssayLibrary((string)root.Attribute("Name"), filePath) { Privilege = (string)root.Attribute("Privilege") };
+            foreach (XElement p in root.Elements("Property").Where(p => catalogue.Find((string)p.Attribute("Name")) == null))
+            {
+                string dimension = (string)p.Attribute("Dimension");
+                string parameterType = (string)p.Attribute("ParameterType");
+                catalogue.Add(new InMemoryProperty((string)p.Attribute("Name"))
+                {
+                    GroupName = (string)p.Attribute("Group"),
+                    Description = (string)p.Attribute("Description"),
+                    UnitDimensionName = dimension,
+                    Units = dimension == null ? null : catalogue.Units.FindDimension(dimension),
+                    ParameterName = (string)p.Attribute("ParameterName"),
+                    ParameterType = parameterType == null ? ValvariaValueType.Empty : (ValvariaValueType)Enum.Parse(typeof(ValvariaValueType), parameterType)
+                });
+            }
             foreach (XElement assay in root.Elements("Assay"))
             {
                 library.AddAssay(InMemoryAssayDescription.FromXml(assay, catalogue));

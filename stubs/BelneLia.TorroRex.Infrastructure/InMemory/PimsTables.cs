@@ -1,7 +1,7 @@
 // Plain stand-in for the host engine: the PIMS tables of an in-memory case. The tables keep the rows
 // they are given (crude setups, property infos, buy and crude-distillation rows, assay branches with
-// their cut-crudes lists, the branch's towers with the type of each cut) and the PIMS data as JSON strings
-// per key. The recut engine behind a branch (result list, SCD calibration) is not part of the stand-in.
+// their cut-crudes lists, the branch's towers with the type of each cut, the branch's recut results)
+// and the PIMS data as JSON strings per key. A new buy row is a PIMS row (IsFromPIMS) until told otherwise.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,7 +25,7 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
         public void RemoveSetup(string crudeCode) => SetupList.RemoveAll(s => s.PIMSCrudeCode == crudeCode);
         public IValvariaCutCrudesPropertyInfo CreatePropertyInfo(string propertyCode, IValvariaCase valvariaCase) =>
             Add(PropInfoList, new InMemoryCutCrudesPropertyInfo { PIMSPropertyCode = propertyCode });
-        public IValvariaCutCrudesBuyTable CreateBuyTable(string crudeCode) => Add(BuyTable, new InMemoryCutCrudesBuyTable { PIMSAssayCode = crudeCode });
+        public IValvariaCutCrudesBuyTable CreateBuyTable(string crudeCode) => Add(BuyTable, new InMemoryCutCrudesBuyTable { PIMSAssayCode = crudeCode, IsFromPIMS = true });
         public void RemoveBuyTable(string crudeCode) => BuyTable.RemoveAll(b => b.PIMSAssayCode == crudeCode);
         public IValvariaCutCrudesCrdDistTable CreateCrdDistTable(string crudeCode, bool isFromPIMS) =>
             Add(CrdDistTable, new InMemoryCutCrudesCrdDistTable { CrdDistName = crudeCode, IsFromPIMS = isFromPIMS });
@@ -100,7 +100,7 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
         public Dictionary<string, Dictionary<string, IValvariaPropertyCutTableInfo>> CreatePropertyCutTableInfoDic(List<string> cutCodes, List<string> propertyCodes) =>
             cutCodes.Distinct().ToDictionary(c => c, c => propertyCodes.Distinct().ToDictionary(p => p, p => (IValvariaPropertyCutTableInfo)new InMemoryPropertyCutTableInfo()));
 
-        public IValvariaCutCrudesResultList ResultList => throw InMemoryEngine.NotHere(nameof(ResultList));
+        public IValvariaCutCrudesResultList ResultList { get; } = new InMemoryCutCrudesResultList();
         public IValvariaCutCrudesTowerList TowerList { get; } = new InMemoryCutCrudesTowerList();
         public IValvariaCutCrudesSCDCalib SCDCalib => throw InMemoryEngine.NotHere(nameof(SCDCalib));
         public void InitializeSCDCalib() => throw InMemoryEngine.NotHere(nameof(InitializeSCDCalib));
@@ -219,5 +219,80 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
     {
         public string Name { get; set; }
         public VALVARIACutCrudesTowerCutType Type { get; set; }
+    }
+
+    /// <summary>The recut results of a branch: one result per property and cut, with a value per crude.</summary>
+    public class InMemoryCutCrudesResultList : IValvariaCutCrudesResultList
+    {
+        private readonly List<IValvariaCutCrudesResult> _results = new List<IValvariaCutCrudesResult>();
+
+        public IEnumerable<IValvariaCutCrudesResult> Results => _results;
+        public IValvariaCutCrudesResult Find(string propertyCode, string cutCode) => _results.FirstOrDefault(r => r.PropertyCode == propertyCode && r.CutCode == cutCode);
+
+        /// <summary>Starts over with one result per property and cut, each with an empty value per crude.</summary>
+        public void Intialize(IEnumerable<string> propertyCodes, IEnumerable<string> cutCodes, IEnumerable<string> crudeCodes)
+        {
+            Clear();
+            foreach (string propertyCode in propertyCodes)
+            {
+                foreach (string cutCode in cutCodes)
+                {
+                    IValvariaCutCrudesResult result = Create(propertyCode, cutCode);
+                    foreach (string crudeCode in crudeCodes)
+                    {
+                        result.ValueList.Create(crudeCode, null, null, null);
+                    }
+                }
+            }
+        }
+
+        public void Remove(string propertyCode, string cutCode) => _results.RemoveAll(r => r.PropertyCode == propertyCode && r.CutCode == cutCode);
+        public void Clear() => _results.Clear();
+        public IValvariaCutCrudesResult Create(string propertyCode, string cutCode) => CreateAt(propertyCode, cutCode, _results.Count);
+
+        public IValvariaCutCrudesResult CreateAt(string propertyCode, string cutCode, int index)
+        {
+            var result = new InMemoryCutCrudesResult(propertyCode, cutCode);
+            _results.Insert(Math.Min(Math.Max(index, 0), _results.Count), result);
+            return result;
+        }
+    }
+
+    public class InMemoryCutCrudesResult : IValvariaCutCrudesResult, IValvariaCutCrudesResultValueList
+    {
+        private readonly List<IValvariaCutCrudesResultValue> _values = new List<IValvariaCutCrudesResultValue>();
+
+        public InMemoryCutCrudesResult(string propertyCode, string cutCode)
+        {
+            PropertyCode = propertyCode;
+            CutCode = cutCode;
+        }
+
+        public string PropertyCode { get; }
+        public string CutCode { get; }
+        public string Description { get; set; }
+        public IValvariaCutCrudesResultValueList ValueList => this;
+        public IEnumerable<IValvariaCutCrudesResultValue> Values => _values;
+        public IValvariaCutCrudesResultValue Find(string crudeCode) => _values.FirstOrDefault(v => v.CrudeCode == crudeCode);
+
+        /// <summary>Adds the crude's value, or sets it when the crude has one.</summary>
+        public IValvariaCutCrudesResultValue Create(string crudeCode, double? oldValue, double? newValue, double? diff)
+        {
+            IValvariaCutCrudesResultValue value = Find(crudeCode) ?? InMemoryPIMSTables.Add(_values, new InMemoryCutCrudesResultValue { CrudeCode = crudeCode });
+            value.OldValue = oldValue;
+            value.NewValue = newValue;
+            value.Diff = diff;
+            return value;
+        }
+
+        public void Remove(string crudeCode) => _values.RemoveAll(v => v.CrudeCode == crudeCode);
+    }
+
+    public class InMemoryCutCrudesResultValue : IValvariaCutCrudesResultValue
+    {
+        public string CrudeCode { get; set; }
+        public double? OldValue { get; set; }
+        public double? NewValue { get; set; }
+        public double? Diff { get; set; }
     }
 }

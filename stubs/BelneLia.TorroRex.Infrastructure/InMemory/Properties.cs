@@ -60,11 +60,15 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
     {
         private readonly List<IValvariaProperty> _properties = new List<IValvariaProperty>();
 
-        public InMemoryPropertyList(IValvariaUnitTable units) { Units = units; }
+        public InMemoryPropertyList(IValvariaUnitTable units)
+        {
+            Units = units;
+            GroupList = new InMemoryPropertyGroupList(this);
+        }
 
         public IValvariaUnitTable Units { get; }
         public IEnumerable<IValvariaProperty> Properties => _properties;
-        public IValvariaPropertyGroupList GroupList => throw InMemoryEngine.NotHere(nameof(GroupList));
+        public IValvariaPropertyGroupList GroupList { get; }
 
         public void Add(IValvariaProperty property) => _properties.Add(property);
         public IValvariaProperty Find(string name) => _properties.FirstOrDefault(p => p.Name == name);
@@ -76,6 +80,54 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
             Add(property);
             return property;
         }
+    }
+
+    /// <summary>A property group: the properties it was given and those of the catalogue that name it.</summary>
+    public class InMemoryPropertyGroup : IValvariaPropertyGroup
+    {
+        public InMemoryPropertyGroup(string name) { Name = name; }
+
+        public string Name { get; }
+        public IList<IValvariaProperty> Properties { get; } = new List<IValvariaProperty>();
+
+        public void AddProperty(IValvariaProperty property)
+        {
+            if (!Properties.Contains(property))
+            {
+                Properties.Add(property);
+            }
+        }
+
+        public void RemoveProperty(IValvariaProperty property) => Properties.Remove(property);
+    }
+
+    /// <summary>The groups of the catalogue, made from the group names of its properties.</summary>
+    public class InMemoryPropertyGroupList : IValvariaPropertyGroupList
+    {
+        private readonly List<InMemoryPropertyGroup> _groups = new List<InMemoryPropertyGroup>();
+        private readonly InMemoryPropertyList _catalogue;
+        private readonly HashSet<IValvariaProperty> _grouped = new HashSet<IValvariaProperty>();
+
+        public InMemoryPropertyGroupList(InMemoryPropertyList catalogue) { _catalogue = catalogue; }
+
+        public IEnumerable<IValvariaPropertyGroup> Groups
+        {
+            get
+            {
+                // A property joins its group once; a later RemoveProperty keeps it out.
+                foreach (IValvariaProperty property in _catalogue.Properties.Where(p => !string.IsNullOrEmpty(p.GroupName) && _grouped.Add(p)))
+                {
+                    (FindGroup(property.GroupName) ?? (InMemoryPropertyGroup)CreateGroup(property.GroupName)).AddProperty(property);
+                }
+                return _groups.ToList();
+            }
+        }
+
+        public IValvariaPropertyGroup Find(string name) => Groups.FirstOrDefault(g => g.Name == name);
+
+        public IValvariaPropertyGroup CreateGroup(string name) => InMemoryPIMSTables.Add(_groups, new InMemoryPropertyGroup(name));
+
+        private InMemoryPropertyGroup FindGroup(string name) => _groups.FirstOrDefault(g => g.Name == name);
     }
 
     public class InMemoryPropertyValue : IValvariaPropertyValue

@@ -1,6 +1,7 @@
 // Plain stand-in for the host engine: an in-memory unit table. Each unit converts linearly to SI
 // (SI = value * Factor + Offset); a table made with CreateSI holds one SI unit per dimension, whose
-// conversion is the identity, and one unit set named "SI".
+// conversion is the identity (Temperature also C and F, the units the plug-ins name for cut
+// points), and one unit set named "SI".
 using System.Collections.Generic;
 using System.Linq;
 
@@ -78,7 +79,9 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
             foreach (var pair in siUnitByDimension)
             {
                 var unit = new InMemoryUnitValue(pair.Value);
-                table.AddDimension(new InMemoryUnitDimension(pair.Key, unit));
+                table.AddDimension(pair.Key == "Temperature"
+                    ? new InMemoryUnitDimension(pair.Key, unit, new InMemoryUnitValue("C", 1, 273.15), new InMemoryUnitValue("F", 5.0 / 9, 273.15 - 32 * 5.0 / 9))
+                    : new InMemoryUnitDimension(pair.Key, unit));
                 si[pair.Key] = unit;
             }
             table.AddUnitSet(new InMemoryUnitSet("SI", si));
