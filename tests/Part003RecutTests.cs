@@ -8,22 +8,13 @@ using BelneLia.TorroRex.PIMSHostWrapper;
 using BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract;
 using BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities;
 using BelneLia.TorroRex.UI.Infrastructure;
+using Microsoft.Practices.Composite.Events;
 using PSCAssayContract;
+using VALVARIA.Host;
 using Xunit;
 
 namespace VALVARIA.Tests
 {
-    /// <summary>The component list is the host's; the recut only asks it for display names.</summary>
-    internal class NoComponents : IValvariaComponentList
-    {
-        public IEnumerable<IValvariaComponent> Components => Enumerable.Empty<IValvariaComponent>();
-        public IEnumerable<string> ComponentNames => Enumerable.Empty<string>();
-        public IEnumerable<string> Groups => Enumerable.Empty<string>();
-        public IEnumerable<IValvariaComponent> ComponentsByGroup(string group) => Enumerable.Empty<IValvariaComponent>();
-        public IValvariaComponent FindComponent(string name) => null;
-        public string GetComponentNameByDisplayName(string displayName) => null;
-    }
-
     /// <summary>PSC data as PIMS sends it.</summary>
     internal static class Pims
     {
@@ -54,11 +45,96 @@ namespace VALVARIA.Tests
 
         private static string Bp(double value) => value.ToString("#0.0000");
 
+        private static VALVARIAServicerCommand Command(string name, params object[] parameters)
+        {
+            var command = new VALVARIAServicerCommand { Name = name };
+            foreach (object parameter in parameters)
+            {
+                command.Input.AddParameter(parameter);
+            }
+            return command;
+        }
+
+        /// <summary>
+        /// The host's container and stand-ins with the sample library loaded, crudes ARL and BRT copied into the case,
+        /// and branch BR1 cutting them by sharp separation into LN1 (to 180 °C), DS1 (180-350 °C) and RS1 (above 350 °C),
+        /// with VBAL, WBAL and SUL mapped and checked for every cut except SUL of LN1.
+        /// </summary>
+        private (IUnityContainer, IValvariaCase) SampleBranch()
+        {
+            var container = new UnityContainer();
+            container.RegisterInstance<IUnityContainer>(container);
+            container.RegisterInstance<IEventAggregator>(new EventAggregator());
+            HostStandIns.Register(container, _folder);
+            // As the module registers it.
+            container.RegisterType<IValvariaServicer, VALVARIAServicer>("VALVARIAServicer", new ContainerControlledLifetimeManager());
+            string root = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "stubs", "SampleData")))
+            {
+                root = Path.GetDirectoryName(root);
+            }
+            var libraries = (InMemoryAssayLibraryManager)container.Resolve<IValvariaAssayLibraryManager>();
+            libraries.LoadBuiltInLibrary(Path.Combine(root, "stubs", "SampleData", "Libraries", "SampleCrudes.xml"));
+            IValvariaCase valvariaCase = container.Resolve<IValvariaDocument>().GetCurrentCase();
+            IValvariaCutCrudes branch = valvariaCase.PIMSTables.CreatePIMSTableAssay("BR1").CutCrudes;
+            branch.IsSharpSep = true;
+            foreach (string crude in new[] { "ARL", "BRT" })
+            {
+                libraries.GetBuiltInLibraryByName("SampleCrudes").CopyAssayToCase(crude, valvariaCase, crude);
+                IValvariaCutCrudesSetUp setup = branch.CreateSetup(crude);
+                setup.PIMSCrudeName = crude;
+                setup.Action = (int)BelneLia.TorroRex.Infrastructure.Interopt.AFAMPIMSHostWrapper.PimsAssayAction.Update;
+            }
+            foreach (var (code, property) in new[] { ("VBAL", "CutYieldByVol"), ("WBAL", "CutYieldByWt"), ("SUL", "SulfurByWt") })
+            {
+                valvariaCase.PIMSTables.CreatePropertyInfo(code, valvariaCase).AssayManagerPropInstance = valvariaCase.CreatePropertyInstance(property);
+            }
+            foreach (var (cut, ivt, fvt) in new[] { ("LN1", VALVARIAPreDefineValue.IBP, 180.0), ("DS1", 180.0, 350.0), ("RS1", 350.0, VALVARIAPreDefineValue.FBP) })
+            {
+                IValvariaCutCrudesCutInfo info = branch.CreateCutInfo(cut);
+                (info.NewIBP, info.NewFBP, info.TemperatureUnit) = (ivt, fvt, "C");
+                foreach (string code in new[] { "VBAL", "WBAL", "SUL" })
+                {
+                    branch.CreatePropertyCutTableInfo(cut, code).IsChecked = cut != "LN1" || code != "SUL";
+                }
+            }
+            return (container, valvariaCase);
+        }
+
+        [Fact]
+        public void ABranchIsRecutFromTheTbpAndCutDataOfItsCrudes()
+        {
+            var (container, valvariaCase) = SampleBranch();
+            IValvariaServicer servicer = container.Resolve<IValvariaServicer>("VALVARIAServicer");
+
+            servicer.RunCommand(Command("Recut", valvariaCase, "BR1"));
+            VALVARIAServicerCommand command = Command("GetRecutResult", valvariaCase, "BR1");
+            servicer.RunCommand(command);
+
+            var results = (VALVARIARecuttingResultList)command.Output.Parameters.Single();
+            double? Value(string property, string cut, string crude) =>
+                results.Results.Single(r => r.PropertyCode == property && r.CutCode == cut).CrudeValues.Single(v => v.CrudeCode == crude).Value;
+            // Volume yields are the TBP's cumulative volume at the cut points (ARL: 24 % at 180 °C, 55 % at 350 °C).
+            Assert.Equal(new[] { 24.0, 31.0, 45.0 }, new[] { "LN1", "DS1", "RS1" }.Select(cut => Math.Round(Value("VBAL", cut, "ARL").Value, 6)));
+            Assert.Equal(new[] { 29.0, 33.0, 38.0 }, new[] { "LN1", "DS1", "RS1" }.Select(cut => Math.Round(Value("VBAL", cut, "BRT").Value, 6)));
+            foreach (string crude in new[] { "ARL", "BRT" })
+            {
+                // The mass yields share out the whole crude too, the light cut less by mass than by volume.
+                Assert.Equal(100, new[] { "LN1", "DS1", "RS1" }.Sum(cut => Value("WBAL", cut, crude).Value), 6);
+                Assert.True(Value("WBAL", "LN1", crude) < Value("VBAL", "LN1", crude));
+                Assert.True(Value("SUL", "DS1", crude) < Value("SUL", "RS1", crude));
+            }
+            // Sulfur of each cut comes from the crude's own cut data; the unchecked cell has no result.
+            Assert.True(Value("SUL", "DS1", "ARL") > 0.25 && Value("SUL", "DS1", "ARL") < 1.3);
+            Assert.True(Value("SUL", "RS1", "ARL") > 4 * Value("SUL", "RS1", "BRT"));
+            Assert.DoesNotContain(results.Results, r => r.PropertyCode == "SUL" && r.CutCode == "LN1");
+        }
+
         [Fact]
         public void CutsFromPimsAreSortedIntoJoinedRangesWithTheirBalanceCuts()
         {
             var host = new PimsHost(_folder);
-            host.Container.RegisterInstance<IValvariaComponentList>(new NoComponents());
+            host.Container.RegisterInstance<IValvariaComponentList>(new InMemoryComponentList());
             AFAMPIMSServiceProxy.SetPimsAssays(new Assays
             {
                 Pims.Mode("BR1",
