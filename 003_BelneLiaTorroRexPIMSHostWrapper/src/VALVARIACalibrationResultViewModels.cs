@@ -22,15 +22,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
         }
 
-        protected IValvariaCutCrudes CutCrudes
-        {
-            get
-            {
-                VALVARIACalibrationSettingViewModel settings = VALVARIACalibrationTowerTable.Settings(this);
-                return settings == null ? null : settings.CutCrudeObject;
-            }
-        }
-
         /// <summary>
         /// The products of the tower's calibration results.
         /// </summary>
@@ -41,8 +32,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
     }
 
     /// <summary>
-    /// The tuned parameters per product of the tower: effective cut point and split indices of
-    /// the branch's fractionation model after the calibration.
+    /// The tuned parameters per product of the tower: effective cut point and split indices the
+    /// calibration found, which the transfer writes into the branch's fractionation model.
     /// </summary>
     public class TuningTableResultViewModel : VALVARIACalibrationResultChildViewModel
     {
@@ -54,11 +45,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         public override void BuildData()
         {
             RawData.Clear();
-            IValvariaCutCrudes cutCrudes = CutCrudes;
+            IValvariaCutCrudesSCDCalibResults results = VALVARIACalibrationTowerTable.Ask(this, "GetSCDCalibResult", CurrentTower) as IValvariaCutCrudesSCDCalibResults;
             foreach (string code in ResultCuts)
             {
-                IValvariaCutCrudesFracModelInfo frac = cutCrudes == null ? null : cutCrudes.FindFracModelInfo(code);
-                if (frac != null)
+                IValvariaCutCrudesFracModelInfo frac;
+                if (results != null && results.TuningParameters.TryGetValue(code, out frac))
                 {
                     RawData.DataRecords.Add(new VALVARIADataRecord
                     {

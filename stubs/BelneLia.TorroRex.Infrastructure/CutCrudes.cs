@@ -244,10 +244,14 @@ namespace BelneLia.TorroRex.Infrastructure
         IEnumerable<string> PIMSCutCodes { get; }
         Dictionary<string, string> CutTypes { get; }
         Dictionary<string, string> PIMSCutdes { get; }
+        /// <summary>The weight of each product in the calibration; a product not listed weighs 1.</summary>
+        Dictionary<string, double> Weights { get; }
     }
 
     public interface IValvariaCutCrudesSCDCalibResults
     {
         IEnumerable<string> PIMSCutCodes { get; }
+        /// <summary>The tuned cut point and spreads of each product, which TransferTuningParams writes into the fractionation model.</summary>
+        Dictionary<string, IValvariaCutCrudesFracModelInfo> TuningParameters { get; }
     }
 }

@@ -24,6 +24,7 @@ namespace VALVARIA.Host
             container.RegisterInstance<IValvariaPropertyList>(catalogue);
             container.RegisterInstance<IValvariaAssayLibraryManager>(new InMemoryAssayLibraryManager(catalogue));
             container.RegisterInstance<IValvariaCaseManager>(caseManager);
+            container.RegisterInstance<IValvariaCalculateAssay>(new InMemoryCalculateAssay());
             container.RegisterInstance<IValvariaOptions>(new HostOptions(customerPath));
             container.RegisterInstance<IValvariaDocument>(new HostDocument(currentCase, caseManager));
             container.RegisterInstance<IScreenFactoryCatalog>(new ScreenFactoryCatalog());

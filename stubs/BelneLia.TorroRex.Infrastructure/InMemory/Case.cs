@@ -17,6 +17,7 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
         {
             _catalogue = catalogue;
             CurrentUnits = currentUnits;
+            PIMSTables = new InMemoryPIMSTables(catalogue);
         }
 
         public Guid uuid { get; } = Guid.NewGuid();
@@ -24,7 +25,7 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
         public IValvariaUnitSet CurrentUnits { get; set; }
         public bool IsDirty { get; set; }
         public string FileName { get; set; }
-        public IValvariaPIMSTables PIMSTables { get; } = new InMemoryPIMSTables();
+        public IValvariaPIMSTables PIMSTables { get; }
         public string DefaultRefsysFP { get; set; }
         public List<IValvariaAssayRefsys> FluidPackages { get; } = new List<IValvariaAssayRefsys>();
 

@@ -1,7 +1,8 @@
 // Plain stand-in for the host engine: the PIMS tables of an in-memory case. The tables keep the rows
 // they are given (crude setups, property infos, buy and crude-distillation rows, assay branches with
 // their cut-crudes lists, the branch's towers with the type of each cut) and the PIMS data as JSON strings
-// per key. The recut engine behind a branch (result list, SCD calibration) is not part of the stand-in.
+// per key. The recut engine behind a branch (result list) is not part of the stand-in; its SCD
+// calibration is (Calibration.cs), with the property catalogue the case hands down.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +12,9 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
     public class InMemoryPIMSTables : IValvariaPIMSTables
     {
         private readonly Dictionary<string, string> _json = new Dictionary<string, string>();
+        private readonly InMemoryPropertyList _catalogue;
+
+        public InMemoryPIMSTables(InMemoryPropertyList catalogue = null) { _catalogue = catalogue; }
 
         public List<IValvariaPIMSTableAssays> PIMSTableAssays { get; } = new List<IValvariaPIMSTableAssays>();
         public List<IValvariaCutCrudesSetUp> SetupList { get; } = new List<IValvariaCutCrudesSetUp>();
@@ -19,7 +23,7 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
         public List<IValvariaCutCrudesCrdDistTable> CrdDistTable { get; } = new List<IValvariaCutCrudesCrdDistTable>();
         public Dictionary<string, int> DefaultSwingCutOption { get; } = new Dictionary<string, int>();
 
-        public IValvariaPIMSTableAssays CreatePIMSTableAssay(string name) => Add(PIMSTableAssays, new InMemoryPIMSTableAssays { PIMSTableAssayName = name });
+        public IValvariaPIMSTableAssays CreatePIMSTableAssay(string name) => Add(PIMSTableAssays, new InMemoryPIMSTableAssays(_catalogue) { PIMSTableAssayName = name });
         public void RemovePIMSTableAssay(string name) => PIMSTableAssays.RemoveAll(a => a.PIMSTableAssayName == name);
         public IValvariaCutCrudesSetUp CreateSetup(string crudeCode) => Add(SetupList, new InMemoryCutCrudesSetUp { PIMSCrudeCode = crudeCode });
         public void RemoveSetup(string crudeCode) => SetupList.RemoveAll(s => s.PIMSCrudeCode == crudeCode);
@@ -42,14 +46,18 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
 
     public class InMemoryPIMSTableAssays : IValvariaPIMSTableAssays
     {
+        public InMemoryPIMSTableAssays(InMemoryPropertyList catalogue = null) { CutCrudes = new InMemoryCutCrudes(catalogue); }
+
         public string PIMSTableAssayName { get; set; }
-        public IValvariaCutCrudes CutCrudes { get; } = new InMemoryCutCrudes();
+        public IValvariaCutCrudes CutCrudes { get; }
         public Dictionary<string, int> PIMSTableExcelSheets { get; set; } = new Dictionary<string, int>();
         public Dictionary<string, DateTime> PIMSTableExcelTime { get; set; } = new Dictionary<string, DateTime>();
     }
 
     public class InMemoryCutCrudes : IValvariaCutCrudes
     {
+        public InMemoryCutCrudes(InMemoryPropertyList catalogue = null) { SCDCalib = new InMemorySCDCalib(this, catalogue); }
+
         public Guid uuid { get; } = Guid.NewGuid();
         public List<IValvariaCutCrudesSetUp> SetupList { get; } = new List<IValvariaCutCrudesSetUp>();
         public List<IValvariaCutCrudesCutInfo> CutInfoList { get; } = new List<IValvariaCutCrudesCutInfo>();
@@ -102,8 +110,8 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
 
         public IValvariaCutCrudesResultList ResultList => throw InMemoryEngine.NotHere(nameof(ResultList));
         public IValvariaCutCrudesTowerList TowerList { get; } = new InMemoryCutCrudesTowerList();
-        public IValvariaCutCrudesSCDCalib SCDCalib => throw InMemoryEngine.NotHere(nameof(SCDCalib));
-        public void InitializeSCDCalib() => throw InMemoryEngine.NotHere(nameof(InitializeSCDCalib));
+        public IValvariaCutCrudesSCDCalib SCDCalib { get; }
+        public void InitializeSCDCalib() => SCDCalib.Towers.Clear();
     }
 
     public class InMemoryCutCrudesSetUp : IValvariaCutCrudesSetUp

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BelneLia.TorroRex.Infrastructure;
+using BelneLia.TorroRex.Infrastructure.InMemory;
+using BelneLia.TorroRex.PIMSHostWrapper;
+using BelneLia.TorroRex.UI.Infrastructure;
+using BelneLia.TorroRex.Utility;
+using Microsoft.Practices.Composite.Events;
+using VALVARIA.Host;
+using Xunit;
+
+namespace VALVARIA.Tests
+{
+    /// <summary>Issue 16: the SCD calibration wizard's steps, without their window and grids.</summary>
+    public class Part003CalibrationTests : IDisposable
+    {
+        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void TheCalibrationGuessesAndTunesTheCutPointBetweenTheMeasuredProductsOfATower()
+        {
+            var container = new UnityContainer();
+            container.RegisterInstance<IUnityContainer>(container);
+            container.RegisterInstance<IEventAggregator>(new EventAggregator());
+            HostStandIns.Register(container, _folder);
+            var catalogue = (InMemoryPropertyList)container.Resolve<IValvariaPropertyList>();
+            catalogue.Add(new InMemoryProperty("MassFlow"));
+            catalogue.Add(new InMemoryProperty("TBP") { GroupName = "Distillation", ParameterName = "Percent" });
+
+            // Branch BR1: tower ATMT makes naphtha and residue.
+            IValvariaCutCrudes branch = container.Resolve<IValvariaDocument>().GetCurrentCase().PIMSTables.CreatePIMSTableAssay("BR1").CutCrudes;
+            IValvariaCutCrudesTower tower = branch.TowerList.Create("ATMT");
+            foreach (string code in new[] { "NAP", "RES" })
+            {
+                branch.CreateCutInfo(code).TemperatureUnit = "C";
+                branch.CreateFracModel(code).EffectiveCutPoint = 150;
+                tower.CutList.Create(code).Type = VALVARIACutCrudesTowerCutType.SingularCut;
+            }
+
+            // The calibration screen picks the branch; its wizard's steps share the settings.
+            var screen = container.Resolve<AFAMSCDcalibViewModel>();
+            screen.BuildData();
+            var wizard = (VALVARIAWizardViewModel)container.Resolve<IValvariaViewModel>("VALVARIAWizardViewModel");
+            var settings = new VALVARIACalibrationSettingViewModel();
+            container.BuildUp(settings);
+            settings.RunCommand("SetBranchName", screen.SelectedBranch);
+            wizard.SetDataObject(settings);
+            var heavy = Step(container, wizard, new VALVARIAHeavyProductStepViewModel());
+            var calibrate = Step(container, wizard, new VALVARIACalibrationViewModel());
+            calibrate.RunCommand("Initialize", null);
+            // Its Initialize makes the plot's view model, which holds WPF points.
+            var review = Step(container, wizard, new VALVARIAResultStepViewModel());
+            var towers = new VALVARIACommandGeneralResult();
+            heavy.RunCommand("GetTowers", towers);
+            Assert.Equal(new[] { "ATMT" }, towers.Result);
+            settings.RunCommand("InitializeSettings", "BR1");
+            Assert.Equal(new[] { "NAP", "RES" }, settings.ColumnSettings["ATMT"].Select(c => c.PIMSCode));
+
+            // Naphtha (40 t/h) boils from 100 to 260 degC, residue (60 t/h) from 200 to 300 degC.
+            heavy.RunCommand("SetCurrentTower", "ATMT");
+            heavy.RunCommand("InitializeCurveTypeAndBasis", null);
+            IValvariaPropertiesForCutsTable products = heavy.ProductTable;
+            Assert.Equal(new[] { "NAP", "RES" }, products.Cuts.Cuts.Select(c => c.Name));
+            Measure(products, "NAP", 40, 100, 260);
+            Measure(products, "RES", 60, 200, 300);
+
+            // The initial guess: halfway between naphtha's end and residue's start, their overlap as spread.
+            calibrate.RunCommand("SetCurrentTower", "ATMT");
+            calibrate.RunCommand("GenerateInitialValues", null);
+            IValvariaCutCrudesFracModelInfo nap = branch.FindFracModelInfo("NAP");
+            IValvariaCutCrudesFracModelInfo res = branch.FindFracModelInfo("RES");
+            Assert.Equal(230, nap.EffectiveCutPoint, 6);
+            Assert.Equal(60, nap.SIBottom, 6);
+            Assert.Equal(60, res.SITop, 6);
+
+            // The run tunes the cut point towards the one that splits the blend 40:60 (217.6 degC).
+            calibrate.RunCommand("RunSCDCalibration", null);
+            var all = new VALVARIACommandGeneralResult { Parameter = "ATMT" };
+            settings.RunCommand("GetAllCuts", all);
+            Assert.Equal(new[] { "NAP", "RES" }, all.Result);
+            var results = new VALVARIACommandGeneralResult { Parameter = "ATMT" };
+            settings.RunCommand("GetSCDCalibResult", results);
+            IValvariaCutCrudesFracModelInfo tuned = ((IValvariaCutCrudesSCDCalibResults)results.Result).TuningParameters["NAP"];
+            Assert.InRange(tuned.EffectiveCutPoint, 212, 224);
+            Assert.Equal(230, nap.EffectiveCutPoint, 6);
+
+            // The transfer writes the tuned parameters into the branch's fractionation model.
+            review.RunCommand("SetCurrentTower", "ATMT");
+            review.TransferParameterCommand.Execute(null);
+            Assert.Equal(tuned.EffectiveCutPoint, nap.EffectiveCutPoint);
+            Assert.Equal(tuned.SIBottom, nap.SIBottom);
+            Assert.Equal(tuned.SIBottom, res.SITop);
+        }
+
+        private static T Step<T>(IUnityContainer container, IValvariaViewModel wizard, T step) where T : IValvariaViewModel
+        {
+            container.BuildUp(step);
+            step.Parent = wizard;
+            return step;
+        }
+
+        /// <summary>A product's mass flow and its curve, straight from its first to its last point.</summary>
+        private static void Measure(IValvariaPropertiesForCutsTable table, string product, double flow, double first, double last)
+        {
+            IValvariaCutDescription cut = table.Cuts.Cuts.Single(c => c.Name == product);
+            foreach (IValvariaPropertyInstance instance in table.Properties.PropertyInstances)
+            {
+                table.CreateAt(cut, instance).ValueSI = instance.Parameter == null
+                    ? flow
+                    : first + (last - first) * instance.Parameter.ValueSI / 100 + 273.15;
+            }
+        }
+    }
+}
