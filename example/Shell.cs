@@ -95,13 +95,30 @@ namespace VALVARIA.Example
             return new Window { Title = "VALVARIA", Content = panel, Width = 800, Height = 450 };
         }
 
-        /// <summary>Shows a screen the catalog creates by its key, in a window of its own.</summary>
+        /// <summary>
+        /// Shows a screen the catalog creates by its key, in a window of its own; a folder node names
+        /// no screen. The screen whose window was activated last is the shell's active screen.
+        /// </summary>
         public static void ShowScreen(IUnityContainer container, ShowScreenEventArgs args)
         {
+            if (args.ScreenFactoryKey == null)
+            {
+                return;
+            }
             ScreenDocumentControl screen = container.Resolve<IScreenFactoryCatalog>().CreateScreen(args.ScreenFactoryKey);
             screen.InitializeScreen(container, args.ScreenSubject, new ScreenState());
             var window = new Window { Title = args.PaneName, Content = screen };
+            var shell = (CommonShellApplication)container.Resolve<IShellApplication>();
+            var events = container.Resolve<IEventAggregator>();
+            window.Activated += (sender, e) => shell.ActivateScreen(screen, events);
             window.Closing += (sender, e) => e.Cancel = !screen.Close();
+            window.Closed += (sender, e) =>
+            {
+                if (shell.ActiveWindow.ActiveScreen == screen)
+                {
+                    shell.ActivateScreen(null, events);
+                }
+            };
             window.Show();
         }
     }

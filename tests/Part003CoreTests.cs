@@ -39,7 +39,7 @@ namespace VALVARIA.Tests
             var caseManager = new InMemoryCaseManager(catalogue);
             Case = new InMemoryCase(catalogue, units.UnitSets.First());
             Options = new HostOptions(folder);
-            Document = new HostDocument(Case, caseManager);
+            Document = new HostDocument(Container, Case, caseManager);
             Container.RegisterInstance<IUnityContainer>(Container);
             Container.RegisterInstance<IEventAggregator>(Events);
             Container.RegisterInstance<IValvariaOptions>(Options);

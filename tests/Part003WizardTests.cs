@@ -145,16 +145,6 @@ namespace VALVARIA.Tests
     [Collection("Library configuration")]
     public class Part003AssayFinderTests : IDisposable
     {
-        /// <summary>The host's assay node keeps its assay.</summary>
-        internal class AssayNode : VALVARIABasicViewModel
-        {
-            private object _assay;
-
-            public override void SetDataObject(object data) { _assay = data; }
-
-            public override object GetDataObject() { return _assay; }
-        }
-
         private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
 
         public void Dispose()
@@ -168,12 +158,8 @@ namespace VALVARIA.Tests
         {
             var container = new UnityContainer();
             HostStandIns.Register(container, _folder);
-            container.RegisterType<IValvariaViewModel, AssayNode>("VALVARIAAssayViewModel");
-            var document = (HostDocument)container.Resolve<IValvariaDocument>();
-            var caseModel = new VALVARIABasicViewModel { Type = VALVARIAViewModelTypes.VALVARIACaseViewModel };
-            var assaysNode = new VALVARIABasicViewModel { Type = "VALVARIAAssaysViewModel", Parent = caseModel };
-            caseModel.Children.Add(assaysNode);
-            document.AddModel(caseModel);
+            var document = container.Resolve<IValvariaDocument>();
+            IValvariaViewModel assaysNode = document.GetCurrentCaseModel().Children.Single();
             IValvariaCase valvariaCase = document.GetCurrentCase();
             IValvariaAssay inCase = valvariaCase.CreateAssay("Crude A");
             var catalogue = (InMemoryPropertyList)container.Resolve<IValvariaPropertyList>();
@@ -193,12 +179,13 @@ namespace VALVARIA.Tests
             IValvariaAssay copied = finder.FindAssay("ARL", "Arab Light", VALVARIAPimsAssayFinder.FromLibrarySource, "Crudes 2020");
             Assert.Same(copied, valvariaCase.FindAssay("Arab Light"));
             Assert.Equal("Crudes 2020", copied.Description.FromSource);
-            Assert.Same(copied, assaysNode.Children.Single().GetDataObject());
+            Assert.Same(copied, document.GetAssayViewModelByUUID(copied.uuid).GetDataObject());
 
             // Finding it again replaces the copy in the case and in the navigation pane.
             IValvariaAssay again = finder.FindAssay("ARL", "Arab Light", VALVARIAPimsAssayFinder.FromLibrarySource, "Crudes 2020");
             Assert.Equal(new[] { "Crude A", "Arab Light" }, valvariaCase.Assays.Select(a => a.Name));
-            Assert.Same(again, assaysNode.Children.Single().GetDataObject());
+            Assert.Equal(valvariaCase.Assays, assaysNode.Children.Select(n => (IValvariaAssay)n.GetDataObject()));
+            Assert.Null(document.GetAssayViewModelByUUID(copied.uuid));
 
             Assert.Null(finder.FindAssay("ARL", "Arab Light", VALVARIAPimsAssayFinder.FromLibrarySource, "No such library"));
         }

@@ -1,7 +1,7 @@
 // Stand-in for the host shell API (BelneLia.Visualisation.CommonShell), which is not in this repository.
 // A plain working replacement written from the plug-ins' calls: screen subjects and screens, the screen
-// factory catalog and view registry (both really keep what is registered), the shell's events and
-// the navigator tree nodes.
+// factory catalog and view registry (both really keep what is registered), the shell's events, its
+// window's active screen and the navigator tree nodes.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -132,18 +132,44 @@ namespace BelneLia.Visualisation.CommonShell
         IShellWindow ActiveWindow { get; }
     }
 
+    /// <summary>The shell's one window: its active screen is the one activated last.</summary>
+    public class ShellWindow : IShellWindow
+    {
+        public ScreenDocumentControl ActiveScreen { get; internal set; }
+
+        /// <summary>Closes the window the screen is shown in, which asks the screen first.</summary>
+        public void CloseScreen(ScreenDocumentControl screen)
+        {
+            Window.GetWindow(screen).Close();
+        }
+    }
+
     /// <summary>The shell application object that hands out its active window.</summary>
     public class CommonShellApplication : IShellApplication
     {
-        public IShellWindow ActiveWindow { get; set; }
+        private readonly ShellWindow _window = new ShellWindow();
+
+        public IShellWindow ActiveWindow
+        {
+            get { return _window; }
+        }
+
+        /// <summary>Makes the screen (null: none) the active one and, when that changes it, tells the plug-ins.</summary>
+        public void ActivateScreen(ScreenDocumentControl screen, IEventAggregator eventAggregator)
+        {
+            if (_window.ActiveScreen == screen)
+            {
+                return;
+            }
+            _window.ActiveScreen = screen;
+            eventAggregator.GetEvent<ActiveScreenChangedEvent>().Publish(new ActiveScreenChangedEventArgs { ActiveScreen = screen });
+        }
     }
 
     /// <summary>Keeps which screen class is created for which factory key.</summary>
     public interface IScreenFactoryCatalog
     {
         void RegisterScreenFactory(string screenFactoryKey, Type screenType);
-
-        bool ContainsScreenFactory(string screenFactoryKey);
 
         ScreenDocumentControl CreateScreen(string screenFactoryKey);
     }
@@ -155,11 +181,6 @@ namespace BelneLia.Visualisation.CommonShell
         public void RegisterScreenFactory(string screenFactoryKey, Type screenType)
         {
             _factories[screenFactoryKey] = screenType;
-        }
-
-        public bool ContainsScreenFactory(string screenFactoryKey)
-        {
-            return _factories.ContainsKey(screenFactoryKey);
         }
 
         public ScreenDocumentControl CreateScreen(string screenFactoryKey)
@@ -408,26 +429,17 @@ namespace BelneLia.Visualisation.Controls.Plot
         double SymbolScale { get; set; }
     }
 
-    /// <summary>The shell's plot control: keeps the data series made for it.</summary>
+    /// <summary>The shell's plot control: makes the data series drawn on it.</summary>
     public class Graph : Control
     {
-        private readonly List<IDataSeries> _dataSeries = new List<IDataSeries>();
-
         private class DataSeries : IDataSeries
         {
             public double SymbolScale { get; set; }
         }
 
-        public IList<IDataSeries> DataSeriesList
-        {
-            get { return _dataSeries; }
-        }
-
         public IDataSeries NewDataSeries()
         {
-            var series = new DataSeries { SymbolScale = 1.0 };
-            _dataSeries.Add(series);
-            return series;
+            return new DataSeries { SymbolScale = 1.0 };
         }
     }
 }

@@ -1,32 +1,40 @@
 // Stand-in for the host program's document service (IValvariaDocument): holds the current case,
-// the top view models and the shell's commands. What the plug-ins' jobs go through keeps and
-// returns what it is given; the rest of the host's document work is not part of this stand-in.
+// the top view models of the host's tree (HostTree.cs) and the shell's commands, and builds the
+// navigator's nodes. What the plug-ins' jobs go through keeps and returns what it is given; the
+// rest of the host's document work is not part of this stand-in.
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
 using System.Windows.Input;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.UI.Infrastructure.DataType;
+using BelneLia.TorroRex.PIMSHostWrapper.AddAssaysHandler;
+using BelneLia.TorroRex.Utility;
 using BelneLia.Visualisation.CommonShell;
 using Infragistics.Windows.Ribbon;
+using Microsoft.Practices.Composite.Events;
 
 namespace VALVARIA.Host
 {
     public class HostDocument : IValvariaDocument
     {
-        private readonly List<IValvariaViewModel> _models = new List<IValvariaViewModel>();
+        private readonly ObservableCollection<IValvariaViewModel> _models = new ObservableCollection<IValvariaViewModel>();
         private readonly Dictionary<string, ICommand> _commands = new Dictionary<string, ICommand>();
-        private readonly Dictionary<string, IValvariaCase> _openCases = new Dictionary<string, IValvariaCase>();
+        private readonly IUnityContainer _container;
         private readonly IValvariaCaseManager _caseManager;
         private IValvariaCase _case;
 
-        public HostDocument(IValvariaCase currentCase, IValvariaCaseManager caseManager)
+        /// <summary>The host opens its case with the case's node (HostTree.cs).</summary>
+        public HostDocument(IUnityContainer container, IValvariaCase currentCase, IValvariaCaseManager caseManager)
         {
+            _container = container;
             _case = currentCase;
             _caseManager = caseManager;
             UnitSets = new List<string>();
+            _models.Add(new VALVARIACaseViewModel(this));
         }
 
         private static Exception NotInStandIn()
@@ -42,25 +50,50 @@ namespace VALVARIA.Host
             return true;
         }
 
-        public void RefreshCase(IValvariaCase afamcase) { }
+        public void RefreshCase(IValvariaCase afamcase) { GetCurrentCaseModel().UpdateChildren(); }
         public void RefreshCurrentCaseCreatedForPims(IValvariaCase afamcase, string pimsModelName) { _case = afamcase; }
 
+        /// <summary>An observable collection: the host's navigator adds the nodes of models added later.</summary>
         public IEnumerable<IValvariaViewModel> Models { get { return _models; } }
-
-        /// <summary>Adds a top view model, as the host does when it builds its navigator tree.</summary>
-        public void AddModel(IValvariaViewModel model) { _models.Add(model); }
 
         public IValvariaViewModel GetCurrentCaseModel() { return GetViewModelByType(VALVARIAViewModelTypes.VALVARIACaseViewModel); }
         public IValvariaViewModel GetPimsTableModel() { return GetViewModelByType("VALVARIAPimsTableViewModel"); }
         public void AddEmptyAssay(string assayname, string type, VALVARIANewAssaysOptions option = null) { throw NotInStandIn(); }
-        public bool UpdateCharacterizedAssays(List<IValvariaAssay> assays) { return true; }
+        public bool UpdateCharacterizedAssays(List<IValvariaAssay> assays)
+        {
+            RefreshCase(_case);
+            foreach (IValvariaAssay assay in assays)
+            {
+                GetAssayViewModelByUUID(assay.uuid).RaiseStatusChanged();
+            }
+            return true;
+        }
+
         public void BlendAssays() { throw NotInStandIn(); }
         public bool CreateNewCase(string casename) { throw NotInStandIn(); }
         public IValvariaViewModel AddNewCase(string casename) { throw NotInStandIn(); }
         public void ClearDocument() { _models.Clear(); }
         public bool IsEmpty() { return _models.Count == 0; }
         public Guid CopyAssay(IValvariaAssay sourceAssay, string newAssayName, VALVARIANewAssaysOptions option = null) { throw NotInStandIn(); }
-        public void SendLibraryAssaysToCase(List<string> AssayNameList, string libname) { throw NotInStandIn(); }
+
+        /// <summary>
+        /// Copies the named assays of the library (by its engine name) into the current case, refreshes
+        /// the case's nodes and tells the plug-ins the assays were added, as the host does whenever
+        /// assays are added to the case.
+        /// </summary>
+        public void SendLibraryAssaysToCase(List<string> AssayNameList, string libname)
+        {
+            IValvariaAssayLibrary library = VALVARIALibraryConfiguration.GetEngineLibraryObjectByLibraryName(_container.Resolve<IValvariaAssayLibraryManager>(), libname);
+            var added = new VALVARIAAddAssaysEventArgs();
+            foreach (string assayName in AssayNameList)
+            {
+                IValvariaAssay assay = library.CopyAssayToCase(assayName, _case, assayName);
+                added.Items.Add(new VALVARIAAddAssayItem { AssayCode = assay.Description.PIMSTag, AssayName = assay.Name });
+            }
+            RefreshCase(_case);
+            _container.Resolve<IEventAggregator>().GetEvent<VALVARIAAddAssaysEvent>().Publish(added);
+        }
+
         public void RefreshCommands() { }
         public bool SaveDocument() { return FileName != null && SaveCase(_case, FileName); }
         public bool NewDocument() { throw NotInStandIn(); }
@@ -102,7 +135,38 @@ namespace VALVARIA.Host
             return _models.Select(m => m.DataId == uuid ? m : m.GetChildByUUID(uuid)).FirstOrDefault(m => m != null);
         }
 
-        public SimpleNavigatorTreeNode CreateNodeByViewModel(IValvariaViewModel vm) { return new SimpleNavigatorTreeNode { Text = vm.Name, Key = vm.SID }; }
+        /// <summary>
+        /// The navigator node of a view model, from its node configuration: its text, and the screen
+        /// key and subject it publishes when selected. A branch's recut view model has no configuration:
+        /// its node opens the existing recut of the branch on the recut screen.
+        /// </summary>
+        public SimpleNavigatorTreeNode CreateNodeByViewModel(IValvariaViewModel vm)
+        {
+            IEventAggregator events = _container.Resolve<IEventAggregator>();
+            VALVARIANodeConfig config = vm.NodeConfig;
+            if (config != null)
+            {
+                return new VALVARIANavigatorTreeNode
+                {
+                    Text = config.NodeDisplayText,
+                    Key = vm.DataId.ToString(),
+                    EventAggregator = events,
+                    ScreenFactoryKey = config.MainFactoryKey,
+                    ScreenSubject = config.MainSubject as ScreenSubject,
+                    ViewModel = vm,
+                    IsVisible = vm.IsEnable
+                };
+            }
+            var node = new SimpleNavigatorTreeNode { Text = vm.Name, Key = vm.DataId.ToString() };
+            if (vm.Type == "VALVARIAReCutViewModel")
+            {
+                node.Text = "Recut";
+                node.EventAggregator = events;
+                node.ScreenFactoryKey = VALVARIAScreenFactoryKeys.ReCutScreenFactory;
+                node.ScreenSubject = new ReCutScreenSubject { ViewModel = vm, StartupType = VALVARIAReCutStartupType.OpenExisting };
+            }
+            return node;
+        }
 
         public bool ResetCommand(string commandname, ICommand cmd)
         {
@@ -125,8 +189,17 @@ namespace VALVARIA.Host
             return cmd != null && cmd.CanExecute(args);
         }
 
-        public void AddPimsTableModel() { }
-        public void AddLibraryModel() { }
+        /// <summary>Adds the PIMS tables node the PIMS plug-in registered; a host without that plug-in has none.</summary>
+        public void AddPimsTableModel()
+        {
+            if (_container.IsRegistered<IValvariaViewModel>("VALVARIAPimsTableViewModel"))
+            {
+                _models.Add(_container.Resolve<IValvariaViewModel>("VALVARIAPimsTableViewModel"));
+            }
+        }
+
+        /// <summary>Adds the library folder with a node per custom library of the library configuration.</summary>
+        public void AddLibraryModel() { _models.Add(new VALVARIALibraryViewModel(_container.Resolve<IEventAggregator>())); }
         public void RemoveTreeNode(NavigatorTreeNode node) { }
 
         public bool SaveCase(IValvariaCase caseobj, string filename)
@@ -141,11 +214,7 @@ namespace VALVARIA.Host
         public string SelectedUnitSetCase { get; set; }
         public void UnitSetChanged(string newUnitSet, string viewname, string oldvalue, string newvalue) { SelectedUnitSetCase = newUnitSet; }
 
-        public IValvariaCase OpenCase(string filename)
-        {
-            IValvariaCase opened;
-            return _openCases.TryGetValue(filename, out opened) ? opened : null;
-        }
+        public IValvariaCase OpenCase(string filename) { throw NotInStandIn(); }
 
         public void CloseCase(IValvariaCase caseobj) { }
 

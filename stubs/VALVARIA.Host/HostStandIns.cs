@@ -25,7 +25,7 @@ namespace VALVARIA.Host
             container.RegisterInstance<IValvariaAssayLibraryManager>(new InMemoryAssayLibraryManager(catalogue));
             container.RegisterInstance<IValvariaCaseManager>(caseManager);
             container.RegisterInstance<IValvariaOptions>(new HostOptions(customerPath));
-            container.RegisterInstance<IValvariaDocument>(new HostDocument(currentCase, caseManager));
+            container.RegisterInstance<IValvariaDocument>(new HostDocument(container, currentCase, caseManager));
             container.RegisterInstance<IScreenFactoryCatalog>(new ScreenFactoryCatalog());
             container.RegisterInstance<ICommonShellViewRegistry>(new CommonShellViewRegistry());
             container.RegisterInstance<IShellApplication>(new CommonShellApplication());
@@ -34,6 +34,7 @@ namespace VALVARIA.Host
             container.RegisterType<IValvariaViewModel, VALVARIAAssayLibraryManagerViewModel>("VALVARIAAssayLibraryManagerViewModel");
             container.RegisterType<IValvariaViewModel, VALVARIAPropertyFilterViewModel>("VALVARIAPropertyFilterViewModel");
             container.RegisterType<IValvariaViewModel, VALVARIAAssaySelectionViewModel>("VALVARIAAssaySelectionViewModel");
+            container.RegisterType<IValvariaViewModel, VALVARIAAssayViewModel>("VALVARIAAssayViewModel");
             VALVARIAGlobalObjectAccessor.Instance.UnityContainer = container;
         }
     }
