@@ -7,6 +7,7 @@ using BelneLia.TorroRex.UI.Infrastructure;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Modularity;
 using BelneLia.Visualisation.CommonShell;
+using Infragistics.Windows.DockManager;
 using BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract;
 using VALVARIA.Host;
 
@@ -96,8 +97,9 @@ namespace VALVARIA.Example
         }
 
         /// <summary>
-        /// Shows a screen the catalog creates by its key, in a window of its own; a folder node names
-        /// no screen. The screen whose window was activated last is the shell's active screen.
+        /// Shows a screen the catalog creates by its key in a pane, as the shell's dock manager does, in a
+        /// window of its own; a folder node names no screen. The screen whose window was activated last
+        /// is the shell's active screen.
         /// </summary>
         public static void ShowScreen(IUnityContainer container, ShowScreenEventArgs args)
         {
@@ -107,7 +109,7 @@ namespace VALVARIA.Example
             }
             ScreenDocumentControl screen = container.Resolve<IScreenFactoryCatalog>().CreateScreen(args.ScreenFactoryKey);
             screen.InitializeScreen(container, args.ScreenSubject, new ScreenState());
-            var window = new Window { Title = args.PaneName, Content = screen };
+            var window = new Window { Title = args.PaneName, Content = new ContentPane { Content = screen } };
             var shell = (CommonShellApplication)container.Resolve<IShellApplication>();
             var events = container.Resolve<IEventAggregator>();
             window.Activated += (sender, e) => shell.ActivateScreen(screen, events);
