@@ -27,7 +27,7 @@ namespace VALVARIA.Host
             container.RegisterInstance<IValvariaComponentList>(new InMemoryComponentList());
             container.RegisterInstance<IValvariaCalculateAssay>(new InMemoryCalculateAssay());
             container.RegisterInstance<IValvariaOptions>(new HostOptions(customerPath));
-            container.RegisterInstance<IValvariaDocument>(new HostDocument(currentCase, caseManager));
+            container.RegisterInstance<IValvariaDocument>(new HostDocument(container, currentCase, caseManager));
             container.RegisterInstance<IScreenFactoryCatalog>(new ScreenFactoryCatalog());
             container.RegisterInstance<ICommonShellViewRegistry>(new CommonShellViewRegistry());
             container.RegisterInstance<IShellApplication>(new CommonShellApplication());
@@ -36,6 +36,7 @@ namespace VALVARIA.Host
             container.RegisterType<IValvariaViewModel, VALVARIAAssayLibraryManagerViewModel>("VALVARIAAssayLibraryManagerViewModel");
             container.RegisterType<IValvariaViewModel, VALVARIAPropertyFilterViewModel>("VALVARIAPropertyFilterViewModel");
             container.RegisterType<IValvariaViewModel, VALVARIAAssaySelectionViewModel>("VALVARIAAssaySelectionViewModel");
+            container.RegisterType<IValvariaViewModel, VALVARIAAssayViewModel>("VALVARIAAssayViewModel");
             VALVARIAGlobalObjectAccessor.Instance.UnityContainer = container;
         }
     }
