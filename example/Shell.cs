@@ -1,21 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using BelneLia.TorroRex.UI.Infrastructure;
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Composite.Modularity;
 using BelneLia.Visualisation.CommonShell;
-using BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract;
 using VALVARIA.Host;
 
 namespace VALVARIA.Example
 {
     /// <summary>
-    /// Does the host shell's part and no more: builds the container, registers the event aggregator
-    /// and the host stand-ins, initializes each part's module, initializes every plug-in and shows
-    /// one button per ribbon command.
+    /// Does the host shell's part and no more: shows its main window, starts the parts through the
+    /// host stand-in's start (HostStart), and offers one button per ribbon command, per screen that
+    /// opens without a subject, per view of the navigator region and, at a PIMS start, per entrance a
+    /// user starts.
     /// </summary>
     public static class Shell
     {
@@ -28,50 +28,23 @@ namespace VALVARIA.Example
             typeof(BelneLia.TorroRex.PIMSHostWrapper.Module),
         };
 
-        public static IUnityContainer CreateContainer()
+        /// <summary>Screens that open without a subject; the others are opened from their navigator nodes.</summary>
+        private static readonly string[] ScreenKeysWithoutSubject = { "AFAMSCDcalbirationScreen" };
+
+        /// <summary>The main window, empty until the parts are started; screens shown by the parts open beside it.</summary>
+        public static Window CreateWindow(IUnityContainer container)
         {
-            IUnityContainer container = new UnityContainer();
-            container.RegisterInstance<IUnityContainer>(container);
-            container.RegisterInstance<IEventAggregator>(new EventAggregator());
-            HostStandIns.Register(container, Path.Combine(
-                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "VALVARIA"));
-            return container;
+            container.Resolve<IEventAggregator>().GetEvent<ShowScreenEvent>().Subscribe(args => ShowScreen(container, args));
+            return new Window { Title = "VALVARIA", Content = new WrapPanel(), Width = 800, Height = 450 };
         }
 
-        /// <summary>
-        /// startArgument is the program's start argument, handed to every plug-in as the shell does.
-        /// A PIMS host starts the program with its service address there; the stand-in PIMS service
-        /// is opened under that address on this machine.
-        /// </summary>
-        public static List<IValvariaPlugIn> LoadPlugIns(IUnityContainer container, string startArgument)
+        public static void AddButtons(Window window, IUnityContainer container, IEnumerable<IValvariaPlugIn> plugIns, bool pimsStart)
         {
-            if (!string.IsNullOrEmpty(startArgument))
-            {
-                AssayManagerEndpoint.Open(startArgument, new AssayManagerStandIn());
-                container.Resolve<IValvariaOptions>().AppStartArg = startArgument;
-            }
-            foreach (Type moduleType in ModuleTypes)
-            {
-                ((IModule)container.Resolve(moduleType)).Initialize();
-            }
-            var plugIns = new List<IValvariaPlugIn>(container.ResolveAll<IValvariaPlugIn>());
-            foreach (IValvariaPlugIn plugIn in plugIns)
-            {
-                plugIn.Initialize(startArgument);
-            }
-            return plugIns;
-        }
-
-        public static Window CreateWindow(IUnityContainer container, IEnumerable<IValvariaPlugIn> plugIns)
-        {
-            var panel = new WrapPanel();
-            var catalog = (ScreenFactoryCatalog)container.Resolve<IScreenFactoryCatalog>();
-            foreach (string key in catalog.ScreenFactoryKeys)
+            var panel = (WrapPanel)window.Content;
+            foreach (string key in ScreenKeysWithoutSubject)
             {
                 string screenKey = key;
-                var open = new Button { Content = screenKey, Margin = new Thickness(4) };
-                open.Click += (sender, e) => ShowScreen(container, new ShowScreenEventArgs { ScreenFactoryKey = screenKey, PaneName = screenKey });
-                panel.Children.Add(open);
+                panel.Children.Add(CreateButton(screenKey, () => ShowScreen(container, new ShowScreenEventArgs { ScreenFactoryKey = screenKey, PaneName = screenKey })));
             }
             foreach (object view in container.Resolve<ICommonShellViewRegistry>().GetContents(CommonShellRegions.NavigatorRegion, container))
             {
@@ -91,8 +64,35 @@ namespace VALVARIA.Example
                     });
                 }
             }
-            container.Resolve<IEventAggregator>().GetEvent<ShowScreenEvent>().Subscribe(args => ShowScreen(container, args));
-            return new Window { Title = "VALVARIA", Content = panel, Width = 800, Height = 450 };
+            if (pimsStart)
+            {
+                panel.Children.Add(CreateButton("Setup wizard", () => container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(new VALVARIAServicerCommand { Name = "ShowSetupWizard" })));
+                panel.Children.Add(CreateButton("Micro-cut wizard", () => container.Resolve<IValvariaCutCrudesEntrance>("VALVARIAPimsCutCrudesEntrance").GenerateMicroCutWizard()));
+                panel.Children.Add(CreateButton("Evaluation", () => ShowEvaluation(container)));
+            }
+        }
+
+        private static Button CreateButton(string text, Action click)
+        {
+            var button = new Button { Content = text, Margin = new Thickness(4) };
+            button.Click += (sender, e) => click();
+            return button;
+        }
+
+        /// <summary>The evaluation of the current PIMS branch, or of the case's default branch when none is current.</summary>
+        private static void ShowEvaluation(IUnityContainer container)
+        {
+            string branch = container.Resolve<IValvariaOptions>().CurrentPimsBranch;
+            if (string.IsNullOrEmpty(branch))
+            {
+                var command = new VALVARIAServicerCommand { Name = "GetDefaultAssayBranchName" };
+                command.Input.AddParameter(container.Resolve<IValvariaDocument>().GetCurrentCase());
+                container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(command);
+                branch = command.Output.Parameters.FirstOrDefault() as string;
+            }
+            IValvariaEvaluationEntrance evaluation = container.Resolve<IValvariaEvaluationEntrance>();
+            evaluation.CurrentAssayBranch = branch;
+            evaluation.ShowEvaluationScreen();
         }
 
         /// <summary>Shows a screen the catalog creates by its key, in a window of its own.</summary>
@@ -108,12 +108,36 @@ namespace VALVARIA.Example
 
     public static class Program
     {
+        /// <summary>
+        /// args[0], if given, is the PIMS service address a PIMS host starts the program with. An
+        /// exception that escapes a command is shown and the program goes on.
+        /// </summary>
         [STAThread]
         public static void Main(string[] args)
         {
-            IUnityContainer container = Shell.CreateContainer();
-            var app = new Application();
-            app.Run(Shell.CreateWindow(container, Shell.LoadPlugIns(container, args.Length > 0 ? args[0] : null)));
+            string startArgument = args.Length > 0 ? args[0] : null;
+            var app = new Application { ShutdownMode = ShutdownMode.OnMainWindowClose };
+            app.DispatcherUnhandledException += (sender, e) =>
+            {
+                MessageBox.Show(e.Exception.Message, "VALVARIA", MessageBoxButton.OK, MessageBoxImage.Error);
+                e.Handled = true;
+            };
+            app.Startup += (sender, e) =>
+            {
+                IUnityContainer container = HostStart.CreateContainer(Path.Combine(
+                    Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "VALVARIA"));
+                Window window = Shell.CreateWindow(container);
+                app.MainWindow = window;
+                window.Show();
+                List<IValvariaPlugIn> plugIns = HostStart.Start(container, Shell.ModuleTypes, startArgument, Path.Combine(AppContext.BaseDirectory, "SampleData"));
+                window.Closing += (s, c) => HostStart.Close(container, plugIns);
+                if (startArgument != null)
+                {
+                    HostStart.StartPims(container);
+                }
+                Shell.AddButtons(window, container, plugIns, startArgument != null);
+            };
+            app.Run();
         }
     }
 }

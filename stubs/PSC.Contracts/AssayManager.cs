@@ -67,6 +67,20 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract
     }
 
     /// <summary>
+    /// The planning model's own settings and cases, kept beside its data files (Model.json): its name,
+    /// its micro-cut setting (see GetCreateMicroCutData), its cases, periods and units.
+    /// </summary>
+    [DataContract]
+    public class ModelSettings
+    {
+        [DataMember] public string Name { get; set; }
+        [DataMember] public int CreateMicroCutData { get; set; }
+        [DataMember] public Cases Cases { get; set; }
+        [DataMember] public Periods Periods { get; set; }
+        [DataMember] public Units Units { get; set; }
+    }
+
+    /// <summary>
     /// Where the proxy finds the service: the host opens a service under an address (the text it hands
     /// the plug-in's Initialize), and the proxy connects to that address with its callback.
     /// </summary>
@@ -95,8 +109,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract
     /// <summary>
     /// In-process stand-in of the service. It keeps what it is sent (as copies, like a service call)
     /// and answers with what it keeps. UpdateAssays takes the sent data into the planning model;
-    /// RefreshData reads the model back. The host seeds the model with the Set methods,
-    /// SetCurrentAssay and UpdateAssays. Callbacks are sent before the call returns.
+    /// RefreshData reads the model back. The host loads the model from its folder (Load), or seeds
+    /// it with the Set methods, SetCurrentAssay and UpdateAssays. Callbacks are sent before the call returns.
     /// </summary>
     public class AssayManagerStandIn : IAssayManager
     {
@@ -115,6 +129,39 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract
         private int _evaluationCount;
 
         public ICallback Callback { get; set; }
+
+        /// <summary>The model's name (Model.json); null for a model seeded with the Set methods.</summary>
+        public string ModelName { get; private set; }
+
+        /// <summary>
+        /// Loads a planning model from its folder: the five data files in the JSON form the plug-in's
+        /// servicer reads (AssayExcelFiles.json, AssayLibraryInfoList.json, PimsAssays.json,
+        /// Supplies.json, DistillationUnits.json) and Model.json. The loaded data is the saved model.
+        /// </summary>
+        public static AssayManagerStandIn Load(string folder)
+        {
+            ModelSettings settings = Read<ModelSettings>(folder, "Model.json");
+            var service = new AssayManagerStandIn
+            {
+                ModelName = settings.Name, CreateMicroCutData = settings.CreateMicroCutData,
+                _cases = settings.Cases, _periods = settings.Periods, _units = settings.Units,
+                _assayExcelFiles = Read<AssayExcelFiles>(folder, "AssayExcelFiles.json"),
+                _assayLibrary = Read<List<EntityBase>>(folder, "AssayLibraryInfoList.json"),
+                _assays = Read<Assays>(folder, "PimsAssays.json"),
+                _supplies = Read<Supplies>(folder, "Supplies.json"),
+                _distUnits = Read<DistillationUnits>(folder, "DistillationUnits.json")
+            };
+            service.SaveModel();
+            return service;
+        }
+
+        private static T Read<T>(string folder, string fileName)
+        {
+            using (FileStream stream = File.OpenRead(Path.Combine(folder, fileName)))
+            {
+                return (T)new DataContractJsonSerializer(typeof(T)).ReadObject(stream);
+            }
+        }
 
         public string CurrentAssay { get { return _currentAssay; } }
 
@@ -148,7 +195,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract
         public IEnumerable<EntityBase> GetAssayLibrary() { return Copy(_assayLibrary); }
         public EvaluationResult GetEvaluationResult() { return Copy(_evaluationResult); }
 
-        /// <summary>The model's micro-cut setting, which the host seeds.</summary>
+        /// <summary>The model's micro-cut setting: from Model.json, or seeded by the host.</summary>
         public int CreateMicroCutData { get; set; }
         public int GetCreateMicroCutData() { return CreateMicroCutData; }
 
@@ -167,12 +214,17 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract
             }
 
             current.Updated = DateTime.Now;
+            SaveModel();
+            Send("UpdateAssaysComplete");
+        }
+
+        private void SaveModel()
+        {
             _model = new AssayManagerStandIn
             {
                 _assays = Copy(_assays), _supplies = Copy(_supplies), _distUnits = Copy(_distUnits),
                 _cases = Copy(_cases), _periods = Copy(_periods)
             };
-            Send("UpdateAssaysComplete");
         }
 
         /// <summary>Reads the model back, dropping what was sent since the last UpdateAssays.</summary>

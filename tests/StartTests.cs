@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using BelneLia.TorroRex.Infrastructure;
+using BelneLia.TorroRex.Infrastructure.InMemory;
+using BelneLia.TorroRex.PIMSHostWrapper;
+using BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract;
+using BelneLia.TorroRex.UI.Infrastructure;
+using BelneLia.TorroRex.Utility;
+using Microsoft.Practices.Composite.Events;
+using VALVARIA.Host;
+using Xunit;
+
+namespace VALVARIA.Tests
+{
+    /// <summary>The start sets the library configuration, the PIMS service proxy and the global container: it runs alone.</summary>
+    [CollectionDefinition("Start", DisableParallelization = true)]
+    public class StartCollection
+    {
+    }
+
+    /// <summary>
+    /// The host's start and close (HostStart) as the example runs them. 003's Module.Initialize names its WPF
+    /// screens and the library migration's Initialize its chooser window, so the test registers the PIMS
+    /// plug-in as 003's module does and hands the start the modules of 002 and 006.
+    /// </summary>
+    [Collection("Start")]
+    public class StartTests : IDisposable
+    {
+        private static readonly Type[] Modules = { typeof(VALVARIA.McPlotAutoGenerator.Module), typeof(VALVARIA.DataGather.Module) };
+
+        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+        private readonly string _customer;
+        private readonly string _sample;
+
+        /// <summary>A sample folder as the example's: the PIMS model of stubs/SampleData and a Libraries folder.</summary>
+        public StartTests()
+        {
+            VALVARIALibraryConfiguration.Libraries = null;
+            PimsHost.ResetProxy();
+            _customer = Path.Combine(_folder, "Customer");
+            _sample = Path.Combine(_folder, "SampleData");
+            string source = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(source, "stubs", "SampleData", "Pims")))
+            {
+                source = Path.GetDirectoryName(source);
+            }
+            Directory.CreateDirectory(Path.Combine(_sample, "Libraries"));
+            Directory.CreateDirectory(Path.Combine(_sample, "Pims"));
+            foreach (string file in Directory.GetFiles(Path.Combine(source, "stubs", "SampleData", "Pims")))
+            {
+                File.Copy(file, Path.Combine(_sample, "Pims", Path.GetFileName(file)));
+            }
+        }
+
+        public void Dispose()
+        {
+            VALVARIALibraryConfiguration.Libraries = null;
+            PimsHost.ResetProxy();
+            Directory.Delete(_folder, true);
+        }
+
+        private IUnityContainer CreateContainer()
+        {
+            IUnityContainer container = HostStart.CreateContainer(_customer);
+            container.RegisterType<IValvariaPlugIn, VALVARIAPimsIntegrator>("VALVARIAPimsIntegrator", new ContainerControlledLifetimeManager());
+            return container;
+        }
+
+        [Fact]
+        public void TheStartLoadsTheConfiguredCustomLibrariesAndTheBuiltInLibraryFiles()
+        {
+            IUnityContainer container = CreateContainer();
+            // A later run: the configuration lists a custom library and one whose file is gone.
+            string v12 = Directory.CreateDirectory(Path.Combine(_customer, "V12")).FullName;
+            new InMemoryAssayLibrary("Mine", Path.Combine(v12, "Mine.aal")).Save();
+            using (FileStream file = File.Create(Path.Combine(v12, "libraryconfiguration.xml")))
+            {
+                new XmlSerializer(typeof(LibraryConfigs<LibraryConfig>)).Serialize(file, new LibraryConfigs<LibraryConfig>
+                {
+                    new LibraryConfig { Name = "Mine", FileName = "Mine", FilePath = v12, Access = 1 },
+                    new LibraryConfig { Name = "Gone", FileName = "Gone", FilePath = v12, Access = 1 }
+                });
+            }
+            var builtIn = new InMemoryAssayLibrary("Test Crudes", Path.Combine(_sample, "Libraries", "TestCrudes.xml"));
+            builtIn.AddAssay(new InMemoryAssayDescription("ARL", (InMemoryPropertyList)container.Resolve<IValvariaPropertyList>()));
+            builtIn.Save();
+            int reloads = 0;
+            container.Resolve<IEventAggregator>().GetEvent<VALVARIACustomLibraryReloadEvent>().Subscribe(e => reloads++);
+
+            List<IValvariaPlugIn> plugIns = HostStart.Start(container, Modules, null, _sample);
+
+            Assert.Equal(new[] { "DataGatherIntegrator", "VALVARIAMcPlotAutoGeneratorPlugin", "VALVARIAPimsIntegrator" }, plugIns.Select(p => p.GetType().Name).OrderBy(n => n));
+            LibraryConfig mine = VALVARIALibraryConfiguration.Libraries.Single(c => c.Name == "Mine");
+            LibraryConfig gone = VALVARIALibraryConfiguration.Libraries.Single(c => c.Name == "Gone");
+            Assert.True(mine.CanChange());
+            Assert.Equal((false, true), (gone.IsLoaded, gone.IsFail));
+            // The lookup the data gather goes through: built-in libraries by their configured names.
+            var manager = container.Resolve<IValvariaAssayLibraryManager>();
+            Assert.Equal(new[] { "ARL" }, VALVARIALibraryConfiguration.GetBuildInLibraryNames()
+                .SelectMany(name => VALVARIALibraryConfiguration.GetEngineLibraryObjectByLibraryName(manager, name).AssayNames));
+            Assert.Equal(1, reloads);
+        }
+
+        [Fact]
+        public void APimsStartConnectsThePlugInToTheSampleModelAndClosingEndsTheService()
+        {
+            IUnityContainer container = CreateContainer();
+            // The address a PIMS host hands the program; the stand-in service is opened under it on this machine.
+            string address = "net.pipe://localhost/" + Guid.NewGuid().ToString("N");
+
+            List<IValvariaPlugIn> plugIns = HostStart.Start(container, Modules, address, _sample);
+
+            IValvariaOptions options = container.Resolve<IValvariaOptions>();
+            Assert.True(options.IsAutoMation);
+            Assert.Equal((Path.Combine(_sample, "Pims"), "SampleModel"), (options.PimsModelPath, options.PimsModelName));
+            // The PIMS plug-in's Initialize connected and read the model's crudes and branches.
+            Assert.Equal(new[] { "ARL", "BRT", "MAY" }, options.ExistingAssaysPIMSCrudeCodeLst);
+            Assert.Equal(new[] { "CD1" }, AFAMPIMSServiceProxy.GetAssayLibraryInfoList().GetCdNames("BASE"));
+            var pims = (AssayManagerStandIn)AFAMPIMSServiceProxy.Proxy;
+
+            HostStart.Close(container, plugIns);
+
+            Assert.False(pims.ExitedByError);
+            Assert.False(AFAMPIMSServiceProxy.canExecutePIMSCommunication());
+        }
+    }
+}
