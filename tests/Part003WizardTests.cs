@@ -203,4 +203,51 @@ namespace VALVARIA.Tests
             Assert.Null(finder.FindAssay("ARL", "Arab Light", VALVARIAPimsAssayFinder.FromLibrarySource, "No such library"));
         }
     }
+
+    /// <summary>The map crudes step stores each crude's source as the engine's code of the text its grid shows; the transfer step finds the assay there.</summary>
+    [Collection("Library configuration")]
+    public class Part003CrudeSourceTests : IDisposable
+    {
+        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+
+        public void Dispose()
+        {
+            VALVARIALibraryConfiguration.Libraries = null;
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void TheTransferStepBringsACrudeMappedToALibraryIntoTheCase()
+        {
+            foreach (string shown in new[] { VALVARIAPimsAssayFinder.FromPIMSSource, VALVARIAPimsAssayFinder.CurrentModelSource, VALVARIAPimsAssayFinder.FromLibrarySource, VALVARIAPimsAssayFinder.None })
+            {
+                Assert.Equal(shown, VALVARIARecutUIEngineService.Setup.GetUIAssaySourceFromEngine(VALVARIARecutUIEngineService.Setup.GetEngineAssaySourceFromUI(shown)));
+            }
+            var container = new UnityContainer();
+            HostStandIns.Register(container, _folder);
+            container.RegisterType<IValvariaViewModel, Part003AssayFinderTests.AssayNode>("VALVARIAAssayViewModel");
+            var document = (HostDocument)container.Resolve<IValvariaDocument>();
+            var caseModel = new VALVARIABasicViewModel { Type = VALVARIAViewModelTypes.VALVARIACaseViewModel };
+            caseModel.Children.Add(new VALVARIABasicViewModel { Type = "VALVARIAAssaysViewModel", Parent = caseModel });
+            document.AddModel(caseModel);
+            var library = new InMemoryAssayLibrary("Crudes2020");
+            library.AddAssay(new InMemoryAssayDescription("Arab Light", (InMemoryPropertyList)container.Resolve<IValvariaPropertyList>()));
+            ((InMemoryAssayLibraryManager)container.Resolve<IValvariaAssayLibraryManager>()).AddBuiltInLibrary("Crudes2020", library);
+            VALVARIALibraryConfiguration.Libraries = new LibraryConfigs<LibraryConfig>
+            {
+                new LibraryConfig { Name = "Crudes2020", LibraryText = "Crudes 2020", FileName = "Crudes2020", IsBuildIn = true }
+            };
+            IValvariaCase valvariaCase = document.GetCurrentCase();
+            IValvariaCutCrudesSetUp setup = valvariaCase.PIMSTables.CreateSetup("ARL");
+            setup.PIMSCrudeName = "Arab Light";
+            setup.SelectedBranchLibName = "Crudes 2020";
+            setup.Source = VALVARIARecutUIEngineService.Setup.GetEngineAssaySourceFromUI(VALVARIAPimsAssayFinder.FromLibrarySource);
+            var step = new VALVARIACutCrudesWizardTransferDataViewModel(container, new EventAggregator());
+
+            step.TransferData();
+
+            Assert.True(step.TransferItems.Single().Status);
+            Assert.Equal("Crudes 2020", valvariaCase.FindAssay("Arab Light").Description.FromSource);
+        }
+    }
 }
