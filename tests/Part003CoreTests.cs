@@ -395,7 +395,7 @@ namespace VALVARIA.Tests
             var rebuiltBranches = new List<List<string>>();
             host.Events.GetEvent<VALVARIABuildSetupEvent>().Subscribe(e => rebuiltBranches.Add(e.AssayBranchNames));
             int crdDistlRebuilt = 0;
-            host.Events.GetEvent<VALVARIABuildCrdDistlEvent>().Subscribe(e => crdDistlRebuilt++);
+            host.Events.GetEvent<VALVARIAPimsBuildCrdDistlTableEvent>().Subscribe(e => crdDistlRebuilt++);
 
             var added = new VALVARIAAddAssaysEventArgs();
             added.Items.Add(new VALVARIAAddAssayItem { AssayCode = "abc", AssayName = "Crude A", Sce = new VALVARIAAddAssayItemSce { Cds = new[] { "CD2" } } });

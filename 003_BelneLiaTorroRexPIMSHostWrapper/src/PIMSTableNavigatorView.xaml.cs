@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Infragistics.Windows.Ribbon;
+using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Unity;
 using BelneLia.Visualisation.CommonShell;
 using BelneLia.TorroRex.UI.Infrastructure;
@@ -16,6 +17,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
     {
         private readonly Dictionary<string, RibbonGroupCollection> _ribbonGroups = new Dictionary<string, RibbonGroupCollection>();
         private TreeNavigatorViewModel _viewModel;
+        private bool _isTreeBuiltHere;
 
         public PIMSTableNavigatorView()
         {
@@ -85,16 +87,28 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         }
 
         /// <summary>
-        /// When the shell gave no nodes, the tree is built from the document's PIMS tables node.
+        /// When the shell gave no nodes, the tree is built from the document's PIMS tables node, and
+        /// built again whenever a node is added (the tables node itself or one under it).
         /// </summary>
         private void PIMSTableNavigatorView_Loaded(object sender, RoutedEventArgs e)
         {
-            if (ViewModel.Nodes.Count != 0 || UnityContainer == null)
+            if ((ViewModel.Nodes.Count != 0 && !_isTreeBuiltHere) || UnityContainer == null)
             {
                 return;
             }
+            if (!_isTreeBuiltHere)
+            {
+                UnityContainer.Resolve<IEventAggregator>().GetEvent<VALVARIAAddNodeEvent>().Subscribe(AddNodeEventHandler, true);
+                _isTreeBuiltHere = true;
+            }
+            AddNodeEventHandler(null);
+        }
+
+        private void AddNodeEventHandler(VALVARIAAddNodeEventArgs e)
+        {
             IValvariaDocument document = UnityContainer.Resolve<IValvariaDocument>();
             IValvariaViewModel pimsTable = document.GetPimsTableModel();
+            ViewModel.Nodes.Clear();
             if (pimsTable != null)
             {
                 ViewModel.Nodes.Add(CreateNode(document, pimsTable));

@@ -1,5 +1,6 @@
 using System.Linq;
 using BelneLia.TorroRex.Infrastructure;
+using BelneLia.TorroRex.Localization;
 using BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities;
 using BelneLia.TorroRex.UI.Infrastructure;
 using Microsoft.Practices.Unity;
@@ -51,6 +52,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
             IValvariaAssay assay = valvariaCase.CreateAssay(assayName);
             assay.Description.PIMSTag = assayTag;
+            assay.Description.FromSource = VALVARIABasicScreensResource.Text_AssaySource_PIMSTable;
 
             IValvariaPropertiesForCutsTable table = assay.CreateRawDataTable(branchOrLibName);
             var cuts = (Info.CutInfos ?? Enumerable.Empty<IValvariaCutCrudesCutInfo>().ToList())

@@ -1,5 +1,6 @@
 using System.Linq;
 using BelneLia.TorroRex.Infrastructure;
+using BelneLia.TorroRex.UI.Infrastructure;
 
 namespace BelneLia.TorroRex.PIMSHostWrapper.AddAssaysHandler
 {
@@ -52,7 +53,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.AddAssaysHandler
                 }
             }
 
-            EventAggregator.GetEvent<VALVARIABuildCrdDistlEvent>().Publish(new VALVARIABuildCrdDistlEventArgs());
+            EventAggregator.GetEvent<VALVARIAPimsBuildCrdDistlTableEvent>().Publish(new VALVARIAPimsBuildCrdDistlTableEventArgs());
         }
     }
 }
