@@ -300,4 +300,66 @@ namespace VALVARIA.Tests
             Assert.Equal(0.12, AFAMPIMSServiceProxy.GetPscAssays().Single().Crudes[0].Cuts[0].Properties[0].Value);
         }
     }
+
+    /// <summary>The fractionation step of a branch's recut screen, under the branch's recut view model.</summary>
+    [Collection("PIMS proxy")]
+    public class Part003FractionationTests : IDisposable
+    {
+        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void AOneTowerModelIsAcceptedAndItsCutTypesReachTheCalculationButAnIgnoredProductIsRefused()
+        {
+            const VALVARIACutCrudesTowerCutType Feed = VALVARIACutCrudesTowerCutType.Feed, Product = VALVARIACutCrudesTowerCutType.Product;
+            var host = new PimsHost(_folder);
+            host.Container.RegisterInstance<IValvariaComponentList>(new NoComponents());
+            host.Container.RegisterInstance<IValvariaUnitTable>(InMemoryUnitTable.CreateSI(new Dictionary<string, string>()));
+            foreach (string step in new[] { "VALVARIAReCutSetupViewModel", "VALVARIAReCutCutInfoViewModel", "VALVARIATowerLossCutViewModel", "VALVARIARecutPropertyCutMapViewModel", "VALVARIAReCutPreviewViewModel" })
+            {
+                host.Container.RegisterType<IValvariaViewModel, VALVARIABasicViewModel>(step);
+            }
+            host.Container.RegisterType<IValvariaViewModel, VALVARIAReCutFractionationViewModel>("VALVARIAReCutFractionationViewModel");
+            IValvariaCutCrudes cutCrudes = host.Case.PIMSTables.CreatePIMSTableAssay("BR1").CutCrudes;
+            foreach (var (code, ivt, fvt) in new[] { ("CRD", VALVARIAPreDefineValue.IBP, VALVARIAPreDefineValue.FBP), ("LN", VALVARIAPreDefineValue.IBP, 80.0), ("HN", 80.0, 180.0), ("RES", 180.0, VALVARIAPreDefineValue.FBP) })
+            {
+                IValvariaCutCrudesCutInfo info = cutCrudes.CreateCutInfo(code);
+                info.NewIBP = ivt;
+                info.NewFBP = fvt;
+            }
+            cutCrudes.CreateCutInfo("LOSS").IsLossStream = true;
+            IValvariaCutCrudesTower tower1 = cutCrudes.TowerList.Create("Tower 1");
+            foreach (var (code, type) in new[] { ("CRD", Feed), ("LN", Product), ("HN", Product), ("RES", Product) })
+            {
+                tower1.CutList.Create(code).Type = type;
+            }
+            // The tower loss-cut step assigns the loss cut to the tower by putting it in its cut list.
+            tower1.CutList.Create("LOSS").Type = VALVARIACutCrudesTowerCutType.Empty;
+            var recut = new VALVARIAReCutViewModel(host.Container, host.Events) { Parent = new VALVARIABasicViewModel { Name = "BR1" } };
+            var fractionation = (VALVARIAReCutFractionationViewModel)recut.GetChildByType("VALVARIAReCutFractionationViewModel");
+            bool IsValid()
+            {
+                var result = new VALVARIACommandGeneralResult();
+                fractionation.RunCommand("GetvalidateFractionationModel", result);
+                return (bool)result.Result;
+            }
+
+            Assert.True(IsValid(), fractionation.ValidationMessage);
+            Assert.Equal(new[] { VALVARIACutCrudesTowerCutType.LightInitialPoint, VALVARIACutCrudesTowerCutType.SingularCut, VALVARIACutCrudesTowerCutType.SingularCut, VALVARIACutCrudesTowerCutType.SingularCut },
+                new[] { "CRD", "LN", "HN", "RES" }.Select(code => VALVARIAReCutFractionationViewModel.GetCalculationCutType(tower1.CutList.Find(code).Type)));
+
+            cutCrudes.TowerList.Create("Tower 2").CutList.Create("HN").Type = VALVARIACutCrudesTowerCutType.Ignored;
+            Assert.False(IsValid());
+            Assert.Contains("HN: " + BelneLia.TorroRex.Localization.VALVARIAPimsWrapperResource.TextIgnoredCutIsProductOfOtherTower, fractionation.ValidationMessage);
+            Assert.DoesNotContain("LN: ", fractionation.ValidationMessage);
+
+            tower1.CutList.Remove(tower1.CutList.Find("LOSS"));
+            Assert.False(IsValid());
+            Assert.Contains("LOSS: " + BelneLia.TorroRex.Localization.VALVARIAPimsWrapperResource.TextLossCutNotAssignToTower, fractionation.ValidationMessage);
+        }
+    }
 }

@@ -198,11 +198,39 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 number++;
             }
             IValvariaCutCrudesTower tower = CutCrudes.TowerList.Create(VALVARIAPimsWrapperResource.StringTower + number);
-            foreach (IValvariaCutCrudesCutInfo cutInfo in CutInfos)
+            // A loss cut is in a tower's cut list only when assigned to it (tower loss-cut step).
+            foreach (IValvariaCutCrudesCutInfo cutInfo in CutInfos.Where(x => !x.IsLossStream))
             {
                 tower.CutList.Create(cutInfo.PIMSCutCode).Type = VALVARIACutCrudesTowerCutType.Empty;
             }
             OnTowersChanged();
+        }
+
+        /// <summary>
+        /// The type the distillation calculation reads for a tower cut type this step writes: a
+        /// product is a singular cut, a feed the light initial point, a swing a swing cut and an
+        /// ignored cut a loss cut. Other types stay as they are.
+        /// </summary>
+        public static VALVARIACutCrudesTowerCutType GetCalculationCutType(VALVARIACutCrudesTowerCutType type)
+        {
+            switch (type)
+            {
+                case VALVARIACutCrudesTowerCutType.Product:
+                    return VALVARIACutCrudesTowerCutType.SingularCut;
+                case VALVARIACutCrudesTowerCutType.Feed:
+                    return VALVARIACutCrudesTowerCutType.LightInitialPoint;
+                case VALVARIACutCrudesTowerCutType.Swing:
+                    return VALVARIACutCrudesTowerCutType.SwingCut;
+                case VALVARIACutCrudesTowerCutType.Ignored:
+                    return VALVARIACutCrudesTowerCutType.LossCut;
+                default:
+                    return type;
+            }
+        }
+
+        private bool IsLossCut(IValvariaCutCrudesTowerCut towerCut)
+        {
+            return CutInfos.Any(x => x.IsLossStream && x.PIMSCutCode == towerCut.Name);
         }
 
         private void OnTowersChanged()
@@ -213,9 +241,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         }
 
         /// <summary>
-        /// Sets the cut type of every cut of the tower that is of one of the given types.
+        /// Sets the cut type of every cut of the tower that is of one of the given types; with no
+        /// type the cuts leave the tower.
         /// </summary>
-        private void SetTowerCuts(object parameter, Func<IValvariaCutCrudesTowerCut, bool> which, VALVARIACutCrudesTowerCutType type)
+        private void SetTowerCuts(object parameter, Func<IValvariaCutCrudesTowerCut, bool> which, VALVARIACutCrudesTowerCutType? type)
         {
             VALVARIACutCrudesTowerColumnTag tag = parameter as VALVARIACutCrudesTowerColumnTag;
             IValvariaCutCrudesTower tower = tag == null || CutCrudes == null ? null : CutCrudes.TowerList.Find(tag.TowerName);
@@ -225,7 +254,14 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
             foreach (IValvariaCutCrudesTowerCut towerCut in tower.CutList.Cuts.Where(which).ToList())
             {
-                towerCut.Type = type;
+                if (type.HasValue)
+                {
+                    towerCut.Type = type.Value;
+                }
+                else
+                {
+                    tower.CutList.Remove(towerCut);
+                }
             }
             OnTowersChanged();
         }
@@ -286,21 +322,24 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 {
                     invalids.Add(VALVARIATowerInvalidType.ProductBelongsToMultiTowers);
                 }
-                if (cutInfo.IsCutEmptyInTowers(towerList))
+                if (cutInfo.IsLossStream ? !Towers.Any(x => x.CutExists(cutInfo.PIMSCutCode)) : cutInfo.IsCutEmptyInTowers(towerList))
                 {
                     invalids.Add(cutInfo.IsLossStream ? VALVARIATowerInvalidType.LossCutNotAssignToTower : VALVARIATowerInvalidType.CutIsEmpty);
                 }
-                if (!cutInfo.IgnoredCutNotBelongToMultiTowers(towerList))
+                if (Towers.Any(x => x.CutList.Find(cutInfo.PIMSCutCode)?.Type == VALVARIACutCrudesTowerCutType.Ignored))
                 {
-                    invalids.Add(VALVARIATowerInvalidType.IgnoredCutBelongsToMultiTowers);
-                }
-                if (!cutInfo.IgnoredCutNotBelongToFeedOfOtherTowers(towerList))
-                {
-                    invalids.Add(VALVARIATowerInvalidType.IgnoredCutIsFeedOfOtherTower);
-                }
-                if (!cutInfo.IgnoredCutNotBelongToProductOfOtherTowers(towerList))
-                {
-                    invalids.Add(VALVARIATowerInvalidType.IgnoredCutIsProductOfOtherTower);
+                    if (!cutInfo.IgnoredCutNotBelongToMultiTowers(towerList))
+                    {
+                        invalids.Add(VALVARIATowerInvalidType.IgnoredCutBelongsToMultiTowers);
+                    }
+                    if (!cutInfo.IgnoredCutNotBelongToFeedOfOtherTowers(towerList))
+                    {
+                        invalids.Add(VALVARIATowerInvalidType.IgnoredCutIsFeedOfOtherTower);
+                    }
+                    if (!cutInfo.IgnoredCutNotBelongToProductOfOtherTowers(towerList))
+                    {
+                        invalids.Add(VALVARIATowerInvalidType.IgnoredCutIsProductOfOtherTower);
+                    }
                 }
                 messages.AddRange(invalids.Select(x => cutInfo.PIMSCutCode + ": " + x.GetCorrespondingInvalidString()));
             }
@@ -334,12 +373,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                             OnTowersChanged();
                         }
                     });
-                    CancelLossCutAssignmentCommand = new DelegateCommand<object>(parameter => SetTowerCuts(parameter,
-                        towerCut => CutInfos.Any(x => x.IsLossStream && x.PIMSCutCode == towerCut.Name), VALVARIACutCrudesTowerCutType.Empty));
+                    CancelLossCutAssignmentCommand = new DelegateCommand<object>(parameter => SetTowerCuts(parameter, IsLossCut, null));
                     ClearAllProductsCommand = new DelegateCommand<object>(parameter => SetTowerCuts(parameter,
                         towerCut => towerCut.Type == VALVARIACutCrudesTowerCutType.Product, VALVARIACutCrudesTowerCutType.Empty));
                     SetAllProductsCommand = new DelegateCommand<object>(parameter => SetTowerCuts(parameter,
-                        towerCut => towerCut.Type == VALVARIACutCrudesTowerCutType.Empty, VALVARIACutCrudesTowerCutType.Product));
+                        towerCut => towerCut.Type == VALVARIACutCrudesTowerCutType.Empty && !IsLossCut(towerCut), VALVARIACutCrudesTowerCutType.Product));
                     break;
                 case "GetRecutFractionationModelIsValidEventHandler":
                 case "GetvalidateFractionationModel":

@@ -315,7 +315,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         {
                             foreach (IValvariaCutCrudesTower tower in cutCrudes.TowerList.Towers)
                             {
-                                towerProducts.Add(tower.CutList.Cuts.Where(x => x.Type == VALVARIACutCrudesTowerCutType.SingularCut).Select(x => x.Name).ToList());
+                                towerProducts.Add(tower.CutList.Cuts.Where(x => VALVARIAReCutFractionationViewModel.GetCalculationCutType(x.Type) == VALVARIACutCrudesTowerCutType.SingularCut).Select(x => x.Name).ToList());
                             }
                         }
                         if (towerProducts.Count == 0)

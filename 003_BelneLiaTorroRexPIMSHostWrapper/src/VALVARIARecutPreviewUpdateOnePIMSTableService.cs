@@ -150,12 +150,13 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         // and the rest (cutlist2).
                         foreach (IValvariaCutCrudesTowerCut cc in jij.CutList.Cuts)
                         {
-                            if (cc.Type == VALVARIACutCrudesTowerCutType.LightInitialPoint)
+                            VALVARIACutCrudesTowerCutType ccType = VALVARIAReCutFractionationViewModel.GetCalculationCutType(cc.Type);
+                            if (ccType == VALVARIACutCrudesTowerCutType.LightInitialPoint)
                             {
                                 if (!cutlist240.Contains(cc.Name))
                                     cutlist240.Add(cc.Name);
                             }
-                            if (cc.Type == VALVARIACutCrudesTowerCutType.SingularCut)
+                            if (ccType == VALVARIACutCrudesTowerCutType.SingularCut)
                             {
                                 if (!cutlist1.Contains(cc.Name))
                                 {
@@ -168,14 +169,14 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                                     }
                                 }
                             }
-                            if (cc.Type == VALVARIACutCrudesTowerCutType.SwingCut)
+                            if (ccType == VALVARIACutCrudesTowerCutType.SwingCut)
                             {
                                 if (!swingcut.Contains(cc.Name))
                                 {
                                     swingcut.Add(cc.Name);
                                 }
                             } 
-                            if (cc.Type == VALVARIACutCrudesTowerCutType.LossCut)
+                            if (ccType == VALVARIACutCrudesTowerCutType.LossCut)
                             {
                                 if (!stu.Contains(cc.Name))
                                 {
