@@ -34,11 +34,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             };
         }
 
-        /// <summary>
-        /// The result code of the last calibration run (0 when it succeeded).
-        /// </summary>
-        public object CalibrationResult { get; private set; }
-
         public override void RunCommand(string commandname, object args)
         {
             VALVARIACalibrationSettingViewModel settings = VALVARIACalibrationTowerTable.Settings(this);
@@ -60,9 +55,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 case "RunSCDCalibration":
                     if (settings != null)
                     {
-                        VALVARIACommandGeneralResult result = new VALVARIACommandGeneralResult();
-                        settings.RunCommand(commandname, result);
-                        CalibrationResult = result.Result;
+                        settings.RunCommand(commandname, new VALVARIACommandGeneralResult());
                     }
                     break;
                 case "UpdateContext":

@@ -59,7 +59,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
             double dValue = double.NaN;
 
-            // Parsing uses the current culture, unlike the buy table's ParseDoubleByAam.
+            // Parsing uses the current culture, unlike the buy table's ParseDoubleByGalvara.
             if (!double.TryParse(e.Value as string, out dValue))
             {
                 MessageBox.Show(

@@ -1976,7 +1976,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 RecutPropertyValueGetter.ExecuteScd(entrance.CurrentAssayBranch, new List<IValvariaAssay>() { _CurrentAssay });
             }
 
-            // The work runs in RunEvaluationInWorkThread under the progress window keyed by SceId.
+            // The work runs in RunEvaluationInWorkThread under the progress window.
             // The value returned is whatever IsEvaluationSuccessful holds when ShowProgressWindow
             // returns.
             VALVARIAProgressWindowHelp.Initialize();
