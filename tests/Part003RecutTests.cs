@@ -393,7 +393,7 @@ namespace VALVARIA.Tests
         {
             const VALVARIACutCrudesTowerCutType Feed = VALVARIACutCrudesTowerCutType.Feed, Product = VALVARIACutCrudesTowerCutType.Product;
             var host = new PimsHost(_folder);
-            host.Container.RegisterInstance<IValvariaComponentList>(new NoComponents());
+            host.Container.RegisterInstance<IValvariaComponentList>(new InMemoryComponentList());
             host.Container.RegisterInstance<IValvariaUnitTable>(InMemoryUnitTable.CreateSI(new Dictionary<string, string>()));
             foreach (string step in new[] { "VALVARIAReCutSetupViewModel", "VALVARIAReCutCutInfoViewModel", "VALVARIATowerLossCutViewModel", "VALVARIARecutPropertyCutMapViewModel", "VALVARIAReCutPreviewViewModel" })
             {

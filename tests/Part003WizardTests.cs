@@ -212,11 +212,7 @@ namespace VALVARIA.Tests
             }
             var container = new UnityContainer();
             HostStandIns.Register(container, _folder);
-            container.RegisterType<IValvariaViewModel, Part003AssayFinderTests.AssayNode>("VALVARIAAssayViewModel");
-            var document = (HostDocument)container.Resolve<IValvariaDocument>();
-            var caseModel = new VALVARIABasicViewModel { Type = VALVARIAViewModelTypes.VALVARIACaseViewModel };
-            caseModel.Children.Add(new VALVARIABasicViewModel { Type = "VALVARIAAssaysViewModel", Parent = caseModel });
-            document.AddModel(caseModel);
+            var document = container.Resolve<IValvariaDocument>();
             var library = new InMemoryAssayLibrary("Crudes2020");
             library.AddAssay(new InMemoryAssayDescription("Arab Light", (InMemoryPropertyList)container.Resolve<IValvariaPropertyList>()));
             ((InMemoryAssayLibraryManager)container.Resolve<IValvariaAssayLibraryManager>()).AddBuiltInLibrary("Crudes2020", library);
