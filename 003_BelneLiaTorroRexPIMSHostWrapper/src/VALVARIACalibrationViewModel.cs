@@ -15,11 +15,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
     /// </summary>
     public class VALVARIACalibrationViewModel : VALVARIACalibrationStepBasicViewModel
     {
-        /// <summary>
-        /// Weights by tower and product; a product not set weighs 1.
-        /// </summary>
-        private readonly Dictionary<string, Dictionary<string, string>> _weights = new Dictionary<string, Dictionary<string, string>>();
-
         public VALVARIACalibrationViewModel()
         {
             Type = "VALVARIACalibrationViewModel";
@@ -27,9 +22,13 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             RawData.PropertyChanged += (s, e) =>
             {
                 VALVARIADataRecord record = s as VALVARIADataRecord;
-                if (record != null && e.PropertyName != "Item[]" && !string.IsNullOrEmpty(CurrentTower))
+                // A typed weight goes into the tower's calibration configuration, which the calibration
+                // reads; a product not set weighs 1.
+                IValvariaCutCrudesSCDCalibConfg config = VALVARIACalibrationTowerTable.Ask(this, "GetSCDCalibConfg", CurrentTower) as IValvariaCutCrudesSCDCalibConfg;
+                double weight;
+                if (record != null && e.PropertyName != "Item[]" && config != null && double.TryParse(record[2] as string, out weight))
                 {
-                    TowerWeights()[record[0] as string] = record[2] as string;
+                    config.Weights[record[0] as string] = weight;
                 }
             };
         }
@@ -85,28 +84,14 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 foreach (string code in config.PIMSCutCodes)
                 {
                     string description;
-                    string weight;
+                    double weight;
                     config.PIMSCutdes.TryGetValue(code, out description);
-                    if (!TowerWeights().TryGetValue(code, out weight))
-                    {
-                        weight = "1";
-                    }
-                    RawData.DataRecords.Add(new VALVARIADataRecord { DataColumns = { code, description, weight } });
+                    RawData.DataRecords.Add(new VALVARIADataRecord { DataColumns = { code, description, config.Weights.TryGetValue(code, out weight) ? weight.ToString() : "1" } });
                 }
             }
             Table = VALVARIACalibrationTowerTable.Build(RawData,
                 new[] { VALVARIABasicScreensResource.TextCutTagColumn, VALVARIABasicScreensResource.TextCutDescriptionColumn, VALVARIAPimsWrapperResource.TextWeight },
                 new[] { true, true, false });
-        }
-
-        private Dictionary<string, string> TowerWeights()
-        {
-            string tower = CurrentTower ?? string.Empty;
-            if (!_weights.ContainsKey(tower))
-            {
-                _weights.Add(tower, new Dictionary<string, string>());
-            }
-            return _weights[tower];
         }
     }
 
