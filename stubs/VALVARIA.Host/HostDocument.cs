@@ -194,7 +194,10 @@ namespace VALVARIA.Host
         {
             if (_container.IsRegistered<IValvariaViewModel>("VALVARIAPimsTableViewModel"))
             {
-                _models.Add(_container.Resolve<IValvariaViewModel>("VALVARIAPimsTableViewModel"));
+                IValvariaViewModel pimsTable = _container.Resolve<IValvariaViewModel>("VALVARIAPimsTableViewModel");
+                _models.Add(pimsTable);
+                // As for any node it adds, the host tells the navigators.
+                _container.Resolve<IEventAggregator>().GetEvent<VALVARIAAddNodeEvent>().Publish(new VALVARIAAddNodeEventArgs { SubModels = new List<IValvariaViewModel> { pimsTable } });
             }
         }
 
