@@ -210,10 +210,11 @@ namespace VALVARIA.Tests
             column.PropRealName = "SulfurByWt";
             search.RunCommand("AddNewCutProperty", new VALVARIACommandGeneralResult { Parameter = column });
 
-            Assert.Equal(new[] { "Arab Light|Crudes 2020|1.8", "Maya|Crudes 2020|3.4", "Basrah|Mine|2.9", "Brent|Mine|0.4" },
+            Assert.Equal(new[] { "Arab Light|Crudes library|1.8", "Maya|Crudes library|3.4", "Basrah|My library|2.9", "Brent|My library|0.4" },
                 search.RawData.DataRecords.Select(r => r[0] + "|" + r[1] + "|" + r[4]));
-            // The find-crude screen gets the library by the name in the Library column.
-            Assert.Same(user, VALVARIALibraryConfiguration.GetEngineLibraryObjectByLibraryName(manager, (string)search.RawData.DataRecords[2][1]));
+            // The find-crude screen gets the library by the UI text in the Library column.
+            Assert.Same(user, VALVARIALibraryConfiguration.GetEngineLibraryObjectByLibraryName(manager,
+                VALVARIALibraryConfiguration.GetLibraryNameByUIText((string)search.RawData.DataRecords[2][1])));
 
             search.Conditions.Add(new VALVARIAItemFilterCondition { FieldName = "SulfurByWt", DataType = typeof(double), Operator = DataColumnFilterOperator.GreaterThan, Operand = 2.0 });
             search.ApplyFilter();

@@ -277,7 +277,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             libraryName = SelectLibraryDisplayText;
             string engineLibraryName = VALVARIALibraryConfiguration.GetLibraryNameByUIText(this.libraryName);
                         
-            IValvariaAssayLibrary engLibrary = VALVARIALibraryConfiguration.GetEngineLibraryObjectByLibraryName(_container.Resolve<IValvariaAssayLibraryManager>(), this.libraryName);
+            IValvariaAssayLibrary engLibrary = VALVARIALibraryConfiguration.GetEngineLibraryObjectByLibraryName(_container.Resolve<IValvariaAssayLibraryManager>(), engineLibraryName);
             // If no library matches, selectedAssayPimsCode keeps its earlier value.
             if (engLibrary != null)
             {

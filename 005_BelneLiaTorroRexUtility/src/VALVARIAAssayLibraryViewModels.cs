@@ -142,6 +142,8 @@ namespace BelneLia.TorroRex.Utility
             RawData.DataRecords.Clear();
             foreach (KeyValuePair<string, IValvariaAssayLibrary> library in GetLibraries())
             {
+                // Rows show the library's UI text, which the screens that take a row map back to its name.
+                string libraryText = VALVARIALibraryConfiguration.GetUITextByLibraryName(library.Key);
                 foreach (string assayName in library.Value.AssayNames)
                 {
                     IValvariaAssayDescription description = library.Value.AssayDescription(assayName);
@@ -151,11 +153,11 @@ namespace BelneLia.TorroRex.Utility
                     }
                     VALVARIADataRecord record = new VALVARIADataRecord
                     {
-                        Tag = new VALVARIADataTag { CustomizedObject = new VALVARIALibraryAssay { AssayDescription = description, Library = library.Key } }
+                        Tag = new VALVARIADataTag { CustomizedObject = new VALVARIALibraryAssay { AssayDescription = description, Library = libraryText } }
                     };
                     foreach (VALVARIALimitedCutPropertyVM column in Columns)
                     {
-                        record.DataColumns.Add(GetValue(column, assayName, library.Key, description));
+                        record.DataColumns.Add(GetValue(column, assayName, libraryText, description));
                     }
                     RawData.DataRecords.Add(record);
                 }
