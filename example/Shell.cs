@@ -32,11 +32,33 @@ namespace VALVARIA.Example
         /// <summary>Screens that open without a subject; the others are opened from their navigator nodes.</summary>
         private static readonly string[] ScreenKeysWithoutSubject = { "AFAMSCDcalbirationScreen" };
 
+        /// <summary>The panes shown, by name, as the shell's dock manager keeps them.</summary>
+        private static readonly Dictionary<string, Window> Panes = new Dictionary<string, Window>();
+
         /// <summary>The main window, empty until the parts are started; screens shown by the parts open beside it.</summary>
         public static Window CreateWindow(IUnityContainer container)
         {
-            container.Resolve<IEventAggregator>().GetEvent<ShowScreenEvent>().Subscribe(args => ShowScreen(container, args));
+            IEventAggregator events = container.Resolve<IEventAggregator>();
+            events.GetEvent<ShowScreenEvent>().Subscribe(args => ShowScreen(container, args));
+            events.GetEvent<VALVARIACloseScreensEvent>().Subscribe(ClosePanes);
             return new Window { Title = "VALVARIA", Content = new WrapPanel(), Width = 800, Height = 450 };
+        }
+
+        /// <summary>Closes the panes named in a request to close panes (the screens may refuse).</summary>
+        private static void ClosePanes(VALVARIACloseScreensEventArgs args)
+        {
+            if (args.CloseType != VALVARIACloseScreenType.ClosePanes)
+            {
+                return;
+            }
+            foreach (string name in args.PaneNames.ToList())
+            {
+                Window pane;
+                if (name != null && Panes.TryGetValue(name, out pane))
+                {
+                    pane.Close();
+                }
+            }
         }
 
         public static void AddButtons(Window window, IUnityContainer container, IEnumerable<IValvariaPlugIn> plugIns, bool pimsStart)
@@ -98,13 +120,19 @@ namespace VALVARIA.Example
 
         /// <summary>
         /// Shows a screen the catalog creates by its key in a pane, as the shell's dock manager does, in a
-        /// window of its own; a folder node names no screen. The screen whose window was activated last
-        /// is the shell's active screen.
+        /// window of its own; a folder node names no screen, and a pane already shown under the name is
+        /// activated instead. The screen whose window was activated last is the shell's active screen.
         /// </summary>
         public static void ShowScreen(IUnityContainer container, ShowScreenEventArgs args)
         {
+            Window shown;
             if (args.ScreenFactoryKey == null)
             {
+                return;
+            }
+            if (args.PaneName != null && Panes.TryGetValue(args.PaneName, out shown))
+            {
+                shown.Activate();
                 return;
             }
             ScreenDocumentControl screen = container.Resolve<IScreenFactoryCatalog>().CreateScreen(args.ScreenFactoryKey);
@@ -114,8 +142,16 @@ namespace VALVARIA.Example
             var events = container.Resolve<IEventAggregator>();
             window.Activated += (sender, e) => shell.ActivateScreen(screen, events);
             window.Closing += (sender, e) => e.Cancel = !screen.Close();
+            if (args.PaneName != null)
+            {
+                Panes[args.PaneName] = window;
+            }
             window.Closed += (sender, e) =>
             {
+                if (args.PaneName != null)
+                {
+                    Panes.Remove(args.PaneName);
+                }
                 if (shell.ActiveWindow.ActiveScreen == screen)
                 {
                     shell.ActivateScreen(null, events);

@@ -304,6 +304,7 @@ namespace BelneLia.Visualisation.CommonShell
         private ImageSource _image;
         private bool _isVisible = true;
         private bool _isExpanded;
+        private bool _isSelected;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -341,6 +342,12 @@ namespace BelneLia.Visualisation.CommonShell
                     OnIsExpandedChanged();
                 }
             }
+        }
+
+        public bool IsSelected
+        {
+            get { return _isSelected; }
+            set { _isSelected = value; RaisePropertyChanged("IsSelected"); }
         }
 
         public virtual string TooltipReadOnly

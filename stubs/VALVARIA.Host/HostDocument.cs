@@ -11,6 +11,7 @@ using System.Windows.Input;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.UI.Infrastructure.DataType;
+using BelneLia.TorroRex.PIMSHostWrapper;
 using BelneLia.TorroRex.PIMSHostWrapper.AddAssaysHandler;
 using BelneLia.TorroRex.Utility;
 using BelneLia.Visualisation.CommonShell;
@@ -27,7 +28,10 @@ namespace VALVARIA.Host
         private readonly IValvariaCaseManager _caseManager;
         private IValvariaCase _case;
 
-        /// <summary>The host opens its case with the case's node (HostTree.cs).</summary>
+        /// <summary>
+        /// The host opens its case with the case's node (HostTree.cs). It shows the screen of the node
+        /// a plug-in navigates to and refreshes its tree when asked.
+        /// </summary>
         public HostDocument(IUnityContainer container, IValvariaCase currentCase, IValvariaCaseManager caseManager)
         {
             _container = container;
@@ -35,6 +39,25 @@ namespace VALVARIA.Host
             _caseManager = caseManager;
             UnitSets = new List<string>();
             _models.Add(new VALVARIACaseViewModel(this));
+            if (container.IsRegistered<IEventAggregator>())
+            {
+                IEventAggregator events = container.Resolve<IEventAggregator>();
+                events.GetEvent<VALVARIANavigatorToEvent>().Subscribe(NavigateTo);
+                events.GetEvent<VALVARIARefreshTreeEvent>().Subscribe(e => RefreshCase(_case));
+            }
+        }
+
+        /// <summary>Shows the screen of the node the path ends in (a view model's id), unless asked not to; the navigators select the node.</summary>
+        private void NavigateTo(VALVARIANavigatorToEventArgs e)
+        {
+            Guid id;
+            IValvariaViewModel vm = e.Path.Count > 0 && Guid.TryParse(e.Path.Last(), out id) ? GetViewModelByUUID(id) : null;
+            if (vm != null && e.ShowScreen)
+            {
+                SimpleNavigatorTreeNode node = CreateNodeByViewModel(vm);
+                node.ExecuteShowScreen(null);
+                (node as VALVARIANavigatorTreeNode)?.ClearViewModel();
+            }
         }
 
         private static Exception NotInStandIn()

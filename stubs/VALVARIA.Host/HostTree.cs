@@ -1,7 +1,8 @@
 // Stand-ins for the host program's navigator tree view models, which the plug-ins find by their Type
 // names: the case node (VALVARIACaseViewModel) with its assays folder and one node per case assay,
-// and the library folder (VALVARIALibraryViewModel) with one node per custom library. The assay and
-// library nodes name the host's plain screens (HostScreens.cs). No more than the plug-ins' calls need.
+// and the library folder (VALVARIALibraryViewModel) with one node per custom and built-in library.
+// The assay and library nodes name the host's plain screens (HostScreens.cs). No more than the
+// plug-ins' calls need.
 using System.Collections.Generic;
 using System.Linq;
 using BelneLia.TorroRex.Infrastructure;
@@ -148,7 +149,10 @@ namespace VALVARIA.Host
         }
     }
 
-    /// <summary>The library folder; its one child is the custom libraries folder.</summary>
+    /// <summary>
+    /// The library folder: the custom libraries folder, then one node per built-in library of the
+    /// library configuration, added when the libraries reload.
+    /// </summary>
     public class VALVARIALibraryViewModel : HostNodeViewModel
     {
         public VALVARIALibraryViewModel(IEventAggregator eventAggregator)
@@ -156,6 +160,19 @@ namespace VALVARIA.Host
             Type = "VALVARIALibraryViewModel";
             Name = "Libraries";
             AddChild(new VALVARIAAssayLibrarySummaryViewModel(eventAggregator));
+            eventAggregator.GetEvent<VALVARIACustomLibraryReloadEvent>().Subscribe(e => UpdateChildren());
+            UpdateChildren();
+        }
+
+        public override void UpdateChildren()
+        {
+            foreach (LibraryConfig config in VALVARIALibraryConfiguration.Libraries.Where(c => c.IsBuildIn && Children.All(n => n.GetDataObject() != c)).ToList())
+            {
+                var node = new VALVARIAUserAssayLibraryViewModel { Type = VALVARIAViewModelTypes.BuiltInAssayLibraryViewModel };
+                node.SetDataObject(config);
+                AddChild(node);
+            }
+            RaiseStatusChanged();
         }
     }
 
@@ -201,7 +218,10 @@ namespace VALVARIA.Host
         }
     }
 
-    /// <summary>A custom library's node: its data object is the library's configuration entry, and it opens the host's library screen.</summary>
+    /// <summary>
+    /// A custom library's node (or, by its Type, a built-in library's): its data object is the
+    /// library's configuration entry, and it opens the host's library screen.
+    /// </summary>
     public class VALVARIAUserAssayLibraryViewModel : HostNodeViewModel
     {
         public const string ScreenKey = "VALVARIAAssayLibraryScreenFactory";
