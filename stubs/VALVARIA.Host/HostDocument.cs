@@ -161,7 +161,8 @@ namespace VALVARIA.Host
         /// <summary>
         /// The navigator node of a view model, from its node configuration: its text, and the screen
         /// key and subject it publishes when selected. A branch's recut view model has no configuration:
-        /// its node opens the existing recut of the branch on the recut screen.
+        /// its node opens the existing recut of the branch on the recut screen, in a pane named as the
+        /// plug-ins name it when they close it.
         /// </summary>
         public SimpleNavigatorTreeNode CreateNodeByViewModel(IValvariaViewModel vm)
         {
@@ -180,7 +181,7 @@ namespace VALVARIA.Host
                     IsVisible = vm.IsEnable
                 };
             }
-            var node = new SimpleNavigatorTreeNode { Text = vm.Name, Key = vm.DataId.ToString() };
+            var node = new VALVARIANavigatorTreeNode { Text = vm.Name, Key = vm.DataId.ToString() };
             if (vm.Type == "VALVARIAReCutViewModel")
             {
                 node.Text = "Recut";
