@@ -70,6 +70,8 @@ namespace VALVARIA.Example
                 panel.Children.Add(CreateButton("Setup wizard", () => container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(new VALVARIAServicerCommand { Name = "ShowSetupWizard" })));
                 panel.Children.Add(CreateButton("Micro-cut wizard", () => container.Resolve<IValvariaCutCrudesEntrance>("VALVARIAPimsCutCrudesEntrance").GenerateMicroCutWizard()));
                 panel.Children.Add(CreateButton("Evaluation", () => ShowEvaluation(container)));
+                // The host's Save As runs the document's command, which the PIMS plug-in replaced: the case is saved beside the model.
+                panel.Children.Add(CreateButton("Save As", () => container.Resolve<IValvariaDocument>().RunCommand("SaveAs", null)));
             }
         }
 
@@ -80,16 +82,20 @@ namespace VALVARIA.Example
             return button;
         }
 
-        /// <summary>The evaluation of the current PIMS branch, or of the case's default branch when none is current.</summary>
+        /// <summary>
+        /// The evaluation of the current PIMS branch; when none is current, the case's default branch
+        /// becomes the current one (the evaluation reads the current branch's crude units and cuts).
+        /// </summary>
         private static void ShowEvaluation(IUnityContainer container)
         {
-            string branch = container.Resolve<IValvariaOptions>().CurrentPimsBranch;
+            IValvariaOptions options = container.Resolve<IValvariaOptions>();
+            string branch = options.CurrentPimsBranch;
             if (string.IsNullOrEmpty(branch))
             {
                 var command = new VALVARIAServicerCommand { Name = "GetDefaultAssayBranchName" };
                 command.Input.AddParameter(container.Resolve<IValvariaDocument>().GetCurrentCase());
                 container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(command);
-                branch = command.Output.Parameters.FirstOrDefault() as string;
+                branch = options.CurrentPimsBranch = command.Output.Parameters.FirstOrDefault() as string;
             }
             IValvariaEvaluationEntrance evaluation = container.Resolve<IValvariaEvaluationEntrance>();
             evaluation.CurrentAssayBranch = branch;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using System.Xml.Serialization;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.Infrastructure.InMemory;
@@ -10,6 +11,7 @@ using BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Utility;
 using Microsoft.Practices.Composite.Events;
+using PSCAssayContract;
 using VALVARIA.Host;
 using Xunit;
 
@@ -24,7 +26,7 @@ namespace VALVARIA.Tests
     /// <summary>
     /// The host's start and close (HostStart) as the example runs them. 003's Module.Initialize names its WPF
     /// screens and the library migration's Initialize its chooser window, so the test registers the PIMS
-    /// plug-in as 003's module does and hands the start the modules of 002 and 006.
+    /// plug-in, its entrance and servicers as 003's module does and hands the start the modules of 002 and 006.
     /// </summary>
     [Collection("Start")]
     public class StartTests : IDisposable
@@ -34,6 +36,7 @@ namespace VALVARIA.Tests
         private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
         private readonly string _customer;
         private readonly string _sample;
+        private readonly string _stubs;
 
         /// <summary>A sample folder as the example's: the PIMS model of stubs/SampleData and a Libraries folder.</summary>
         public StartTests()
@@ -49,6 +52,7 @@ namespace VALVARIA.Tests
             }
             Directory.CreateDirectory(Path.Combine(_sample, "Libraries"));
             Directory.CreateDirectory(Path.Combine(_sample, "Pims"));
+            _stubs = Path.Combine(source, "stubs");
             foreach (string file in Directory.GetFiles(Path.Combine(source, "stubs", "SampleData", "Pims")))
             {
                 File.Copy(file, Path.Combine(_sample, "Pims", Path.GetFileName(file)));
@@ -66,6 +70,9 @@ namespace VALVARIA.Tests
         {
             IUnityContainer container = HostStart.CreateContainer(_customer);
             container.RegisterType<IValvariaPlugIn, VALVARIAPimsIntegrator>("VALVARIAPimsIntegrator", new ContainerControlledLifetimeManager());
+            container.RegisterType<IValvariaPimsEntrance, VALVARIAPimsEntrance>("VALVARIAPimsEntrance");
+            container.RegisterType<IValvariaServicer, VALVARIAServicer>("VALVARIAServicer", new ContainerControlledLifetimeManager());
+            container.RegisterType<IValvariaPimsServicer, VALVARIAPimsServicer>("VALVARIAPimsServicer", new ContainerControlledLifetimeManager());
             return container;
         }
 
@@ -105,7 +112,7 @@ namespace VALVARIA.Tests
         }
 
         [Fact]
-        public void APimsStartConnectsThePlugInToTheSampleModelAndClosingEndsTheService()
+        public void APimsStartConnectsThePlugInToTheSampleModelLoadsItsDataSavesTheCaseBesideItAndClosingEndsTheService()
         {
             IUnityContainer container = CreateContainer();
             // The address a PIMS host hands the program; the stand-in service is opened under it on this machine.
@@ -121,10 +128,68 @@ namespace VALVARIA.Tests
             Assert.Equal(new[] { "CD1" }, AFAMPIMSServiceProxy.GetAssayLibraryInfoList().GetCdNames("BASE"));
             var pims = (AssayManagerStandIn)AFAMPIMSServiceProxy.Proxy;
 
+            // Once the plug-ins are up, the model's data goes into the case, where the wizards and the evaluation read it.
+            HostStart.StartPims(container);
+            IValvariaDocument document = container.Resolve<IValvariaDocument>();
+            IValvariaCase valvariaCase = document.GetCurrentCase();
+            Assays assays = VALVARIAUtility.DeserializeJsonStringToObject<Assays>(valvariaCase.PIMSTables.GetPIMSDataJson("PimsAssays"));
+            Assert.Equal(new[] { "ARL", "BRT", "MAY" }, assays.Single(m => m.Name == "BASE").Crudes.Select(c => c.Name));
+            // The host's Save As, once the case has changed, writes it beside the model under the model's name.
+            valvariaCase.CreateAssay("Spot");
+            document.RunCommand("SaveAs", null);
+            Assert.Equal(new[] { "Spot" }, XDocument.Load(Path.Combine(_sample, "Pims", "SampleModel.valvaria")).Root.Elements("Assay").Select(a => (string)a.Attribute("Name")));
+
             HostStart.Close(container, plugIns);
 
             Assert.False(pims.ExitedByError);
             Assert.False(AFAMPIMSServiceProxy.canExecutePIMSCommunication());
+        }
+
+        /// <summary>
+        /// A PIMS host in automation sends the mapping of a branch (as the setup wizard keeps it): the sample's
+        /// crudes from the sample library, its cuts at the model's cut points (F), and a property map of which the
+        /// model has sulfur and gravity in every cut but no nitrogen.
+        /// </summary>
+        [Fact]
+        public void TheAutomationHostSetsUpTheSampleBranchFromItsMapping()
+        {
+            File.Copy(Path.Combine(_stubs, "SampleData", "Libraries", "SampleCrudes.xml"), Path.Combine(_sample, "Libraries", "SampleCrudes.xml"));
+            IUnityContainer container = CreateContainer();
+            HostStart.Start(container, Modules, "net.pipe://localhost/" + Guid.NewGuid().ToString("N"), _sample);
+            HostStart.StartPims(container);
+            IValvariaCase valvariaCase = container.Resolve<IValvariaDocument>().GetCurrentCase();
+            // The PIMS tables node (WPF) makes a branch of each model branch.
+            IValvariaCutCrudes branch = valvariaCase.PIMSTables.CreatePIMSTableAssay("BASE").CutCrudes;
+            MappingProperty Property(string tag, string name, string unit) =>
+                new MappingProperty { Tag = tag, PropertyInformation = new PropertyInfo { PropertyName = name, PropertyUnit = unit } };
+            var mapping = new VALVARIAPimsDataMapping
+            {
+                BranchName = "BASE",
+                Assays = new[] { "ARL", "BRT", "MAY" }.Select(tag => new MappingAssay { Tag = tag, AssayName = tag, AssaySource = VALVARIAPimsAssayFinder.FromLibrarySource, BranchOrLibName = "SampleCrudes" }).ToList(),
+                Cuts = new List<MappingCut>
+                {
+                    new MappingCut { Tag = "LN1", OldIBP = "IBP", OldFBP = "356", Unit = "F" },
+                    new MappingCut { Tag = "DS1", OldIBP = "356", OldFBP = "662", Unit = "F" },
+                    new MappingCut { Tag = "RS1", OldIBP = "662", OldFBP = "FBP", Unit = "F" }
+                },
+                Properties = new List<MappingProperty> { Property("SUL", "SulfurByWt", "%"), Property("SPG", "StdLiquidDensity", "kg/m3"), Property("NIT", "NitrogenByWt", "%") }
+            };
+            var command = new VALVARIAServicerCommand { Name = "SetupPimsDataMapping" };
+            command.Input.AddParameter(valvariaCase);
+            command.Input.AddParameter(mapping);
+
+            container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(command);
+
+            Assert.Equal(new[] { "ARL", "BRT", "MAY" }, branch.SetupList.Select(s => s.PIMSCrudeCode));
+            Assert.All(branch.SetupList, s => Assert.Equal(VALVARIAPimsAssayFinder.FromLibrarySource, VALVARIARecutUIEngineService.Setup.GetUIAssaySourceFromEngine(s.Source)));
+            IValvariaCutCrudesCutInfo ds1 = branch.CutInfoList.Single(c => c.PIMSCutCode == "DS1");
+            Assert.Equal((356.0, 662.0, 356.0, 662.0, "F"), (ds1.OldIBP, ds1.OldFBP, ds1.NewIBP, ds1.NewFBP, ds1.TemperatureUnit));
+            Assert.Equal("SulfurByWt", valvariaCase.PIMSTables.PropInfoList.Single(p => p.PIMSPropertyCode == "SUL").AssayManagerPropInstance.Property.Name);
+            Assert.Equal(new[] { true, true, false }, new[] { "SUL", "SPG", "NIT" }.Select(tag => valvariaCase.PIMSTables.PropInfoList.Single(p => p.PIMSPropertyCode == tag).IsFromPIMS));
+            foreach (string cut in new[] { "LN1", "DS1", "RS1" })
+            {
+                Assert.Equal(new[] { true, true, false }, new[] { "SUL", "SPG", "NIT" }.Select(tag => branch.PropertyCutTableInfoDic[cut][tag].IsChecked));
+            }
         }
     }
 }

@@ -25,6 +25,8 @@ namespace VALVARIA.Host
             container.RegisterInstance<IUnityContainer>(container);
             container.RegisterInstance<IEventAggregator>(new EventAggregator());
             HostStandIns.Register(container, customerPath);
+            // The document offers the engine's unit sets (the PIMS setup wizard asks for one first).
+            ((HostDocument)container.Resolve<IValvariaDocument>()).UnitSets.AddRange(container.Resolve<IValvariaUnitTable>().UnitSets.Select(u => u.Name));
             return container;
         }
 
@@ -103,7 +105,9 @@ namespace VALVARIA.Host
         /// <summary>
         /// What the host does at a PIMS start once the plug-ins are up: the PIMS entrance checks the case's
         /// setups, and the servicer takes the model's data from the PIMS service and adds the PIMS tables
-        /// node (its view models name WPF types, so this part runs only where WPF does).
+        /// node (its view models name WPF types, so that node is added only where WPF runs). The host sends
+        /// BuildPimsTablesNode only on opening a case saved with PIMS setups; this host starts a new case
+        /// and opens none, so it does not send it.
         /// </summary>
         public static void StartPims(IUnityContainer container)
         {
