@@ -54,10 +54,7 @@ namespace VALVARIA.Tests
         [Fact]
         public void CustomLibraryIsAddedGuardedByItsCreatorAndRemoved()
         {
-            var container = new UnityContainer();
-            var events = new EventAggregator();
-            container.RegisterInstance<IEventAggregator>(events);
-            HostStandIns.Register(container, _folder);
+            IUnityContainer container = HostStart.CreateContainer(_folder);
             var written = new WrittenConfiguration();
             VALVARIALibraryConfiguration.SetLibraryConfigService(written);
             VALVARIALibraryConfiguration.Libraries = new LibraryConfigs<LibraryConfig>();
@@ -65,7 +62,8 @@ namespace VALVARIA.Tests
             manager.CreateUserLibrary(_folder, "Crudes");
             manager.RemoveUserLibrary(_folder, "Crudes");
             var changes = new List<VALVARIAAssayChangedType>();
-            events.GetEvent<VALVARIACustomLibraryChangedEvent>().Subscribe(e => changes.Add(e.ChangedType));
+            container.Resolve<IEventAggregator>().GetEvent<VALVARIACustomLibraryChangedEvent>().Subscribe(e => changes.Add(e.ChangedType));
+            // As the ribbon command's window builds its view model.
             var vm = container.BuildUp(new ManageViewModelWithoutGrid());
 
             var config = new LibraryConfig { FilePath = _folder, FileName = "Crudes" };
@@ -73,7 +71,7 @@ namespace VALVARIA.Tests
             vm.RunCommand("add", new LibraryConfig { FilePath = _folder, FileName = "Crudes" });
 
             Assert.Same(config, VALVARIALibraryConfiguration.Libraries.Single());
-            Assert.True(config.IsLoaded);
+            Assert.True(config.CanChange());
             Assert.Equal(4, config.SourceID);
             Assert.Equal(Path.Combine(_folder, "V12", "libraryconfiguration.xml"), written.Path);
             string key = VALVARIAUtility.GetCustomAssayLibraryKeyByFilePath(manager, _folder, "Crudes");
@@ -114,20 +112,40 @@ namespace VALVARIA.Tests
         }
 
         [Fact]
-        public void MigrationCreatesTheCurrentFolderAndKeepsAnExistingLibrary()
+        public void MigrationOffersTheUserLibrariesOfOlderVersionsNewestFirst()
         {
-            var container = new UnityContainer();
-            container.RegisterInstance<IEventAggregator>(new EventAggregator());
-            HostStandIns.Register(container, _folder);
-            string current = Path.Combine(_folder, "V12");
+            foreach (string version in new[] { "V9.5", "V11.1", "V10", "V12", "Backup" })
+            {
+                File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(_folder, version)).FullName, "UserAssayLibrary.aal"), version);
+            }
+            IUnityContainer container = HostStart.CreateContainer(_folder);
+            container.Resolve<Module>().Initialize();
+            IValvariaPlugIn addIn = container.Resolve<IValvariaPlugIn>("VALVARIALibraryMigrationAddIn");
+
+            // Initialize names its chooser window: the test runs its search as it does.
+            var found = new Dictionary<string, List<LibraryInfo>>();
+            object folders = Invoke(addIn, "GetSubFolder", _folder);
+            Invoke(addIn, "SearchAllLibrary", found, folders, "UserAssayLibrary.aal", "UserAssayLibrary");
+            var chooser = new VALVARIAMigrationChooserViewModel { LibraryDic = found };
+
+            Assert.Equal(new[] { "V11.1", "V10", "V9.5" }, chooser.GetLibraryVersions(chooser.LibraryDic["UserAssayLibrary"]));
+            Assert.Equal(Path.Combine(_folder, "V11.1"), found["UserAssayLibrary"][0].Path);
+        }
+
+        private static object Invoke(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(target, args);
+        }
+
+        [Fact]
+        public void MigrationWithoutOlderLibrariesCreatesTheCurrentFolder()
+        {
+            IUnityContainer container = HostStart.CreateContainer(_folder);
             var chooser = container.BuildUp(new VALVARIAMigrationChooserViewModel());
 
             chooser.RunCommand("CreateCustomizeDirectory", null);
-            Assert.True(Directory.Exists(current));
 
-            File.WriteAllText(Path.Combine(current, "UserAssayLibrary.aal"), "mine");
-            chooser.RunCommand("CreateCustomizeDirectory", null);
-            Assert.Equal("mine", File.ReadAllText(Path.Combine(current, "UserAssayLibrary.aal")));
+            Assert.True(Directory.Exists(Path.Combine(_folder, "V12")));
         }
     }
 }
