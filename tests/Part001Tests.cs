@@ -24,7 +24,7 @@ namespace VALVARIA.Tests
         }
 
         /// <summary>Keeps what the view model asks to write; the product's writer reports errors in a WPF box.</summary>
-        private class WrittenConfiguration : IPredefineLibraryConfigService
+        internal class WrittenConfiguration : IPredefineLibraryConfigService
         {
             public string Path;
             public List<LibraryConfig> Libraries;

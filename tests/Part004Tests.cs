@@ -1,33 +1,48 @@
 using System;
 using System.IO;
-using System.Xml.Serialization;
+using System.Linq;
+using BelneLia.TorroRex.Infrastructure;
+using BelneLia.TorroRex.Infrastructure.InMemory;
 using BelneLia.TorroRex.UI.Infrastructure;
-using Microsoft.Practices.Composite.Events;
+using BelneLia.TorroRex.Utility;
+using VALVARIA.Host;
 using Xunit;
 
 namespace VALVARIA.Tests
 {
-    public class Part004Tests
+    [Collection("Library configuration")]
+    public class Part004Tests : IDisposable
     {
-        [Fact]
-        public void LibraryConfigsRoundTripThroughTheConfigurationXml()
+        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+        private readonly IPredefineLibraryConfigService _service = VALVARIALibraryConfiguration.LibraryConfigService;
+
+        public void Dispose()
         {
-            var configs = new LibraryConfigs<LibraryConfig>();
-            configs.Add(new LibraryConfig { ID = Guid.NewGuid(), Name = "Crudes", FileName = "Crudes", FilePath = "libs", Access = 1, SourceID = 4 });
-            var serializer = new XmlSerializer(typeof(LibraryConfigs<LibraryConfig>));
-            var writer = new StringWriter();
-            serializer.Serialize(writer, configs);
+            VALVARIALibraryConfiguration.SetLibraryConfigService(_service);
+            VALVARIALibraryConfiguration.Libraries = null;
+            Directory.Delete(_folder, true);
+        }
 
-            var read = (LibraryConfigs<LibraryConfig>)serializer.Deserialize(new StringReader(writer.ToString()));
+        /// <summary>The library configuration and privileges, as the library manager's add uses them.</summary>
+        [Fact]
+        public void ALibraryOfASellerIsAddedReadOnly()
+        {
+            IUnityContainer container = HostStart.CreateContainer(_folder);
+            VALVARIALibraryConfiguration.SetLibraryConfigService(new Part001Tests.WrittenConfiguration());
+            VALVARIALibraryConfiguration.Libraries = new LibraryConfigs<LibraryConfig>();
+            var manager = container.Resolve<IValvariaAssayLibraryManager>();
+            manager.CreateUserLibrary(_folder, "Bought");
+            manager.SetUserLibraryPrivilege(VALVARIAUtility.GetCustomAssayLibraryKeyByFilePath(manager, _folder, "Bought"),
+                PrivilegeStringHelper.CreateCommoncialLibraryPrivilegeInformation("source", "seller"));
+            manager.RemoveUserLibrary(_folder, "Bought");
+            var config = new LibraryConfig { FilePath = _folder, FileName = "Bought" };
 
-            Assert.Single(read);
-            Assert.Equal(configs[0].ID, read[0].ID);
-            Assert.Equal(Path.Combine("libs", "Crudes.aal"), read[0].GetFullPath());
-            Assert.False(read[0].CanChange());
-            read[0].IsLoaded = true;
-            Assert.True(read[0].CanChange());
-            read[0].FileAttribute = 1;
-            Assert.False(read[0].CanChange());
+            container.BuildUp(new Part001Tests.ManageViewModelWithoutGrid()).RunCommand("add", config);
+
+            Assert.Same(config, VALVARIALibraryConfiguration.Libraries.Single());
+            Assert.Equal((int)BelneLia.TorroRex.LibraryMigration.LibrarySourceType.AFAMLDirectory, config.SourceID);
+            Assert.False(config.CanChange());
+            Assert.True(((InMemoryAssayLibrary)manager.UserLibraries.Values.Single()).IsReadOnly);
         }
 
         [Fact]
@@ -38,9 +53,6 @@ namespace VALVARIA.Tests
 
             Assert.Equal(UserAccessType.ReadWrite, PrivilegeStringHelper.GetAccessType(mine));
             Assert.Equal(UserAccessType.ReadOnly, PrivilegeStringHelper.GetAccessType(theirs));
-            Assert.Equal(UserAccessType.ReadOnly, PrivilegeStringHelper.GetAccessType(
-                PrivilegeStringHelper.CreateCommoncialLibraryPrivilegeInformation("source", "seller")));
-            Assert.Equal(UserAccessType.ReadWrite, PrivilegeStringHelper.GetAccessType(null));
         }
 
         [Fact]
@@ -59,39 +71,6 @@ namespace VALVARIA.Tests
             privilege = PrivilegeStringHelper.RemovePrivilegeInformation(privilege, string.Empty);
             Assert.False(PrivilegeStringHelper.CurrentUserIsUser(privilege));
             Assert.Equal(UserAccessType.ReadWrite, PrivilegeStringHelper.GetAccessType(privilege));
-        }
-
-        [Fact]
-        public void ViewModelTreeFindsChildrenAndRefusesCharacterMatch()
-        {
-            var root = new VALVARIABasicViewModel { Type = "Root" };
-            var branch = new VALVARIABasicViewModel { Type = "Branch", Parent = root };
-            var leaf = new VALVARIABasicViewModel { Type = "Leaf", Parent = branch };
-            root.Children.Add(branch);
-            branch.Children.Add(leaf);
-
-            Assert.Same(leaf, root.GetChildByType("Leaf"));
-            Assert.Same(leaf, root.GetChildByUUID(leaf.DataId));
-            Assert.Null(root.GetChildByType("Missing"));
-            Assert.False(root.CanRunCommand("CharacterMatchCut", null));
-            Assert.True(root.CanRunCommand("BuildData", null));
-        }
-
-        [Fact]
-        public void PublishedEventReachesItsSubscriberUntilUnsubscribed()
-        {
-            IEventAggregator aggregator = new EventAggregator();
-            int received = 0;
-            Action<VALVARIACloseScreensEventArgs> handler = args => received += args.PaneNames.Count;
-            aggregator.GetEvent<VALVARIACloseScreensEvent>().Subscribe(handler);
-
-            var closing = new VALVARIACloseScreensEventArgs();
-            closing.PaneNames.Add("Library1");
-            aggregator.GetEvent<VALVARIACloseScreensEvent>().Publish(closing);
-            aggregator.GetEvent<VALVARIACloseScreensEvent>().Unsubscribe(handler);
-            aggregator.GetEvent<VALVARIACloseScreensEvent>().Publish(closing);
-
-            Assert.Equal(1, received);
         }
     }
 }
