@@ -29,19 +29,24 @@ namespace VALVARIA.Tests
             container.RegisterInstance<IUnityContainer>(container);
             container.RegisterInstance<IEventAggregator>(new EventAggregator());
             HostStandIns.Register(container, _folder);
-            var catalogue = (InMemoryPropertyList)container.Resolve<IValvariaPropertyList>();
-            catalogue.Add(new InMemoryProperty("MassFlow"));
-            catalogue.Add(new InMemoryProperty("TBP") { GroupName = "Distillation", ParameterName = "Percent" });
-
-            // Branch BR1: tower ATMT makes naphtha and residue.
-            IValvariaCutCrudes branch = container.Resolve<IValvariaDocument>().GetCurrentCase().PIMSTables.CreatePIMSTableAssay("BR1").CutCrudes;
-            IValvariaCutCrudesTower tower = branch.TowerList.Create("ATMT");
-            foreach (string code in new[] { "NAP", "RES" })
+            // The sample library brings the properties the steps measure products in.
+            string root = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "stubs", "SampleData")))
             {
-                branch.CreateCutInfo(code).TemperatureUnit = "C";
-                branch.CreateFracModel(code).EffectiveCutPoint = 150;
-                tower.CutList.Create(code).Type = VALVARIACutCrudesTowerCutType.SingularCut;
+                root = Path.GetDirectoryName(root);
             }
+            ((InMemoryAssayLibraryManager)container.Resolve<IValvariaAssayLibraryManager>()).LoadBuiltInLibrary(Path.Combine(root, "stubs", "SampleData", "Libraries", "SampleCrudes.xml"));
+
+            // Branch BR1 makes naphtha, residue and a loss; the PIMS tables give it the default tower CDU.
+            IValvariaCase valvariaCase = container.Resolve<IValvariaDocument>().GetCurrentCase();
+            IValvariaCutCrudes branch = valvariaCase.PIMSTables.CreatePIMSTableAssay("BR1").CutCrudes;
+            foreach (string code in new[] { "NAP", "RES", "LOSS" })
+            {
+                IValvariaCutCrudesCutInfo info = branch.CreateCutInfo(code);
+                (info.TemperatureUnit, info.IsLossStream) = ("C", code == "LOSS");
+                branch.CreateFracModel(code).EffectiveCutPoint = 150;
+            }
+            valvariaCase.CreateDefaultTower();
 
             // The calibration screen picks the branch; its wizard's steps share the settings.
             var screen = container.Resolve<AFAMSCDcalibViewModel>();
@@ -58,12 +63,14 @@ namespace VALVARIA.Tests
             var review = Step(container, wizard, new VALVARIAResultStepViewModel());
             var towers = new VALVARIACommandGeneralResult();
             heavy.RunCommand("GetTowers", towers);
-            Assert.Equal(new[] { "ATMT" }, towers.Result);
+            Assert.Equal(new[] { "CDU" }, towers.Result);
             settings.RunCommand("InitializeSettings", "BR1");
-            Assert.Equal(new[] { "NAP", "RES" }, settings.ColumnSettings["ATMT"].Select(c => c.PIMSCode));
+            // The loss cut is in the tower, but as no product.
+            Assert.Equal(new[] { ("NAP", VALVARIACutCrudesTowerCutType.SideReboiled), ("RES", VALVARIACutCrudesTowerCutType.SideReboiled), ("LOSS", VALVARIACutCrudesTowerCutType.Empty) },
+                settings.ColumnSettings["CDU"].Select(c => (c.PIMSCode, c.CutType)));
 
             // Naphtha (40 t/h) boils from 100 to 260 degC, residue (60 t/h) from 200 to 300 degC.
-            heavy.RunCommand("SetCurrentTower", "ATMT");
+            heavy.RunCommand("SetCurrentTower", "CDU");
             heavy.RunCommand("InitializeCurveTypeAndBasis", null);
             IValvariaPropertiesForCutsTable products = heavy.ProductTable;
             Assert.Equal(new[] { "NAP", "RES" }, products.Cuts.Cuts.Select(c => c.Name));
@@ -71,7 +78,7 @@ namespace VALVARIA.Tests
             Measure(products, "RES", 60, 200, 300);
 
             // The initial guess: halfway between naphtha's end and residue's start, their overlap as spread.
-            calibrate.RunCommand("SetCurrentTower", "ATMT");
+            calibrate.RunCommand("SetCurrentTower", "CDU");
             calibrate.RunCommand("GenerateInitialValues", null);
             IValvariaCutCrudesFracModelInfo nap = branch.FindFracModelInfo("NAP");
             IValvariaCutCrudesFracModelInfo res = branch.FindFracModelInfo("RES");
@@ -81,17 +88,17 @@ namespace VALVARIA.Tests
 
             // The run tunes the cut point towards the one that splits the blend 40:60 (217.6 degC).
             calibrate.RunCommand("RunSCDCalibration", null);
-            var all = new VALVARIACommandGeneralResult { Parameter = "ATMT" };
+            var all = new VALVARIACommandGeneralResult { Parameter = "CDU" };
             settings.RunCommand("GetAllCuts", all);
             Assert.Equal(new[] { "NAP", "RES" }, all.Result);
-            var results = new VALVARIACommandGeneralResult { Parameter = "ATMT" };
+            var results = new VALVARIACommandGeneralResult { Parameter = "CDU" };
             settings.RunCommand("GetSCDCalibResult", results);
             IValvariaCutCrudesFracModelInfo tuned = ((IValvariaCutCrudesSCDCalibResults)results.Result).TuningParameters["NAP"];
             Assert.InRange(tuned.EffectiveCutPoint, 212, 224);
             Assert.Equal(230, nap.EffectiveCutPoint, 6);
 
             // The transfer writes the tuned parameters into the branch's fractionation model.
-            review.RunCommand("SetCurrentTower", "ATMT");
+            review.RunCommand("SetCurrentTower", "CDU");
             review.TransferParameterCommand.Execute(null);
             Assert.Equal(tuned.EffectiveCutPoint, nap.EffectiveCutPoint);
             Assert.Equal(tuned.SIBottom, nap.SIBottom);

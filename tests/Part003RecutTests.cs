@@ -85,9 +85,12 @@ namespace VALVARIA.Tests
                 setup.PIMSCrudeName = crude;
                 setup.Action = (int)BelneLia.TorroRex.Infrastructure.Interopt.AFAMPIMSHostWrapper.PimsAssayAction.Update;
             }
-            foreach (var (code, property) in new[] { ("VBAL", "CutYieldByVol"), ("WBAL", "CutYieldByWt"), ("SUL", "SulfurByWt") })
+            // In the units the PIMS property map gives them: the balances as fractions.
+            foreach (var (code, property, unit) in new[] { ("VBAL", "CutYieldByVol", "fract."), ("WBAL", "CutYieldByWt", "fract."), ("SUL", "SulfurByWt", "%") })
             {
-                valvariaCase.PIMSTables.CreatePropertyInfo(code, valvariaCase).AssayManagerPropInstance = valvariaCase.CreatePropertyInstance(property);
+                IValvariaPropertyInstance instance = valvariaCase.CreatePropertyInstance(property);
+                instance.UnitValue = instance.UnitDimension.FindValue(unit);
+                valvariaCase.PIMSTables.CreatePropertyInfo(code, valvariaCase).AssayManagerPropInstance = instance;
             }
             foreach (var (cut, ivt, fvt) in new[] { ("LN1", VALVARIAPreDefineValue.IBP, 180.0), ("DS1", 180.0, 350.0), ("RS1", 350.0, VALVARIAPreDefineValue.FBP) })
             {
@@ -114,13 +117,13 @@ namespace VALVARIA.Tests
             var results = (VALVARIARecuttingResultList)command.Output.Parameters.Single();
             double? Value(string property, string cut, string crude) =>
                 results.Results.Single(r => r.PropertyCode == property && r.CutCode == cut).CrudeValues.Single(v => v.CrudeCode == crude).Value;
-            // Volume yields are the TBP's cumulative volume at the cut points (ARL: 24 % at 180 °C, 55 % at 350 °C).
-            Assert.Equal(new[] { 24.0, 31.0, 45.0 }, new[] { "LN1", "DS1", "RS1" }.Select(cut => Math.Round(Value("VBAL", cut, "ARL").Value, 6)));
-            Assert.Equal(new[] { 29.0, 33.0, 38.0 }, new[] { "LN1", "DS1", "RS1" }.Select(cut => Math.Round(Value("VBAL", cut, "BRT").Value, 6)));
+            // Volume fractions are the TBP's cumulative volume at the cut points (ARL: 24 % at 180 °C, 55 % at 350 °C).
+            Assert.Equal(new[] { 0.24, 0.31, 0.45 }, new[] { "LN1", "DS1", "RS1" }.Select(cut => Math.Round(Value("VBAL", cut, "ARL").Value, 6)));
+            Assert.Equal(new[] { 0.29, 0.33, 0.38 }, new[] { "LN1", "DS1", "RS1" }.Select(cut => Math.Round(Value("VBAL", cut, "BRT").Value, 6)));
             foreach (string crude in new[] { "ARL", "BRT" })
             {
-                // The mass yields share out the whole crude too, the light cut less by mass than by volume.
-                Assert.Equal(100, new[] { "LN1", "DS1", "RS1" }.Sum(cut => Value("WBAL", cut, crude).Value), 6);
+                // The mass fractions share out the whole crude too, the light cut less by mass than by volume.
+                Assert.Equal(1, new[] { "LN1", "DS1", "RS1" }.Sum(cut => Value("WBAL", cut, crude).Value), 6);
                 Assert.True(Value("WBAL", "LN1", crude) < Value("VBAL", "LN1", crude));
                 Assert.True(Value("SUL", "DS1", crude) < Value("SUL", "RS1", crude));
             }
@@ -128,6 +131,39 @@ namespace VALVARIA.Tests
             Assert.True(Value("SUL", "DS1", "ARL") > 0.25 && Value("SUL", "DS1", "ARL") < 1.3);
             Assert.True(Value("SUL", "RS1", "ARL") > 4 * Value("SUL", "RS1", "BRT"));
             Assert.DoesNotContain(results.Results, r => r.PropertyCode == "SUL" && r.CutCode == "LN1");
+        }
+
+        /// <summary>
+        /// Issue 16, update assays to PIMS: its progress window and the recut screen's preview name WPF types,
+        /// so the test runs the write-back's first step and the update PIMS is then asked for.
+        /// </summary>
+        [Fact]
+        public void TheUpdateWritesEachCrudesGravitiesFromItsDensityBackToPims()
+        {
+            var (container, valvariaCase) = SampleBranch();
+            foreach (string step in new[] { "VALVARIAReCutSetupViewModel", "VALVARIAReCutCutInfoViewModel", "VALVARIAReCutFractionationViewModel", "VALVARIATowerLossCutViewModel", "VALVARIARecutPropertyCutMapViewModel", "VALVARIAReCutPreviewViewModel" })
+            {
+                container.RegisterType<IValvariaViewModel, VALVARIABasicViewModel>(step);
+            }
+            // PIMS holds branch BR1 with the crudes' old gravities.
+            Crude Old(string name) => new Crude { Name = name, Properties = new List<Property> { Pims.P("*APICRD", 30), Pims.P("*SPGCRD", 0.9) }, Cuts = new List<Cut>() };
+            var planning = new AssayManagerStandIn();
+            planning.SetAssays(new Assays { new Mode { Name = "BR1", Crudes = new List<Crude> { Old("ARL"), Old("BRT") } } });
+            planning.SetCurrentAssay("BR1");
+            planning.UpdateAssays();
+            AssayManagerEndpoint.Open("update-test", planning);
+            Assert.True(AFAMPIMSServiceProxy.InitializeServiceProxy("update-test"));
+            var recut = new VALVARIAReCutViewModel(container, container.Resolve<IEventAggregator>()) { Parent = new VALVARIABasicViewModel { Name = "BR1" } };
+
+            recut.SaveAssayX();
+            AFAMPIMSServiceProxy.Proxy.UpdateAssays();
+
+            Assert.False(AFAMPIMSServiceProxy.CallBack.isError);
+            Assert.True(AFAMPIMSServiceProxy.RefreshData());
+            Crude arl = AFAMPIMSServiceProxy.GetModeByBranchName("BR1").Crudes.Single(c => c.Name == "ARL");
+            // ARL's 860.93 kg/m3 is a specific gravity of 0.8618 (water 999.016 kg/m3 at 60 °F) and 32.70 °API.
+            Assert.Equal(0.8618, arl.Properties.Single(p => p.Name == "*SPGCRD").Value, 4);
+            Assert.Equal(32.70, arl.Properties.Single(p => p.Name == "*APICRD").Value, 2);
         }
 
         [Fact]

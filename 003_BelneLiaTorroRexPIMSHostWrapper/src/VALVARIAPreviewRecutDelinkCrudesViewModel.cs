@@ -133,13 +133,13 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         List<string> swingCuts = new List<string>();
                         foreach (IValvariaCutCrudesTowerCut cc in tower.CutList.Cuts)
                         {
-                            if (cc.Type == VALVARIACutCrudesTowerCutType.SideStripperHeart
+                            if (VALVARIAReCutFractionationViewModel.GetCalculationCutType(cc.Type) == VALVARIACutCrudesTowerCutType.SideStripperHeart
                                 && !SideStrippertopcuts.Contains(cc.Name))
                             {
                                 SideStrippertopcuts.Add(cc.Name);
                             }
 
-                            if (cc.Type == VALVARIACutCrudesTowerCutType.SideStripperTop
+                            if (VALVARIAReCutFractionationViewModel.GetCalculationCutType(cc.Type) == VALVARIACutCrudesTowerCutType.SideStripperTop
                                 && !SideStripperheartcuts.Contains(cc.Name))
                             {
                                 SideStripperheartcuts.Add(cc.Name);
@@ -153,13 +153,13 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                                 }
                             }
 
-                            if (cc.Type == VALVARIACutCrudesTowerCutType.SMPSwingCut
+                            if (VALVARIAReCutFractionationViewModel.GetCalculationCutType(cc.Type) == VALVARIACutCrudesTowerCutType.SMPSwingCut
                                 && !swingCuts.Contains(cc.Name))
                             {
                                 swingCuts.Add(cc.Name);
                             }
 
-                            if (cc.Type == VALVARIACutCrudesTowerCutType.BottomHeart
+                            if (VALVARIAReCutFractionationViewModel.GetCalculationCutType(cc.Type) == VALVARIACutCrudesTowerCutType.BottomHeart
                                 && !alleccetcuts.Contains(cc.Name))
                             {
                                 alleccetcuts.Add(cc.Name);

@@ -49,7 +49,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 IValvariaCutCrudesCutInfo cutinfo = CutCrudeObject.CutInfoList.ElementAt(i);
                 bool isFoundType2 = false;
                 for( int j = 0; j < cutlist.Cuts.Count(); j++ ) {
-                    if (cutlist.Cuts.ElementAt(j).Name.Equals(cutinfo.PIMSCutCode) && cutlist.Cuts.ElementAt(j).Type == VALVARIACutCrudesTowerCutType.SimulationCut )
+                    if (cutlist.Cuts.ElementAt(j).Name.Equals(cutinfo.PIMSCutCode) && VALVARIAReCutFractionationViewModel.GetCalculationCutType(cutlist.Cuts.ElementAt(j).Type) == VALVARIACutCrudesTowerCutType.SimulationCut )
                     {
                         // found in cutlist and SCD
                         isFoundType2 = true;

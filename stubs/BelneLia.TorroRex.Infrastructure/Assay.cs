@@ -173,16 +173,29 @@ namespace BelneLia.TorroRex.Infrastructure
     public interface IValvariaCalculateAssay
     {
         bool IsInputDataValid(IValvariaAssay assay);
+        /// <summary>Sets value (VType avtCalculated) to the cut's value of the instance's property; bounds of
+        /// the cut beyond the assay's boiling range leave that end open.</summary>
         void CalculateProperty(IValvariaAssay assay, IValvariaCutDescription cut, IValvariaPropertyInstance instance, IValvariaPropertyValue value);
         double GetCompViscIdx(IValvariaComponent component, double temperatureSI);
         double ConvertFromIndex(double index, string propertyName);
         int RunSCDCalibration(IValvariaCase valvariaCase, IValvariaCutCrudes cutCrudes, string modelPath, string modelName);
+        /// <summary>Writes into output, per product of cutComponents (a double[] per product: its amount of
+        /// each of the assay's micro-cuts), the named property (SI) of the product; instance, when given,
+        /// names the property and its parameter.</summary>
         void SCDCalculateProperty(IValvariaAssay assay, ArrayList cutComponents, IValvariaPropertyInstance instance, string propertyName, double[] output);
         void SCDCalculateProperty(IValvariaAssay assay, ArrayList cutComponents, IValvariaPropertyInstance instance, string propertyName, double[] lowerBoilingPoints, double[] output);
-        void RunOOMFWithSCD_Wrapper(IValvariaAssay assay, string recutTag, double[] productComp, string modelPath, string modelName, IValvariaCutCrudes cutCrudes,
-            int numRows, int numCuts, string[] compNames, string[] compCuts, string[] cutIds, string[] cutNames,
-            double[] top, double[] bottom, double[] topUser, double[] bottomUser, double[] fractions, double[] prodMass, double[] prodVol, double[] yields,
-            double[][] results, int mode, bool flag, bool[] isPureComp,
+        /// <summary>
+        /// Distils a feed in one column: the assay's crude (feed null), or a feed of its micro-cuts (mass %
+        /// of each). Products: numPure pure components first (their feed fractions in pureFractions), then
+        /// the column's products, each with its cut point (degC, plus its offset) and reciprocal spreads
+        /// (0 for sharp). Writes per product its flow (mass % of feed) into productFlows (and the column's
+        /// into columnFlows), its amount of each pure component and micro-cut into compositions, and its
+        /// distillation curve under feedTag (the assay's name when empty) + product tag.
+        /// </summary>
+        void RunOOMFWithSCD_Wrapper(IValvariaAssay assay, string feedTag, double[] feed, string modelPath, string modelName, IValvariaCutCrudes cutCrudes,
+            int numPure, int numProducts, string[] pureNames, string[] pureTags, string[] productTags, string[] productNames,
+            double[] cutPoints, double[] cutPointOffsets, double[] siTops, double[] siBottoms, double[] pureFractions, double[] columnFlows, double[] productFlows, double[] sharpYields,
+            double[][] compositions, int basis, bool hasPure, bool[] isPure,
             ref Dictionary<string, double[]> prodDistTemp, ref Dictionary<string, double[]> prodDistYield, ref Dictionary<string, int> prodDistNum);
     }
 }

@@ -5,7 +5,6 @@ namespace BelneLia.TorroRex.Infrastructure
 
     public enum ValvariaValueType
     {
-        avtCalculated,
         avtNotAvailable,
         Bool,
         Boolean,
@@ -15,7 +14,6 @@ namespace BelneLia.TorroRex.Infrastructure
         Disabled,
         Discrete,
         Double,
-        DoubleType,
         DoubleValue,
         Empty,
         EnumString,
@@ -33,7 +31,6 @@ namespace BelneLia.TorroRex.Infrastructure
         Real,
         RelativeValue,
         RelativeVector,
-        SingleValue,
         String,
         string_,
         StringLabel,
@@ -49,7 +46,13 @@ namespace BelneLia.TorroRex.Infrastructure
         valvariaSTRING,
         ValvariaString,
         Vector,
-        wValue
+        wValue,
+        // A number. The distillation preview reads one the engine calculated as avtCalculated (cut
+        // yields), DoubleType (cut properties) or SingleValue (swing cuts): one value type under
+        // these names and Double.
+        DoubleType = Double,
+        SingleValue = Double,
+        avtCalculated = Double
     }
 
     public enum ValvariaValueState
@@ -64,8 +67,6 @@ namespace BelneLia.TorroRex.Infrastructure
 
     public enum ValvariaAssayStatus
     {
-        asNormal,
-        Base,
         Blended,
         Calculated,
         CharacterizationFailure,
@@ -73,20 +74,25 @@ namespace BelneLia.TorroRex.Infrastructure
         Edit,
         Edited,
         FluidPackage,
-        Inlined,
         InputChange,
         New,
-        Normal,
         NotCharacterized,
-        OK,
         RechacterizationRecommended,
-        SampleReady,
-        Update,
         valvariaInputComplete,
         valvariaPartiallyCalculated,
-        // The plug-ins call a characterized assay Ready (recut, PIMS setup) or Characterized
-        // (characterize step, micro-cut selection): one status under both names.
-        Ready = Characterized
+        // A characterized assay, whose results can be read, goes by several names in the plug-ins:
+        // Ready (recut, PIMS setup), Characterized (characterize step, micro-cut selection),
+        // SampleReady, asNormal and Base (distillation preview), OK (delink preview, evaluation),
+        // Normal (PIMS assays built), Inlined and Update (bulk values and FBP written back to PIMS).
+        // Each guards reading the assay's results: one status under all these names.
+        Ready = Characterized,
+        SampleReady = Characterized,
+        asNormal = Characterized,
+        Base = Characterized,
+        OK = Characterized,
+        Normal = Characterized,
+        Inlined = Characterized,
+        Update = Characterized
     }
 
     public enum ValvariaAssayType
@@ -187,7 +193,6 @@ namespace BelneLia.TorroRex.Infrastructure
     {
         A_Ave,
         A_Real,
-        BottomHeart,
         Empty,
         Feed,
         HSR,
@@ -198,13 +203,19 @@ namespace BelneLia.TorroRex.Infrastructure
         Normal,
         Product,
         SideReboiled,
-        SideStripperHeart,
-        SideStripperTop,
-        SimulationCut,
         SingularCut,
-        SMPSwingCut,
         Swing,
-        SwingCut
+        SwingCut,
+        // The distillation previews name the kinds of tower cut the calculation reads in two ways: a
+        // product SingularCut or SideStripperTop (SimulationCut in the swing-cut step), a feed
+        // LightInitialPoint or SideStripperHeart, a swing cut SwingCut or SMPSwingCut, a loss cut
+        // LossCut or BottomHeart: one type under each set of names. The fractionation editor's own
+        // types map onto them (VALVARIAReCutFractionationViewModel.GetCalculationCutType).
+        SideStripperTop = SingularCut,
+        SimulationCut = SingularCut,
+        SideStripperHeart = LightInitialPoint,
+        SMPSwingCut = SwingCut,
+        BottomHeart = LossCut
     }
 
     public static class ValvariaResult

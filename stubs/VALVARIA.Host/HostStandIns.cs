@@ -15,7 +15,7 @@ namespace VALVARIA.Host
         {
             InMemoryUnitTable units = InMemoryUnitTable.CreateSI(new Dictionary<string, string>
             {
-                { "Temperature", "K" }, { "Fraction", "%" }, { "Density", "kg/m3" }, { "Viscosity", "cSt" }
+                { "Temperature", "K" }, { "Fraction", "%" }, { "Standard Density", "kg/m3" }, { "Viscosity", "cSt" }
             });
             var catalogue = new InMemoryPropertyList(units);
             var caseManager = new InMemoryCaseManager(catalogue);

@@ -47,7 +47,7 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
         public string Description { get; set; }
         public string PIMSTag { get; set; }
         public string FromSource { get; set; }
-        public ValvariaAssayStatus Status { get; set; }
+        public ValvariaAssayStatus Status { get; set; } = ValvariaAssayStatus.NotCharacterized;
         public DateTime AssayDate { get; set; }
         public DateTime SampleDate { get; set; }
         public string Country { get; set; }
@@ -252,6 +252,14 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
             Description.Status = ValvariaAssayStatus.Characterized;
         }
 
+        /// <summary>The mass yield (%) of each micro-cut, in their order.</summary>
+        internal double[] MicroCutMassYields()
+        {
+            IValvariaPropertiesForCutsTable microCuts = MicroCuts;
+            IValvariaPropertyInstance mass = microCuts.Properties.PropertyInstancesForProperty(MassYield).FirstOrDefault();
+            return microCuts.Cuts.Cuts.Select(c => mass == null ? 0 : microCuts[c, mass]?.ValueSI ?? 0).ToArray();
+        }
+
         /// <summary>The micro-cuts made from the description's TBP points and cut data (see the top of this file).</summary>
         public IValvariaPropertiesForCutsTable MicroCuts
         {
@@ -318,37 +326,47 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
             }
             double lower = double.IsNaN(cut.LowerTemperature.ValueSI) ? double.MinValue : cut.LowerTemperature.ValueSI;
             double upper = double.IsNaN(cut.UpperTemperature.ValueSI) ? double.MaxValue : cut.UpperTemperature.ValueSI;
+            double value = Blend(instance, (microCut, index) =>
+            {
+                double low = microCut.LowerTemperature.ValueSI, high = microCut.UpperTemperature.ValueSI;
+                return Math.Max(0, Math.Min(upper, high) - Math.Max(lower, low)) / (high - low);
+            });
+            // The plug-ins read a calculated cut value as a Value.
+            return double.IsNaN(value) ? null
+                : new InMemoryPropertyValue(instance.UnitValue, instance.Property.DefaultUnit) { ValueSI = value, VType = ValvariaValueType.Value };
+        }
+
+        /// <summary>The instance's property (SI) of a blend that takes the given share (0..1) of each
+        /// micro-cut: yields add up, other properties average by the volume taken. NaN when no micro-cut
+        /// in the blend has a value.</summary>
+        internal double Blend(IValvariaPropertyInstance instance, Func<IValvariaCutDescription, int, double> share)
+        {
             IValvariaPropertiesForCutsTable microCuts = MicroCuts;
             IValvariaPropertyInstance own = microCuts.Properties.PropertyInstances.OfType<InMemoryPropertyInstance>().FirstOrDefault(i => i.SameAs(instance));
             IValvariaPropertyInstance weight = microCuts.Properties.PropertyInstancesForProperty(VolumeYield).FirstOrDefault();
             double sum = 0, weights = 0;
-            foreach (IValvariaCutDescription microCut in microCuts.Cuts.Cuts)
+            for (int index = 0; index < microCuts.Cuts.Length; index++)
             {
-                double low = microCut.LowerTemperature.ValueSI, high = microCut.UpperTemperature.ValueSI;
-                double share = Math.Max(0, Math.Min(upper, high) - Math.Max(lower, low)) / (high - low);
+                IValvariaCutDescription microCut = microCuts.Cuts[index];
+                double taken = share(microCut, index);
                 IValvariaPropertyValue value = own == null ? null : microCuts[microCut, own];
-                if (share <= 0 || value == null)
+                if (taken <= 0 || value == null)
                 {
                     continue;
                 }
                 if (instance.Property.Name.StartsWith("CutYield", StringComparison.Ordinal))
                 {
-                    sum += share * value.ValueSI;
+                    sum += taken * value.ValueSI;
                     weights = 1;
                 }
                 else
                 {
-                    double w = share * (weight == null ? 1 : microCuts[microCut, weight]?.ValueSI ?? 0);
+                    double w = taken * (weight == null ? 1 : microCuts[microCut, weight]?.ValueSI ?? 0);
                     sum += w * value.ValueSI;
                     weights += w;
                 }
             }
-            if (weights <= 0)
-            {
-                return null;
-            }
-            // The plug-ins read a calculated cut value as a Value.
-            return new InMemoryPropertyValue(instance.UnitValue, instance.Property.DefaultUnit) { ValueSI = sum / weights, VType = ValvariaValueType.Value };
+            return weights > 0 ? sum / weights : double.NaN;
         }
 
         /// <summary>A new cut with no cut points, for CutProperty.</summary>

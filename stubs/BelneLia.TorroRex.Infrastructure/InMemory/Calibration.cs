@@ -1,4 +1,4 @@
-// Plain stand-in for the host engine: the SCD calibration of a branch and the calculator that runs it.
+// Plain stand-in for the host engine: the SCD calibration of a branch, which the calculator (Calculate.cs) runs.
 // Each tower of the branch gets a calibration tower: tables of the measured light and heavy products
 // (one heavy product per product cut of the tower), the tower's configuration read from its cuts, and
 // the results of the last run. The arithmetic works on the heavy products that have a mass flow and at
@@ -8,7 +8,6 @@
 // Cut points are in the product cut's temperature unit, spreads in degC (the recut reads their
 // reciprocals as the SCD sloppiness). Light products are kept for the screens only.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using SCDVisualization.SCDAccess;
@@ -368,37 +367,5 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
     {
         public IEnumerable<string> PIMSCutCodes => TuningParameters.Keys.ToList();
         public Dictionary<string, IValvariaCutCrudesFracModelInfo> TuningParameters { get; } = new Dictionary<string, IValvariaCutCrudesFracModelInfo>();
-    }
-
-    /// <summary>The calculation engine; of its members only the SCD calibration is kept by the stand-in.</summary>
-    public class InMemoryCalculateAssay : IValvariaCalculateAssay
-    {
-        /// <summary>Calibrates every tower of the branch's calibration: 0 when one or more towers were
-        /// calibrated, 1 when no tower has two measured products.</summary>
-        public int RunSCDCalibration(IValvariaCase valvariaCase, IValvariaCutCrudes cutCrudes, string modelPath, string modelName)
-        {
-            bool calibrated = false;
-            foreach (InMemorySCDCalibTower tower in cutCrudes.SCDCalib.Towers.Values.OfType<InMemorySCDCalibTower>())
-            {
-                calibrated |= tower.Calibrate();
-            }
-            return calibrated ? 0 : 1;
-        }
-
-        public bool IsInputDataValid(IValvariaAssay assay) => throw InMemoryEngine.NotHere(nameof(IsInputDataValid));
-        public void CalculateProperty(IValvariaAssay assay, IValvariaCutDescription cut, IValvariaPropertyInstance instance, IValvariaPropertyValue value) =>
-            throw InMemoryEngine.NotHere(nameof(CalculateProperty));
-        public double GetCompViscIdx(IValvariaComponent component, double temperatureSI) => throw InMemoryEngine.NotHere(nameof(GetCompViscIdx));
-        public double ConvertFromIndex(double index, string propertyName) => throw InMemoryEngine.NotHere(nameof(ConvertFromIndex));
-        public void SCDCalculateProperty(IValvariaAssay assay, ArrayList cutComponents, IValvariaPropertyInstance instance, string propertyName, double[] output) =>
-            throw InMemoryEngine.NotHere(nameof(SCDCalculateProperty));
-        public void SCDCalculateProperty(IValvariaAssay assay, ArrayList cutComponents, IValvariaPropertyInstance instance, string propertyName, double[] lowerBoilingPoints, double[] output) =>
-            throw InMemoryEngine.NotHere(nameof(SCDCalculateProperty));
-        public void RunOOMFWithSCD_Wrapper(IValvariaAssay assay, string recutTag, double[] productComp, string modelPath, string modelName, IValvariaCutCrudes cutCrudes,
-            int numRows, int numCuts, string[] compNames, string[] compCuts, string[] cutIds, string[] cutNames,
-            double[] top, double[] bottom, double[] topUser, double[] bottomUser, double[] fractions, double[] prodMass, double[] prodVol, double[] yields,
-            double[][] results, int mode, bool flag, bool[] isPureComp,
-            ref Dictionary<string, double[]> prodDistTemp, ref Dictionary<string, double[]> prodDistYield, ref Dictionary<string, int> prodDistNum) =>
-            throw InMemoryEngine.NotHere(nameof(RunOOMFWithSCD_Wrapper));
     }
 }

@@ -4,8 +4,9 @@
 // PIMS branch, in the form the recut worker (stubs/VALVARIATaskWorker) reads:
 //   <Case><Branch Name=".."><Cut Tag=".." FBP=".." SITop=".." SIBottom=".."/>...</Branch>
 //         <Assay Name=".." ...><MicroCut Lower=".." Upper=".."><Property Tag=".." Value=".."/>...</MicroCut>...</Assay></Case>
-// Temperatures are in K. A micro-cut carries WBAL and VBAL (its mass and volume yields, %) and the
-// value of each property the PIMS property map maps, under its PIMS code, in the mapped instance's unit.
+// Temperatures are in K. A micro-cut carries the value of each property the PIMS property map maps,
+// under its PIMS code, in the mapped instance's unit, and WBAL and VBAL (its mass and volume yields,
+// in % where the map does not map them).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -183,13 +184,11 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
         private static IEnumerable<XElement> MicroCuts(InMemoryAssay assay, IValvariaPIMSTables pimsTables)
         {
             IValvariaPropertiesForCutsTable microCuts = assay.MicroCuts;
-            var tags = new List<(string Tag, IValvariaPropertyInstance Mapped)>
+            var tags = pimsTables.PropInfoList.Where(p => p.AssayManagerPropInstance != null).Select(p => (Tag: p.PIMSPropertyCode, Mapped: p.AssayManagerPropInstance)).ToList();
+            foreach (var (tag, yield) in new[] { ("WBAL", "CutYieldByWt"), ("VBAL", "CutYieldByVol") }.Where(y => tags.All(t => t.Tag != y.Item1)))
             {
-                ("WBAL", microCuts.Properties.PropertyInstancesForProperty("CutYieldByWt").FirstOrDefault()),
-                ("VBAL", microCuts.Properties.PropertyInstancesForProperty("CutYieldByVol").FirstOrDefault())
-            };
-            tags.AddRange(pimsTables.PropInfoList.Where(p => p.AssayManagerPropInstance != null && p.PIMSPropertyCode != "WBAL" && p.PIMSPropertyCode != "VBAL")
-                .Select(p => (p.PIMSPropertyCode, p.AssayManagerPropInstance)));
+                tags.Add((tag, microCuts.Properties.PropertyInstancesForProperty(yield).FirstOrDefault()));
+            }
             foreach (IValvariaCutDescription cut in microCuts.Cuts.Cuts)
             {
                 var element = new XElement("MicroCut", new XAttribute("Lower", cut.LowerTemperature.ValueSI), new XAttribute("Upper", cut.UpperTemperature.ValueSI));

@@ -223,10 +223,11 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
         public void Remove(IValvariaCutCrudesTowerCut cut) => _cuts.Remove(cut);
     }
 
+    /// <summary>A cut of a tower; a cut put in a tower without a type (a loss cut the loss-cut step assigns) is Empty.</summary>
     public class InMemoryCutCrudesTowerCut : IValvariaCutCrudesTowerCut
     {
         public string Name { get; set; }
-        public VALVARIACutCrudesTowerCutType Type { get; set; }
+        public VALVARIACutCrudesTowerCutType Type { get; set; } = VALVARIACutCrudesTowerCutType.Empty;
     }
 
     /// <summary>The recut results of a branch: one result per property and cut, with a value per crude.</summary>

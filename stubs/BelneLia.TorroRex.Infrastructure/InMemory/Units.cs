@@ -1,7 +1,8 @@
 // Plain stand-in for the host engine: an in-memory unit table. Each unit converts linearly to SI
-// (SI = value * Factor + Offset); a table made with CreateSI holds one SI unit per dimension, whose
-// conversion is the identity (Temperature also C and F, the units the plug-ins name for cut
-// points), and one unit set named "SI".
+// (SI = value * Factor + Offset), API gravity excepted; a table made with CreateSI holds one SI unit
+// per dimension, whose conversion is the identity, with the other units the plug-ins name (C and F
+// beside K for cut points, fract. beside % for the PIMS balances, SG_60/60 and API beside kg/m3 for
+// the PIMS gravities), and one unit set named "SI".
 using System.Collections.Generic;
 using System.Linq;
 
@@ -21,6 +22,14 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
         public double Offset { get; }
         public double ConvertToSI(double value) => value * Factor + Offset;
         public double ConvertSIToThis(double value) => (value - Offset) / Factor;
+    }
+
+    /// <summary>API gravity of a density (kg/m3): 141.5 / SG - 131.5, SG the density over water's at 60 °F.</summary>
+    public class InMemoryApiGravity : IValvariaUnitValue
+    {
+        public string Name => "API";
+        public double ConvertToSI(double value) => 141.5 / (value + 131.5) * InMemoryUnitTable.WaterDensity60F;
+        public double ConvertSIToThis(double value) => 141.5 * InMemoryUnitTable.WaterDensity60F / value - 131.5;
     }
 
     public class InMemoryUnitDimension : IValvariaUnitDimension
@@ -59,6 +68,9 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
 
     public class InMemoryUnitTable : IValvariaUnitTable
     {
+        /// <summary>The density of water at 60 °F (kg/m3), the reference of the specific gravities.</summary>
+        public const double WaterDensity60F = 999.016;
+
         private readonly List<IValvariaUnitDimension> _dimensions = new List<IValvariaUnitDimension>();
         private readonly List<IValvariaUnitSet> _unitSets = new List<IValvariaUnitSet>();
 
@@ -79,13 +91,26 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
             foreach (var pair in siUnitByDimension)
             {
                 var unit = new InMemoryUnitValue(pair.Value);
-                table.AddDimension(pair.Key == "Temperature"
-                    ? new InMemoryUnitDimension(pair.Key, unit, new InMemoryUnitValue("C", 1, 273.15), new InMemoryUnitValue("F", 5.0 / 9, 273.15 - 32 * 5.0 / 9))
-                    : new InMemoryUnitDimension(pair.Key, unit));
+                table.AddDimension(new InMemoryUnitDimension(pair.Key, new IValvariaUnitValue[] { unit }.Concat(OtherUnits(pair.Value)).ToArray()));
                 si[pair.Key] = unit;
             }
             table.AddUnitSet(new InMemoryUnitSet("SI", si));
             return table;
+        }
+
+        private static IValvariaUnitValue[] OtherUnits(string siUnit)
+        {
+            switch (siUnit)
+            {
+                case "K":
+                    return new IValvariaUnitValue[] { new InMemoryUnitValue("C", 1, 273.15), new InMemoryUnitValue("F", 5.0 / 9, 273.15 - 32 * 5.0 / 9) };
+                case "%":
+                    return new IValvariaUnitValue[] { new InMemoryUnitValue("fract.", 100) };
+                case "kg/m3":
+                    return new IValvariaUnitValue[] { new InMemoryUnitValue("SG_60/60", WaterDensity60F), new InMemoryApiGravity() };
+                default:
+                    return new IValvariaUnitValue[0];
+            }
         }
     }
 }
