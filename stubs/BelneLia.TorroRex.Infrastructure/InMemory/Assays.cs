@@ -400,6 +400,22 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
             }
         }
 
+        /// <summary>Gives each cut of the table its value of each of the table's properties, as CutProperty does.</summary>
+        public void ReCut(IValvariaPropertiesForCutsTable table)
+        {
+            foreach (IValvariaCutDescription cut in table.Cuts.Cuts.ToList())
+            {
+                foreach (IValvariaPropertyInstance instance in table.Properties.PropertyInstances.ToList())
+                {
+                    IValvariaPropertyValue value = CutProperty(instance, cut);
+                    if (value != null)
+                    {
+                        table.CreateAt(cut, instance).ValueSI = value.ValueSI;
+                    }
+                }
+            }
+        }
+
         public IValvariaPropertyValue BulkProperty(IValvariaPropertyInstance instance) => Description.DetailBulkValue(instance);
 
         public IValvariaPropertyInstance CreatePropertyInstance(string propertyName)
@@ -428,7 +444,6 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
         public Dictionary<string, IValvariaPropertyInstance> RefsysPropNames => throw InMemoryEngine.NotHere(nameof(RefsysPropNames));
         public Dictionary<string, double> PureRefsysCompProps => throw InMemoryEngine.NotHere(nameof(PureRefsysCompProps));
         public Dictionary<string, Dictionary<string, double>> PureUserValues => throw InMemoryEngine.NotHere(nameof(PureUserValues));
-        public void ReCut(IValvariaPropertiesForCutsTable table) => throw InMemoryEngine.NotHere(nameof(ReCut));
         public List<string> UserProperties() => throw InMemoryEngine.NotHere(nameof(UserProperties));
     }
 }
