@@ -6,8 +6,9 @@
 //         <Assay Name=".."><MicroCut Lower=".." Upper=".."><Property Tag=".." Value=".."/>...</MicroCut>...</Assay></Case>
 // (cuts from light to heavy, each ending at its FBP; SITop/SIBottom are temperature spreads, absent
 // or 0 for a sharp cut and always sharp for /recut; the micro-cut properties WBAL and VBAL are its
-// mass and volume yields in %, the others blend by volume). It cuts the named assay with the SCD
-// engine and writes for every cut WBAL, VBAL and the blended properties as
+// mass and volume yields, the others blend by volume). It cuts the named assay with the SCD engine
+// and writes for every cut WBAL and VBAL (in the unit the micro-cuts give them) and the blended
+// properties as
 //   /recut: <RecutData><RecutValue PropertyTag CutTag Value/>...</RecutData>
 //   /scd:   <Data><RecutData>...</RecutData> plus ProdDistTemp, ProdDistYield (Item KeyName=assay+cut,
 //           Value DoubleValue), ProdFlow (Item KeyName DoubleValue) and ProdDistNum (Item KeyName=cut IntValue)</Data>
