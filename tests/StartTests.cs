@@ -111,6 +111,27 @@ namespace VALVARIA.Tests
             Assert.Equal(1, reloads);
         }
 
+        /// <summary>
+        /// Job 2, migration: the add-in copies an older version's UserAssayLibrary.aal into the current library
+        /// folder before the libraries load (its chooser is a window). The host holds it as its user library.
+        /// </summary>
+        [Fact]
+        public void AUserLibraryInTheCurrentFolderIsLoadedAsTheHostsUserLibrary()
+        {
+            IUnityContainer container = CreateContainer();
+            string v12 = Directory.CreateDirectory(Path.Combine(_customer, "V12")).FullName;
+            var migrated = new InMemoryAssayLibrary("UserAssayLibrary", Path.Combine(v12, "UserAssayLibrary.aal"));
+            migrated.AddAssay(new InMemoryAssayDescription("Mine", (InMemoryPropertyList)container.Resolve<IValvariaPropertyList>()));
+            migrated.Save();
+
+            HostStart.Start(container, Modules, null, _sample);
+
+            string name = VALVARIALibraryConfiguration.GetUserLibraryName();
+            Assert.Equal(BelneLia.TorroRex.Localization.VALVARIABasicScreensResource.TextUserAssayLibrary, name);
+            Assert.True(VALVARIALibraryConfiguration.Libraries.Single(c => c.Name == name).CanChange());
+            Assert.Equal(new[] { "Mine" }, VALVARIALibraryConfiguration.GetEngineLibraryObjectByLibraryName(container.Resolve<IValvariaAssayLibraryManager>(), name).AssayNames);
+        }
+
         [Fact]
         public void APimsStartConnectsThePlugInToTheSampleModelLoadsItsDataSavesTheCaseBesideItAndClosingEndsTheService()
         {

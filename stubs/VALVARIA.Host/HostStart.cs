@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.Infrastructure.InMemory;
+using BelneLia.TorroRex.Localization;
 using BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Utility;
@@ -75,12 +76,21 @@ namespace VALVARIA.Host
         /// <summary>
         /// Loads the custom libraries the library configuration lists (IsLoaded, or IsFail when the file
         /// cannot be loaded) and each built-in library file of the folder, which the configuration lists by
-        /// its file name, the engine's key; then has the library nodes rebuilt.
+        /// its file name, the engine's key; then has the library nodes rebuilt. The host's own user library,
+        /// UserAssayLibrary in the current library folder (where the library migration copies an older
+        /// version's), is listed first of the custom libraries (GetUserLibraryName), read-write, when its file is there.
         /// </summary>
         public static void LoadLibraries(IUnityContainer container, string folder)
         {
             var manager = (InMemoryAssayLibraryManager)container.Resolve<IValvariaAssayLibraryManager>();
             LibraryConfigs<LibraryConfig> configs = VALVARIALibraryConfiguration.Libraries;
+            string userName = VALVARIABasicScreensResource.TextUserAssayLibrary;
+            var user = new LibraryConfig { ID = Guid.NewGuid(), Name = userName, NodeText = userName, LibraryText = userName,
+                FilePath = Path.Combine(container.Resolve<IValvariaOptions>().CustomerPath, "V12"), FileName = "UserAssayLibrary", Access = 1 };
+            if (File.Exists(user.GetFullPath()) && !configs.Any(c => !c.IsBuildIn && c.GetFullPath() == user.GetFullPath()))
+            {
+                configs.Insert(0, user);
+            }
             foreach (LibraryConfig config in configs.Where(c => !c.IsBuildIn))
             {
                 config.IsLoaded = manager.LoadUserLibrary(config.FilePath, config.FileName);
