@@ -724,10 +724,20 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         {
                             towerCut = tower.CutList.Create(cut.Key);
                         }
-                        // Cut types not listed here leave a newly created cut with its default
-                        // type, and a reused cut with the type it already had.
+                        // Cut types not listed here (a loss cut, which the tower loss-cut step also
+                        // adds untyped) leave a newly created cut with its default type, and a
+                        // reused cut with the type it already had.
                         switch (cut.Value)
                         {
+                            case VALVARIAServiceTowerCutType.Feed:
+                                towerCut.Type = VALVARIACutCrudesTowerCutType.Feed;
+                                break;
+                            case VALVARIAServiceTowerCutType.Product:
+                                towerCut.Type = VALVARIACutCrudesTowerCutType.Product;
+                                break;
+                            case VALVARIAServiceTowerCutType.Ignore:
+                                towerCut.Type = VALVARIACutCrudesTowerCutType.Ignored;
+                                break;
                             case VALVARIAServiceTowerCutType.LSR:
                                 towerCut.Type = VALVARIACutCrudesTowerCutType.LSR;
                                 break;
