@@ -6,13 +6,12 @@ using BelneLia.TorroRex.Infrastructure.InMemory;
 using BelneLia.TorroRex.PIMSHostWrapper;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Utility;
-using Microsoft.Practices.Composite.Events;
 using VALVARIA.Host;
 using Xunit;
 
 namespace VALVARIA.Tests
 {
-    /// <summary>Issue 16: the SCD calibration wizard's steps, without their window and grids.</summary>
+    /// <summary>Job 17: the SCD calibration wizard's steps, without their window and grids.</summary>
     public class Part003CalibrationTests : IDisposable
     {
         private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
@@ -25,10 +24,7 @@ namespace VALVARIA.Tests
         [Fact]
         public void TheCalibrationGuessesAndTunesTheCutPointBetweenTheMeasuredProductsOfATower()
         {
-            var container = new UnityContainer();
-            container.RegisterInstance<IUnityContainer>(container);
-            container.RegisterInstance<IEventAggregator>(new EventAggregator());
-            HostStandIns.Register(container, _folder);
+            IUnityContainer container = HostStart.CreateContainer(_folder);
             // The sample library brings the properties the steps measure products in.
             string root = AppContext.BaseDirectory;
             while (!Directory.Exists(Path.Combine(root, "stubs", "SampleData")))

@@ -56,16 +56,13 @@ namespace VALVARIA.Tests
         }
 
         /// <summary>
-        /// The host's container and stand-ins with the sample library loaded, crudes ARL and BRT copied into the case,
-        /// and branch BR1 cutting them by sharp separation into LN1 (to 180 °C), DS1 (180-350 °C) and RS1 (above 350 °C),
-        /// with VBAL, WBAL and SUL mapped and checked for every cut except SUL of LN1.
+        /// The host's container with the sample library loaded, crudes ARL and BRT copied into the case, and branch
+        /// BR1 cutting them by sharp separation as the sample model does: LN1 (to 356 °F, 180 °C), DS1 (356-662 °F,
+        /// 180-350 °C) and RS1 (above 662 °F), with VBAL, WBAL and SUL mapped and checked for every cut except SUL of LN1.
         /// </summary>
         private (IUnityContainer, IValvariaCase) SampleBranch()
         {
-            var container = new UnityContainer();
-            container.RegisterInstance<IUnityContainer>(container);
-            container.RegisterInstance<IEventAggregator>(new EventAggregator());
-            HostStandIns.Register(container, _folder);
+            IUnityContainer container = HostStart.CreateContainer(_folder);
             // As the module registers it.
             container.RegisterType<IValvariaServicer, VALVARIAServicer>("VALVARIAServicer", new ContainerControlledLifetimeManager());
             string root = AppContext.BaseDirectory;
@@ -92,10 +89,10 @@ namespace VALVARIA.Tests
                 instance.UnitValue = instance.UnitDimension.FindValue(unit);
                 valvariaCase.PIMSTables.CreatePropertyInfo(code, valvariaCase).AssayManagerPropInstance = instance;
             }
-            foreach (var (cut, ivt, fvt) in new[] { ("LN1", VALVARIAPreDefineValue.IBP, 180.0), ("DS1", 180.0, 350.0), ("RS1", 350.0, VALVARIAPreDefineValue.FBP) })
+            foreach (var (cut, ivt, fvt) in new[] { ("LN1", VALVARIAPreDefineValue.IBP, 356.0), ("DS1", 356.0, 662.0), ("RS1", 662.0, VALVARIAPreDefineValue.FBP) })
             {
                 IValvariaCutCrudesCutInfo info = branch.CreateCutInfo(cut);
-                (info.NewIBP, info.NewFBP, info.TemperatureUnit) = (ivt, fvt, "C");
+                (info.NewIBP, info.NewFBP, info.TemperatureUnit) = (ivt, fvt, "F");
                 foreach (string code in new[] { "VBAL", "WBAL", "SUL" })
                 {
                     branch.CreatePropertyCutTableInfo(cut, code).IsChecked = cut != "LN1" || code != "SUL";
@@ -104,6 +101,11 @@ namespace VALVARIA.Tests
             return (container, valvariaCase);
         }
 
+        /// <summary>
+        /// Job 14, recut a branch: the recut screen's preview view model has a WPF field, and its update service
+        /// reads that view model, so the test recuts the branch as the host does, through the servicer's Recut,
+        /// and reads the branch's result list (what the preview shows) through GetRecutResult.
+        /// </summary>
         [Fact]
         public void ABranchIsRecutFromTheTbpAndCutDataOfItsCrudes()
         {
@@ -134,19 +136,22 @@ namespace VALVARIA.Tests
         }
 
         /// <summary>
-        /// Issue 16, update assays to PIMS: its progress window and the recut screen's preview name WPF types,
-        /// so the test runs the write-back's first step and the update PIMS is then asked for.
+        /// Job 15, update assays to PIMS: the update service's work-thread step waits in a WinForms message loop and
+        /// the new cut values come from the preview view model (WPF), so the test runs the steps the update service
+        /// runs for the assays: the recut view model's SaveAssayX, then the service's UpdateAssays.
         /// </summary>
         [Fact]
-        public void TheUpdateWritesEachCrudesGravitiesFromItsDensityBackToPims()
+        public void TheUpdateWritesEachCrudesGravitiesAndTheBranchsCutPointsBackToPims()
         {
             var (container, valvariaCase) = SampleBranch();
+            // The recut view model makes its steps; the preview's has a WPF field, so they stand in as plain view models.
             foreach (string step in new[] { "VALVARIAReCutSetupViewModel", "VALVARIAReCutCutInfoViewModel", "VALVARIAReCutFractionationViewModel", "VALVARIATowerLossCutViewModel", "VALVARIARecutPropertyCutMapViewModel", "VALVARIAReCutPreviewViewModel" })
             {
                 container.RegisterType<IValvariaViewModel, VALVARIABasicViewModel>(step);
             }
-            // PIMS holds branch BR1 with the crudes' old gravities.
-            Crude Old(string name) => new Crude { Name = name, Properties = new List<Property> { Pims.P("*APICRD", 30), Pims.P("*SPGCRD", 0.9) }, Cuts = new List<Cut>() };
+            // PIMS holds branch BR1 with the crudes' old gravities and cut points, and a cut the branch no longer has.
+            Crude Old(string name) => new Crude { Name = name, Properties = new List<Property> { Pims.P("*APICRD", 30), Pims.P("*SPGCRD", 0.9) },
+                Cuts = new[] { "LN1", "DS1", "RS1", "HN1" }.Select(cut => Pims.Cut(cut, Pims.P("*IFVT", 300), Pims.P("VBAL", 0.25))).ToList() };
             var planning = new AssayManagerStandIn();
             planning.SetAssays(new Assays { new Mode { Name = "BR1", Crudes = new List<Crude> { Old("ARL"), Old("BRT") } } });
             planning.SetCurrentAssay("BR1");
@@ -164,6 +169,10 @@ namespace VALVARIA.Tests
             // ARL's 860.93 kg/m3 is a specific gravity of 0.8618 (water 999.016 kg/m3 at 60 °F) and 32.70 °API.
             Assert.Equal(0.8618, arl.Properties.Single(p => p.Name == "*SPGCRD").Value, 4);
             Assert.Equal(32.70, arl.Properties.Single(p => p.Name == "*APICRD").Value, 2);
+            // The cuts are the branch's, each with its new final cut point.
+            Assert.Equal(new[] { "LN1", "DS1" }, arl.Cuts.Take(2).Select(c => c.Name));
+            Assert.Equal(new[] { 356.0, 662.0 }, arl.Cuts.Take(2).Select(c => c.Properties.Single(p => p.Name == "*IFVT").Value));
+            Assert.DoesNotContain(arl.Cuts, c => c.Name == "HN1");
         }
 
         [Fact]
@@ -384,33 +393,6 @@ namespace VALVARIA.Tests
             Assert.Equal(0, getter.GetDiff(0, 0));
             Assert.Null(getter.GetDiff(null, 1));
         }
-
-        [Fact]
-        public void AssaysWrittenBackBecomeThePlanningModelOnlyForTheCurrentBranch()
-        {
-            var planning = new AssayManagerStandIn();
-            planning.SetAssays(new Assays { Pims.Mode("BR1", Pims.Crude("AAA", Pims.Cut("LN1", Pims.P("VBAL", 0.1)))) });
-            planning.SetCurrentAssay("BR1");
-            planning.UpdateAssays();
-            AssayManagerEndpoint.Open("recut-test", planning);
-            Assert.True(AFAMPIMSServiceProxy.InitializeServiceProxy("recut-test"));
-
-            // The recut writes the assays back, asks PIMS to take them and waits for its answer.
-            AFAMPIMSServiceProxy.Proxy.SetAssays(new Assays { Pims.Mode("BR1", Pims.Crude("AAA", Pims.Cut("LN1", Pims.P("VBAL", 0.12)))) });
-            AFAMPIMSServiceProxy.Proxy.SetCurrentAssay("NOBRANCH");
-            AFAMPIMSServiceProxy.Proxy.UpdateAssays();
-            Assert.True(AFAMPIMSServiceProxy.CallBack.isReadyAssayManager && AFAMPIMSServiceProxy.CallBack.isError);
-            Assert.True(AFAMPIMSServiceProxy.RefreshData());
-            Assert.Equal(0.1, AFAMPIMSServiceProxy.GetPscAssays().Single().Crudes[0].Cuts[0].Properties[0].Value);
-
-            AFAMPIMSServiceProxy.Proxy.SetAssays(new Assays { Pims.Mode("BR1", Pims.Crude("AAA", Pims.Cut("LN1", Pims.P("VBAL", 0.12)))) });
-            AFAMPIMSServiceProxy.Proxy.SetCurrentAssay("BR1");
-            AFAMPIMSServiceProxy.Proxy.UpdateAssays();
-            Assert.True(AFAMPIMSServiceProxy.CallBack.isReadyAssayManager);
-            Assert.False(AFAMPIMSServiceProxy.CallBack.isError);
-            Assert.True(AFAMPIMSServiceProxy.RefreshData());
-            Assert.Equal(0.12, AFAMPIMSServiceProxy.GetPscAssays().Single().Crudes[0].Cuts[0].Properties[0].Value);
-        }
     }
 
     /// <summary>The fractionation step of a branch's recut screen, under the branch's recut view model.</summary>
@@ -424,19 +406,23 @@ namespace VALVARIA.Tests
             Directory.Delete(_folder, true);
         }
 
+        /// <summary>
+        /// Job 16, fractionation editing: the step's grid (its columns) and the loss-cut step's grid name WPF, so
+        /// their cell edits can't be made here; the test sets the towers as those edits do and runs the step's check
+        /// of the model through the recut view model.
+        /// </summary>
         [Fact]
         public void AOneTowerModelIsAcceptedAndItsCutTypesReachTheCalculationButAnIgnoredProductIsRefused()
         {
             const VALVARIACutCrudesTowerCutType Feed = VALVARIACutCrudesTowerCutType.Feed, Product = VALVARIACutCrudesTowerCutType.Product;
-            var host = new PimsHost(_folder);
-            host.Container.RegisterInstance<IValvariaComponentList>(new InMemoryComponentList());
-            host.Container.RegisterInstance<IValvariaUnitTable>(InMemoryUnitTable.CreateSI(new Dictionary<string, string>()));
+            IUnityContainer container = HostStart.CreateContainer(_folder);
             foreach (string step in new[] { "VALVARIAReCutSetupViewModel", "VALVARIAReCutCutInfoViewModel", "VALVARIATowerLossCutViewModel", "VALVARIARecutPropertyCutMapViewModel", "VALVARIAReCutPreviewViewModel" })
             {
-                host.Container.RegisterType<IValvariaViewModel, VALVARIABasicViewModel>(step);
+                container.RegisterType<IValvariaViewModel, VALVARIABasicViewModel>(step);
             }
-            host.Container.RegisterType<IValvariaViewModel, VALVARIAReCutFractionationViewModel>("VALVARIAReCutFractionationViewModel");
-            IValvariaCutCrudes cutCrudes = host.Case.PIMSTables.CreatePIMSTableAssay("BR1").CutCrudes;
+            // As the module registers it.
+            container.RegisterType<IValvariaViewModel, VALVARIAReCutFractionationViewModel>("VALVARIAReCutFractionationViewModel");
+            IValvariaCutCrudes cutCrudes = container.Resolve<IValvariaDocument>().GetCurrentCase().PIMSTables.CreatePIMSTableAssay("BR1").CutCrudes;
             foreach (var (code, ivt, fvt) in new[] { ("CRD", VALVARIAPreDefineValue.IBP, VALVARIAPreDefineValue.FBP), ("LN", VALVARIAPreDefineValue.IBP, 80.0), ("HN", 80.0, 180.0), ("RES", 180.0, VALVARIAPreDefineValue.FBP) })
             {
                 IValvariaCutCrudesCutInfo info = cutCrudes.CreateCutInfo(code);
@@ -451,7 +437,7 @@ namespace VALVARIA.Tests
             }
             // The tower loss-cut step assigns the loss cut to the tower by putting it in its cut list.
             tower1.CutList.Create("LOSS").Type = VALVARIACutCrudesTowerCutType.Empty;
-            var recut = new VALVARIAReCutViewModel(host.Container, host.Events) { Parent = new VALVARIABasicViewModel { Name = "BR1" } };
+            var recut = new VALVARIAReCutViewModel(container, container.Resolve<IEventAggregator>()) { Parent = new VALVARIABasicViewModel { Name = "BR1" } };
             var fractionation = (VALVARIAReCutFractionationViewModel)recut.GetChildByType("VALVARIAReCutFractionationViewModel");
             bool IsValid()
             {

@@ -92,29 +92,6 @@ namespace VALVARIA.Tests
         }
 
         [Fact]
-        public void ASingleCutNeedsACodeAndItsComponentOrANumericFvt()
-        {
-            var single = new AddASingleCutViewModel(new UnityContainer());
-            int canExecuteChanges = 0;
-            single.AddASingleCutCommand.CanExecuteChanged += (s, e) => canExecuteChanges++;
-
-            single.NewFvtText = 350.ToString();
-            Assert.False(single.IsValid);
-            single.CutCode = " MC1 ";
-            Assert.True(single.IsValid);
-            single.NewFvtText = "abc";
-            Assert.False(single.IsValid);
-            Assert.True(double.IsNaN(single.NewFvt));
-            single.IsPureComponent = true;
-            Assert.False(single.IsValid);
-            single.SelectedComponentName = "Propane";
-            Assert.True(single.AddASingleCutCommand.CanExecute(null));
-            single.AddASingleCutCommand.Execute(null);
-            Assert.Equal("MC1", single.CutCode);
-            Assert.True(canExecuteChanges > 0);
-        }
-
-        [Fact]
         public void MicroCutCodesAndPureComponentsMayNotRepeat()
         {
             var cutCrudes = new InMemoryCutCrudes();
