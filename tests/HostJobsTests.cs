@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.Infrastructure.InMemory;
+using BelneLia.TorroRex.PIMSHostWrapper;
 using BelneLia.TorroRex.PIMSHostWrapper.AddAssaysHandler;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.Utility;
@@ -72,29 +73,78 @@ namespace VALVARIA.Tests
             Assert.Empty(libraries.Children);
         }
 
-        [Fact]
-        public void LibraryAssaysSentToTheCaseGetASetupRowInTheCurrentBranch()
+        /// <summary>The case with branches BR1 and BR2 (current), a buy row and an estimated-crude row from the model, and the sample library.</summary>
+        private IValvariaPIMSTables PimsCase()
         {
-            var document = _container.Resolve<IValvariaDocument>();
-            IValvariaCase valvariaCase = document.GetCurrentCase();
-            valvariaCase.PIMSTables.CreatePIMSTableAssay("BR1");
-            valvariaCase.PIMSTables.CreatePIMSTableAssay("BR2");
+            HostStart.LoadLibraries(_container, Path.Combine(Part002And006Tests.SampleFolder(), "Libraries"));
+            IValvariaPIMSTables tables = _container.Resolve<IValvariaDocument>().GetCurrentCase().PIMSTables;
+            tables.CreatePIMSTableAssay("BR1");
+            tables.CreatePIMSTableAssay("BR2");
             _container.Resolve<IValvariaOptions>().CurrentPimsBranch = "BR2";
-            var library = new InMemoryAssayLibrary("Crudes2020");
-            library.AddAssay(new InMemoryAssayDescription("Arab Light", (InMemoryPropertyList)_container.Resolve<IValvariaPropertyList>()) { PIMSTag = "ARL" });
-            ((InMemoryAssayLibraryManager)_container.Resolve<IValvariaAssayLibraryManager>()).AddBuiltInLibrary("Crudes2020", library);
-            VALVARIALibraryConfiguration.Libraries.Add(new LibraryConfig { Name = "Crudes2020", LibraryText = "Crudes 2020", FileName = "Crudes2020", IsBuildIn = true });
-            // The setup handler, as the PIMS tables node builds it up.
-            _container.BuildUp(new VALVARIAAddAssaysHandler().SetupHandler);
+            tables.CreateBuyTable("ARL").BuySpecify = new[] { VALVARIABuyKeys.Min, VALVARIABuyKeys.Max, VALVARIABuyKeys.Cost, VALVARIABuyKeys.API, VALVARIABuyKeys.SPG }.ToDictionary(k => k, k => 1.0);
+            tables.CreateCrdDistTable("ESTARL", false).CrdDistConfig = new Dictionary<string, double> { { "CD1", 100 }, { "CD2", 50 } };
+            // The handlers, as the PIMS tables node builds them up.
+            _container.BuildUp(new VALVARIAAddAssaysHandler());
+            return tables;
+        }
 
-            // As the find-crude step's Apply sends its library assay.
-            document.SendLibraryAssaysToCase(new List<string> { "Arab Light" }, "Crudes2020");
+        [Fact]
+        public void LibraryAssaysAddedToTheCaseGetTheirRowsInTheBranchCrudeMapBuyAndCrudeDistillationTables()
+        {
+            IValvariaPIMSTables tables = PimsCase();
+            var recutLists = new List<VALVARIAPimsHandleCurrentBranchRecutListEventArgs>();
+            _events.GetEvent<VALVARIAPimsHandleCurrentBranchRecutListEvent>().Subscribe(recutLists.Add);
 
-            IValvariaAssay copy = valvariaCase.FindAssay("Arab Light");
-            Assert.NotSame(library.AssayDescription("Arab Light"), copy.Description);
-            Assert.Empty(valvariaCase.PIMSTables.PIMSTableAssays[0].CutCrudes.SetupList);
-            IValvariaCutCrudesSetUp setup = Assert.Single(valvariaCase.PIMSTables.PIMSTableAssays[1].CutCrudes.SetupList);
-            Assert.Equal(("ARL", "Arab Light"), (setup.PIMSCrudeCode, setup.PIMSCrudeName));
+            // As the find-crude step's Apply or the host's library screen sends a library assay.
+            _container.Resolve<IValvariaDocument>().SendLibraryAssaysToCase(new List<string> { "MAY" }, "SampleCrudes");
+
+            // Setup: the current branch only.
+            Assert.Empty(tables.PIMSTableAssays[0].CutCrudes.SetupList);
+            IValvariaCutCrudesSetUp setup = Assert.Single(tables.PIMSTableAssays[1].CutCrudes.SetupList);
+            Assert.Equal(("MAY", "MAY", false, (int)ValvariaPimsIntegration_Action.Action_Add), (setup.PIMSCrudeCode, setup.PIMSCrudeName, setup.IsUsedInPIMSTable, setup.Action));
+            Assert.Equal("MAY", Assert.Single(tables.SetupList).PIMSCrudeName);
+            // Buy: the model's columns, the minimum 0, and the assay's density as API and specific gravity.
+            IValvariaCutCrudesBuyTable buy = tables.BuyTable.Single(b => b.PIMSAssayCode == "MAY");
+            Assert.Equal(("MAY", false, 0.0), (buy.BuyTableText, buy.IsFromPIMS, buy.BuySpecify[VALVARIABuyKeys.Min]));
+            Assert.True(double.IsNaN(buy.BuySpecify[VALVARIABuyKeys.Max]));
+            double api = buy.BuySpecify[VALVARIABuyKeys.API], spg = buy.BuySpecify[VALVARIABuyKeys.SPG];
+            Assert.InRange(spg, 0.8, 1.0);
+            Assert.Equal(141.5 / spg - 131.5, api, 3);
+            // Crude distillation: EST + code on the model's crude units, not charged.
+            IValvariaCutCrudesCrdDistTable estimated = tables.CrdDistTable.Single(r => r.CrdDistName == "ESTMAY");
+            Assert.Equal(new[] { "CD1", "CD2" }, estimated.CrdDistConfig.Keys);
+            Assert.All(estimated.CrdDistConfig.Values, v => Assert.True(double.IsNaN(v)));
+            // The current branch's recut takes the crude into its list.
+            Assert.Equal(("BR2", "MAY"), (recutLists.Single().CurrentBranchName, recutLists.Single().RecutAssayList.Single()));
+        }
+
+        /// <summary>As the recut sends a crude its evaluation found, or the setup adds one to every branch.</summary>
+        [Fact]
+        public void AnEvaluatedCrudeIsBoughtAndChargedAsEvaluatedAndACrudeForAllBranchesGoesIntoEach()
+        {
+            IValvariaPIMSTables tables = PimsCase();
+            _container.Resolve<IValvariaDocument>().GetCurrentCase().CreateAssay("Spot");
+            var rebuilt = new List<List<string>>();
+            _events.GetEvent<VALVARIABuildSetupEvent>().Subscribe(e => rebuilt.Add(e.AssayBranchNames));
+
+            var evaluated = new VALVARIAAddAssaysEventArgs();
+            evaluated.Items.Add(new VALVARIAAddAssayItem { AssayCode = "spt", AssayName = "Spot", Sce = new VALVARIAAddAssayItemSce { Quality = 20, Price = 70, Cds = new[] { "CD2" } } });
+            _events.GetEvent<VALVARIAAddAssaysEvent>().Publish(evaluated);
+
+            IValvariaCutCrudesBuyTable buy = tables.BuyTable.Single(b => b.PIMSAssayCode == "spt");
+            Assert.Equal((20.0, 20.0, 70.0), (buy.BuySpecify[VALVARIABuyKeys.Min], buy.BuySpecify[VALVARIABuyKeys.Max], buy.BuySpecify[VALVARIABuyKeys.Cost]));
+            IValvariaCutCrudesCrdDistTable estimated = tables.CrdDistTable.Single(r => r.CrdDistName == "ESTSPT");
+            Assert.Equal((true, 1.0), (double.IsNaN(estimated.CrdDistConfig["CD1"]), estimated.CrdDistConfig["CD2"]));
+            Assert.Equal(new[] { "BR2" }, rebuilt.Single());
+
+            var toAll = new VALVARIAAddAssaysEventArgs();
+            toAll.Items.Add(new VALVARIAAddAssayItem { AssayCode = "spt", AssayName = "Spot", IsAddedToAllBranches = true });
+            _events.GetEvent<VALVARIAAddAssaysEvent>().Publish(toAll);
+
+            Assert.All(tables.PIMSTableAssays, b => Assert.Equal("spt", Assert.Single(b.CutCrudes.SetupList).PIMSCrudeCode));
+            Assert.Equal(new[] { "BR1", "BR2" }, rebuilt.Last());
+            Assert.Single(tables.SetupList);
+            Assert.Single(tables.CrdDistTable, r => r.CrdDistName == "ESTSPT");
         }
     }
 }

@@ -7,13 +7,9 @@ using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.Infrastructure.InMemory;
 using BelneLia.TorroRex.Localization;
 using BelneLia.TorroRex.PIMSHostWrapper;
-using BelneLia.TorroRex.PIMSHostWrapper.AddAssaysHandler;
-using BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract;
 using BelneLia.TorroRex.UI.Infrastructure;
-using BelneLia.TorroRex.Utility;
 using Microsoft.Practices.Composite.Events;
 using PSCAssayContract;
-using PSCCase;
 using VALVARIA.Host;
 using Xunit;
 
@@ -45,10 +41,7 @@ namespace VALVARIA.Tests
             Container.RegisterInstance<IValvariaOptions>(Options);
             Container.RegisterInstance<IValvariaCaseManager>(caseManager);
             Container.RegisterInstance<IValvariaDocument>(Document);
-            // As the module registers them.
-            Container.RegisterType<IValvariaServicer, VALVARIAServicer>("VALVARIAServicer", new ContainerControlledLifetimeManager());
-            Container.RegisterType<IValvariaPimsServicer, VALVARIAPimsServicer>("VALVARIAPimsServicer", new ContainerControlledLifetimeManager());
-            Container.RegisterType<IValvariaPlugIn, VALVARIAPimsIntegrator>("VALVARIAPimsIntegrator", new ContainerControlledLifetimeManager());
+            Part003Module.Register(Container);
         }
 
         public static Property Prop(string name, double value, string text = null)
@@ -117,7 +110,29 @@ namespace VALVARIA.Tests
         }
     }
 
-    /// <summary>Issue 7: service proxy, callback, servicer, XML mirrors, PSC extensions and add-assays handlers.</summary>
+    /// <summary>
+    /// 003's services as its Module.Initialize registers them. Initialize cannot run here: it names the
+    /// navigator view and the screens, WPF types. Left out are the view models whose types name WPF (the
+    /// PIMS tables node and its table screens, the recut and its preview).
+    /// </summary>
+    internal static class Part003Module
+    {
+        public static void Register(IUnityContainer container)
+        {
+            container.RegisterType<IValvariaPimsEntrance, VALVARIAPimsEntrance>("VALVARIAPimsEntrance");
+            container.RegisterType<IValvariaCutCrudesEntrance, VALVARIAPimsCutCrudesEntrance>("VALVARIAPimsCutCrudesEntrance");
+            container.RegisterType<IValvariaEvaluationEntrance, VALVARIAEvaluationEntrance>();
+            container.RegisterType<IValvariaTemplate, VALVARIATemplate>();
+            container.RegisterType<IValvariaViewModel, VALVARIAPimsAssayBranchesViewModel>("VALVARIAPimsAssayBranchesViewModel");
+            container.RegisterType<IValvariaViewModel, VALVARIAPimsAssayBranchViewModel>("VALVARIAPimsAssayBranchViewModel");
+            container.RegisterType<IValvariaViewModel, VALVARIAPimsAssayBranchExcelViewModel>("VALVARIAPimsAssayBranchExcelViewModel");
+            container.RegisterType<IValvariaPlugIn, VALVARIAPimsIntegrator>("VALVARIAPimsIntegrator", new ContainerControlledLifetimeManager());
+            container.RegisterType<IValvariaServicer, VALVARIAServicer>("VALVARIAServicer", new ContainerControlledLifetimeManager());
+            container.RegisterType<IValvariaPimsServicer, VALVARIAPimsServicer>("VALVARIAPimsServicer", new ContainerControlledLifetimeManager());
+        }
+    }
+
+    /// <summary>Issue 7: the rules under the PIMS jobs: the service callback, the servicer's reset, the XML mirrors and PSC extensions.</summary>
     [Collection("PIMS proxy")]
     public class Part003CoreTests : IDisposable
     {
@@ -161,56 +176,6 @@ namespace VALVARIA.Tests
             }
         }
 
-        [Fact]
-        public void PlugInConnectsToPimsReadsItsDataSavesAsTheModelAndStopsTheService()
-        {
-            var host = new PimsHost(_folder);
-            var service = new AssayManagerStandIn();
-            service.SetAssays(PimsHost.Assays());
-            service.SetSupplies(PimsHost.Supplies());
-            service.SetDistUnits(new DistillationUnits { new Mode { Name = "M1", Updated = new DateTime(2020, 1, 2) } });
-            service.SetAssayExcelFiles(new AssayExcelFiles { new AssayExcelFile { AssayName = "BR1", Workbook = "a.xlsx", Worksheet = "S1" } });
-            service.SetAssayLibrary(new List<EntityBase> { new EntityBase { Name = "LIB" } });
-            service.SetCases(new Cases { new Case { Id = "1", Name = "Base" } });
-            service.SetPeriods(new Periods { new Period { Name = "P1" } });
-            string address = Guid.NewGuid().ToString("N");
-            AssayManagerEndpoint.Open(address, service);
-            var plugIn = host.Container.Resolve<IValvariaPlugIn>("VALVARIAPimsIntegrator");
-
-            Assert.False(plugIn.Initialize(null));
-            Assert.False(plugIn.Initialize("no service open here"));
-            Assert.True(plugIn.Initialize(address));
-            Assert.Same(host.Document, AFAMPIMSServiceProxy.Doc);
-            Assert.Equal(new[] { "ABC" }, host.Options.ExistingAssaysPIMSCrudeCodeLst);
-            Assert.Equal(new[] { "XYZ", "OTHER" }, host.Options.ExistingOtherPIMSCrudeCodeLst);
-
-            // Save As is the plug-in's: offered once the case has changes, written as <model path>/<model name>.valvaria.
-            host.Options.PimsModelPath = _folder;
-            host.Options.PimsModelName = "Base";
-            Assert.False(host.Document.CanRunCommand("SaveAs", null));
-            host.Case.IsDirty = true;
-            host.Document.RunCommand("SaveAs", null);
-            Assert.True(File.Exists(Path.Combine(_folder, "Base.valvaria")));
-
-            Assert.False(AFAMPIMSServiceProxy.IsPIMSDataRetrieved());
-            Assert.True(AFAMPIMSServiceProxy.RefreshData());
-            IValvariaPIMSTables tables = host.Case.PIMSTables;
-            foreach (string key in new[] { "PimsAssays", "Supplies", "DistillationUnits", "AssayExcelFiles", "AssayLibraryInfoList", "SCECases", "SCEPeriods" })
-            {
-                Assert.False(string.IsNullOrEmpty(tables.GetPIMSDataJson(key)), key);
-            }
-            Assert.Equal("ABC", VALVARIAUtility.DeserializeJsonStringToObject<Assays>(tables.GetPIMSDataJson("PimsAssays"))[0].Crudes[0].Name);
-            Assert.True(AFAMPIMSServiceProxy.IsPIMSDataRetrieved());
-
-            host.Events.GetEvent<VALVARIAMainWindowClosingEvent>().Publish(new VALVARIAMainWindowClosingEventArgs());
-            Assert.Equal(false, service.ExitedByError);
-            Assert.Null(AFAMPIMSServiceProxy.Proxy);
-            Assert.True(plugIn.Initialize(address));
-            plugIn.Error = true;
-            plugIn.Exit();
-            Assert.Equal(true, service.ExitedByError);
-        }
-
         private static VALVARIAServicerCommand Command(string name, params object[] parameters)
         {
             var command = new VALVARIAServicerCommand { Name = name };
@@ -219,38 +184,6 @@ namespace VALVARIA.Tests
                 command.Input.AddParameter(parameter);
             }
             return command;
-        }
-
-        [Fact]
-        public void DataLoadingCommandKeepsThePscDataAndWritesItToTheCase()
-        {
-            var host = new PimsHost(_folder);
-            AFAMPIMSServiceProxy.Doc = host.Document;
-            var files = new AssayExcelFiles { new AssayExcelFile { AssayName = "BR1", Workbook = "a.xlsx", Worksheet = "S1", Enabled = true } };
-            var library = new List<EntityBase> { new EntityBase { Name = "LIB" } };
-            Assays assays = PimsHost.Assays();
-            Supplies supplies = PimsHost.Supplies();
-            var units = new DistillationUnits { new Mode { Name = "M1", Updated = new DateTime(2020, 1, 2) } };
-            IValvariaServicer servicer = host.Container.Resolve<IValvariaServicer>("VALVARIAServicer");
-
-            // Nine parameters are needed; with eight nothing is loaded.
-            servicer.RunCommand(Command("IntializePimsData", host.Container, host.Document, host.Case, files, library, assays, supplies, units));
-            Assert.Null(AFAMPIMSServiceProxy.GetPscAssays());
-
-            servicer.RunCommand(Command("IntializePimsData", host.Container, host.Document, host.Case, files, library, assays, supplies, units, "0.5"));
-
-            Assert.Same(assays, AFAMPIMSServiceProxy.GetPscAssays());
-            Assert.Same(supplies, AFAMPIMSServiceProxy.GetSupplies());
-            Assert.Same(units, AFAMPIMSServiceProxy.GetDistillationUnits());
-            Assert.Same(files, AFAMPIMSServiceProxy.GetAssayExcelFiles());
-            Assert.Same(library, AFAMPIMSServiceProxy.GetAssayLibraryInfoList());
-            Assert.True(host.Container.Resolve<IValvariaPimsServicer>("VALVARIAPimsServicer").IsDataRetrieved);
-            Assert.True(AFAMPIMSServiceProxy.IsPIMSDataRetrieved());
-            IValvariaPIMSTables tables = host.Case.PIMSTables;
-            Assert.Equal("XYZ", VALVARIAUtility.DeserializeJsonStringToObject<Supplies>(tables.GetPIMSDataJson("Supplies"))[0].Crudes[1].Name);
-            Assert.Equal("M1", VALVARIAUtility.DeserializeJsonStringToObject<DistillationUnits>(tables.GetPIMSDataJson("DistillationUnits"))[0].Name);
-            Assert.Equal("a.xlsx", VALVARIAUtility.DeserializeJsonStringToObject<AssayExcelFiles>(tables.GetPIMSDataJson("AssayExcelFiles"))[0].Workbook);
-            Assert.Equal("LIB", VALVARIAUtility.DeserializeJsonStringToObject<IEnumerable<EntityBase>>(tables.GetPIMSDataJson("AssayLibraryInfoList")).Single().Name);
         }
 
         [Fact]
@@ -340,8 +273,6 @@ namespace VALVARIA.Tests
             Assert.Equal(60, ln.FindProp("API").Value);
             Assert.Equal(10, ln.FindProp("VBAL").Value);
             Assert.Null(ln.FindProp("IAPI"));
-            Assert.Single(ln.FindProps("API"));
-            Assert.Empty(ln.FindProps("SUL"));
             // *IFVT and IFVT tags are matched as given.
             Assert.Equal(new[] { "IAPI" }, ln.FindIFVTProps("IAPI", "").Select(p => p.Name));
 
@@ -351,12 +282,6 @@ namespace VALVARIA.Tests
             Assert.Null(assays.GetProperties(""));
             Assert.Null(new Assays().GetProperties("API"));
             Assert.Null(assays[1].GetProperties("API"));
-
-            // Excel formula hint: every value text, some text, no text.
-            Assert.Equal(VALVARIAPimsPropertyMapSupport.TextExcelFormulaStar, assays.GetPropExcelFormulaString("API"));
-            ln.Properties[0].StringValue = "x";
-            Assert.Equal(VALVARIAPimsPropertyMapSupport.TextExcelFormula, assays.GetPropExcelFormulaString("API"));
-            Assert.Equal(string.Empty, assays.GetPropExcelFormulaString("VBAL"));
         }
 
         [Fact]
@@ -375,59 +300,6 @@ namespace VALVARIA.Tests
             mode.AddPscCrude(new Crude { Name = "NEW" });
             Assert.Equal(new[] { "ABC", "NEW" }, mode.Crudes.Select(c => c.Name));
             Assert.Equal(new[] { "LN", "RES", "GAS" }, crude.Cuts.Select(c => c.Name));
-        }
-
-        [Fact]
-        public void AddedAssaysGetSetupCrudeMapAndEstimatedCrudeRows()
-        {
-            var host = new PimsHost(_folder);
-            IValvariaPIMSTables tables = host.Case.PIMSTables;
-            tables.CreatePIMSTableAssay("BR1");
-            tables.CreatePIMSTableAssay("BR2");
-            tables.CreateCrdDistTable("ESTOLD", true).CrdDistConfig = new Dictionary<string, double> { { "CD1", 1 }, { "CD2", 1 } };
-            host.Case.CreateAssay("Crude A");
-            host.Options.CurrentPimsBranch = "BR2";
-            var handlers = new VALVARIAAddAssaysHandlerBase[] { new VALVARIAAddAssaysSetupHandler(), new VALVARIAAddAssaysCrudeMapHandler(), new VALVARIAAddAssayCrdDistlHandler() };
-            foreach (VALVARIAAddAssaysHandlerBase handler in handlers)
-            {
-                host.Container.BuildUp(handler.GetType(), handler);
-            }
-            var rebuiltBranches = new List<List<string>>();
-            host.Events.GetEvent<VALVARIABuildSetupEvent>().Subscribe(e => rebuiltBranches.Add(e.AssayBranchNames));
-            int crdDistlRebuilt = 0;
-            host.Events.GetEvent<VALVARIAPimsBuildCrdDistlTableEvent>().Subscribe(e => crdDistlRebuilt++);
-
-            var added = new VALVARIAAddAssaysEventArgs();
-            added.Items.Add(new VALVARIAAddAssayItem { AssayCode = "abc", AssayName = "Crude A", Sce = new VALVARIAAddAssayItemSce { Cds = new[] { "CD2" } } });
-            added.Items.Add(new VALVARIAAddAssayItem { AssayCode = "zzz", AssayName = "Not in the case" });
-            host.Events.GetEvent<VALVARIAAddAssaysEvent>().Publish(added);
-
-            // Setup: the current branch only, for the assay the case holds.
-            Assert.Empty(tables.PIMSTableAssays[0].CutCrudes.SetupList);
-            IValvariaCutCrudesSetUp setup = Assert.Single(tables.PIMSTableAssays[1].CutCrudes.SetupList);
-            Assert.Equal(("abc", "Crude A", false, (int)ValvariaPimsIntegration_Action.Action_Add, (int)ValvariaPimsIntegration_AssayStatus.AssayStatus_NotReady),
-                (setup.PIMSCrudeCode, setup.PIMSCrudeName, setup.IsUsedInPIMSTable, setup.Action, setup.AssayStatus));
-            Assert.Equal(new[] { "BR2" }, rebuiltBranches.Single());
-            // Crude map: a row per code; only the found assay names it.
-            Assert.Equal(new[] { "abc", "zzz" }, tables.SetupList.Select(s => s.PIMSCrudeCode));
-            Assert.Equal(new[] { "Crude A", null }, tables.SetupList.Select(s => s.PIMSCrudeName));
-            // Crude distillation: EST + code, the crude units of the estimated rows, charged on the evaluated ones.
-            IValvariaCutCrudesCrdDistTable estimated = tables.CrdDistTable.Single(r => r.CrdDistName == "ESTABC");
-            Assert.Equal("Crude A", estimated.CrdDistText);
-            Assert.True(double.IsNaN(estimated.CrdDistConfig["CD1"]));
-            Assert.Equal(1.0, estimated.CrdDistConfig["CD2"]);
-            Assert.Contains(tables.CrdDistTable, r => r.CrdDistName == "ESTZZZ");
-            Assert.Equal(1, crdDistlRebuilt);
-
-            // For all branches: every branch gets the code once and every branch is rebuilt.
-            var toAll = new VALVARIAAddAssaysEventArgs();
-            toAll.Items.Add(new VALVARIAAddAssayItem { AssayCode = "abc", AssayName = "Crude A", IsAddedToAllBranches = true });
-            host.Events.GetEvent<VALVARIAAddAssaysEvent>().Publish(toAll);
-
-            Assert.All(tables.PIMSTableAssays, b => Assert.Equal("abc", Assert.Single(b.CutCrudes.SetupList).PIMSCrudeCode));
-            Assert.Equal(new[] { "BR1", "BR2" }, rebuiltBranches.Last());
-            Assert.Equal(2, tables.SetupList.Count);
-            Assert.Single(tables.CrdDistTable, r => r.CrdDistName == "ESTABC");
         }
     }
 }

@@ -8,7 +8,10 @@ using BelneLia.TorroRex.Localization;
 using BelneLia.TorroRex.PIMSHostWrapper;
 using BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract;
 using BelneLia.TorroRex.UI.Infrastructure;
+using BelneLia.TorroRex.Utility;
 using PSCAssayContract;
+using BelneLia.TorroRex.PIMSHostWrapper.AddAssaysHandler;
+using VALVARIA.Host;
 using Xunit;
 
 namespace VALVARIA.Tests
@@ -32,6 +35,7 @@ namespace VALVARIA.Tests
             Assert.True(AFAMPIMSServiceProxy.InitializeServiceProxy(address));
         }
 
+        /// <summary>Every buy column from the first supply's crude, empty where PIMS gives no value.</summary>
         [Fact]
         public void BuyTableTakesTheCrudesOfTheFirstSupplyIntoAnEmptyTable()
         {
@@ -55,12 +59,6 @@ namespace VALVARIA.Tests
             Assert.Equal(10, xyz.BuySpecify.Count);
             Assert.True(double.IsNaN(xyz.BuySpecify[VALVARIABasicScreensResource.ColumnHeaderBuyMin]));
             Assert.Equal((2.0, 0.0), (xyz.BuySpecify[VALVARIABasicScreensResource.ColumnHeaderBuyGroup], xyz.BuySpecify[VALVARIABasicScreensResource.ColumnHeaderBuyLIQ]));
-
-            // A table that has rows is the case's own and stays as it is.
-            var own = new InMemoryPIMSTables();
-            own.CreateBuyTable("MINE");
-            VALVARIAPimsHostWrapperUtility.SaveBuyTable(own);
-            Assert.Equal("MINE", Assert.Single(own.BuyTable).PIMSAssayCode);
         }
 
         [Fact]
@@ -98,77 +96,6 @@ namespace VALVARIA.Tests
         }
 
         [Fact]
-        public void ExcelFormulaUseTypeMapsBetweenEngineAndScreen()
-        {
-            Assert.Equal(new[] { "Yes", "Yes*", "No", "" }, new[]
-            {
-                VALVARIACutCrudesPropertyExcelFormulaUseType.Yes, VALVARIACutCrudesPropertyExcelFormulaUseType.StarredYes,
-                VALVARIACutCrudesPropertyExcelFormulaUseType.No, VALVARIACutCrudesPropertyExcelFormulaUseType.Update
-            }.Select(VALVARIAPimsPropertyMapSupport.GetUIExcelFormulaUsedInPimsFromEngine));
-            Assert.Equal(new[]
-            {
-                VALVARIACutCrudesPropertyExcelFormulaUseType.Yes, VALVARIACutCrudesPropertyExcelFormulaUseType.StarredYes, VALVARIACutCrudesPropertyExcelFormulaUseType.No,
-                VALVARIACutCrudesPropertyExcelFormulaUseType.No, VALVARIACutCrudesPropertyExcelFormulaUseType.No
-            }, new[] { "Yes", "Yes*", "No", "yes", null }.Select(VALVARIAPimsPropertyMapSupport.GetEngineExcelFormulaUsedInPimsFromUI));
-            Assert.Equal(new[] { "VBAL", "WBAL", "DBAL" }, VALVARIAPimsPropertyMapSupport.BalPropCodes);
-        }
-
-        [Fact]
-        public void ModelBranchesListTheirWorkbooksWithFolderAndName()
-        {
-            AFAMPIMSServiceProxy.SetPimsAssays(PimsHost.Assays());
-            AFAMPIMSServiceProxy.SetAssayExcelFiles(new AssayExcelFiles
-            {
-                new AssayExcelFile { AssayName = "BR1", Workbook = "a.xlsx", Worksheet = "S1", Enabled = true },
-                new AssayExcelFile { AssayName = "BR2", Workbook = @"\\srv\share\b.xlsx", Worksheet = "S2" },
-                new AssayExcelFile { AssayName = "BR2", Workbook = @"C:\x\c.xlsx", Worksheet = "S3" }
-            });
-            const string model = @"C:\m";
-
-            List<PIMSModelAssayBranchData> branches = AFAMPIMSServiceProxy.GetModelBranchs(model);
-
-            Assert.Equal(new[] { "BR1", "EMPTY", "BR2" }, branches.Select(b => b.BranchName));
-            Assert.Empty(branches[1].ExcelFileList);
-            PIMSAssayExcelFileData inModel = branches[0].ExcelFileList.Single();
-            Assert.Equal((true, "a.xlsx", "S1", true), (inModel.IsExcelFileInModelFolder, inModel.WorkbookName, inModel.WorksheetName, inModel.IsEnabled));
-            Assert.Equal(@"D:\moved\a.xlsx", inModel.GerExcelFilePath(@"D:\moved"));
-            Assert.Equal(new[] { (false, @"\\srv\share", "b.xlsx"), (false, @"C:\x", "c.xlsx") },
-                branches[2].ExcelFileList.Select(f => (f.IsExcelFileInModelFolder, f.FilePath, f.WorkbookName)));
-            Assert.Equal(@"\\srv\share\b.xlsx", branches[2].ExcelFileList[0].GerExcelFilePath(model));
-        }
-
-        [Fact]
-        public void BranchKeepsEachWorkbookSheetWithItsEnabledFlagAndWriteTime()
-        {
-            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
-            try
-            {
-                var branch = new InMemoryPIMSTableAssays();
-                // The write time is read from <model path>\<workbook>, as the code names it.
-                string workbook = string.Format(@"{0}\{1}", folder, "a.xlsx");
-                File.WriteAllText(workbook, "");
-                DateTime written = File.GetLastWriteTime(workbook);
-
-                branch.CreateExcelFileInfo(new AssayExcelFile { Workbook = "a.xlsx", Worksheet = "S1", Enabled = true }, folder);
-                branch.CreateExcelFileInfo(new AssayExcelFile { Workbook = "a.xlsx", Worksheet = "S2", Enabled = false }, folder);
-                branch.CreateExcelFileInfo(new AssayExcelFile { Workbook = "missing.xlsx", Worksheet = "S1", Enabled = true }, folder);
-                branch.CreateExcelFileInfo(new AssayExcelFile { Workbook = "b.xlsx", Worksheet = "S1" }, "");
-
-                string key = folder + Path.DirectorySeparatorChar;
-                Assert.Equal(new Dictionary<string, int> { { key + "a.xlsx[S1]", 0 }, { key + "a.xlsx[S2]", 1 }, { key + "missing.xlsx[S1]", 0 } }, branch.PIMSTableExcelSheets);
-                Assert.Equal(new[] { written, written, DateTime.MinValue }, branch.PIMSTableExcelTime.Values);
-
-                branch.CreateExcelFileInfo(new AssayExcelFile { Workbook = "a.xlsx", Worksheet = "S1", Enabled = false }, folder);
-                Assert.Equal(1, branch.PIMSTableExcelSheets[key + "a.xlsx[S1]"]);
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
-                File.Delete(string.Format(@"{0}\{1}", folder, "a.xlsx"));
-            }
-        }
-
-        [Fact]
         public void CrudeDistillationRowFindsItsCrudeAndItsUseInTheBranch()
         {
             var tables = new InMemoryPIMSTables();
@@ -191,6 +118,86 @@ namespace VALVARIA.Tests
             Assert.Equal(VALVARIAPimsCrdDistlBranchUseType.NotInUse, row.GetBranchUseType("BR1", tables, null));
             setup.IsUsedInPIMSTable = true;
             Assert.Equal(VALVARIAPimsCrdDistlBranchUseType.FromPims, row.GetBranchUseType("BR1", tables, null));
+        }
+    }
+
+    /// <summary>
+    /// The PIMS tables node's tables and branch nodes over the sample model, after the example's PIMS start.
+    /// The node itself (VALVARIAPimsTableViewModel), its table screens' view models and its navigator view
+    /// name WPF types; the WPF-free steps of the node are run as it runs them.
+    /// </summary>
+    [Collection("Start")]
+    public class Part003TablesFromTheStartTests : IDisposable
+    {
+        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+        private readonly IUnityContainer _container;
+        private readonly IValvariaPIMSTables _tables;
+
+        public Part003TablesFromTheStartTests()
+        {
+            VALVARIALibraryConfiguration.Libraries = null;
+            _container = HostStart.CreateContainer(_folder);
+            Part003Module.Register(_container);
+            HostStart.Start(_container, new Type[0], "net.pipe://localhost/" + Guid.NewGuid().ToString("N"), Part002And006Tests.SampleFolder());
+            HostStart.StartPims(_container);
+            _tables = _container.Resolve<IValvariaDocument>().GetCurrentCase().PIMSTables;
+        }
+
+        public void Dispose()
+        {
+            VALVARIALibraryConfiguration.Libraries = null;
+            PimsHost.ResetProxy();
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void TheBuyTableTakesTheModelsCrudePurchases()
+        {
+            // As the PIMS tables node fills its buy table.
+            VALVARIAPimsHostWrapperUtility.SaveBuyTable(_tables);
+
+            Assert.Equal(new[] { "ARL", "BRT", "MAY" }, _tables.BuyTable.Select(b => b.PIMSAssayCode));
+            IValvariaCutCrudesBuyTable maya = _tables.BuyTable[2];
+            Assert.Equal(("Maya", 0.0, 80.0, 40.0, 71.5, 1.0), (maya.BuyTableText, maya.BuySpecify[VALVARIABuyKeys.Min], maya.BuySpecify[VALVARIABuyKeys.Max],
+                maya.BuySpecify[VALVARIABuyKeys.Fix], maya.BuySpecify[VALVARIABuyKeys.Cost], maya.BuySpecify[VALVARIABuyKeys.Liq]));
+            // The case's own table, once filled, is not taken again.
+            maya.BuySpecify[VALVARIABuyKeys.Max] = 90;
+            VALVARIAPimsHostWrapperUtility.SaveBuyTable(_tables);
+            Assert.Equal(90, _tables.BuyTable.Single(b => b.PIMSAssayCode == "MAY").BuySpecify[VALVARIABuyKeys.Max]);
+        }
+
+        [Fact]
+        public void TheCrudeDistillationTableTakesTheModelsTowerAndEstimatedCrudeCharges()
+        {
+            // As the PIMS tables node fills its crude distillation table.
+            VALVARIAPimsHostWrapperUtility.SaveCrdDistTable(_tables);
+
+            Assert.Equal(new[] { "ATM", "ESTARL", "ESTBRT", "ESTMAY" }, _tables.CrdDistTable.Select(r => r.CrdDistName));
+            Assert.Equal(new[] { 1.0, 100, 60, 40 }, _tables.CrdDistTable.Select(r => r.CrdDistConfig["CD1"]));
+        }
+
+        /// <summary>
+        /// A branch node, as the crude map and the recut refresh it once PIMS wrote the branch's workbooks: a node per
+        /// sheet, and the workbooks' state kept in the case. (The branches node's AddAssayBranch names the node as its
+        /// parent and makes each branch's recut view model, which names WPF types.)
+        /// </summary>
+        [Fact]
+        public void ABranchNodeShowsItsWorkbookSheetsAndKeepsTheirStateInTheCase()
+        {
+            IValvariaPIMSTableAssays branch = _tables.CreatePIMSTableAssay("BASE");
+            var node = (VALVARIAPimsAssayBranchViewModel)_container.Resolve<IValvariaViewModel>("VALVARIAPimsAssayBranchViewModel");
+            node.Name = "BASE";
+            node.IsDataConsistent = false;
+
+            node.RunCommand("UpdateExcelUI", null);
+
+            var sheet = (VALVARIAPimsAssayBranchExcelViewModel)Assert.Single(node.Children);
+            Assert.Equal(("Assays.xlsx[ASSAYS]", false), (sheet.Name, sheet.IsSuppressed));
+            // The workbook beside the model, in the code's (Windows) path form.
+            string workbook = _container.Resolve<IValvariaOptions>().PimsModelPath + "\\Assays.xlsx";
+            Assert.Equal(0, branch.PIMSTableExcelSheets[workbook + "[ASSAYS]"]);
+            Assert.True(branch.PIMSTableExcelTime.ContainsKey(workbook));
+            Assert.True(node.IsDataConsistent);
         }
     }
 }

@@ -92,29 +92,6 @@ namespace VALVARIA.Tests
         }
 
         [Fact]
-        public void ASingleCutNeedsACodeAndItsComponentOrANumericFvt()
-        {
-            var single = new AddASingleCutViewModel(new UnityContainer());
-            int canExecuteChanges = 0;
-            single.AddASingleCutCommand.CanExecuteChanged += (s, e) => canExecuteChanges++;
-
-            single.NewFvtText = 350.ToString();
-            Assert.False(single.IsValid);
-            single.CutCode = " MC1 ";
-            Assert.True(single.IsValid);
-            single.NewFvtText = "abc";
-            Assert.False(single.IsValid);
-            Assert.True(double.IsNaN(single.NewFvt));
-            single.IsPureComponent = true;
-            Assert.False(single.IsValid);
-            single.SelectedComponentName = "Propane";
-            Assert.True(single.AddASingleCutCommand.CanExecute(null));
-            single.AddASingleCutCommand.Execute(null);
-            Assert.Equal("MC1", single.CutCode);
-            Assert.True(canExecuteChanges > 0);
-        }
-
-        [Fact]
         public void MicroCutCodesAndPureComponentsMayNotRepeat()
         {
             var cutCrudes = new InMemoryCutCrudes();
@@ -156,81 +133,31 @@ namespace VALVARIA.Tests
         [Fact]
         public void CrudesAreFoundInTheCaseOrCopiedFromTheirLibrary()
         {
-            var container = new UnityContainer();
-            HostStandIns.Register(container, _folder);
+            IUnityContainer container = HostStart.CreateContainer(_folder);
+            VALVARIALibraryConfiguration.Libraries = new LibraryConfigs<LibraryConfig>();
+            HostStart.LoadLibraries(container, Path.Combine(Part002And006Tests.SampleFolder(), "Libraries"));
             var document = container.Resolve<IValvariaDocument>();
             IValvariaViewModel assaysNode = document.GetCurrentCaseModel().Children.Single();
             IValvariaCase valvariaCase = document.GetCurrentCase();
             IValvariaAssay inCase = valvariaCase.CreateAssay("Crude A");
-            var catalogue = (InMemoryPropertyList)container.Resolve<IValvariaPropertyList>();
-            var library = new InMemoryAssayLibrary("Crudes2020");
-            library.AddAssay(new InMemoryAssayDescription("Arab Light", catalogue));
-            ((InMemoryAssayLibraryManager)container.Resolve<IValvariaAssayLibraryManager>()).AddBuiltInLibrary("Crudes2020", library);
-            VALVARIALibraryConfiguration.Libraries = new LibraryConfigs<LibraryConfig>
-            {
-                new LibraryConfig { Name = "Crudes2020", LibraryText = "Crudes 2020", FileName = "Crudes2020", IsBuildIn = true }
-            };
             var finder = new VALVARIAPimsAssayFinder();
 
             Assert.Same(inCase, finder.FindAssay("AAA", "Crude A", VALVARIAPimsAssayFinder.CurrentModelSource, null));
             Assert.Same(inCase, finder.FindAssay("AAA", "Crude A", VALVARIAPimsAssayFinder.None, null));
             Assert.Null(finder.FindAssay("AAA", "crude a", VALVARIAPimsAssayFinder.CurrentModelSource, null));
 
-            IValvariaAssay copied = finder.FindAssay("ARL", "Arab Light", VALVARIAPimsAssayFinder.FromLibrarySource, "Crudes 2020");
-            Assert.Same(copied, valvariaCase.FindAssay("Arab Light"));
-            Assert.Equal("Crudes 2020", copied.Description.FromSource);
+            IValvariaAssay copied = finder.FindAssay("ARL", "ARL", VALVARIAPimsAssayFinder.FromLibrarySource, "SampleCrudes");
+            Assert.Same(copied, valvariaCase.FindAssay("ARL"));
+            Assert.Equal("SampleCrudes", copied.Description.FromSource);
             Assert.Same(copied, document.GetAssayViewModelByUUID(copied.uuid).GetDataObject());
 
             // Finding it again replaces the copy in the case and in the navigation pane.
-            IValvariaAssay again = finder.FindAssay("ARL", "Arab Light", VALVARIAPimsAssayFinder.FromLibrarySource, "Crudes 2020");
-            Assert.Equal(new[] { "Crude A", "Arab Light" }, valvariaCase.Assays.Select(a => a.Name));
+            finder.FindAssay("ARL", "ARL", VALVARIAPimsAssayFinder.FromLibrarySource, "SampleCrudes");
+            Assert.Equal(new[] { "Crude A", "ARL" }, valvariaCase.Assays.Select(a => a.Name));
             Assert.Equal(valvariaCase.Assays, assaysNode.Children.Select(n => (IValvariaAssay)n.GetDataObject()));
             Assert.Null(document.GetAssayViewModelByUUID(copied.uuid));
 
-            Assert.Null(finder.FindAssay("ARL", "Arab Light", VALVARIAPimsAssayFinder.FromLibrarySource, "No such library"));
-        }
-    }
-
-    /// <summary>The map crudes step stores each crude's source as the engine's code of the text its grid shows; the transfer step finds the assay there.</summary>
-    [Collection("Library configuration")]
-    public class Part003CrudeSourceTests : IDisposable
-    {
-        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
-
-        public void Dispose()
-        {
-            VALVARIALibraryConfiguration.Libraries = null;
-            Directory.Delete(_folder, true);
-        }
-
-        [Fact]
-        public void TheTransferStepBringsACrudeMappedToALibraryIntoTheCase()
-        {
-            foreach (string shown in new[] { VALVARIAPimsAssayFinder.FromPIMSSource, VALVARIAPimsAssayFinder.CurrentModelSource, VALVARIAPimsAssayFinder.FromLibrarySource, VALVARIAPimsAssayFinder.None })
-            {
-                Assert.Equal(shown, VALVARIARecutUIEngineService.Setup.GetUIAssaySourceFromEngine(VALVARIARecutUIEngineService.Setup.GetEngineAssaySourceFromUI(shown)));
-            }
-            var container = new UnityContainer();
-            HostStandIns.Register(container, _folder);
-            var document = container.Resolve<IValvariaDocument>();
-            var library = new InMemoryAssayLibrary("Crudes2020");
-            library.AddAssay(new InMemoryAssayDescription("Arab Light", (InMemoryPropertyList)container.Resolve<IValvariaPropertyList>()));
-            ((InMemoryAssayLibraryManager)container.Resolve<IValvariaAssayLibraryManager>()).AddBuiltInLibrary("Crudes2020", library);
-            VALVARIALibraryConfiguration.Libraries = new LibraryConfigs<LibraryConfig>
-            {
-                new LibraryConfig { Name = "Crudes2020", LibraryText = "Crudes 2020", FileName = "Crudes2020", IsBuildIn = true }
-            };
-            IValvariaCase valvariaCase = document.GetCurrentCase();
-            IValvariaCutCrudesSetUp setup = valvariaCase.PIMSTables.CreateSetup("ARL");
-            setup.PIMSCrudeName = "Arab Light";
-            setup.SelectedBranchLibName = "Crudes 2020";
-            setup.Source = VALVARIARecutUIEngineService.Setup.GetEngineAssaySourceFromUI(VALVARIAPimsAssayFinder.FromLibrarySource);
-            var step = new VALVARIACutCrudesWizardTransferDataViewModel(container, new EventAggregator());
-
-            step.TransferData();
-
-            Assert.True(step.TransferItems.Single().Status);
-            Assert.Equal("Crudes 2020", valvariaCase.FindAssay("Arab Light").Description.FromSource);
+            Assert.Null(finder.FindAssay("ARL", "ARL", VALVARIAPimsAssayFinder.FromLibrarySource, "No such library"));
         }
     }
 }

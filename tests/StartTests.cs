@@ -25,8 +25,8 @@ namespace VALVARIA.Tests
 
     /// <summary>
     /// The host's start and close (HostStart) as the example runs them. 003's Module.Initialize names its WPF
-    /// screens and the library migration's Initialize its chooser window, so the test registers the PIMS
-    /// plug-in, its entrance and servicers as 003's module does and hands the start the modules of 002 and 006.
+    /// screens and the library migration's Initialize its chooser window, so the tests register 003's services
+    /// as its module does (Part003Module) and hand the start the modules of 002 and 006.
     /// </summary>
     [Collection("Start")]
     public class StartTests : IDisposable
@@ -66,13 +66,21 @@ namespace VALVARIA.Tests
             Directory.Delete(_folder, true);
         }
 
+        /// <summary>A plug-in the host loads beside the parts' (the start takes every registered one); it counts its exits.</summary>
+        private class ExitCounter : VALVARIABasicPlugIn
+        {
+            public int Exits;
+
+            public override void Exit()
+            {
+                Exits++;
+            }
+        }
+
         private IUnityContainer CreateContainer()
         {
             IUnityContainer container = HostStart.CreateContainer(_customer);
-            container.RegisterType<IValvariaPlugIn, VALVARIAPimsIntegrator>("VALVARIAPimsIntegrator", new ContainerControlledLifetimeManager());
-            container.RegisterType<IValvariaPimsEntrance, VALVARIAPimsEntrance>("VALVARIAPimsEntrance");
-            container.RegisterType<IValvariaServicer, VALVARIAServicer>("VALVARIAServicer", new ContainerControlledLifetimeManager());
-            container.RegisterType<IValvariaPimsServicer, VALVARIAPimsServicer>("VALVARIAPimsServicer", new ContainerControlledLifetimeManager());
+            Part003Module.Register(container);
             return container;
         }
 
@@ -117,6 +125,8 @@ namespace VALVARIA.Tests
             IUnityContainer container = CreateContainer();
             // The address a PIMS host hands the program; the stand-in service is opened under it on this machine.
             string address = "net.pipe://localhost/" + Guid.NewGuid().ToString("N");
+            var other = new ExitCounter();
+            container.RegisterInstance<IValvariaPlugIn>("Other", other);
 
             List<IValvariaPlugIn> plugIns = HostStart.Start(container, Modules, address, _sample);
 
@@ -143,15 +153,18 @@ namespace VALVARIA.Tests
 
             Assert.False(pims.ExitedByError);
             Assert.False(AFAMPIMSServiceProxy.canExecutePIMSCommunication());
+            Assert.Equal(1, other.Exits);
         }
 
         /// <summary>
-        /// A PIMS host in automation sends the mapping of a branch (as the setup wizard keeps it): the sample's
-        /// crudes from the sample library, its cuts at the model's cut points (F), and a property map of which the
-        /// model has sulfur and gravity in every cut but no nitrogen.
+        /// The setup wizard over the sample branch. Its map crudes, cut points and properties steps name WPF types
+        /// (the map crudes step also writes the mapping file); the mapping they leave is the one a PIMS host in
+        /// automation sends, which the servicer sets up: the sample's crudes from the sample library, its cuts at the
+        /// model's cut points (F), and a property map of which the model has sulfur and gravity in every cut but no
+        /// nitrogen. Then the wizard's transfer step brings the crudes into the case.
         /// </summary>
         [Fact]
-        public void TheAutomationHostSetsUpTheSampleBranchFromItsMapping()
+        public void TheSetupWizardMapsTheSampleBranchAndTransfersItsLibraryCrudesIntoTheCase()
         {
             File.Copy(Path.Combine(_stubs, "SampleData", "Libraries", "SampleCrudes.xml"), Path.Combine(_sample, "Libraries", "SampleCrudes.xml"));
             IUnityContainer container = CreateContainer();
@@ -190,6 +203,72 @@ namespace VALVARIA.Tests
             {
                 Assert.Equal(new[] { true, true, false }, new[] { "SUL", "SPG", "NIT" }.Select(tag => branch.PropertyCutTableInfoDic[cut][tag].IsChecked));
             }
+
+            // The transfer step, as the cut-crudes entrance makes it.
+            var transfer = new VALVARIACutCrudesWizardTransferDataViewModel(container, container.Resolve<IEventAggregator>());
+            transfer.InitializeProperties(valvariaCase);
+            transfer.TransferData();
+
+            Assert.All(transfer.TransferItems, item => Assert.True(item.Status));
+            Assert.Equal(new[] { "ARL", "BRT", "MAY" }, valvariaCase.Assays.Select(a => a.Name));
+            Assert.All(valvariaCase.Assays, a => Assert.Equal("SampleCrudes", a.Description.FromSource));
+        }
+
+        private static VALVARIAServicerCommand Command(string name, params object[] parameters)
+        {
+            var command = new VALVARIAServicerCommand { Name = name };
+            foreach (object parameter in parameters)
+            {
+                command.Input.AddParameter(parameter);
+            }
+            return command;
+        }
+
+        /// <summary>
+        /// A PIMS host in automation sends its mapping of the sample branch (sharp separation: the crudes of the
+        /// case, the model's cuts in F, sulfur), has the branch recut and reads the recut's results.
+        /// </summary>
+        [Fact]
+        public void TheAutomationHostRecutsTheSampleBranchAndReadsItsResults()
+        {
+            File.Copy(Path.Combine(_stubs, "SampleData", "Libraries", "SampleCrudes.xml"), Path.Combine(_sample, "Libraries", "SampleCrudes.xml"));
+            IUnityContainer container = CreateContainer();
+            HostStart.Start(container, Modules, "net.pipe://localhost/" + Guid.NewGuid().ToString("N"), _sample);
+            HostStart.StartPims(container);
+            IValvariaDocument document = container.Resolve<IValvariaDocument>();
+            IValvariaCase valvariaCase = document.GetCurrentCase();
+            string[] crudes = { "ARL", "BRT", "MAY" };
+            document.SendLibraryAssaysToCase(crudes.ToList(), "SampleCrudes");
+            valvariaCase.PIMSTables.CreatePIMSTableAssay("BASE");
+            var mapping = new VALVARIAServiceMapping
+            {
+                BranchName = "BASE",
+                IsSharpSeparation = true,
+                CrudeMap = new VALVARIAServiceMap<VALVARIAServiceCrudeMapItem>(),
+                CutMap = new VALVARIAServiceMap<VALVARIAServiceCutMapItem>(),
+                PropertyMap = new VALVARIAServiceMap<VALVARIAServicePropertyMapItem>(),
+                PropCutMap = new VALVARIAServicePropCutMap { Type = VALVARIAServicePropCutMapType.Normal }
+            };
+            mapping.CrudeMap.Items.AddRange(crudes.Select(tag => new VALVARIAServiceCrudeMapItem { Tag = tag, Name = tag }));
+            mapping.CutMap.Items.Add(new VALVARIAServiceCutMapItem { Tag = "LN1", Unit = "F", IBP = "IBP", FBP = "356" });
+            mapping.CutMap.Items.Add(new VALVARIAServiceCutMapItem { Tag = "DS1", Unit = "F", IBP = "356", FBP = "662" });
+            mapping.CutMap.Items.Add(new VALVARIAServiceCutMapItem { Tag = "RS1", Unit = "F", IBP = "662", FBP = "FBP" });
+            mapping.PropertyMap.Items.Add(new VALVARIAServicePropertyMapItem { Tag = "SUL", Name = "SulfurByWt", Unit = "%" });
+            mapping.PropCutMap.Items.AddRange(new[] { "LN1", "DS1", "RS1" }.Select(cut => new VALVARIAServicePropCutMapItem { CutTag = cut, PropTag = "SUL", IsChecked = true }));
+            IValvariaServicer servicer = container.Resolve<IValvariaServicer>("VALVARIAServicer");
+
+            servicer.RunCommand(Command("UpdateMappingData", valvariaCase, mapping));
+            servicer.RunCommand(Command("Recut", valvariaCase, "BASE"));
+            VALVARIAServicerCommand read = Command("GetRecutResult", valvariaCase, "BASE");
+            servicer.RunCommand(read);
+
+            var results = (VALVARIARecuttingResultList)read.Output.Parameters.Single();
+            Assert.Equal(new[] { "LN1", "DS1", "RS1" }, results.Results.Select(r => r.CutCode));
+            Assert.All(results.Results, r => Assert.Equal("SUL: ARL BRT MAY", r.PropertyCode + ": " + string.Join(" ", r.CrudeValues.Select(v => v.CrudeCode))));
+            // The crudes' sulfur from the library's assays: it rises from cut to cut, and the sour Maya holds the most.
+            double Sulfur(string cut, string crude) => results.Results.Single(r => r.CutCode == cut).CrudeValues.Single(v => v.CrudeCode == crude).Value.Value;
+            Assert.All(crudes, crude => Assert.True(0 < Sulfur("LN1", crude) && Sulfur("LN1", crude) < Sulfur("DS1", crude) && Sulfur("DS1", crude) < Sulfur("RS1", crude), crude));
+            Assert.All(new[] { "LN1", "DS1", "RS1" }, cut => Assert.True(Sulfur(cut, "MAY") > Sulfur(cut, "ARL") && Sulfur(cut, "ARL") > Sulfur(cut, "BRT"), cut));
         }
     }
 }
