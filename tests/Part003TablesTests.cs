@@ -37,7 +37,7 @@ namespace VALVARIA.Tests
 
         /// <summary>Every buy column from the first supply's crude, empty where PIMS gives no value.</summary>
         [Fact]
-        public void BuyTableTakesTheCrudesOfTheFirstSupplyIntoAnEmptyTable()
+        public void EveryBuyColumnComesFromTheFirstSupplysCrudeOrStaysEmpty()
         {
             var service = new AssayManagerStandIn();
             service.SetSupplies(PimsHost.Supplies());
