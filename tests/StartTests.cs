@@ -291,5 +291,31 @@ namespace VALVARIA.Tests
             Assert.All(crudes, crude => Assert.True(0 < Sulfur("LN1", crude) && Sulfur("LN1", crude) < Sulfur("DS1", crude) && Sulfur("DS1", crude) < Sulfur("RS1", crude), crude));
             Assert.All(new[] { "LN1", "DS1", "RS1" }, cut => Assert.True(Sulfur(cut, "MAY") > Sulfur(cut, "ARL") && Sulfur(cut, "ARL") > Sulfur(cut, "BRT"), cut));
         }
+
+        /// <summary>A mapping that is not a sharp separation brings its towers: each cut takes the role the map gives it.</summary>
+        [Fact]
+        public void AnAutomationTowerMapGivesEachCutItsRoleInTheTower()
+        {
+            IUnityContainer container = CreateContainer();
+            IValvariaCase valvariaCase = container.Resolve<IValvariaDocument>().GetCurrentCase();
+            IValvariaCutCrudes branch = valvariaCase.PIMSTables.CreatePIMSTableAssay("BASE").CutCrudes;
+            var tower = new VALVARIAServiceTowerMapItem
+            {
+                TowerName = "ATM",
+                Cuts = new Dictionary<string, VALVARIAServiceTowerCutType>
+                {
+                    { "CRD", VALVARIAServiceTowerCutType.Feed }, { "LN1", VALVARIAServiceTowerCutType.Product },
+                    { "DS1", VALVARIAServiceTowerCutType.Ignore }, { "LOSS", VALVARIAServiceTowerCutType.Loss }
+                }
+            };
+            var mapping = new VALVARIAServiceMapping { BranchName = "BASE", TowerMap = new VALVARIAServiceMap<VALVARIAServiceTowerMapItem>() };
+            mapping.TowerMap.Items.Add(tower);
+
+            container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(Command("UpdateMappingData", valvariaCase, mapping));
+
+            Assert.False(branch.IsSharpSep);
+            Assert.Equal(new[] { "CRD Feed", "LN1 Product", "DS1 Ignored", "LOSS Empty" },
+                branch.TowerList.Find("ATM").CutList.Cuts.Select(c => c.Name + " " + c.Type));
+        }
     }
 }
