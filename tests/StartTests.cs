@@ -15,6 +15,9 @@ using PSCAssayContract;
 using VALVARIA.Host;
 using Xunit;
 
+// The parts keep the global container, the library configuration and the PIMS service proxy in statics: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace VALVARIA.Tests
 {
     /// <summary>The start sets the library configuration, the PIMS service proxy and the global container: it runs alone.</summary>
