@@ -147,6 +147,12 @@ namespace VALVARIA.Host
         {
             return _assay;
         }
+
+        /// <summary>The pane of its assay screen, named after the node's id as its navigator node names it.</summary>
+        public override void GetPaneName(List<string> names)
+        {
+            names.Add(MakeLegalPaneName(DataId.ToString()));
+        }
     }
 
     /// <summary>
