@@ -124,7 +124,8 @@ namespace BelneLia.TorroRex.Utility
 {
     /// <summary>
     /// Which attributes of a property may not be edited, by property name. A property without
-    /// an entry has every attribute editable.
+    /// an entry has every attribute editable. No part fills Configs (nothing builds a
+    /// VALVARIAPropertyAttributeReadOnlyConfig): it is the host's table, empty in this program.
     /// </summary>
     public static class VALVARIAPropertyAttributeReadOnlyUtility
     {
