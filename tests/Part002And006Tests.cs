@@ -63,7 +63,6 @@ namespace VALVARIA.Tests
             var plugIn = Start<VALVARIAMcPlotAutoGeneratorPlugin>(container, typeof(VALVARIA.McPlotAutoGenerator.Module));
             container.Resolve<IValvariaDocument>().SendLibraryAssaysToCase(new List<string> { "WTI" }, "SampleCrudes");
             IValvariaAssay assay = plugIn.ValvariaCase.Assays.Single();
-            assay.Characterize();
 
             // A property plot is pasted only when the assay has the property; else its heading stands alone.
             MethodInfo getDataTags = typeof(VALVARIAMcPlotAutoGeneratorPlugin).GetMethod("GetDataTags", Private);

@@ -234,8 +234,15 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
         public IValvariaPropertiesForCutsTable Characterization => _characterization;
         public Dictionary<string, IValvariaPropertiesForCutsTable> namedRawDataCuts { get; } = new Dictionary<string, IValvariaPropertiesForCutsTable>();
 
-        /// <summary>Copies the description's bulk values into Characterization as one whole-crude cut.</summary>
+        /// <summary>Characterizes the assay from its bulk values (FillCharacterization) and marks it Characterized.</summary>
         public void Characterize()
+        {
+            FillCharacterization();
+            Description.Status = ValvariaAssayStatus.Characterized;
+        }
+
+        /// <summary>Copies the description's bulk values into Characterization as one whole-crude cut.</summary>
+        internal void FillCharacterization()
         {
             _characterization.Reset();
             IValvariaCutDescription cut = _characterization.Cuts.Cuts.FirstOrDefault(c => c.Name == "WholeCrude");
@@ -249,7 +256,6 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
             {
                 _characterization.CreateAt(cut, _characterization.FindOrAddInstance(instance)).ValueSI = valueSI;
             }
-            Description.Status = ValvariaAssayStatus.Characterized;
         }
 
         /// <summary>The mass yield (%) of each micro-cut, in their order.</summary>

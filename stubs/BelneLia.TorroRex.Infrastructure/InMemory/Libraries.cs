@@ -57,6 +57,8 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
                 throw InMemoryEngine.NotHere("Copying into a case that is not an InMemoryCase");
             }
             var assay = new InMemoryAssay(source.CopyAs(nameInCase)) { IsFromLibrary = true };
+            // A library assay comes with its characterization; its status stays the library's.
+            assay.FillCharacterization();
             inMemoryCase.AddAssay(assay, -1);
             return assay;
         }
