@@ -115,12 +115,21 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
         }
 
-        private static NavigatorTreeNode CreateNode(IValvariaDocument document, IValvariaViewModel vm)
+        /// <summary>A view model's node with its children's nodes; a view model the document gives no node has none.</summary>
+        public static NavigatorTreeNode CreateNode(IValvariaDocument document, IValvariaViewModel vm)
         {
             NavigatorTreeNode node = document.CreateNodeByViewModel(vm);
+            if (node == null)
+            {
+                return null;
+            }
             foreach (IValvariaViewModel child in vm.Children)
             {
-                node.Children.Add(CreateNode(document, child));
+                NavigatorTreeNode childNode = CreateNode(document, child);
+                if (childNode != null)
+                {
+                    node.Children.Add(childNode);
+                }
             }
             return node;
         }

@@ -52,9 +52,9 @@ namespace VALVARIA.Host
         {
             Guid id;
             IValvariaViewModel vm = e.Path.Count > 0 && Guid.TryParse(e.Path.Last(), out id) ? GetViewModelByUUID(id) : null;
-            if (vm != null && e.ShowScreen)
+            SimpleNavigatorTreeNode node = vm != null && e.ShowScreen ? CreateNodeByViewModel(vm) : null;
+            if (node != null)
             {
-                SimpleNavigatorTreeNode node = CreateNodeByViewModel(vm);
                 node.ExecuteShowScreen(null);
                 (node as VALVARIANavigatorTreeNode)?.ClearViewModel();
             }
@@ -160,8 +160,8 @@ namespace VALVARIA.Host
 
         /// <summary>
         /// The navigator node of a view model, from its node configuration: its text, and the screen
-        /// key and subject it publishes when selected. A branch's recut view model has no configuration:
-        /// its node opens the existing recut of the branch on the recut screen, in a pane named as the
+        /// key and subject it publishes when selected. A view model without configuration has no node, as in
+        /// the tree node's own children, but a branch's recut view model: its node opens the existing recut of the branch on the recut screen, in a pane named as the
         /// plug-ins name it when they close it.
         /// </summary>
         public SimpleNavigatorTreeNode CreateNodeByViewModel(IValvariaViewModel vm)
@@ -181,15 +181,18 @@ namespace VALVARIA.Host
                     IsVisible = vm.IsEnable
                 };
             }
-            var node = new VALVARIANavigatorTreeNode { Text = vm.Name, Key = vm.DataId.ToString() };
-            if (vm.Type == "VALVARIAReCutViewModel")
+            if (vm.Type != "VALVARIAReCutViewModel")
             {
-                node.Text = "Recut";
-                node.EventAggregator = events;
-                node.ScreenFactoryKey = VALVARIAScreenFactoryKeys.ReCutScreenFactory;
-                node.ScreenSubject = new ReCutScreenSubject { ViewModel = vm, StartupType = VALVARIAReCutStartupType.OpenExisting };
+                return null;
             }
-            return node;
+            return new VALVARIANavigatorTreeNode
+            {
+                Text = "Recut",
+                Key = vm.DataId.ToString(),
+                EventAggregator = events,
+                ScreenFactoryKey = VALVARIAScreenFactoryKeys.ReCutScreenFactory,
+                ScreenSubject = new ReCutScreenSubject { ViewModel = vm, StartupType = VALVARIAReCutStartupType.OpenExisting }
+            };
         }
 
         public bool ResetCommand(string commandname, ICommand cmd)

@@ -81,9 +81,10 @@ namespace VALVARIA.Host
             foreach (IValvariaViewModel vm in subModels)
             {
                 NavigatorTreeNode child = node.Children.FirstOrDefault(n => n.Key == vm.DataId.ToString());
-                if (add && child == null)
+                NavigatorTreeNode added = add && child == null ? PIMSTableNavigatorView.CreateNode(_document, vm) : null;
+                if (added != null)
                 {
-                    node.Children.Add(CreateNode(vm));
+                    node.Children.Add(added);
                 }
                 else if (!add && child != null)
                 {
@@ -127,18 +128,12 @@ namespace VALVARIA.Host
         {
             foreach (IValvariaViewModel model in models.Where(m => m.Type != VALVARIAViewModelTypes.VALVARIAPimsTableViewModel))
             {
-                Items.Add(CreateNode(model));
+                NavigatorTreeNode node = PIMSTableNavigatorView.CreateNode(_document, model);
+                if (node != null)
+                {
+                    Items.Add(node);
+                }
             }
-        }
-
-        private NavigatorTreeNode CreateNode(IValvariaViewModel vm)
-        {
-            NavigatorTreeNode node = _document.CreateNodeByViewModel(vm);
-            foreach (IValvariaViewModel child in vm.Children)
-            {
-                node.Children.Add(CreateNode(child));
-            }
-            return node;
         }
     }
 
