@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace BelneLia.TorroRex.Infrastructure.InMemory
@@ -151,7 +152,15 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
             {
                 return false;
             }
-            UserLibraries[key] = InMemoryAssayLibrary.Load(key, _catalogue);
+            try
+            {
+                UserLibraries[key] = InMemoryAssayLibrary.Load(key, _catalogue);
+            }
+            catch (XmlException)
+            {
+                // Not a library file: the library fails to load.
+                return false;
+            }
             return true;
         }
 
