@@ -161,8 +161,8 @@ namespace VALVARIA.Host
         /// <summary>
         /// The navigator node of a view model, from its node configuration: its text, and the screen
         /// key and subject it publishes when selected. A view model without configuration has no node, as in
-        /// the tree node's own children, but a branch's recut view model: its node opens the existing recut of the branch on the recut screen, in a pane named as the
-        /// plug-ins name it when they close it.
+        /// the tree node's own children, except a branch's recut view model: its node opens the existing
+        /// recut of the branch on the recut screen, in a pane named as the plug-ins name it when they close it.
         /// </summary>
         public SimpleNavigatorTreeNode CreateNodeByViewModel(IValvariaViewModel vm)
         {
