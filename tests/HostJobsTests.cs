@@ -103,6 +103,8 @@ namespace VALVARIA.Tests
             IValvariaCutCrudesSetUp setup = Assert.Single(tables.PIMSTableAssays[1].CutCrudes.SetupList);
             Assert.Equal(("MAY", "MAY", false, (int)ValvariaPimsIntegration_Action.Action_Add), (setup.PIMSCrudeCode, setup.PIMSCrudeName, setup.IsUsedInPIMSTable, setup.Action));
             Assert.Equal("MAY", Assert.Single(tables.SetupList).PIMSCrudeName);
+            // The library assay is characterized, in the status values the servicer, the wizard and the recut mapping keep.
+            Assert.All(new[] { setup, tables.SetupList[0] }, s => Assert.Equal(VALVARIAPimsRecutSetupSupport.AssayStatus.Characterized, VALVARIARecutUIEngineService.Setup.GetUIAssayStatusFromEngine(s.AssayStatus)));
             // Buy: the model's columns, the minimum 0, and the assay's density as API and specific gravity.
             IValvariaCutCrudesBuyTable buy = tables.BuyTable.Single(b => b.PIMSAssayCode == "MAY");
             Assert.Equal(("MAY", false, 0.0), (buy.BuyTableText, buy.IsFromPIMS, buy.BuySpecify[VALVARIABuyKeys.Min]));

@@ -159,9 +159,9 @@ namespace BelneLia.TorroRex.Infrastructure
 
     public enum ValvariaPimsIntegration_AssayStatus
     {
-        AssayStatus_NotFound,
+        AssayStatus_Ready,
         AssayStatus_NotReady,
-        AssayStatus_Ready
+        AssayStatus_NotFound
     }
 
     public enum VALVARIAPropertyDisplaySource
