@@ -116,6 +116,17 @@ namespace VALVARIA.Tests
             Assert.Same(manager.UserLibraries.Values.Single(), VALVARIALibraryConfiguration.GetEngineLibraryObjectByLibraryName(manager,
                 VALVARIALibraryConfiguration.GetLibraryNameByUIText((string)search.RawData.DataRecords[0][1])));
 
+            // A condition in another unit than its column's: density shown in API, asked in kg/m3.
+            search.RunCommand("CreateNewCutPropertyVM", created);
+            var density = (VALVARIALimitedCutPropertyVM)created.Result;
+            (density.PropSelectItem, density.PropRealName, density.PropUnitSelectItem) = ("Density", "StdLiquidDensity", "API");
+            search.RunCommand("AddNewCutProperty", new VALVARIACommandGeneralResult { Parameter = density });
+            search.Conditions.Add(new VALVARIAItemFilterCondition { FieldName = "StdLiquidDensity", DataType = typeof(double), Operator = DataColumnFilterOperator.GreaterThan, Operand = 830.0, Unit = "kg/m3" });
+            search.Conditions.Add(new VALVARIAItemFilterCondition { FieldName = "StdLiquidDensity", DataType = typeof(double), Operator = DataColumnFilterOperator.LessThan, Operand = 900.0, Unit = "kg/m3" });
+            search.ApplyFilter();
+            Assert.Equal(new[] { "ARL", "BRT" }, ((BelneLia.TorroRex.GridControls.Bindings.BindingDataTable)search.Table).ItemsSource.Cast<VALVARIADataRecord>().Select(r => r[0]));
+            search.Conditions.Clear();
+
             search.Conditions.Add(new VALVARIAItemFilterCondition { FieldName = "SulfurByWt", DataType = typeof(double), Operator = DataColumnFilterOperator.GreaterThan, Operand = 2.0 });
             search.ApplyFilter();
             Assert.Equal(new[] { "Basrah", "MAY" }, ((BelneLia.TorroRex.GridControls.Bindings.BindingDataTable)search.Table).ItemsSource.Cast<VALVARIADataRecord>().Select(r => r[0]));

@@ -157,7 +157,7 @@ namespace BelneLia.TorroRex.Utility
                     };
                     foreach (VALVARIALimitedCutPropertyVM column in Columns)
                     {
-                        record.DataColumns.Add(GetValue(column, assayName, libraryText, description));
+                        record.DataColumns.Add(GetValue(column, assayName, libraryText, description, column.PropUnitSelectItem));
                     }
                     RawData.DataRecords.Add(record);
                 }
@@ -209,7 +209,14 @@ namespace BelneLia.TorroRex.Utility
             foreach (VALVARIAItemFilterCondition condition in Conditions)
             {
                 int index = Columns.FindIndex(c => string.Equals(c.PropRealName, condition.FieldName));
-                if (index >= 0 && !condition.IsMatchCondition(record[index]))
+                if (index < 0)
+                {
+                    continue;
+                }
+                // A property condition compares the assay's value in the condition's unit, which need not be the column's.
+                object value = string.IsNullOrEmpty(condition.Unit) || Columns[index].IsAssayDescriptionProp ? record[index]
+                    : GetValue(Columns[index], null, null, ((VALVARIALibraryAssay)((VALVARIADataTag)record.Tag).CustomizedObject).AssayDescription, condition.Unit);
+                if (!condition.IsMatchCondition(value))
                 {
                     return false;
                 }
@@ -222,7 +229,7 @@ namespace BelneLia.TorroRex.Utility
             return RawData.DataRecords.Select(r => r[index] as string).Where(s => !string.IsNullOrEmpty(s)).Distinct().OrderBy(s => s).ToList();
         }
 
-        private static object GetValue(VALVARIALimitedCutPropertyVM column, string assayName, string library, IValvariaAssayDescription description)
+        private static object GetValue(VALVARIALimitedCutPropertyVM column, string assayName, string library, IValvariaAssayDescription description, string unitName)
         {
             switch (column.PropRealName)
             {
@@ -250,7 +257,7 @@ namespace BelneLia.TorroRex.Utility
                     ?? description.DetailProperties.CreatePropertyInstance(column.PropRealName);
             IValvariaPropertyValue value = instance == null ? null : description.DetailBulkValue(instance);
             if (value == null) return null;
-            IValvariaUnitValue unit = instance.UnitDimension == null || string.IsNullOrEmpty(column.PropUnitSelectItem) ? null : instance.UnitDimension.FindValue(column.PropUnitSelectItem);
+            IValvariaUnitValue unit = instance.UnitDimension == null || string.IsNullOrEmpty(unitName) ? null : instance.UnitDimension.FindValue(unitName);
             return unit == null ? value.ValueInCurrentUnits : value.GetValueInUnits(unit);
         }
     }
