@@ -188,6 +188,8 @@ namespace VALVARIA.Tests
             var node = (VALVARIAPimsAssayBranchViewModel)_container.Resolve<IValvariaViewModel>("VALVARIAPimsAssayBranchViewModel");
             node.Name = "BASE";
             node.IsDataConsistent = false;
+            int refreshed = 0;
+            node.StatusChanged += (s, e) => refreshed++;
 
             node.RunCommand("UpdateExcelUI", null);
 
@@ -198,6 +200,8 @@ namespace VALVARIA.Tests
             Assert.Equal(0, branch.PIMSTableExcelSheets[workbook + "[ASSAYS]"]);
             Assert.True(branch.PIMSTableExcelTime.ContainsKey(workbook));
             Assert.True(node.IsDataConsistent);
+            // The navigator node refreshes its sheets on this event only.
+            Assert.Equal(1, refreshed);
         }
     }
 }

@@ -249,7 +249,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
         /// <summary>
         /// After PIMS wrote the workbooks: the sheet nodes are rebuilt from the refreshed branch
-        /// data and the workbook times are saved again.
+        /// data, the workbook times are saved again, and the navigator node refreshes.
         /// </summary>
         private void UpdateExcelUI()
         {
@@ -269,6 +269,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             SaveSericeCheckData();
             IsDataConsistent = true;
             UpdateChildren();
+            RaiseStatusChanged();
         }
 
         private void PublishExcelChanged(VALVARIAPimsAssayBranchExcelViewModel excelVm, ExcelChangedType option)
