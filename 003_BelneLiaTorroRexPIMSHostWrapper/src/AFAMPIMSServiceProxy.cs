@@ -325,7 +325,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         public static void AddNewModeByMapping(VALVARIAServiceMapping mapping)
         {
             Assays assays = GetPscAssays() ?? new Assays();
-            if (mapping == null || assays.Any(m => m.Name == mapping.BranchName))
+            if (assays.Any(m => m.Name == mapping.BranchName))
             {
                 return;
             }
@@ -362,11 +362,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// </summary>
         public static void getExistingPIMSCodeList(IValvariaOptions options)
         {
-            if (options == null)
-            {
-                return;
-            }
-
             Assays assays = GetPscAssays() ?? new Assays();
             Supplies supplies = GetSupplies() ?? new Supplies();
             options.ExistingAssaysPIMSCrudeCodeLst = assays.Where(m => m.Crudes != null).SelectMany(m => m.Crudes)

@@ -89,21 +89,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
     public class VALVARIAGlobalUnitSetChangedEventArgs : System.EventArgs
     {
+        // No subscriber reads the unit set names or the flags.
         public VALVARIAGlobalUnitSetChangedEventArgs(string oldUnitSetName, string newUnitSetName, bool isUnitSetConverted, bool isViewRefreshed)
         {
-            OldUnitSetName = oldUnitSetName;
-            NewUnitSetName = newUnitSetName;
-            IsUnitSetConverted = isUnitSetConverted;
-            IsViewRefreshed = isViewRefreshed;
         }
-
-        public string OldUnitSetName { get; set; }
-
-        public string NewUnitSetName { get; set; }
-
-        public bool IsUnitSetConverted { get; set; }
-
-        public bool IsViewRefreshed { get; set; }
 
         public Guid CaseId { get; set; }
     }

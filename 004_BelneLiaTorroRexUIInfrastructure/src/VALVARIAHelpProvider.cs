@@ -11,11 +11,6 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             DependencyProperty.RegisterAttached("HelpId", typeof(string), typeof(VALVARIAHelpProvider),
                 new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
 
-        public static string GetHelpId(DependencyObject element)
-        {
-            return (string)element.GetValue(HelpIdProperty);
-        }
-
         public static void SetHelpId(DependencyObject element, string value)
         {
             element.SetValue(HelpIdProperty, value);

@@ -167,10 +167,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract
 
         public Messages Messages { get { return Copy(_messages); } }
 
-        public void SetAssayLibrary(IEnumerable<EntityBase> assayLibrary) { _assayLibrary = Copy(assayLibrary?.ToList()); }
-
-        public void SetUnits(Units units) { _units = Copy(units); }
-
         public void SetAssays(Assays assays) { _assays = Copy(assays); }
         public void SetSupplies(Supplies supplies) { _supplies = Copy(supplies); }
         public void SetDistUnits(DistillationUnits distUnits) { _distUnits = Copy(distUnits); }
