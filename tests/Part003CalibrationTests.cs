@@ -73,12 +73,12 @@ namespace VALVARIA.Tests
             Measure(products, "NAP", 40, 100, 260);
             Measure(products, "RES", 60, 200, 300);
 
-            // The initial guess: halfway between naphtha's end and residue's start, their overlap as spread.
+            // The initial guess: residue's (lower) cut point halfway between naphtha's end and residue's start, their overlap as spread.
             calibrate.RunCommand("SetCurrentTower", "CDU");
             calibrate.RunCommand("GenerateInitialValues", null);
             IValvariaCutCrudesFracModelInfo nap = branch.FindFracModelInfo("NAP");
             IValvariaCutCrudesFracModelInfo res = branch.FindFracModelInfo("RES");
-            Assert.Equal(230, nap.EffectiveCutPoint, 6);
+            Assert.Equal(230, res.EffectiveCutPoint, 6);
             Assert.Equal(60, nap.SIBottom, 6);
             Assert.Equal(60, res.SITop, 6);
 
@@ -89,16 +89,16 @@ namespace VALVARIA.Tests
             Assert.Equal(new[] { "NAP", "RES" }, all.Result);
             var results = new VALVARIACommandGeneralResult { Parameter = "CDU" };
             settings.RunCommand("GetSCDCalibResult", results);
-            IValvariaCutCrudesFracModelInfo tuned = ((IValvariaCutCrudesSCDCalibResults)results.Result).TuningParameters["NAP"];
+            IValvariaCutCrudesFracModelInfo tuned = ((IValvariaCutCrudesSCDCalibResults)results.Result).TuningParameters["RES"];
             Assert.InRange(tuned.EffectiveCutPoint, 212, 224);
-            Assert.Equal(230, nap.EffectiveCutPoint, 6);
+            Assert.Equal(230, res.EffectiveCutPoint, 6);
 
             // The transfer writes the tuned parameters into the branch's fractionation model.
             review.RunCommand("SetCurrentTower", "CDU");
             review.TransferParameterCommand.Execute(null);
-            Assert.Equal(tuned.EffectiveCutPoint, nap.EffectiveCutPoint);
-            Assert.Equal(tuned.SIBottom, nap.SIBottom);
-            Assert.Equal(tuned.SIBottom, res.SITop);
+            Assert.Equal(tuned.EffectiveCutPoint, res.EffectiveCutPoint);
+            Assert.Equal(tuned.SITop, nap.SIBottom);
+            Assert.Equal(tuned.SITop, res.SITop);
         }
 
         private static T Step<T>(IUnityContainer container, IValvariaViewModel wizard, T step) where T : IValvariaViewModel

@@ -293,6 +293,26 @@ namespace VALVARIA.Tests
             double Sulfur(string cut, string crude) => results.Results.Single(r => r.CutCode == cut).CrudeValues.Single(v => v.CrudeCode == crude).Value.Value;
             Assert.All(crudes, crude => Assert.True(0 < Sulfur("LN1", crude) && Sulfur("LN1", crude) < Sulfur("DS1", crude) && Sulfur("DS1", crude) < Sulfur("RS1", crude), crude));
             Assert.All(new[] { "LN1", "DS1", "RS1" }, cut => Assert.True(Sulfur(cut, "MAY") > Sulfur(cut, "ARL") && Sulfur(cut, "ARL") > Sulfur(cut, "BRT"), cut));
+
+            // The recut preview's distillation on the mapping's fractionation model: each cut from its effective cut point
+            // (F to degC), the SI as reciprocal spread (10 degC); each cut's sulfur comes near the sharp cut's.
+            IValvariaCutCrudes branch = valvariaCase.PIMSTables.PIMSTableAssays.Single(b => b.PIMSTableAssayName == "BASE").CutCrudes;
+            List<IValvariaCutCrudesFracModelInfo> model = branch.CrdFractionationList;
+            string[] cuts = model.Select(f => f.PIMSCutCode).ToArray();
+            double[] si = model.Select(f => 1 / f.SITop).ToArray();
+            IValvariaPropertyInstance sulfur = valvariaCase.PIMSTables.PropInfoList.Single(p => p.PIMSPropertyCode == "SUL").AssayManagerPropInstance;
+            var engine = container.Resolve<IValvariaCalculateAssay>();
+            foreach (string crude in crudes)
+            {
+                IValvariaAssay assay = valvariaCase.FindAssay(crude);
+                double[][] compositions = cuts.Select(c => new double[assay.MicroCuts.Cuts.Cuts.Count()]).ToArray();
+                var (temperatures, yields, points) = (new Dictionary<string, double[]>(), new Dictionary<string, double[]>(), new Dictionary<string, int>());
+                engine.RunOOMFWithSCD_Wrapper(assay, string.Empty, null, null, null, branch, 0, 3, new string[0], new string[0], cuts, cuts, model.Select(f => (f.EffectiveCutPoint - 32) * 5 / 9).ToArray(),
+                    new double[3], si, si, new double[0], new double[3], new double[3], new double[3], compositions, 1, false, new bool[3], ref temperatures, ref yields, ref points);
+                double[] distilled = new double[3];
+                engine.SCDCalculateProperty(assay, new System.Collections.ArrayList(compositions), sulfur, "SulfurByWt", distilled);
+                Assert.All(Enumerable.Range(0, 3), i => Assert.InRange(distilled[i], 0.9 * Sulfur(cuts[i], crude), 1.1 * Sulfur(cuts[i], crude)));
+            }
         }
 
         /// <summary>A mapping that is not a sharp separation brings its towers: each cut takes the role the map gives it.</summary>

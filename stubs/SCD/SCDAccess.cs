@@ -73,8 +73,8 @@ namespace SCDVisualization.SCDAccess
         }
 
         /// <summary>
-        /// Defines the column on the crude: products from light to heavy, each ending at its cut
-        /// point (the last takes the rest); siTops/siBottoms are 1/temperature spread, 0 for sharp.
+        /// Defines the column on the crude: products from light to heavy, each starting at its cut
+        /// point (the first's is not read); siTops/siBottoms are 1/temperature spread, 0 for sharp.
         /// </summary>
         public void AddColumn(string crudeName, string columnName, string[] productNames, double[] cutPoints, double[] siTops, double[] siBottoms)
         {
@@ -106,7 +106,7 @@ namespace SCDVisualization.SCDAccess
                 double left = 1;
                 for (int p = 0; p < _products.Length; p++)
                 {
-                    double below = p + 1 < _products.Length ? FractionBelow(_slate[j], _cutPoints[p], _sloppiness[p]) : 1;
+                    double below = p + 1 < _products.Length ? FractionBelow(_slate[j], _cutPoints[p + 1], _sloppiness[p]) : 1;
                     _split[p, j] = left * below;
                     left -= _split[p, j];
                 }

@@ -75,7 +75,8 @@ namespace VALVARIATaskWorker
             engine.SetCrudeProperty("Crude", "Yield", mass);
             string[] products = cuts.Select(c => (string)c.Attribute("Tag")).ToArray();
             Func<string, double[]> spreads = name => cuts.Select(c => scd && Number(c, name) > 0 ? 1 / Number(c, name) : 0).ToArray();
-            engine.AddColumn("Crude", "Column", products, cuts.Select(c => Number(c, "FBP")).ToArray(), spreads("SITop"), spreads("SIBottom"));
+            // Each cut starts where the lighter one ends.
+            engine.AddColumn("Crude", "Column", products, cuts.Select(c => Number(c, "FBP")).Prepend(double.MinValue).ToArray(), spreads("SITop"), spreads("SIBottom"));
             engine.ProcessConfiguration();
             engine.GenerateXLPMatrix();
             engine.ReInitializeModelVariables();

@@ -58,7 +58,7 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
             SCDCalculateProperty(assay, cutComponents, instance, propertyName, output);
 
         /// <summary>See IValvariaCalculateAssay. The column's products come from light to heavy, as the
-        /// tower lists them; each ends at its cut point, the heaviest takes the rest of the feed.</summary>
+        /// tower lists them; each starts at its cut point, the lightest takes what boils below the next.</summary>
         public void RunOOMFWithSCD_Wrapper(IValvariaAssay assay, string feedTag, double[] feed, string modelPath, string modelName, IValvariaCutCrudes cutCrudes,
             int numPure, int numProducts, string[] pureNames, string[] pureTags, string[] productTags, string[] productNames,
             double[] cutPoints, double[] cutPointOffsets, double[] siTops, double[] siBottoms, double[] pureFractions, double[] columnFlows, double[] productFlows, double[] sharpYields,

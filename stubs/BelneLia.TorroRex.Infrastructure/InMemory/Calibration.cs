@@ -3,8 +3,9 @@
 // (one heavy product per product cut of the tower), the tower's configuration read from its cuts, and
 // the results of the last run. The arithmetic works on the heavy products that have a mass flow and at
 // least two points of a distillation curve, from light to heavy as the tower lists them: their blend is
-// the feed, the SCD stand-in splits it at each product's effective cut point with a spread per cut
-// point, and the run tunes cut points and spreads until the column gives the measured flows and curves.
+// the feed, the SCD stand-in splits it at each product's effective cut point (its lower cut point, as
+// the branch's mapping sets it) with a spread per cut point, and the run tunes cut points and spreads
+// until the column gives the measured flows and curves.
 // Cut points are in the product cut's temperature unit, spreads in degC (the recut reads their
 // reciprocals as the SCD sloppiness). Light products are kept for the screens only.
 using System;
@@ -74,7 +75,7 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
         }
 
         /// <summary>Writes into the fractionation model the cut point and spread of each pair of measured
-        /// neighbours: the cut point halfway between the lighter one's last and the heavier one's first
+        /// neighbours: the heavier one's cut point halfway between the lighter one's last and its own first
         /// curve point, the spread their overlap. Callers pass mode 0, the only one there is.</summary>
         public void GenerateCalibInitialGuess(int mode)
         {
@@ -82,7 +83,7 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
             (double[] cuts, double[] spreads) = Guess(products);
             for (int i = 0; i < cuts.Length; i++)
             {
-                products[i].Frac.EffectiveCutPoint = FromCelsius(cuts[i], products[i].Unit);
+                products[i + 1].Frac.EffectiveCutPoint = FromCelsius(cuts[i], products[i + 1].Unit);
                 products[i].Frac.SIBottom = products[i + 1].Frac.SITop = spreads[i];
             }
         }
@@ -117,7 +118,7 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
             double[] x = new double[2 * n];
             for (int i = 0; i < n; i++)
             {
-                double cut = ToCelsius(products[i].Frac.EffectiveCutPoint, products[i].Unit);
+                double cut = ToCelsius(products[i + 1].Frac.EffectiveCutPoint, products[i + 1].Unit);
                 x[i] = double.IsNaN(cut) ? guessCuts[i] : cut;
                 double spread = !double.IsNaN(products[i].Frac.SIBottom) ? products[i].Frac.SIBottom : products[i + 1].Frac.SITop;
                 x[n + i] = double.IsNaN(spread) || spread < 0 ? guessSpreads[i] : spread;
@@ -135,7 +136,7 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
                 TowerCalibResults.TuningParameters[products[i].Code] = new InMemoryCutCrudesFracModelInfo(products[i].Code)
                 {
                     PIMSCutDescription = frac.PIMSCutDescription,
-                    EffectiveCutPoint = i < n ? FromCelsius(x[i], products[i].Unit) : frac.EffectiveCutPoint,
+                    EffectiveCutPoint = i > 0 ? FromCelsius(x[i - 1], products[i].Unit) : frac.EffectiveCutPoint,
                     SITop = i > 0 ? x[n + i - 1] : frac.SITop,
                     SIBottom = i < n ? x[n + i] : frac.SIBottom
                 };
@@ -315,7 +316,7 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
             }
             double[] siTops = new double[_names.Length];
             Array.Copy(reciprocals, 0, siTops, 1, n);
-            _scd.AddColumn("Feed", "Calibration", _names, x.Take(n).Concat(new[] { double.MaxValue }).ToArray(), siTops, reciprocals);
+            _scd.AddColumn("Feed", "Calibration", _names, x.Take(n).Prepend(double.MinValue).ToArray(), siTops, reciprocals);
             _scd.ProcessConfiguration();
             _scd.GenerateXLPMatrix();
             _scd.ReInitializeModelVariables();
