@@ -118,11 +118,18 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         }
 
         /// <summary>
-        /// The fractionation entry of a cut; a cut without one gets it.
+        /// The fractionation entry of a cut; a cut without one gets it, with the cut's new IBP as
+        /// its effective cut point.
         /// </summary>
         private IValvariaCutCrudesFracModelInfo FindFracModel(string cutCode)
         {
-            return CutCrudes.CrdFractionationList.FirstOrDefault(x => x.PIMSCutCode == cutCode) ?? CutCrudes.CreateFracModel(cutCode);
+            IValvariaCutCrudesFracModelInfo fracInfo = CutCrudes.CrdFractionationList.FirstOrDefault(x => x.PIMSCutCode == cutCode);
+            if (fracInfo == null)
+            {
+                fracInfo = CutCrudes.CreateFracModel(cutCode);
+                fracInfo.EffectiveCutPoint = CutInfos.First(x => x.PIMSCutCode == cutCode).NewIBP;
+            }
+            return fracInfo;
         }
 
         /// <summary>
@@ -153,11 +160,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             if (columnIndex == VALVARIAPimsRecutFracModelColIndexes.NewIBP)
             {
                 cutInfo.NewIBP = VALVARIAPimsRecutHeartCutSupport.GetEngineBpFromUI(value);
+                FindFracModel(cutCode).EffectiveCutPoint = cutInfo.NewIBP;
             }
             else if (columnIndex == VALVARIAPimsRecutFracModelColIndexes.NewFBP)
             {
                 cutInfo.NewFBP = VALVARIAPimsRecutHeartCutSupport.GetEngineBpFromUI(value);
-                FindFracModel(cutCode).EffectiveCutPoint = cutInfo.NewFBP;
             }
             else if (columnIndex == VALVARIAPimsRecutFracModelColIndexes.SITop && isNumber)
             {
