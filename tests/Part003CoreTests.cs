@@ -130,6 +130,23 @@ namespace VALVARIA.Tests
             container.RegisterType<IValvariaServicer, VALVARIAServicer>("VALVARIAServicer", new ContainerControlledLifetimeManager());
             container.RegisterType<IValvariaPimsServicer, VALVARIAPimsServicer>("VALVARIAPimsServicer", new ContainerControlledLifetimeManager());
         }
+
+        /// <summary>
+        /// A branch's recut view model, as the PIMS tables node makes it under the branch's node. Its steps but the cut
+        /// information stand in as plain view models (the preview's has a WPF field). The reader of the mapping file beside
+        /// the model names a WPF message box, so the recut starts with an empty mapping, as when there is no file.
+        /// </summary>
+        public static VALVARIAReCutViewModel Recut(IUnityContainer container, string branchName)
+        {
+            container.RegisterType<IValvariaViewModel, VALVARIAReCutCutInfoViewModel>("VALVARIAReCutCutInfoViewModel");
+            foreach (string step in new[] { "VALVARIAReCutSetupViewModel", "VALVARIAReCutFractionationViewModel", "VALVARIATowerLossCutViewModel", "VALVARIARecutPropertyCutMapViewModel", "VALVARIAReCutPreviewViewModel" })
+            {
+                container.RegisterType<IValvariaViewModel, VALVARIABasicViewModel>(step);
+            }
+            var recut = new VALVARIAReCutViewModel(container, container.Resolve<IEventAggregator>()) { Parent = new VALVARIABasicViewModel { Name = branchName } };
+            recut.RecutService.RecutMapping = new VALVARIARecutMapping();
+            return recut;
+        }
     }
 
     /// <summary>Issue 7: the rules under the PIMS jobs: the service callback, the servicer's reset, the XML mirrors and PSC extensions.</summary>

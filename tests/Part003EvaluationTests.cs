@@ -2,10 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using BelneLia.TorroRex.Infrastructure;
 using BelneLia.TorroRex.PIMSHostWrapper;
 using BelneLia.TorroRex.PIMSHostWrapper.AssayManagerContract;
+using BelneLia.TorroRex.UI.Infrastructure;
+using BelneLia.TorroRex.Utility;
 using PSCAssayContract;
 using PSCCase;
+using VALVARIA.Host;
 using Xunit;
 
 namespace VALVARIA.Tests
@@ -13,13 +17,16 @@ namespace VALVARIA.Tests
     /// <summary>
     /// Job 19, the spot-crude evaluation. Its setup and results view models, and the evaluation view model they
     /// work under, hold WPF fields, so the test makes the calls their run and results steps make, in their order,
-    /// on the sample model: the contract data from PIMS; the found crude added to the current branch and to its
-    /// crude unit, the crude as the one supply, the reference case and the period sent back; the evaluation; then
-    /// the result's economic summary, key constraints and crude activities.
+    /// on the sample model after a PIMS start: the contract data from PIMS; the found crude, with the cuts of the
+    /// current branch (the model's, as the branch's recut lists them), added to the branch and to its crude unit,
+    /// the crude as the one supply, the reference case and the period sent back; the evaluation; then the result's
+    /// economic summary, key constraints and crude activities.
     /// </summary>
     [Collection("PIMS proxy")]
     public class Part003EvaluationTests : IDisposable
     {
+        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+
         public Part003EvaluationTests()
         {
             PimsHost.ResetProxy();
@@ -30,20 +37,26 @@ namespace VALVARIA.Tests
         {
             PimsHost.ResetProxy();
             AFAMPIMSServiceProxy.InitializeResults();
+            VALVARIALibraryConfiguration.Libraries = null;
+            Directory.Delete(_folder, true);
         }
 
         [Fact]
-        public void TheSpotCrudeIsEvaluatedAgainstTheReferenceCaseAndItsResultsAreRead()
+        public void TheSpotCrudeIsEvaluatedWithTheBranchsCutsAgainstTheReferenceCaseAndItsResultsAreRead()
         {
             string root = AppContext.BaseDirectory;
             while (!Directory.Exists(Path.Combine(root, "stubs", "SampleData")))
             {
                 root = Path.GetDirectoryName(root);
             }
-            var planning = AssayManagerStandIn.Load(Path.Combine(root, "stubs", "SampleData", "Pims"));
-            string address = "net.pipe://localhost/" + Guid.NewGuid().ToString("N");
-            AssayManagerEndpoint.Open(address, planning);
-            Assert.True(AFAMPIMSServiceProxy.InitializeServiceProxy(address));
+            IUnityContainer container = HostStart.CreateContainer(_folder);
+            Part003Module.Register(container);
+            HostStart.Start(container, new Type[0], "net.pipe://localhost/" + Guid.NewGuid().ToString("N"), Path.Combine(root, "stubs", "SampleData"));
+            var planning = container.Resolve<AssayManagerStandIn>();
+            IValvariaCase valvariaCase = container.Resolve<IValvariaDocument>().GetCurrentCase();
+            IValvariaCutCrudes branch = valvariaCase.PIMSTables.CreatePIMSTableAssay("BASE").CutCrudes;
+            // The recut screen asks its cut information step whether the cuts it lists are valid.
+            Part003Module.Recut(container, "BASE").GetChildByType("VALVARIAReCutCutInfoViewModel").RunCommand("GetIsValidHeartCut", new VALVARIACommandGeneralResult());
             Assays assays = null;
             DistillationUnits units = null;
             Supplies supplies = null;
@@ -52,7 +65,8 @@ namespace VALVARIA.Tests
             Units quantityUnits = null;
 
             AFAMPIMSServiceProxy.GetContractData(ref assays, ref units, ref supplies, ref cases, ref periods, ref quantityUnits);
-            assays.Single(m => m.Name == "BASE").Crudes.Add(Pims.Crude("SPT", Pims.Cut("LN1", Pims.P("VBAL", 0.3)), Pims.Cut("DS1", Pims.P("VBAL", 0.35)), Pims.Cut("RS1", Pims.P("VBAL", 0.35))));
+            IEnumerable<string> cuts = new VALVARIAReCutPropertyValueGetter(container, valvariaCase, branch).NormalCutTags;
+            assays.Single(m => m.Name == "BASE").Crudes.Add(new Crude { Name = "SPT", Cuts = cuts.Select(cut => Pims.Cut(cut, Pims.P("VBAL", 0.3))).ToList() });
             units.Single(u => u.Name == "CD1").Crudes.Add(new Crude { Name = "SPT", Properties = new List<Property> { Pims.P("EST", 1) } });
             supplies = new Supplies { new Supply { Crudes = new List<Crude> { new Crude { Name = "SPT", Description = "Spot crude", Cost = new PSCAssayContract.DataValue { Fix = 20, Value = 65 } } } } };
             cases = new Cases { cases.Single(c => c.Id == "1") };
@@ -63,6 +77,7 @@ namespace VALVARIA.Tests
 
             Assert.True(AFAMPIMSServiceProxy.CallBack.isReadySpotCrude);
             Assert.False(AFAMPIMSServiceProxy.CallBack.isError || AFAMPIMSServiceProxy.CallBack.isErrorDB || AFAMPIMSServiceProxy.CallBack.isErrorSolve);
+            Assert.Equal(new[] { "LN1", "DS1", "RS1" }, planning.GetAssays().Single(m => m.Name == "BASE").Crudes.Single(c => c.Name == "SPT").Cuts.Select(c => c.Name));
             Assert.Equal(("BBLS", "USD"), (quantityUnits.Quantity, quantityUnits.Currency));
             AFAMPIMSServiceProxy.InitializeResults();
             string caseNumber = null, refMargin = null, evaMargin = null, breakeven = null, tradePotential = null;

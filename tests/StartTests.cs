@@ -181,34 +181,44 @@ namespace VALVARIA.Tests
         }
 
         /// <summary>
-        /// The setup wizard over the sample branch. Its map crudes, cut points and properties steps name WPF types
-        /// (the map crudes step also writes the mapping file); the mapping they leave is the one a PIMS host in
-        /// automation sends, which the servicer sets up: the sample's crudes from the sample library, its cuts at the
-        /// model's cut points (F), and a property map of which the model has sulfur and gravity in every cut but no
-        /// nitrogen. Then the wizard's transfer step brings the crudes into the case.
+        /// The setup wizard over the sample branch. Its define cut points step lists (WPF grid) the branch's cut infos, which
+        /// a new branch takes from the model's cuts, and writes its rows back when it is left. The map crudes and properties
+        /// steps name WPF types (the map crudes step also writes the mapping file); the mapping they leave is the one a PIMS
+        /// host in automation sends, which the servicer sets up: ARL and BRT from the sample library, MAY from PIMS, and a
+        /// property map of which the model has sulfur and gravity in every cut but no nitrogen. Then the wizard's transfer
+        /// step brings the crudes into the case.
         /// </summary>
         [Fact]
-        public void TheSetupWizardMapsTheSampleBranchAndTransfersItsLibraryCrudesIntoTheCase()
+        public void TheSetupWizardTakesTheModelsCutsMapsTheSampleBranchAndTransfersItsCrudesIntoTheCase()
         {
             File.Copy(Path.Combine(_stubs, "SampleData", "Libraries", "SampleCrudes.xml"), Path.Combine(_sample, "Libraries", "SampleCrudes.xml"));
             IUnityContainer container = CreateContainer();
             HostStart.Start(container, Modules, "net.pipe://localhost/" + Guid.NewGuid().ToString("N"), _sample);
             HostStart.StartPims(container);
             IValvariaCase valvariaCase = container.Resolve<IValvariaDocument>().GetCurrentCase();
-            // The PIMS tables node (WPF) makes a branch of each model branch.
+            // The PIMS tables node (WPF) makes a branch of each model branch, with its recut view model.
             IValvariaCutCrudes branch = valvariaCase.PIMSTables.CreatePIMSTableAssay("BASE").CutCrudes;
+            var events = container.Resolve<IEventAggregator>();
+            var cutPoints = new VALVARIACutCrudesWizardDefineCutPointsViewModel(container, events);
+            cutPoints.Children.Add(new VALVARIACutCrudesCutMapViewModel(container, events) { RecutViewModel = Part003Module.Recut(container, "BASE"), Parent = cutPoints });
+
+            cutPoints.SaveChange();
+
+            // LN1 up to 356 F, DS1 from 356, RS1 from 662, in the model's unit.
+            Assert.Equal(new[] { "LN1", "DS1", "RS1" }, branch.CutInfoList.Select(c => c.PIMSCutCode));
+            Assert.Equal(new[] { VALVARIAPreDefineValue.IBP, 356, 662 }, branch.CutInfoList.Select(c => c.NewIBP));
+            IValvariaCutCrudesCutInfo ln1 = branch.CutInfoList[0];
+            Assert.Equal((VALVARIAPreDefineValue.IBP, 356.0, 356.0, "F", "Light naphtha"), (ln1.OldIBP, ln1.OldFBP, ln1.NewFBP, ln1.TemperatureUnit, ln1.PIMSCutDescription));
+
             MappingProperty Property(string tag, string name, string unit) =>
                 new MappingProperty { Tag = tag, PropertyInformation = new PropertyInfo { PropertyName = name, PropertyUnit = unit } };
+            MappingAssay Assay(string tag, string source, string branchOrLibrary) =>
+                new MappingAssay { Tag = tag, AssayName = tag, AssaySource = source, BranchOrLibName = branchOrLibrary };
             var mapping = new VALVARIAPimsDataMapping
             {
                 BranchName = "BASE",
-                Assays = new[] { "ARL", "BRT", "MAY" }.Select(tag => new MappingAssay { Tag = tag, AssayName = tag, AssaySource = VALVARIAPimsAssayFinder.FromLibrarySource, BranchOrLibName = "SampleCrudes" }).ToList(),
-                Cuts = new List<MappingCut>
-                {
-                    new MappingCut { Tag = "LN1", OldIBP = "IBP", OldFBP = "356", Unit = "F" },
-                    new MappingCut { Tag = "DS1", OldIBP = "356", OldFBP = "662", Unit = "F" },
-                    new MappingCut { Tag = "RS1", OldIBP = "662", OldFBP = "FBP", Unit = "F" }
-                },
+                Assays = new List<MappingAssay> { Assay("ARL", VALVARIAPimsAssayFinder.FromLibrarySource, "SampleCrudes"), Assay("BRT", VALVARIAPimsAssayFinder.FromLibrarySource, "SampleCrudes"), Assay("MAY", VALVARIAPimsAssayFinder.FromPIMSSource, "BASE") },
+                Cuts = new List<MappingCut>(),
                 Properties = new List<MappingProperty> { Property("SUL", "SulfurByWt", "%"), Property("SPG", "StdLiquidDensity", "kg/m3"), Property("NIT", "NitrogenByWt", "%") }
             };
             var command = new VALVARIAServicerCommand { Name = "SetupPimsDataMapping" };
@@ -218,9 +228,7 @@ namespace VALVARIA.Tests
             container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(command);
 
             Assert.Equal(new[] { "ARL", "BRT", "MAY" }, branch.SetupList.Select(s => s.PIMSCrudeCode));
-            Assert.All(branch.SetupList, s => Assert.Equal(VALVARIAPimsAssayFinder.FromLibrarySource, VALVARIARecutUIEngineService.Setup.GetUIAssaySourceFromEngine(s.Source)));
-            IValvariaCutCrudesCutInfo ds1 = branch.CutInfoList.Single(c => c.PIMSCutCode == "DS1");
-            Assert.Equal((356.0, 662.0, 356.0, 662.0, "F"), (ds1.OldIBP, ds1.OldFBP, ds1.NewIBP, ds1.NewFBP, ds1.TemperatureUnit));
+            Assert.Equal(mapping.Assays.Select(a => a.AssaySource), branch.SetupList.Select(s => VALVARIARecutUIEngineService.Setup.GetUIAssaySourceFromEngine(s.Source)));
             Assert.Equal("SulfurByWt", valvariaCase.PIMSTables.PropInfoList.Single(p => p.PIMSPropertyCode == "SUL").AssayManagerPropInstance.Property.Name);
             Assert.Equal(new[] { true, true, false }, new[] { "SUL", "SPG", "NIT" }.Select(tag => valvariaCase.PIMSTables.PropInfoList.Single(p => p.PIMSPropertyCode == tag).IsFromPIMS));
             foreach (string cut in new[] { "LN1", "DS1", "RS1" })
@@ -229,13 +237,18 @@ namespace VALVARIA.Tests
             }
 
             // The transfer step, as the cut-crudes entrance makes it.
-            var transfer = new VALVARIACutCrudesWizardTransferDataViewModel(container, container.Resolve<IEventAggregator>());
+            var transfer = new VALVARIACutCrudesWizardTransferDataViewModel(container, events);
             transfer.InitializeProperties(valvariaCase);
             transfer.TransferData();
 
             Assert.All(transfer.TransferItems, item => Assert.True(item.Status));
             Assert.Equal(new[] { "ARL", "BRT", "MAY" }, valvariaCase.Assays.Select(a => a.Name));
-            Assert.All(valvariaCase.Assays, a => Assert.Equal("SampleCrudes", a.Description.FromSource));
+            Assert.Equal(new[] { "SampleCrudes", "SampleCrudes", BelneLia.TorroRex.Localization.VALVARIABasicScreensResource.Text_AssaySource_PIMSTable }, valvariaCase.Assays.Select(a => a.Description.FromSource));
+            // MAY from PIMS: its cuts at the model's cut points, with the model's sulfur.
+            IValvariaPropertiesForCutsTable may = valvariaCase.FindAssay("MAY").namedRawDataCuts["BASE"];
+            IValvariaPropertyInstance sulfur = may.Properties.PropertyInstancesForProperty("SulfurByWt").Single();
+            double Sulfur(string cut) => may[may.Cuts.Cuts.Single(c => c.Name == cut), sulfur].GetValueInUnits(sulfur.UnitValue);
+            Assert.Equal((0.09, 1.95), (Sulfur("LN1"), Sulfur("DS1")));
         }
 
         private static VALVARIAServicerCommand Command(string name, params object[] parameters)

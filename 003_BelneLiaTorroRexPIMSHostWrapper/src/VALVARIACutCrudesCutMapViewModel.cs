@@ -18,7 +18,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 {
     /// <summary>
     /// The cut points of one assay branch in the define cut points step: one row per cut info of
-    /// the branch's recut view model, in the columns of VALVARIACutCrudesWzdDefCutPtsIndexes.
+    /// the branch's recut view model (the model's cuts when the branch has none yet), in the
+    /// columns of VALVARIACutCrudesWzdDefCutPtsIndexes.
     /// Edits stay in the rows until SetCutMapDataToEngine writes them back to the cut infos.
     /// </summary>
     public class VALVARIACutCrudesCutMapViewModel : VALVARIABasicViewModel, INotifyPropertyChanged, IItemFilter
@@ -166,6 +167,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 {
                     return new List<IValvariaCutCrudesCutInfo>();
                 }
+                RecutViewModel.CreateCutInfosFromUICuts();
                 return RecutViewModel.CutCrudeObject.CutInfoList;
             }
         }

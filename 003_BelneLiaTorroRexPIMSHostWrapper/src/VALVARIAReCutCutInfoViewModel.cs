@@ -15,8 +15,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 {
     /// <summary>
     /// The cut information (heart cut) step of a branch's sharp-separation recut: one row per
-    /// distillation cut and pure component with its old and new IVT and FVT. A loss cut shows its
-    /// loss fraction in the new FVT cell.
+    /// distillation cut and pure component with its old and new IVT and FVT (the model's cuts
+    /// when the branch has none yet). A loss cut shows its loss fraction in the new FVT cell.
     /// </summary>
     public class VALVARIAReCutCutInfoViewModel : VALVARIAReCutStepViewModel
     {
@@ -34,7 +34,15 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
         private List<IValvariaCutCrudesCutInfo> CutInfos
         {
-            get { return CutCrudes == null || CutCrudes.CutInfoList == null ? new List<IValvariaCutCrudesCutInfo>() : CutCrudes.CutInfoList.Where(x => !x.IsNonDistillationCut).ToList(); }
+            get
+            {
+                if (CutCrudes == null || CutCrudes.CutInfoList == null)
+                {
+                    return new List<IValvariaCutCrudesCutInfo>();
+                }
+                ReCutViewModel.CreateCutInfosFromUICuts();
+                return CutCrudes.CutInfoList.Where(x => !x.IsNonDistillationCut).ToList();
+            }
         }
 
         protected override List<BindingDataColumn> CreateColumns()

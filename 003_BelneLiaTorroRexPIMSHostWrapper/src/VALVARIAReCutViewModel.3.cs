@@ -263,6 +263,29 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
         }
 
+        /// <summary>
+        /// A branch without cut info takes the model's cuts (UICuts) as its cut infos, made as the
+        /// servicer's mapping makes them: description, cut unit, old and new IVT and FVT.
+        /// </summary>
+        public void CreateCutInfosFromUICuts()
+        {
+            IValvariaCutCrudes cutCrudes = CutCrudeObject;
+            if (cutCrudes == null || cutCrudes.CutInfoList.Count > 0 || UICuts == null)
+            {
+                return;
+            }
+            foreach (AFAMUICut uiCut in UICuts)
+            {
+                IValvariaCutCrudesCutInfo cutInfo = cutCrudes.CreateCutInfo(uiCut.Tag);
+                cutInfo.PIMSCutDescription = uiCut.Description;
+                cutInfo.TemperatureUnit = CutUnit.Unit;
+                cutInfo.OldIBP = VALVARIAPimsHostWrapperUtility.ParseCutBp(uiCut.OldIBP);
+                cutInfo.OldFBP = VALVARIAPimsHostWrapperUtility.ParseCutBp(uiCut.OldFBP);
+                cutInfo.NewIBP = VALVARIAPimsHostWrapperUtility.ParseCutBp(uiCut.NewIBP);
+                cutInfo.NewFBP = VALVARIAPimsHostWrapperUtility.ParseCutBp(uiCut.NewFBP);
+            }
+        }
+
         private void UpdateAssayStructure()
         {
             _pimsStructure = this.RecutService.PIMSStructure;
