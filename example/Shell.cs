@@ -94,6 +94,12 @@ namespace VALVARIA.Example
                 panel.Children.Add(CreateButton("Evaluation", () => ShowEvaluation(container)));
                 // The host's Save As runs the document's command, which the PIMS plug-in replaced: the case is saved beside the model.
                 panel.Children.Add(CreateButton("Save As", () => container.Resolve<IValvariaDocument>().RunCommand("SaveAs", null)));
+                panel.Children.Add(CreateButton("Update all branches", () =>
+                {
+                    var branches = (BelneLia.TorroRex.PIMSHostWrapper.AFAMPIMSBranchesSelectionViewModel)container.Resolve<IValvariaViewModel>("AFAMPIMSBranchesSelectionViewModel");
+                    branches.BuildData();
+                    new Window { Title = "Update all branches", Content = new BelneLia.TorroRex.PIMSHostWrapper.AFAMPIMSBranchesSelectionView { ViewModel = branches }, Width = 500, Height = 300 }.Show();
+                }));
             }
         }
 
