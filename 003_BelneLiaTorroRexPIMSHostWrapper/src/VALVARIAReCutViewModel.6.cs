@@ -10,6 +10,7 @@ using Microsoft.Practices.Composite.Events;
 using System.Windows;
 using System.Linq.Expressions;
 using BelneLia.TorroRex.Infrastructure;
+using BelneLia.TorroRex.Localization;
 using System.Windows.Threading;
 
 namespace BelneLia.TorroRex.PIMSHostWrapper
@@ -393,6 +394,13 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 case VALVARIAPimsRecutListEditType.UpdateAllPimsCrudes:
                     {
                         UpdateAllPimsCrudesInRecutList();
+                    }
+                    break;
+                case VALVARIAPimsRecutListEditType.PublishNextStep:
+                    {
+                        // The update of all branches has cut this branch: its update follows.
+                        SendMessage(VALVARIAPimsWrapperResource.TextCuttingFinished, string.Empty, OperationType.UpdateBranchStatus);
+                        UpdateAssaysForAMAndReinitializePscData();
                     }
                     break;
                 default:
