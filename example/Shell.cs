@@ -104,23 +104,11 @@ namespace VALVARIA.Example
             return button;
         }
 
-        /// <summary>
-        /// The evaluation of the current PIMS branch; when none is current, the case's default branch
-        /// becomes the current one (the evaluation reads the current branch's crude units and cuts).
-        /// </summary>
+        /// <summary>The evaluation of the current PIMS branch (the evaluation reads its crude units and cuts).</summary>
         private static void ShowEvaluation(IUnityContainer container)
         {
-            IValvariaOptions options = container.Resolve<IValvariaOptions>();
-            string branch = options.CurrentPimsBranch;
-            if (string.IsNullOrEmpty(branch))
-            {
-                var command = new VALVARIAServicerCommand { Name = "GetDefaultAssayBranchName" };
-                command.Input.AddParameter(container.Resolve<IValvariaDocument>().GetCurrentCase());
-                container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(command);
-                branch = options.CurrentPimsBranch = command.Output.Parameters.FirstOrDefault() as string;
-            }
             IValvariaEvaluationEntrance evaluation = container.Resolve<IValvariaEvaluationEntrance>();
-            evaluation.CurrentAssayBranch = branch;
+            evaluation.CurrentAssayBranch = container.Resolve<IValvariaOptions>().CurrentPimsBranch;
             evaluation.ShowEvaluationScreen();
         }
 

@@ -162,8 +162,10 @@ namespace VALVARIA.Tests
             Assert.Equal(new[] { "CD1" }, AFAMPIMSServiceProxy.GetAssayLibraryInfoList().GetCdNames("BASE"));
             var pims = (AssayManagerStandIn)AFAMPIMSServiceProxy.Proxy;
 
-            // Once the plug-ins are up, the model's data goes into the case, where the wizards and the evaluation read it.
+            // Once the plug-ins are up, the model's data goes into the case, where the wizards and the evaluation read it,
+            // and its current branch is the current one: the tables node reads it, and the recut preview hands it to the worker.
             HostStart.StartPims(container);
+            Assert.Equal("BASE", options.CurrentPimsBranch);
             IValvariaDocument document = container.Resolve<IValvariaDocument>();
             IValvariaCase valvariaCase = document.GetCurrentCase();
             Assays assays = VALVARIAUtility.DeserializeJsonStringToObject<Assays>(valvariaCase.PIMSTables.GetPIMSDataJson("PimsAssays"));

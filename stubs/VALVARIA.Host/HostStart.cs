@@ -114,8 +114,9 @@ namespace VALVARIA.Host
 
         /// <summary>
         /// What the host does at a PIMS start once the plug-ins are up: the PIMS entrance checks the case's
-        /// setups, and the servicer takes the model's data from the PIMS service and adds the PIMS tables
-        /// node (its view models name WPF types, so that node is added only where WPF runs). The host sends
+        /// setups, the model's current branch (the stand-in's first) becomes the current PIMS branch, and the
+        /// servicer takes the model's data from the PIMS service and adds the PIMS tables node, which reads
+        /// that branch (its view models name WPF types, so that node is added only where WPF runs). The host sends
         /// BuildPimsTablesNode only on opening a case saved with PIMS setups; this host starts a new case
         /// and opens none, so it does not send it.
         /// </summary>
@@ -124,6 +125,7 @@ namespace VALVARIA.Host
             container.Resolve<IValvariaPimsEntrance>("VALVARIAPimsEntrance").Intialize();
             AssayManagerStandIn pims = container.Resolve<AssayManagerStandIn>();
             IValvariaDocument document = container.Resolve<IValvariaDocument>();
+            container.Resolve<IValvariaOptions>().CurrentPimsBranch = pims.GetAssays().First().Name;
             var command = new VALVARIAServicerCommand { Name = "IntializePimsData" };
             foreach (object parameter in new object[] { container, document, document.GetCurrentCase(), pims.GetAssayExcelFiles(),
                 pims.GetAssayLibrary(), pims.GetAssays(), pims.GetSupplies(), pims.GetDistUnits(), string.Empty })
