@@ -91,14 +91,16 @@ namespace VALVARIA.Tests
         public void TheStartLoadsTheConfiguredCustomLibrariesAndTheBuiltInLibraryFiles()
         {
             IUnityContainer container = CreateContainer();
-            // A later run: the configuration lists a custom library and one whose file is gone.
+            // A later run: the configuration lists a custom library, a bought one (a seller's) and one whose file is gone.
             string v12 = Directory.CreateDirectory(Path.Combine(_customer, "V12")).FullName;
             new InMemoryAssayLibrary("Mine", Path.Combine(v12, "Mine.aal")).Save();
+            new InMemoryAssayLibrary("Bought", Path.Combine(v12, "Bought.aal")).Save();
             using (FileStream file = File.Create(Path.Combine(v12, "libraryconfiguration.xml")))
             {
                 new XmlSerializer(typeof(LibraryConfigs<LibraryConfig>)).Serialize(file, new LibraryConfigs<LibraryConfig>
                 {
                     new LibraryConfig { Name = "Mine", FileName = "Mine", FilePath = v12, Access = 1 },
+                    new LibraryConfig { Name = "Bought", FileName = "Bought", FilePath = v12, Access = 2, SourceID = 8 },
                     new LibraryConfig { Name = "Gone", FileName = "Gone", FilePath = v12, Access = 1 }
                 });
             }
@@ -115,8 +117,11 @@ namespace VALVARIA.Tests
             LibraryConfig gone = VALVARIALibraryConfiguration.Libraries.Single(c => c.Name == "Gone");
             Assert.True(mine.CanChange());
             Assert.Equal((false, true), (gone.IsLoaded, gone.IsFail));
-            // The lookup the data gather goes through: built-in libraries by their configured names.
             var manager = container.Resolve<IValvariaAssayLibraryManager>();
+            // The bought library is read-only again, as the manage screen loaded it.
+            Assert.Equal((false, true), (((InMemoryAssayLibrary)manager.UserLibraries[InMemoryAssayLibraryManager.KeyOf(v12, "Mine")]).IsReadOnly,
+                ((InMemoryAssayLibrary)manager.UserLibraries[InMemoryAssayLibraryManager.KeyOf(v12, "Bought")]).IsReadOnly));
+            // The lookup the data gather goes through: built-in libraries by their configured names.
             Assert.Equal(new[] { "ARL" }, VALVARIALibraryConfiguration.GetBuildInLibraryNames()
                 .SelectMany(name => VALVARIALibraryConfiguration.GetEngineLibraryObjectByLibraryName(manager, name).AssayNames));
             Assert.Equal(1, reloads);

@@ -93,7 +93,8 @@ namespace VALVARIA.Host
             }
             foreach (LibraryConfig config in configs.Where(c => !c.IsBuildIn))
             {
-                config.IsLoaded = manager.LoadUserLibrary(config.FilePath, config.FileName);
+                // A seller's library (SourceID 8) loads read-only, as the manage screen loads it.
+                config.IsLoaded = config.SourceID == 8 ? manager.LoadUserLibraryReadOnly(config.FilePath, config.FileName) : manager.LoadUserLibrary(config.FilePath, config.FileName);
                 config.IsFail = !config.IsLoaded;
             }
             foreach (string file in Directory.GetFiles(folder))
