@@ -47,7 +47,7 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
         public double RangeMax { get; set; }
         public double LowerLimit { get; set; } = double.MinValue;
         public double UpperLimit { get; set; } = double.MaxValue;
-        public string OutputFormat { get; set; }
+        public string OutputFormat { get; set; } = "%10.4f";
 
         private readonly List<string> _methods = new List<string>();
         private readonly List<string> _blendingMethods = new List<string>();
