@@ -149,9 +149,10 @@ namespace VALVARIA.Tests
             {
                 container.RegisterType<IValvariaViewModel, VALVARIABasicViewModel>(step);
             }
-            // PIMS holds branch BR1 with the crudes' old gravities and cut points, and a cut the branch no longer has.
+            // PIMS holds branch BR1 with the crudes' old gravities, the sample model's cuts and a cut the branch no longer has.
+            Mode sample = AssayManagerStandIn.Load(Path.Combine(Part002And006Tests.SampleFolder(), "Pims")).GetAssays().Single();
             Crude Old(string name) => new Crude { Name = name, Properties = new List<Property> { Pims.P("*APICRD", 30), Pims.P("*SPGCRD", 0.9) },
-                Cuts = new[] { "LN1", "DS1", "RS1", "HN1" }.Select(cut => Pims.Cut(cut, Pims.P("*IFVT", 300), Pims.P("VBAL", 0.25))).ToList() };
+                Cuts = sample.Crudes.Single(c => c.Name == name).Cuts.Append(Pims.Cut("HN1", Pims.P("*IFVT", 300), Pims.P("VBAL", 0.25))).ToList() };
             var planning = new AssayManagerStandIn();
             planning.SetAssays(new Assays { new Mode { Name = "BR1", Crudes = new List<Crude> { Old("ARL"), Old("BRT") } } });
             planning.SetCurrentAssay("BR1");
@@ -159,6 +160,8 @@ namespace VALVARIA.Tests
             AssayManagerEndpoint.Open("update-test", planning);
             Assert.True(AFAMPIMSServiceProxy.InitializeServiceProxy("update-test"));
             var recut = new VALVARIAReCutViewModel(container, container.Resolve<IEventAggregator>()) { Parent = new VALVARIABasicViewModel { Name = "BR1" } };
+            // The branch moves the light naphtha's end from 356 to 400 °F.
+            valvariaCase.PIMSTables.GetCutCrudes("BR1").CutInfoList.Single(c => c.PIMSCutCode == "LN1").NewFBP = 400;
 
             recut.SaveAssayX();
             AFAMPIMSServiceProxy.Proxy.UpdateAssays();
@@ -169,10 +172,13 @@ namespace VALVARIA.Tests
             // ARL's 860.93 kg/m3 is a specific gravity of 0.8618 (water 999.016 kg/m3 at 60 °F) and 32.70 °API.
             Assert.Equal(0.8618, arl.Properties.Single(p => p.Name == "*SPGCRD").Value, 4);
             Assert.Equal(32.70, arl.Properties.Single(p => p.Name == "*APICRD").Value, 2);
-            // The cuts are the branch's, each with its new final cut point.
+            // The cuts are the branch's; the next recut reads LN1's new final cut point, and the model's cut properties
+            // as the setup wizard's map-properties step lists them.
             Assert.Equal(new[] { "LN1", "DS1" }, arl.Cuts.Take(2).Select(c => c.Name));
-            Assert.Equal(new[] { 356.0, 662.0 }, arl.Cuts.Take(2).Select(c => c.Properties.Single(p => p.Name == "*IFVT").Value));
             Assert.DoesNotContain(arl.Cuts, c => c.Name == "HN1");
+            var next = new RecutService(container, container.Resolve<IEventAggregator>()) { BindBranchName = "BR1" };
+            Assert.Equal(new[] { Bp(400), Bp(662) }, next.GetUICutFromPIMSFile("F").Take(2).Select(c => c.NewFBP));
+            Assert.Superset(new HashSet<string> { "VBAL", "SPG", "SUL" }, next.GetUIPropertiesFromPIMS().Select(p => p.Tag).ToHashSet());
         }
 
         [Fact]
