@@ -17,10 +17,11 @@ namespace VALVARIA.Tests
     /// <summary>
     /// Job 19, the spot-crude evaluation. Its setup and results view models, and the evaluation view model they
     /// work under, hold WPF fields, so the test makes the calls their run and results steps make, in their order,
-    /// on the sample model after a PIMS start: the contract data from PIMS; the found crude, with the cuts of the
-    /// current branch (the model's, as the branch's recut lists them), added to the branch and to its crude unit,
-    /// the crude as the one supply, the reference case and the period sent back; the evaluation; then the result's
-    /// economic summary, key constraints and crude activities.
+    /// on the sample model after a PIMS start: the contract data from PIMS; the spot crude, made of its assay (WTI
+    /// from the sample library) as the run step makes it, each cut of the current branch (the model's, as the
+    /// branch's recut lists them) with the assay's value of each mapped property checked for the cut, added to the
+    /// branch and to its crude unit, the crude as the one supply, the reference case and the period sent back; the
+    /// evaluation; then the result's economic summary, key constraints and crude activities.
     /// </summary>
     [Collection("PIMS proxy")]
     public class Part003EvaluationTests : IDisposable
@@ -53,10 +54,23 @@ namespace VALVARIA.Tests
             Part003Module.Register(container);
             HostStart.Start(container, new Type[0], "net.pipe://localhost/" + Guid.NewGuid().ToString("N"), Path.Combine(root, "stubs", "SampleData"));
             var planning = container.Resolve<AssayManagerStandIn>();
-            IValvariaCase valvariaCase = container.Resolve<IValvariaDocument>().GetCurrentCase();
+            HostStart.StartPims(container);
+            IValvariaDocument document = container.Resolve<IValvariaDocument>();
+            IValvariaCase valvariaCase = document.GetCurrentCase();
             IValvariaCutCrudes branch = valvariaCase.PIMSTables.CreatePIMSTableAssay("BASE").CutCrudes;
             // The recut screen asks its cut information step whether the cuts it lists are valid.
             Part003Module.Recut(container, "BASE").GetChildByType("VALVARIAReCutCutInfoViewModel").RunCommand("GetIsValidHeartCut", new VALVARIACommandGeneralResult());
+            // As the setup wizard's map properties step leaves it: the model's volume yield mapped, checked in every cut.
+            IValvariaPropertyInstance yield = valvariaCase.CreatePropertyInstance("CutYieldByVol");
+            yield.UnitValue = yield.UnitDimension.FindValue("fract.");
+            valvariaCase.PIMSTables.CreatePropertyInfo("VBAL", valvariaCase).AssayManagerPropInstance = yield;
+            var getter = new VALVARIAReCutPropertyValueGetter(container, valvariaCase, branch);
+            foreach (string cut in getter.NormalCutTags)
+            {
+                branch.CreatePropertyCutTableInfo(cut, "VBAL").IsChecked = true;
+            }
+            document.SendLibraryAssaysToCase(new List<string> { "WTI" }, "SampleCrudes");
+            IValvariaAssay spot = valvariaCase.FindAssay("WTI");
             Assays assays = null;
             DistillationUnits units = null;
             Supplies supplies = null;
@@ -65,8 +79,8 @@ namespace VALVARIA.Tests
             Units quantityUnits = null;
 
             AFAMPIMSServiceProxy.GetContractData(ref assays, ref units, ref supplies, ref cases, ref periods, ref quantityUnits);
-            IEnumerable<string> cuts = new VALVARIAReCutPropertyValueGetter(container, valvariaCase, branch).NormalCutTags;
-            assays.Single(m => m.Name == "BASE").Crudes.Add(new Crude { Name = "SPT", Cuts = cuts.Select(cut => Pims.Cut(cut, Pims.P("VBAL", 0.3))).ToList() });
+            assays.Single(m => m.Name == "BASE").Crudes.Add(new Crude { Name = "SPT", Cuts = getter.NormalCutTags.Where(branch.PropertyCutTableInfoDic.ContainsKey)
+                .Select(cut => Pims.Cut(cut, Pims.P("VBAL", getter.GetCutPropertyValue(spot, cut, "VBAL").Value))).ToList() });
             units.Single(u => u.Name == "CD1").Crudes.Add(new Crude { Name = "SPT", Properties = new List<Property> { Pims.P("EST", 1) } });
             supplies = new Supplies { new Supply { Crudes = new List<Crude> { new Crude { Name = "SPT", Description = "Spot crude", Cost = new PSCAssayContract.DataValue { Fix = 20, Value = 65 } } } } };
             cases = new Cases { cases.Single(c => c.Id == "1") };
@@ -77,7 +91,10 @@ namespace VALVARIA.Tests
 
             Assert.True(AFAMPIMSServiceProxy.CallBack.isReadySpotCrude);
             Assert.False(AFAMPIMSServiceProxy.CallBack.isError || AFAMPIMSServiceProxy.CallBack.isErrorDB || AFAMPIMSServiceProxy.CallBack.isErrorSolve);
-            Assert.Equal(new[] { "LN1", "DS1", "RS1" }, planning.GetAssays().Single(m => m.Name == "BASE").Crudes.Single(c => c.Name == "SPT").Cuts.Select(c => c.Name));
+            // PIMS holds the spot crude's cuts with its assay's yields: WTI's TBP has 34 % at 356 °F and 67 % at 662 °F.
+            Crude sent = planning.GetAssays().Single(m => m.Name == "BASE").Crudes.Single(c => c.Name == "SPT");
+            Assert.Equal(new[] { "LN1", "DS1", "RS1" }, sent.Cuts.Select(c => c.Name));
+            Assert.Equal(new[] { 0.34, 0.33, 0.33 }, sent.Cuts.Select(c => Math.Round(c.Properties.Single(p => p.Name == "VBAL").Value, 6)));
             Assert.Equal(("BBLS", "USD"), (quantityUnits.Quantity, quantityUnits.Currency));
             AFAMPIMSServiceProxy.InitializeResults();
             string caseNumber = null, refMargin = null, evaMargin = null, breakeven = null, tradePotential = null;

@@ -211,9 +211,10 @@ namespace VALVARIA.Tests
 
             cutPoints.SaveChange();
 
-            // LN1 up to 356 F, DS1 from 356, RS1 from 662, in the model's unit.
+            // LN1 up to 356 F, DS1 from 356 to 662, RS1 from 662 to the crude's end, in the model's unit.
             Assert.Equal(new[] { "LN1", "DS1", "RS1" }, branch.CutInfoList.Select(c => c.PIMSCutCode));
             Assert.Equal(new[] { VALVARIAPreDefineValue.IBP, 356, 662 }, branch.CutInfoList.Select(c => c.NewIBP));
+            Assert.Equal(new[] { 356, 662, VALVARIAPreDefineValue.FBP }, branch.CutInfoList.Select(c => c.NewFBP));
             IValvariaCutCrudesCutInfo ln1 = branch.CutInfoList[0];
             Assert.Equal((VALVARIAPreDefineValue.IBP, 356.0, 356.0, "F", "Light naphtha"), (ln1.OldIBP, ln1.OldFBP, ln1.NewFBP, ln1.TemperatureUnit, ln1.PIMSCutDescription));
 
@@ -253,9 +254,10 @@ namespace VALVARIA.Tests
             Assert.Equal(new[] { "SampleCrudes", "SampleCrudes", BelneLia.TorroRex.Localization.VALVARIABasicScreensResource.Text_AssaySource_PIMSTable }, valvariaCase.Assays.Select(a => a.Description.FromSource));
             // MAY from PIMS: its cuts at the model's cut points, with the model's sulfur.
             IValvariaPropertiesForCutsTable may = valvariaCase.FindAssay("MAY").namedRawDataCuts["BASE"];
+            Assert.Equal(new[] { "LN1", "DS1", "RS1" }, may.Cuts.Cuts.Select(c => c.Name));
             IValvariaPropertyInstance sulfur = may.Properties.PropertyInstancesForProperty("SulfurByWt").Single();
             double Sulfur(string cut) => may[may.Cuts.Cuts.Single(c => c.Name == cut), sulfur].GetValueInUnits(sulfur.UnitValue);
-            Assert.Equal((0.09, 1.95), (Sulfur("LN1"), Sulfur("DS1")));
+            Assert.Equal((0.09, 1.95, 4.75), (Sulfur("LN1"), Sulfur("DS1"), Sulfur("RS1")));
         }
 
         private static VALVARIAServicerCommand Command(string name, params object[] parameters)
