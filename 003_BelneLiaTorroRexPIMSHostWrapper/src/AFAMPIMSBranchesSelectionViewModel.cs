@@ -741,6 +741,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture,
                 CurrentCulture = System.Threading.Thread.CurrentThread.CurrentCulture
             };
+            // A branch that needs a cut is cut behind the preview's progress dialog, which only an STA thread can show.
+            newThread.SetApartmentState(ApartmentState.STA);
             newThread.Start();
         }
 
