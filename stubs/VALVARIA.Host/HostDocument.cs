@@ -9,6 +9,7 @@ using System.Data;
 using System.Linq;
 using System.Windows.Input;
 using BelneLia.TorroRex.Infrastructure;
+using BelneLia.TorroRex.Infrastructure.InMemory;
 using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.TorroRex.UI.Infrastructure.DataType;
 using BelneLia.TorroRex.PIMSHostWrapper;
@@ -27,6 +28,7 @@ namespace VALVARIA.Host
         private readonly IUnityContainer _container;
         private readonly IValvariaCaseManager _caseManager;
         private IValvariaCase _case;
+        private string _fileName;
 
         /// <summary>
         /// The host opens its case with the case's node (HostTree.cs). It shows the screen of the node
@@ -128,7 +130,20 @@ namespace VALVARIA.Host
 
         public string ApplicationTitle { get; set; }
         public CommonShellApplication Application { get; set; }
-        public string FileName { get; set; }
+        /// <summary>The document's file is its case's file: the case manager saves the case under a name set here.</summary>
+        public string FileName
+        {
+            get { return _fileName; }
+            set
+            {
+                _fileName = value;
+                if (_case is InMemoryCase inMemoryCase)
+                {
+                    inMemoryCase.FileName = value;
+                }
+            }
+        }
+
         public XamRibbon MainRibbon { get; set; }
         public XamRibbon PropertyManageRibbon { get; set; }
         public ICommand SaveCommand { get { return GetCommand("Save"); } }

@@ -59,7 +59,7 @@ namespace VALVARIA.Host
 
         /// <summary>
         /// Opens the PIMS stand-in with the model under the address and sets the options of a PIMS start:
-        /// automation, and the mapping file beside the model, named after it (it gives the model's path and name).
+        /// automation, and the mapping file's path beside the model, named after it (its path gives the model's path and name).
         /// </summary>
         private static void OpenPims(IUnityContainer container, string address, string modelFolder)
         {

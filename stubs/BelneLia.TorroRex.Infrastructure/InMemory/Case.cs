@@ -95,15 +95,14 @@ namespace BelneLia.TorroRex.Infrastructure.InMemory
 
         public InMemoryCaseManager(InMemoryPropertyList catalogue) { _catalogue = catalogue; }
 
-        /// <summary>Saves to the file the case was last saved as.</summary>
+        /// <summary>Saves to the file the case was last saved as; a case with no file yet saves nothing.</summary>
         public void SaveCase(IValvariaCase valvariaCase)
         {
             string fileName = (valvariaCase as InMemoryCase)?.FileName;
-            if (fileName == null)
+            if (fileName != null)
             {
-                throw new InvalidOperationException("The case has not been saved to a file yet.");
+                SaveCaseAs(valvariaCase, fileName, string.Empty);
             }
-            SaveCaseAs(valvariaCase, fileName, string.Empty);
         }
 
         public void SaveCaseAs(IValvariaCase valvariaCase, string fileName, string password)
