@@ -178,13 +178,23 @@ namespace VALVARIA.Tests
 
         /// <summary>
         /// A branch node, as the crude map and the recut refresh it once PIMS wrote the branch's workbooks: a node per
-        /// sheet, and the workbooks' state kept in the case. (The branches node's AddAssayBranch names the node as its
-        /// parent and makes each branch's recut view model, which names WPF types.)
+        /// sheet, and the workbooks' state kept in the case: only the sheets and workbooks it holds now, so the next
+        /// load finds the branch consistent. (The branches node's AddAssayBranch names the node as its parent and makes
+        /// each branch's recut view model, which names WPF types.)
         /// </summary>
         [Fact]
         public void ABranchNodeShowsItsWorkbookSheetsAndKeepsTheirStateInTheCase()
         {
+            // The model's folder holds the workbook in the code's (Windows) path form (a file name of its own here).
+            IValvariaOptions options = _container.Resolve<IValvariaOptions>();
+            options.PimsModelPath = Directory.CreateDirectory(Path.Combine(_folder, "Pims")).FullName;
+            string workbook = options.PimsModelPath + "\\Assays.xlsx";
+            File.Copy(Path.Combine(Part002And006Tests.SampleFolder(), "Pims", "Assays.xlsx"), workbook);
             IValvariaPIMSTableAssays branch = _tables.CreatePIMSTableAssay("BASE");
+            // Saved before PIMS dropped the workbook's sheet OLD and the workbook Gone.xlsx.
+            branch.PIMSTableExcelSheets[workbook + "[OLD]"] = 0;
+            branch.PIMSTableExcelSheets[options.PimsModelPath + "\\Gone.xlsx[S1]"] = 0;
+            branch.PIMSTableExcelTime[options.PimsModelPath + "\\Gone.xlsx"] = DateTime.Now;
             var node = (VALVARIAPimsAssayBranchViewModel)_container.Resolve<IValvariaViewModel>("VALVARIAPimsAssayBranchViewModel");
             node.Name = "BASE";
             node.IsDataConsistent = false;
@@ -195,10 +205,11 @@ namespace VALVARIA.Tests
 
             var sheet = (VALVARIAPimsAssayBranchExcelViewModel)Assert.Single(node.Children);
             Assert.Equal(("Assays.xlsx[ASSAYS]", false), (sheet.Name, sheet.IsSuppressed));
-            // The workbook beside the model, in the code's (Windows) path form.
-            string workbook = _container.Resolve<IValvariaOptions>().PimsModelPath + "\\Assays.xlsx";
+            Assert.Equal(workbook + "[ASSAYS]", Assert.Single(branch.PIMSTableExcelSheets.Keys));
             Assert.Equal(0, branch.PIMSTableExcelSheets[workbook + "[ASSAYS]"]);
-            Assert.True(branch.PIMSTableExcelTime.ContainsKey(workbook));
+            // The next load marks the branch "Inconsistency" unless each saved workbook is there with its saved time
+            // (GetBranchLstNeedToBeRefreshed, whose message box names WPF types).
+            Assert.Equal((workbook, File.GetLastWriteTime(workbook)), Assert.Single(branch.PIMSTableExcelTime.Select(t => (t.Key, t.Value))));
             Assert.True(node.IsDataConsistent);
             // The navigator node refreshes its sheets on this event only.
             Assert.Equal(1, refreshed);

@@ -158,7 +158,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
         /// <summary>
         /// Saves in the case the state of the branch's sheets and the current last write time of
-        /// each workbook, which later tell whether the workbooks changed.
+        /// each workbook, which later tell whether the workbooks changed; only the sheets and
+        /// workbooks the branch holds now are kept.
         /// </summary>
         public void SaveSericeCheckData()
         {
@@ -167,14 +168,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 return;
             }
-            if (assayBranch.PIMSTableExcelSheets == null)
-            {
-                assayBranch.PIMSTableExcelSheets = new Dictionary<string, int>();
-            }
-            if (assayBranch.PIMSTableExcelTime == null)
-            {
-                assayBranch.PIMSTableExcelTime = new Dictionary<string, DateTime>();
-            }
+            assayBranch.PIMSTableExcelSheets = new Dictionary<string, int>();
+            assayBranch.PIMSTableExcelTime = new Dictionary<string, DateTime>();
             foreach (PIMSAssayExcelFileData excelData in _data.ExcelFileList)
             {
                 string path = excelData.GerExcelFilePath(PimsModelPath);
