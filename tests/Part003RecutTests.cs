@@ -415,7 +415,9 @@ namespace VALVARIA.Tests
         /// <summary>
         /// Job 16, fractionation editing: the step's grid (its columns) and the loss-cut step's grid name WPF, so
         /// their cell edits can't be made here; the test sets the towers as those edits do and runs the step's check
-        /// of the model through the recut view model.
+        /// of the model through the recut view model. Its records are filled as BuildData fills them (not the table),
+        /// and a cut's new IVT is edited in its record as the grid writes it; the edit's news to the recut view model
+        /// names WPF.
         /// </summary>
         [Fact]
         public void AOneTowerModelIsAcceptedAndItsCutTypesReachTheCalculationButAnIgnoredProductIsRefused()
@@ -464,6 +466,15 @@ namespace VALVARIA.Tests
             tower1.CutList.Remove(tower1.CutList.Find("LOSS"));
             Assert.False(IsValid());
             Assert.Contains("LOSS: " + BelneLia.TorroRex.Localization.VALVARIAPimsWrapperResource.TextLossCutNotAssignToTower, fractionation.ValidationMessage);
+
+            // A cut's fractionation entry takes its new IVT as effective cut point, and an edit of the new IVT moves it.
+            const System.Reflection.BindingFlags NonPublic = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            typeof(VALVARIAReCutFractionationViewModel).GetMethod("BuildRecords", NonPublic).Invoke(fractionation, null);
+            Assert.Equal(80.0, cutCrudes.CrdFractionationList.Single(f => f.PIMSCutCode == "HN").EffectiveCutPoint);
+            var records = (VALVARIADataCollection)typeof(VALVARIAReCutStepViewModel).GetProperty("RawData", NonPublic).GetValue(fractionation);
+            // The edit is written, then told to the recut view model, whose handlers name WPF (they fail to load here).
+            Assert.Throws<FileNotFoundException>(() => records.DataRecords.Single(r => (string)r[VALVARIAPimsRecutFracModelColIndexes.PimsCutCode] == "HN")[VALVARIAPimsRecutFracModelColIndexes.NewIBP] = "90");
+            Assert.Equal(90.0, cutCrudes.CrdFractionationList.Single(f => f.PIMSCutCode == "HN").EffectiveCutPoint);
         }
     }
 }
