@@ -27,6 +27,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         private DataTable _table;
         private VALVARIADataCollection _rawData = new VALVARIADataCollection();
         private ImageSource _imageSourceStatus;
+        private string _rowUnit;
 
         public VALVARIACutCrudesCutMapViewModel(IUnityContainer container, IEventAggregator eventAggregator)
         {
@@ -184,6 +185,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         {
             RawData.PropertyChanged -= RawData_PropertyChanged;
             RawData.Clear();
+            _rowUnit = CutUnit;
             foreach (IValvariaCutCrudesCutInfo cutInfo in CutInfos)
             {
                 RawData.DataRecords.Add(CreateRecord(cutInfo));
@@ -288,18 +290,22 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         }
 
         /// <summary>
-        /// Converts the rows' cut points, read in the unit their cut infos hold, to the new unit
-        /// and stores them with it.
+        /// Converts the cut points, old and new, from the unit the rows were built in to the new
+        /// unit and stores them with it. The callers set the new cut unit first, which relabels the
+        /// cut infos, so their own unit is no longer the one their values are in. Without rows
+        /// built the values stay as they are.
         /// </summary>
         public void SynchronizeCutTemperatureUnit(string unitName)
         {
             SetCutMapDataToEngine();
+            IValvariaUnitValue origin = string.IsNullOrEmpty(_rowUnit) ? null : TemperatureUnitValue(_rowUnit);
             IValvariaUnitValue target = TemperatureUnitValue(unitName);
             foreach (IValvariaCutCrudesCutInfo cutInfo in CutInfos.Where(x => !x.IsPureComponent && !x.IsNonDistillationCut && !x.IsLossStream))
             {
-                IValvariaUnitValue origin = TemperatureUnitValue(cutInfo.TemperatureUnit);
                 if (origin != null && target != null)
                 {
+                    cutInfo.OldIBP = ConvertCutPoint(origin, target, cutInfo.OldIBP);
+                    cutInfo.OldFBP = ConvertCutPoint(origin, target, cutInfo.OldFBP);
                     cutInfo.NewIBP = ConvertCutPoint(origin, target, cutInfo.NewIBP);
                     cutInfo.NewFBP = ConvertCutPoint(origin, target, cutInfo.NewFBP);
                 }
