@@ -189,7 +189,8 @@ namespace VALVARIA.Tests
 
         /// <summary>
         /// The setup wizard over the sample branch. Its define cut points step lists (WPF grid) the branch's cut infos, which
-        /// a new branch takes from the model's cuts, and writes its rows back when it is left. The map crudes and properties
+        /// a new branch takes from the model's cuts, and writes its rows back when it is left; a unit change there converts
+        /// the cut points, old and new (F to C and back). The map crudes and properties
         /// steps name WPF types (the map crudes step also writes the mapping file); the mapping they leave is the one a PIMS
         /// host in automation sends, which the servicer sets up: ARL and BRT from the sample library, MAY from PIMS, and a
         /// property map of which the model has sulfur and gravity in every cut but no nitrogen. Then the wizard's transfer
@@ -207,16 +208,33 @@ namespace VALVARIA.Tests
             IValvariaCutCrudes branch = valvariaCase.PIMSTables.CreatePIMSTableAssay("BASE").CutCrudes;
             var events = container.Resolve<IEventAggregator>();
             var cutPoints = new VALVARIACutCrudesWizardDefineCutPointsViewModel(container, events);
-            cutPoints.Children.Add(new VALVARIACutCrudesCutMapViewModel(container, events) { RecutViewModel = Part003Module.Recut(container, "BASE"), Parent = cutPoints });
+            var cutMap = new VALVARIACutCrudesCutMapViewModel(container, events) { RecutViewModel = Part003Module.Recut(container, "BASE"), Parent = cutPoints };
+            cutPoints.Children.Add(cutMap);
+            // Old and new cut points alike, in the unit: LN1 up to the first end, DS1 to the second, RS1 to the crude's end
+            // (the model's; the new one reads FVT).
+            void AssertCutPoints(string unit, double ln1End, double ds1End, double crudeEnd)
+            {
+                double[] Points(Func<IValvariaCutCrudesCutInfo, double> point) => branch.CutInfoList.Select(c => Math.Round(point(c), 9)).ToArray();
+                Assert.All(branch.CutInfoList, c => Assert.Equal(unit, c.TemperatureUnit));
+                Assert.Equal(new[] { VALVARIAPreDefineValue.IBP, ln1End, ds1End }, Points(c => c.OldIBP));
+                Assert.Equal(Points(c => c.OldIBP), Points(c => c.NewIBP));
+                Assert.Equal(new[] { ln1End, ds1End, crudeEnd }, Points(c => c.OldFBP));
+                Assert.Equal(new[] { ln1End, ds1End, VALVARIAPreDefineValue.FBP }, Points(c => c.NewFBP));
+            }
 
+            // The grid builds the rows, and a unit change converts them and builds them again. Building ends in the grid's
+            // columns, which name WPF (not here: PresentationFramework is not found); the rows are built, converted, by then.
+            Assert.Throws<FileNotFoundException>(cutMap.BuildData);
+            Assert.Throws<FileNotFoundException>(() => cutMap.UpdateCutUnit("C"));
+            cutPoints.SaveChange();
+            AssertCutPoints("C", 180, 350, 800);
+            Assert.Throws<FileNotFoundException>(() => cutMap.UpdateCutUnit("F"));
             cutPoints.SaveChange();
 
             // LN1 up to 356 F, DS1 from 356 to 662, RS1 from 662 to the crude's end, in the model's unit.
             Assert.Equal(new[] { "LN1", "DS1", "RS1" }, branch.CutInfoList.Select(c => c.PIMSCutCode));
-            Assert.Equal(new[] { VALVARIAPreDefineValue.IBP, 356, 662 }, branch.CutInfoList.Select(c => c.NewIBP));
-            Assert.Equal(new[] { 356, 662, VALVARIAPreDefineValue.FBP }, branch.CutInfoList.Select(c => c.NewFBP));
-            IValvariaCutCrudesCutInfo ln1 = branch.CutInfoList[0];
-            Assert.Equal((VALVARIAPreDefineValue.IBP, 356.0, 356.0, "F", "Light naphtha"), (ln1.OldIBP, ln1.OldFBP, ln1.NewFBP, ln1.TemperatureUnit, ln1.PIMSCutDescription));
+            AssertCutPoints("F", 356, 662, 1472);
+            Assert.Equal("Light naphtha", branch.CutInfoList[0].PIMSCutDescription);
 
             MappingProperty Property(string tag, string name, string unit) =>
                 new MappingProperty { Tag = tag, PropertyInformation = new PropertyInfo { PropertyName = name, PropertyUnit = unit } };
