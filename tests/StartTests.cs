@@ -222,13 +222,14 @@ namespace VALVARIA.Tests
                 Assert.Equal(new[] { ln1End, ds1End, VALVARIAPreDefineValue.FBP }, Points(c => c.NewFBP));
             }
 
-            // The grid builds the rows, and a unit change converts them and builds them again. Building ends in the grid's
-            // columns, which name WPF (not here: PresentationFramework is not found); the rows are built, converted, by then.
-            Assert.Throws<FileNotFoundException>(cutMap.BuildData);
+            // A unit set's change converts the cut points (its rows not built yet) and builds the rows; the grid's unit
+            // change, back, converts the rows. Building ends in the grid's columns, which name WPF (not here:
+            // PresentationFramework is not found); the rows are built, converted, by then.
             Assert.Throws<FileNotFoundException>(() => cutMap.UpdateCutUnit("C"));
             cutPoints.SaveChange();
             AssertCutPoints("C", 180, 350, 800);
-            Assert.Throws<FileNotFoundException>(() => cutMap.UpdateCutUnit("F"));
+            cutMap.RecutViewModel.CutUnit.Unit = "F";
+            Assert.Throws<FileNotFoundException>(() => cutMap.SynchronizeCutTemperatureUnit("F"));
             cutPoints.SaveChange();
 
             // LN1 up to 356 F, DS1 from 356 to 662, RS1 from 662 to the crude's end, in the model's unit.

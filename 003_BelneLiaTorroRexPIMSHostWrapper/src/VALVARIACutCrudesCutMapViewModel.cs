@@ -285,6 +285,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 return;
             }
+            _rowUnit = CutUnit;
             RecutViewModel.CutUnit.Unit = unit;
             SynchronizeCutTemperatureUnit(unit);
         }
@@ -292,8 +293,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// <summary>
         /// Converts the cut points, old and new, from the unit the rows were built in to the new
         /// unit and stores them with it. The callers set the new cut unit first, which relabels the
-        /// cut infos, so their own unit is no longer the one their values are in. Without rows
-        /// built the values stay as they are.
+        /// cut infos, so their own unit is no longer the one their values are in (UpdateCutUnit
+        /// gives the unit before the change, as the rows may not be built yet).
         /// </summary>
         public void SynchronizeCutTemperatureUnit(string unitName)
         {
