@@ -117,6 +117,17 @@ namespace VALVARIA.Tests
     /// </summary>
     internal static class Part003Module
     {
+        /// <summary>A servicer command with its input parameters, in order.</summary>
+        public static VALVARIAServicerCommand Command(string name, params object[] parameters)
+        {
+            var command = new VALVARIAServicerCommand { Name = name };
+            foreach (object parameter in parameters)
+            {
+                command.Input.AddParameter(parameter);
+            }
+            return command;
+        }
+
         public static void Register(IUnityContainer container)
         {
             container.RegisterType<IValvariaPimsEntrance, VALVARIAPimsEntrance>("VALVARIAPimsEntrance");
@@ -193,16 +204,6 @@ namespace VALVARIA.Tests
             }
         }
 
-        private static VALVARIAServicerCommand Command(string name, params object[] parameters)
-        {
-            var command = new VALVARIAServicerCommand { Name = name };
-            foreach (object parameter in parameters)
-            {
-                command.Input.AddParameter(parameter);
-            }
-            return command;
-        }
-
         [Fact]
         public void ResetCommandClearsThePimsTablesAndPimsAssaysAndMakesTheModelBranches()
         {
@@ -217,7 +218,7 @@ namespace VALVARIA.Tests
             host.Case.CreateAssay("Own").Description.FromSource = "Library";
             var files = new AssayExcelFiles { new AssayExcelFile { AssayName = "BR2", Workbook = "b.xlsx", Worksheet = "S1" } };
 
-            host.Container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(Command("ResetPimsData",
+            host.Container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(Part003Module.Command("ResetPimsData",
                 host.Container, host.Document, host.Case, files, new List<EntityBase>(), PimsHost.Assays(), PimsHost.Supplies(), new DistillationUnits(), "1"));
 
             Assert.Equal(new[] { "BR1", "EMPTY", "BR2" }, tables.PIMSTableAssays.Select(a => a.PIMSTableAssayName));

@@ -45,16 +45,6 @@ namespace VALVARIA.Tests
 
         private static string Bp(double value) => value.ToString("#0.0000");
 
-        private static VALVARIAServicerCommand Command(string name, params object[] parameters)
-        {
-            var command = new VALVARIAServicerCommand { Name = name };
-            foreach (object parameter in parameters)
-            {
-                command.Input.AddParameter(parameter);
-            }
-            return command;
-        }
-
         /// <summary>
         /// The host's container with the sample library loaded, crudes ARL and BRT copied into the case, and branch
         /// BR1 cutting them by sharp separation as the sample model does: LN1 (to 356 °F, 180 °C), DS1 (356-662 °F,
@@ -112,8 +102,8 @@ namespace VALVARIA.Tests
             var (container, valvariaCase) = SampleBranch();
             IValvariaServicer servicer = container.Resolve<IValvariaServicer>("VALVARIAServicer");
 
-            servicer.RunCommand(Command("Recut", valvariaCase, "BR1"));
-            VALVARIAServicerCommand command = Command("GetRecutResult", valvariaCase, "BR1");
+            servicer.RunCommand(Part003Module.Command("Recut", valvariaCase, "BR1"));
+            VALVARIAServicerCommand command = Part003Module.Command("GetRecutResult", valvariaCase, "BR1");
             servicer.RunCommand(command);
 
             var results = (VALVARIARecuttingResultList)command.Output.Parameters.Single();

@@ -248,11 +248,7 @@ namespace VALVARIA.Tests
                 Cuts = new List<MappingCut>(),
                 Properties = new List<MappingProperty> { Property("SUL", "SulfurByWt", "%"), Property("SPG", "StdLiquidDensity", "kg/m3"), Property("NIT", "NitrogenByWt", "%") }
             };
-            var command = new VALVARIAServicerCommand { Name = "SetupPimsDataMapping" };
-            command.Input.AddParameter(valvariaCase);
-            command.Input.AddParameter(mapping);
-
-            container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(command);
+            container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(Part003Module.Command("SetupPimsDataMapping", valvariaCase, mapping));
 
             Assert.Equal(new[] { "ARL", "BRT", "MAY" }, branch.SetupList.Select(s => s.PIMSCrudeCode));
             Assert.Equal(mapping.Assays.Select(a => a.AssaySource), branch.SetupList.Select(s => VALVARIARecutUIEngineService.Setup.GetUIAssaySourceFromEngine(s.Source)));
@@ -277,16 +273,6 @@ namespace VALVARIA.Tests
             IValvariaPropertyInstance sulfur = may.Properties.PropertyInstancesForProperty("SulfurByWt").Single();
             double Sulfur(string cut) => may[may.Cuts.Cuts.Single(c => c.Name == cut), sulfur].GetValueInUnits(sulfur.UnitValue);
             Assert.Equal((0.09, 1.95, 4.75), (Sulfur("LN1"), Sulfur("DS1"), Sulfur("RS1")));
-        }
-
-        private static VALVARIAServicerCommand Command(string name, params object[] parameters)
-        {
-            var command = new VALVARIAServicerCommand { Name = name };
-            foreach (object parameter in parameters)
-            {
-                command.Input.AddParameter(parameter);
-            }
-            return command;
         }
 
         /// <summary>
@@ -322,9 +308,9 @@ namespace VALVARIA.Tests
             mapping.PropCutMap.Items.AddRange(new[] { "LN1", "DS1", "RS1" }.Select(cut => new VALVARIAServicePropCutMapItem { CutTag = cut, PropTag = "SUL", IsChecked = true }));
             IValvariaServicer servicer = container.Resolve<IValvariaServicer>("VALVARIAServicer");
 
-            servicer.RunCommand(Command("UpdateMappingData", valvariaCase, mapping));
-            servicer.RunCommand(Command("Recut", valvariaCase, "BASE"));
-            VALVARIAServicerCommand read = Command("GetRecutResult", valvariaCase, "BASE");
+            servicer.RunCommand(Part003Module.Command("UpdateMappingData", valvariaCase, mapping));
+            servicer.RunCommand(Part003Module.Command("Recut", valvariaCase, "BASE"));
+            VALVARIAServicerCommand read = Part003Module.Command("GetRecutResult", valvariaCase, "BASE");
             servicer.RunCommand(read);
 
             var results = (VALVARIARecuttingResultList)read.Output.Parameters.Single();
@@ -375,7 +361,7 @@ namespace VALVARIA.Tests
             var mapping = new VALVARIAServiceMapping { BranchName = "BASE", TowerMap = new VALVARIAServiceMap<VALVARIAServiceTowerMapItem>() };
             mapping.TowerMap.Items.Add(tower);
 
-            container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(Command("UpdateMappingData", valvariaCase, mapping));
+            container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(Part003Module.Command("UpdateMappingData", valvariaCase, mapping));
 
             Assert.False(branch.IsSharpSep);
             Assert.Equal(new[] { "CRD Feed", "LN1 Product", "DS1 Ignored", "LOSS Empty" },
