@@ -271,7 +271,7 @@ namespace BelneLia.TorroRex.LibraryMigration
 		{
             List<object> list = this.Creators.GetSelectDataRecords();
             IValvariaViewModel model = this.ViewModel.Children.FirstOrDefault();
-            if (model.CanRunCommand("RemoveRow", list))
+            if (model != null && model.CanRunCommand("RemoveRow", list))
             {
                 this.TagButtomState = true;
             }
