@@ -89,11 +89,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.AddAssaysHandler
                 }
 
                 var assay = ValvariaCase.FindAssay(item.AssayName);
-                // This return ends the whole loop, not just this item, and skips the rebuild event
-                // for rows already created in this call.
+                // This skips only the rest of this item; the loop goes on and the rebuild event
+                // is still published for rows created in this call.
                 if (assay == null)
                 {
-                    return;
+                    continue;
                 }
 
                 // Both the API and the SG_60/60 columns read the same standard liquid density
