@@ -115,8 +115,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.AddAssaysHandler
             List<IValvariaCutCrudes> cutCrudesAddedToList = new List<IValvariaCutCrudes>();
             if (item.IsAddedToAllBranches)
             {
-                // These entries are not checked for null, unlike the current-branch path.
-                cutCrudesAddedToList = pimsTable.PIMSTableAssays.Select(x => x.CutCrudes).ToList();
+                // Branches without cut crudes are left out, as on the current-branch path.
+                cutCrudesAddedToList = pimsTable.PIMSTableAssays.Select(x => x.CutCrudes).Where(x => x != null).ToList();
             }
             else
             {
