@@ -257,6 +257,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             foreach (AFAMUICut cut in DefaultCutsList)
             {
                 VALVARIADataRecord record = new VALVARIADataRecord();
+                record.PropertyChanged += RawData_PropertyChanged;
                 record.DataColumns.Add(cut.Tag);
                 record.DataColumns.Add(cut.NewIBP);
                 record.DataColumns.Add(cut.NewFBP);
