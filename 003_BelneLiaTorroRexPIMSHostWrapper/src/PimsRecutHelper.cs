@@ -134,10 +134,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                             XmlAttribute paraAttrib = xmlDocument.CreateAttribute("Name");
                             paraAttrib.Value = prop.Key;
                             propNode.Attributes.Append(paraAttrib);
-                            // The value is stored as the Name attribute's text, so it replaces the
-                            // key set on the line above and the attribute ends up holding the
-                            // value.
-                            paraAttrib.InnerText = prop.Value.ToString();
+                            // The value is stored as the Prop element's text, so the Name
+                            // attribute keeps the key.
+                            propNode.InnerText = prop.Value.ToString();
                         }
                     }
                 }
