@@ -339,8 +339,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         }
 
         /// <summary>
-        /// Appends the queued cuts to the mapping every time it runs, with no duplicate check. Both
-        /// the lazy RecutMapping load and GetUICutFromRecutMapping on an empty cut list call it.
+        /// Appends the queued cuts whose tags the mapping does not already hold. Both the lazy
+        /// RecutMapping load and GetUICutFromRecutMapping on an empty cut list call it.
         /// </summary>
         private void UpdateCutInfoWithMappingData()
         {
@@ -361,7 +361,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
             foreach(MappingCut item in _MappingCutList)
             {
-                _valvariaRecutMapping.Cuts.Add(item);
+                if (!_valvariaRecutMapping.Cuts.Any(x => string.Equals(x.Tag, item.Tag)))
+                {
+                    _valvariaRecutMapping.Cuts.Add(item);
+                }
             }
         }
         #endregion
@@ -894,9 +897,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     }
                     UIAssay.Sources = sources;
                     UIAssay.BranchLibName = mappingAssay.BranchOrLibName;
-                    // A freshly constructed AFAMUIAssay is assumed to have BranchLibNames null. If
-                    // so, the mapping's branch list is never copied.
-                    if (UIAssay.BranchLibNames != null)
+                    // A freshly constructed AFAMUIAssay is assumed to have BranchLibNames null, so
+                    // the mapping's branch list is copied in.
+                    if (UIAssay.BranchLibNames == null)
                     {
                         UIAssay.BranchLibNames = mappingAssay.BranchOrLibNames;
                     }
@@ -1176,7 +1179,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                                         var UnitValue = VALVARIAUtility.GetUnitValueFromUnitDimensionNameAndUnitValueName(ValvariaUnitTable, "Temperature", CutUnit.Unit);
                                         // Formats the boiling point in the current cut temperature
                                         // unit, for example 231.1 rendered as "231.1000".
-                                        uiPureComponent.BoilingPoint = component.BoilingPoint.GetValueInUnits(UnitValue).ToString("#0.0000");
+                                        if (component != null)
+                                            uiPureComponent.BoilingPoint = component.BoilingPoint.GetValueInUnits(UnitValue).ToString("#0.0000");
                                     }
                                 }
                                 else
@@ -1270,13 +1274,14 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     string compDesc = component.CompName == null ? string.Empty : valvariaComponentMap.GetComponentDisplayNameByName(component.CompName);
                     uiPureComponent.Description = compDesc;
                     uiPureComponent.IsIncluded = component.IsIncluded;
-                    // This will cause exception if the mapping is done for previous PIMS version and 
-                    // some of the pure components don't exist for latest PIMS version
+                    // If the mapping is done for previous PIMS version and some of the pure
+                    // components don't exist for latest PIMS version, no boiling point is set
                     if (!String.IsNullOrEmpty(uiPureComponent.CompName))
                     {
                         var comp = ValvariaComponentList.FindComponent(uiPureComponent.CompName);
                         var UnitValue = VALVARIAUtility.GetUnitValueFromUnitDimensionNameAndUnitValueName(ValvariaUnitTable, "Temperature", CutUnit.Unit);
-                        uiPureComponent.BoilingPoint = comp.BoilingPoint.GetValueInUnits(UnitValue).ToString("#0.0000");
+                        if (comp != null)
+                            uiPureComponent.BoilingPoint = comp.BoilingPoint.GetValueInUnits(UnitValue).ToString("#0.0000");
                     }
                     uiPureComponent.IsFromPIMS = ValvariaOption.IsAutoMation;
                     uiPureComponents.Add(uiPureComponent);
@@ -1828,7 +1833,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 int VBALPropertyIndex = -1;
                 int WBALPropertyIndex = -1;
-                // A mode with a null Crudes list throws here.
+                // A mode with a null Crudes list is skipped.
+                if (mode.Crudes == null)
+                {
+                    continue;
+                }
                 foreach (VALVARIACrude crude in mode.Crudes)
                 {
                     if (crude != null && crude.Cuts != null)
@@ -1854,7 +1863,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                                                     string.Equals(x.Tag, valvariaPropertyTag + "A"));
                                                 int spgaNonAirExists = uiProperties.FindIndex(x => !string.IsNullOrEmpty(x.Tag) &&
                                                     string.Equals(x.Tag, valvariaPropertyTag));
-                                                if (property.Description.Contains(Air1) && spgaExists == -1)
+                                                if (!string.IsNullOrEmpty(property.Description) && property.Description.Contains(Air1) && spgaExists == -1)
                                                 {
                                                     AddUIPropertyFromPims(uiProperties, property, valvariaPropertyTag + "A");
                                                     VBALPropertyIndex = uiProperties.Count - 1;
@@ -1865,7 +1874,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                                                         uiProperties.Insert(WBALPropertyIndex + 1, uiProperty);
                                                     }
                                                 }
-                                                else if (!property.Description.Contains(Air1) && spgaNonAirExists == -1)
+                                                else if ((string.IsNullOrEmpty(property.Description) || !property.Description.Contains(Air1)) && spgaNonAirExists == -1)
                                                 {
                                                     AddUIPropertyFromPims(uiProperties, property, valvariaPropertyTag);
                                                     WBALPropertyIndex = uiProperties.Count - 1;
@@ -2025,7 +2034,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         {
             // Assumes Modes is non-null. Only the first mode's SPG "Air = 1" cuts are recorded
             // against SPGA.
-            if (PIMSStructure.Modes.Count == 0)
+            if (PIMSStructure.Modes.Count == 0 || PIMSStructure.Modes[0].Crudes == null)
                 return;
 
             VALVARIAMode mode = PIMSStructure.Modes[0];
@@ -2228,9 +2237,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 // Get current unit value for this paramater
                 string currentUnit = ValvariaCase.CurrentUnits.GetUnitValueForDimension(prop.ParameterUnitDimensionName).Name;
-                // The conversion always uses the Temperature dimension, whatever the parameter's
-                // own dimension is.
-                double parameterValue = ValvariaUnitTable.FindDimension("Temperature").FindValue(currentUnit).ConvertSIToThis(prop.ParameterDefaultValue);
+                // The conversion uses the parameter's own dimension.
+                double parameterValue = ValvariaUnitTable.FindDimension(prop.ParameterUnitDimensionName).FindValue(currentUnit).ConvertSIToThis(prop.ParameterDefaultValue);
                 value = parameterValue.ToString();
                 unit = currentUnit;
             }
