@@ -10,10 +10,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
     public partial class SelectCharacterizedAssayControl : UserControl
     {
         /// <summary>
-        /// Bindings and styles reach this property by its registered name "ViewM". The callback
+        /// Bindings and styles reach this property by its registered name "ViewModel". The callback
         /// runs only when the value actually changes.
         /// </summary>
-        public static readonly DependencyProperty ViewMProperty = DependencyProperty.Register("ViewM", typeof(IValvariaViewModel), typeof(SelectCharacterizedAssayControl), new PropertyMetadata(null, OnViewModelPropertyChanged));
+        public static readonly DependencyProperty ViewModelProperty = DependencyProperty.Register("ViewModel", typeof(IValvariaViewModel), typeof(SelectCharacterizedAssayControl), new PropertyMetadata(null, OnViewModelPropertyChanged));
         public SelectCharacterizedAssayControl()
         {
             InitializeComponent();
@@ -23,8 +23,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
         public IValvariaViewModel ViewModel
         {
-            get { return (IValvariaViewModel)GetValue(ViewMProperty); }
-            set { SetValue(ViewMProperty, value); }
+            get { return (IValvariaViewModel)GetValue(ViewModelProperty); }
+            set { SetValue(ViewModelProperty, value); }
         }
 
         /// <summary>
