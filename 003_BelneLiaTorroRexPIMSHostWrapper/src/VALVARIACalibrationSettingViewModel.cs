@@ -335,9 +335,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         private void InitializeSettings()
         {
            IValvariaCutCrudes cutCrudesSource = CutCrudeObject;
-           // SCDCalib is not checked here, unlike the other methods, so a null SCDCalib throws on
-           // the next line.
-           if (cutCrudesSource == null || cutCrudesSource.TowerList==null||cutCrudesSource.TowerList.Towers == null)
+           // SCDCalib is checked here too, as in the other methods, before its towers are read.
+           if (cutCrudesSource == null || cutCrudesSource.TowerList==null||cutCrudesSource.TowerList.Towers == null || cutCrudesSource.SCDCalib == null)
            {
                return;
            }
@@ -376,9 +375,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     }
                            
                 }
-                // Add throws on a duplicate tower name, so running InitializeSettings a second
-                // time without clearing ColumnSettings fails.
-                ColumnSettings.Add(calibTower.Name, settingItems);
+                // A repeated tower name replaces the earlier settings stored for that tower.
+                ColumnSettings[calibTower.Name] = settingItems;
             }
         }
  
