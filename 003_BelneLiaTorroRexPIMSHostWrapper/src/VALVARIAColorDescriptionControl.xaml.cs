@@ -78,6 +78,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 return;
             }
             this.MainGrid.RowDefinitions.Clear();
+            this.MainGrid.Children.Clear();
             foreach (VALVARIAColorDescriptionItem item in newValue)
             {
                 // Auto height lets each row size to its swatch and description.
