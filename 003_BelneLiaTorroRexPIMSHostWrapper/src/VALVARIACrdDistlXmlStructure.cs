@@ -10,7 +10,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
     ///     Mode (at index 1)
     ///     Mode (at index 2)
     /// </summary>
-    [CollectionDataContract(Name = "DistillationUnits")]
+    [DataContract(Name = "DistillationUnits")]
     public class VALVARIACrdDistlXmlStructure
     {
         /// <summary>
