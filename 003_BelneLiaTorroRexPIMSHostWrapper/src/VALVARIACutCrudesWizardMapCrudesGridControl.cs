@@ -36,6 +36,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 			this.MainGrid.SelectionChanged += MainGrid_SelectionChanged;
 
 			MainGrid.GridCellValidation += MainGrid_GridCellValidation;
+			MainGrid.DefaultContextMenuOpening += MainGrid_DefaultContextMenuOpening;
 		}
 
         private void MainGrid_GridCellValidation(object sender, CellValueValidateEventArgs e)
@@ -439,7 +440,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
 			var usedSource = GetUsedSource(source);
 			//find assay names for each source
-			List<string> appendixes = vm.FindAssayByTag(usedSource, record[pimsCrudeCodeIndex].ToString());
+			List<string> appendixes = vm.FindAssayByTag(usedSource, record[pimsCrudeCodeIndex].ToString()) ?? new List<string>();
 			if (appendixes == null || appendixes.Count == 0)
 			{
 				record[pimsCrudeNameIndex] = string.Empty;
