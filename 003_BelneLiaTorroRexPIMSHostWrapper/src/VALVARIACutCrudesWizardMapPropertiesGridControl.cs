@@ -555,7 +555,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         var grid = sender as GridControl;
                         if (grid != null && grid.CurrentCell != null)
                         {
-                            var row = grid.CurrentCell.Row as BindingDataRow;
+                            var row = e.Cell.Row as BindingDataRow;
                             if (row != null)
                             {
                                 var record = row.DataItem as VALVARIADataRecord;
@@ -622,7 +622,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
 
             var currentColumnDisplayIndex = VALVARIACutCrudesWzdMapPropertiesIndexes.AMProperty;
-            if (grid.CurrentCell.Column.DisplayIndex != currentColumnDisplayIndex)
+            if (grid.CurrentCell == null || grid.CurrentCell.Column.DisplayIndex != currentColumnDisplayIndex)
             {
                 return;
             }
