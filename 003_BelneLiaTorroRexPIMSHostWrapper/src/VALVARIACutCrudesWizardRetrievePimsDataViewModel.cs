@@ -308,10 +308,22 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// </summary>
         private void RetrievePimsDataInWorkThread()
         {
-            // CloseProgressWindow is called after the work has finished, not in a finally block.
-            // If RetrievePimsData throws, the window is never closed.
-            RetrievePimsData();
-            VALVARIAProgressWindowHelp.CloseProgressWindow();
+            // CloseProgressWindow and the cursor restore run in a finally block, so the window is
+            // closed even if RetrievePimsData throws; the error is shown in a message box.
+            Cursor previousCursor = VALVARIAUtility.GetCurrentCursor();
+            try
+            {
+                RetrievePimsData();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            finally
+            {
+                VALVARIAUtility.SetCurrentCursor(previousCursor);
+                VALVARIAProgressWindowHelp.CloseProgressWindow();
+            }
         }
 
         /// <summary>
@@ -321,8 +333,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         {
             // Use wait cursor during data refreshing.
             Cursor currentCursor = VALVARIAUtility.GetCurrentCursor();
-            // The earlier cursor is restored only at the end of the method. An exception in
-            // between leaves the wait cursor showing.
+            // The earlier cursor is restored at the end of the method; after an exception the
+            // work thread puts it back.
             VALVARIAUtility.SetCurrentCursor(Cursors.Wait);
 
             AFAMPIMSServiceProxy.RefreshData();
@@ -766,10 +778,22 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// </summary>
         private void RefreshDataWithoutReturnValue()
         {
-            // This has the same close-without-finally pattern as RetrievePimsDataInWorkThread. The
+            // This has the same close-in-finally pattern as RetrievePimsDataInWorkThread. The
             // boolean result of RefreshData is dropped.
-            RefreshData();
-            VALVARIAProgressWindowHelp.CloseProgressWindow();
+            Cursor previousCursor = VALVARIAUtility.GetCurrentCursor();
+            try
+            {
+                RefreshData();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            finally
+            {
+                VALVARIAUtility.SetCurrentCursor(previousCursor);
+                VALVARIAProgressWindowHelp.CloseProgressWindow();
+            }
         }
 
         /// <summary>
