@@ -256,38 +256,54 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// </summary>
         private void RetrievePimsDataInWorkThread()
         {
-            RetrievePimsDataProcess();
-            VALVARIAProgressWindowHelp.CloseProgressWindow();           //Close the progress window
+            try
+            {
+                RetrievePimsDataProcess();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            finally
+            {
+                VALVARIAProgressWindowHelp.CloseProgressWindow();       //Close the progress window
+            }
         }
 
         //Get all PIMS data
         private void RetrievePimsDataProcess()
         {
-            // The caller's cursor is saved so it can be put back afterwards. If RefreshData or a
-            // view model update throws, the wait cursor stays and the window is never closed.
+            // The caller's cursor is saved so it can be put back afterwards, even if RefreshData
+            // or a view model update throws.
             Cursor currentCursor = VALVARIAUtility.GetCurrentCursor();
             VALVARIAUtility.SetCurrentCursor(Cursors.Wait);
-            AFAMPIMSServiceProxy.RefreshData();
-
-            List<IValvariaViewModel> recutViewModels = VALVARIAUtility.FindAllRecutViewModels(UnityContainer);
-            if (recutViewModels != null)
+            try
             {
-                recutViewModels.ForEach((iRecutVM) =>
-                {
-                    VALVARIAReCutViewModel recutVM = iRecutVM as VALVARIAReCutViewModel;
-                    if (recutVM != null)
-                    {
-                        recutVM.CleanOldUIData();
-                        recutVM.UpdateAssayBuyCrdDistlStructure();
-                        // The startup type marks these view models as fed by a fresh download
-                        // rather than a saved case.
-                        recutVM.StartupType = VALVARIAReCutStartupType.DownloadedFromPims;
-                    }
-                });
-            }
+                AFAMPIMSServiceProxy.RefreshData();
 
-            PublishUpdateExcelFileInfoEvent();
-            VALVARIAUtility.SetCurrentCursor(currentCursor);
+                List<IValvariaViewModel> recutViewModels = VALVARIAUtility.FindAllRecutViewModels(UnityContainer);
+                if (recutViewModels != null)
+                {
+                    recutViewModels.ForEach((iRecutVM) =>
+                    {
+                        VALVARIAReCutViewModel recutVM = iRecutVM as VALVARIAReCutViewModel;
+                        if (recutVM != null)
+                        {
+                            recutVM.CleanOldUIData();
+                            recutVM.UpdateAssayBuyCrdDistlStructure();
+                            // The startup type marks these view models as fed by a fresh download
+                            // rather than a saved case.
+                            recutVM.StartupType = VALVARIAReCutStartupType.DownloadedFromPims;
+                        }
+                    });
+                }
+
+                PublishUpdateExcelFileInfoEvent();
+            }
+            finally
+            {
+                VALVARIAUtility.SetCurrentCursor(currentCursor);
+            }
         }
 
         private void PublishUpdateExcelFileInfoEvent()
