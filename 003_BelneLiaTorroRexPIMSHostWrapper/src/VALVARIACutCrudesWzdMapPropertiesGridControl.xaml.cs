@@ -648,8 +648,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         GridControl grid = sender as GridControl;
                         if (grid != null)
                         {                            
-                            GridCell cell = grid.CurrentCell;
-                            BindingDataRow row = cell.Row as BindingDataRow;                            
+                            BindingDataRow row = e.Cell.Row as BindingDataRow;                            
                             if (row != null)
                             {
                                 VALVARIADataRecord rd = row.DataItem as VALVARIADataRecord;
@@ -719,7 +718,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             int col = VALVARIACutCrudesWzdMapPropertiesIndexes.AMProperty;
             // Delete only acts in the assay-property column. The code and description columns
             // cannot be cleared this way.
-            if (grid.CurrentCell.Column.DisplayIndex != col)
+            if (grid.CurrentCell == null || grid.CurrentCell.Column.DisplayIndex != col)
             {
                 return;
             }
