@@ -554,17 +554,19 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         }
 
         /// <summary>
-        /// The entry under the old code is copied and re-added under the new code. This assumes an
-        /// entry exists for the old code and none for the new one. The map view is rebuilt so it
-        /// shows the renamed cut.
+        /// The entry under the old code, if any, is copied and re-added under the new code. This
+        /// assumes none exists for the new one. The map view is rebuilt so it shows the renamed cut.
         /// </summary>
         private void UpdateCutCodeInPropertyCutMap(string oldCutCode, string newCutCode)
         {
             // update dictionary
-            var properties = new Dictionary<string, IValvariaPropertyCutTableInfo>(this.CutCrudeObject.PropertyCutTableInfoDic[oldCutCode]);
-            this.CutCrudeObject.PropertyCutTableInfoDic.Remove(oldCutCode);
+            if (this.CutCrudeObject.PropertyCutTableInfoDic.ContainsKey(oldCutCode))
+            {
+                var properties = new Dictionary<string, IValvariaPropertyCutTableInfo>(this.CutCrudeObject.PropertyCutTableInfoDic[oldCutCode]);
+                this.CutCrudeObject.PropertyCutTableInfoDic.Remove(oldCutCode);
 
-            this.CutCrudeObject.PropertyCutTableInfoDic.Add(newCutCode, properties);
+                this.CutCrudeObject.PropertyCutTableInfoDic.Add(newCutCode, properties);
+            }
 
             // update view
             this.PropertyCutMapViewModel.BuildData();
@@ -628,6 +630,18 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 {
                     string cutDescription = newValue.ToString();
                     string cutCode = cutInfo.PIMSCutCode;
+
+                    bool isDuplicate = this.CutCrudeObject.CutInfoList.Any(x => x != cutInfo && x.IsPureComponent && x.PIMSCutDescription == cutDescription);
+                    if (isDuplicate || double.IsNaN(this.GetBoilingPointOfPureComponent(cutDescription)))
+                    {
+                        if (isDuplicate)
+                        {
+                            VALVARIAMessageService.HandleMessage(VALVARIAPimsWrapperResource.WarningMessageDuplicatePureComponentOrMicroCut);
+                        }
+
+                        this.BuildData();
+                        return;
+                    }
 
                     // remove old pure component
                     this.CutCrudeObject.CutInfoList.Remove(cutInfo);
@@ -1176,10 +1190,15 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 }
 
                 // The new code is one above the largest existing default code, padded to two
-                // digits. Example: existing C03 and C07 give C08, and no existing default code
-                // gives C01.
+                // digits, skipping codes already used by any cut. Example: existing C03 and C07
+                // give C08, and no existing default code gives C01.
                 int largestDefaultMicroCutCodeIndex = this.GetLargestDefaultMicroCutCodeIndex() + 1;
                 string cutCode = "C" + largestDefaultMicroCutCodeIndex.ToString("D2");
+                while (this.HasDuplicateCutCode(cutCode))
+                {
+                    largestDefaultMicroCutCodeIndex++;
+                    cutCode = "C" + largestDefaultMicroCutCodeIndex.ToString("D2");
+                }
 
                 IValvariaCutCrudesCutInfo lastMicroCutInfo = this.GetLastMicroCutCutInfoWithNewFbpLessThan(fvt);
                 int insertionIndex = this.CutCrudeObject.CutInfoList.Where(x => x.IsPureComponent).Count();
