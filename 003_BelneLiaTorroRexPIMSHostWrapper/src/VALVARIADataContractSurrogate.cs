@@ -50,7 +50,19 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
         private void SetDateTimePropertyToUtc(object o)
         {
+            SetDateTimePropertyToUtc(o, new ObjectIDGenerator());
+        }
+
+        private void SetDateTimePropertyToUtc(object o, ObjectIDGenerator visited)
+        {
             if (o == null)
+            {
+                return;
+            }
+
+            bool firstTime;
+            visited.GetId(o, out firstTime);
+            if (!firstTime)
             {
                 return;
             }
@@ -65,7 +77,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 // DateTime properties that hold any other value are left alone, and are never
                 // recursed into.
-                if (propertyInfo.PropertyType == typeof(DateTime) &&
+                if (propertyInfo.PropertyType == typeof(DateTime) && propertyInfo.CanWrite &&
                     (DateTime)propertyInfo.GetValue(o, null) == DateTime.MinValue)
                 {
                     // A DateTime.MinValue is replaced with its ToUniversalTime result; on a
@@ -84,8 +96,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         //just get properties without indexers.
                         object ovalue = propertyInfo.GetValue(o, null);
                         // Recurses into every non-indexed property value, including strings and
-                        // collections; an object graph with a cycle would recurse without end.
-                        SetDateTimePropertyToUtc(ovalue);
+                        // collections; objects already visited are not walked again.
+                        SetDateTimePropertyToUtc(ovalue, visited);
                     }
                 }
             }
