@@ -44,9 +44,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 foreach (var item in items)
                 {
                     // ContainerFromItem gives null for rows that have not been generated, such as
-                    // virtualized rows off screen, and the next line would then throw.
+                    // virtualized rows off screen, so such rows are skipped.
                     DataGridRow row = MainGrid._dataGrid.ItemContainerGenerator.ContainerFromItem(item) as DataGridRow;
-                    if (RowHeaders.Count > i)
+                    if (row != null && RowHeaders.Count > i)
                     {
                         row.Header = RowHeaders[i];
                     }
