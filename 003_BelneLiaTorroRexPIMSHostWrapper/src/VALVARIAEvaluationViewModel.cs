@@ -469,7 +469,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 IValvariaCase afamcase = this.ValvariaCase;
 
-                List<IValvariaAssay> assays = afamcase.Assays.ToList();
+                List<IValvariaAssay> assays = afamcase.Assays != null ? afamcase.Assays.ToList() : new List<IValvariaAssay>();
                 if (afamcase.Assays != null)
                 {
                     for (int i = afamcase.Assays.Count() - 1; i >= 0; i--)
