@@ -159,11 +159,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
           {
                return new List<string>
                {
-                    "Evaluation Case Number",
-                    "Reference Gross Margin",
-                    "Evaluation Gross Margin",
-                    "Breakeven Price",
-                    "Trade Potential",
+                    "Sample Id",
+                    "Name",
+                    "Region",
+                    "Country",
                };
           }
 
