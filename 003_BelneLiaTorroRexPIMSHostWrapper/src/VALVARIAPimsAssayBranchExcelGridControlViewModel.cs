@@ -100,6 +100,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 			if (oldVm != null && oldVm != newVm)
 			{
 				watcher.Changed -= new FileSystemEventHandler(watcher_Changed);
+				if (newVm == null)
+				{
+					return;
+				}
 				IValvariaOptions option = newVm.UnityContainer.Resolve<IValvariaOptions>();
 				string path = newVm.Data.GerExcelFilePath(option.PimsModelPath);
 				// If the file does not exist yet, the watcher is left unconfigured and the edit
@@ -118,6 +122,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 			}
 			else
 			{
+				if (newVm == null)
+				{
+					return;
+				}
 				IValvariaOptions option = newVm.UnityContainer.Resolve<IValvariaOptions>();
 				string path = newVm.Data.GerExcelFilePath(option.PimsModelPath);
 
@@ -187,6 +195,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 				{
 					s = parentVm.AssayBranch.PIMSTableExcelTime[path].ToString("yyyy-MM-dd HH:mm:ss");
 				}
+				dr.DataColumns.Add(s);
+			}
+			else
+			{
+				string s = null;
 				dr.DataColumns.Add(s);
 			}
 			// Null placeholder that holds slot 2 until UpdateLastWriteTime fills it.
