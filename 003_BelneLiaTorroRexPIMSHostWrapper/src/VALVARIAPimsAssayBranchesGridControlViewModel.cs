@@ -212,7 +212,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         {
             List<BindingDataColumn> Fileds = new List<BindingDataColumn>()
             {
-                this.createNewDataColumn(VALVARIABasicScreensResource.TextBranch,"[0]")
+                this.createNewDataColumn(VALVARIABasicScreensResource.TextBranch,"[0]"),
+                this.createNewDataColumn(VALVARIABasicScreensResource.TextStatus,"[1]"),
+                this.createNewDataColumn("Action","[2]")
             };
             return Fileds;
         }
