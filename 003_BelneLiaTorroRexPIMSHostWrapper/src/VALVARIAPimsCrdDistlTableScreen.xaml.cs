@@ -81,13 +81,16 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
         /// <summary>
         /// Clears the open flag and unsubscribes so a closed screen no longer rebuilds on the
-        /// event; this assumes the view model was set during initialization.
+        /// event; the flag is cleared only when a view model was set during initialization.
         /// </summary>
         protected override void OnClosing(CancelEventArgs args)
         {
             base.OnClosing(args);
 
-            ViewModel.ScreenOpened = false;
+            if (ViewModel != null)
+            {
+                ViewModel.ScreenOpened = false;
+            }
 
             UnsubscribeEvents();
         }
