@@ -758,42 +758,50 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// <param name="data">The list of the code.</param>
         private void DelinkForAllBranches(object data)
         {
-            VALVARIAProgressWindowHelp.RefreshProgress(VALVARIABasicScreensResource.TextPrepareData, 0);
+            this._crudeTagList = new List<string>();
+            this._availableBranches = new List<string>();
 
-            List<int> rowIndexes = data as List<int>;
-
-            if (rowIndexes == null || rowIndexes.Count == 0)
+            try
             {
-                // Each early return here skips CloseProgressWindow at 757.
-                return;
-            }
+                VALVARIAProgressWindowHelp.RefreshProgress(VALVARIABasicScreensResource.TextPrepareData, 0);
 
-            List<string> crudeTagList = this.GetAvailableCrudeTagListForSelectedRows(rowIndexes);
-            if (crudeTagList == null || crudeTagList.Count == 0)
+                List<int> rowIndexes = data as List<int>;
+
+                if (rowIndexes == null || rowIndexes.Count == 0)
+                {
+                    // Each early return still closes the progress window in the finally block.
+                    return;
+                }
+
+                List<string> crudeTagList = this.GetAvailableCrudeTagListForSelectedRows(rowIndexes);
+                if (crudeTagList == null || crudeTagList.Count == 0)
+                {
+                    return;
+                }
+
+                List<string> branchNames = this.GetAvailableBranchNames(crudeTagList);
+                if (branchNames == null || branchNames.Count == 0)
+                {
+                    return;
+                }
+
+                // Branch settings are saved before the PIMS tables are changed, then the mapping file
+                // is updated. The worker closes the progress window after all three steps.
+                this.SaveSettingForDelink(branchNames, crudeTagList);
+
+                this.UpdateAllPIMSTablesForDelinkedCrudes(branchNames, crudeTagList);
+
+                this.UpdateRecutMappingForDelinkAssays(crudeTagList);
+
+                // These fields hand the delink results from the worker to BuildUIForDelink. Any early
+                // return above leaves them empty.
+                this._crudeTagList = crudeTagList;
+                this._availableBranches = branchNames;
+            }
+            finally
             {
-                return;
+                VALVARIAProgressWindowHelp.CloseProgressWindow();
             }
-
-            List<string> branchNames = this.GetAvailableBranchNames(crudeTagList);
-            if (branchNames == null || branchNames.Count == 0)
-            {
-                return;
-            }
-
-            // Branch settings are saved before the PIMS tables are changed, then the mapping file
-            // is updated. The worker only closes the progress window after all three steps.
-            this.SaveSettingForDelink(branchNames, crudeTagList);
-
-            this.UpdateAllPIMSTablesForDelinkedCrudes(branchNames, crudeTagList);
-
-            this.UpdateRecutMappingForDelinkAssays(crudeTagList);
-
-            // These fields hand the delink results from the worker to BuildUIForDelink. Any early
-            // return above leaves the values from the previous run in place.
-            this._crudeTagList = crudeTagList;
-            this._availableBranches = branchNames;
-
-            VALVARIAProgressWindowHelp.CloseProgressWindow();
         }
         
         /// <summary>
@@ -1699,7 +1707,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                             // creating a second setup row for it.
                             this.DealCrudeCodeExisting(foundSetupInfo, item);
 
-                            return;
+                            continue;
                         }
 
                         IValvariaCutCrudesSetUp setupInfo = PimsTable.CreateSetup(item.AssayCode);
