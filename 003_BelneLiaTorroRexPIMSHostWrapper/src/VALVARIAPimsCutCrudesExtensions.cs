@@ -318,8 +318,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 return null;
             }
 
-            // Pure components come first, then cuts, and a code present in both lists will appear
-            // twice.
+            // Pure components come first, then the non-distillation cuts.
             List<string> tags = new List<string>();
 
             if (cutCrudes.PureCompList != null)
@@ -344,9 +343,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         return;
                     }
 
-                    // The name says non-distillation, but cuts flagged as non-distillation are the
-                    // ones skipped here.
-                    if (x.IsNonDistillationCut)
+                    // Only cuts flagged as non-distillation are listed here.
+                    if (!x.IsNonDistillationCut)
                     {
                         return;
                     }
