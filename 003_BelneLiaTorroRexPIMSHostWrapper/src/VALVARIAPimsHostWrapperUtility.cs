@@ -2599,7 +2599,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
 
             var cut = crude.Cuts.FirstOrDefault(x => x.Name == sCutTag);
-            if (cut == null)
+            if (cut == null || cut.Properties == null)
             {
                 return double.NaN;
             }
