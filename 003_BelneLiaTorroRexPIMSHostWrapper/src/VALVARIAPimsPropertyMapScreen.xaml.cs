@@ -97,7 +97,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             base.OnClosing(args);
             // Clearing the flag and unsubscribing stop closed screens from rebuilding data on
             // later events.
-            ViewModel.ScreenOpened = false;
+            if (ViewModel != null)
+                ViewModel.ScreenOpened = false;
             UnsubscribeEvents();
         }
 
