@@ -399,6 +399,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             this.ViewModel.ExportAssayByProcess(assayByProcessID, mainPath);
             int progress = 0;
             List<int> stopIndexList = new List<int>();
+            List<int> completedIndexList = new List<int>();
             var stopsourse = VALVARIAProgressWindowHelp.GetStopSource();
             if (stopsourse != null)
             {
@@ -417,8 +418,17 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     if (parallelOptions.CancellationToken.IsCancellationRequested)
                     {
                         state.Stop();
-                        stopIndexList.Add(indexkvp.Key);
+                        lock (stopIndexList)
+                        {
+                            stopIndexList.Add(indexkvp.Key);
+                        }
+
                         return;
+                    }
+
+                    lock (stopIndexList)
+                    {
+                        completedIndexList.Add(indexkvp.Key);
                     }
 
                     foreach (IValvariaAssay assay in indexkvp.Value)
@@ -430,6 +440,13 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
             catch (OperationCanceledException)
             {
+                foreach (var key in assayByProcessID.Keys)
+                {
+                    if (!completedIndexList.Contains(key) && !stopIndexList.Contains(key))
+                    {
+                        stopIndexList.Add(key);
+                    }
+                }
             }
 
             VALVARIAProgressWindowHelp.RefreshProgress(VALVARIAPimsWrapperResource.TextPrepareData);
