@@ -846,6 +846,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             Cut pscCut)
         {
             // use the Choices properties.
+            if (this.ValvariaCase.PIMSTables.PropInfoList == null)
+            {
+                return;
+            }
+
             foreach (var propInfo in this.ValvariaCase.PIMSTables.PropInfoList)
             {
                 // A property is added only if all of these hold: it is ticked for this cut, a
