@@ -161,9 +161,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 return null;
             if (pimsTableAssay.CutCrudes == null)
                 return null;
-            // Returns null when the setup list is null; the Contains call below would then throw
-            // once the buy table has a non-PIMS row.
-            IEnumerable<string> addedCrudeTags = GetActionAddCrudeTags(pimsTableAssay.CutCrudes);
+            // Returns null when the setup list is null; that is treated as no added crude tags.
+            IEnumerable<string> addedCrudeTags = GetActionAddCrudeTags(pimsTableAssay.CutCrudes) ?? Enumerable.Empty<string>();
 
             Supplies supplies = new Supplies();
             // All added crudes go into one Supply; the result always has exactly one entry, empty
