@@ -136,8 +136,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
         private void AddCrudesToPims(Mode currentMode, IEnumerable<string> addedCrudeTags)
         {
-            // The Add-action tags only gate this step; every row of the crude distillation table
-            // is added, not just the tagged crudes.
+            // Only rows of the crude distillation table that match an Add-action tag are added.
             if (addedCrudeTags == null || addedCrudeTags.Count() == 0)
                 return;
 
@@ -154,6 +153,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             var pscCrudes = currentMode.Crudes.ToList();
             foreach (var crdDist in ValvariaCase.PIMSTables.CrdDistTable)
             {
+                if (!updatedAddedCrudeTags.Contains(crdDist.CrdDistName))
+                    continue;
+
                 var crude = new Crude();
                 crude.Name = GetCrudeName(crdDist.CrdDistName);
                 crude.Description = crdDist.CrdDistText;
