@@ -328,7 +328,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                                     {
                                         nextIBP = nextUIcut.NewFBP;
                                     }
-                                    if (nextIBP != "FBP" && fbpValue != "FVT")
+                                    if (nextIBP != "FBP" && nextIBP != "FVT")
                                     {
                                         double ibpValue1 = double.NaN;
                                         // Unlike the IBP case, this is a hard stop: an FBP above
