@@ -199,10 +199,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     }
                 }
             }
-            else if (e.Cell.Column.DisplayIndex == FBPIndex)
+            else if (e.Cell.Column.DisplayIndex == FBPIndex && e.Value != null)
             {
-                // Unlike the IBP branch there is no null check here, so a null value in the FBP
-                // column throws when ToString is called.
+                // As in the IBP branch, a null value in the FBP column skips this block.
                 bool isValidCutNew = IsValidStringForFVTCol(e.Value.ToString());
                 if (!isValidCutNew)
                 {                    
