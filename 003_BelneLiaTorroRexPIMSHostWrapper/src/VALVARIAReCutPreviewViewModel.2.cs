@@ -165,16 +165,16 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                             zFeedYield[i] = propValue.ValueSI;
                         }
                     }
-                    // This sums the first numMicroCuts entries of zFeedYield and rescales them to
+                    // This sums all nExpProp entries of zFeedYield and rescales them to
                     // percent. Example: entries 2, 3, 5 sum to 10 and become 20, 30, 50. A zero
                     // sum gives NaN or infinity in every entry.
                     double wtssum = 0.0;
                     /* sum */
-                    for (int i = 0; i < numMicroCuts; i++)
+                    for (int i = 0; i < nExpProp; i++)
                     {
                         wtssum += zFeedYield[i];
                     }
-                    for (int i = 0; i < numMicroCuts; i++)
+                    for (int i = 0; i < nExpProp; i++)
                     {
                         zFeedYield[i] = zFeedYield[i] / wtssum * 100.0;
                     }
