@@ -264,7 +264,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     // balanced value.
                     if (prop.Property.Name.Contains("CutYield"))
                     {
-                        swingcutprop = demon;
+                        swingcutprop = neighbor_prop - neighbor_prop_swing;
                     }
                     if (prop.Property.Name.Contains("KinematicViscosity"))
                     {
@@ -286,7 +286,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         swingcutprop = num / demon;
                     if (prop.Property.Name.Contains("CutYield"))
                     {
-                        swingcutprop = demon;
+                        swingcutprop = neighboradjacent_prop_swing - neighboradjacent_prop;
                     }
                     if (prop.Property.Name.Contains("KinematicViscosity"))
                     {
@@ -316,7 +316,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         swingcutprop = (wt1prop0 + wt2prop0) / 2.0;
                     if (prop.Property.Name.Contains("CutYield"))
                     {
-                        swingcutprop = (wt1demon + wt2demon) / 2.0;
+                        swingcutprop = ((neighbor_prop - neighbor_prop_swing) + (neighboradjacent_prop_swing - neighboradjacent_prop)) / 2.0;
                     }
                     if (prop.Property.Name.Contains("KinematicViscosity"))
                     {
