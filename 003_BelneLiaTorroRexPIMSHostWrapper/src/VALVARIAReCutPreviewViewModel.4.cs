@@ -353,15 +353,16 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 }
                 famCalculateAssay.RunOOMFWithSCD_Wrapper(assay, recutTag, productComp, thePathName, theModelName, CutCrudeObject, numOfPureCut, intRecoveryRate, pureCompName, pureCutTag, ProdNameTemp, ProdCutTag, mySCDBpLower, mySCDBpUpper, myDCTuningParameter, myDCTopIndex, DCTempKnot, mySCDYrecov, myYieldTotal, weightSumNormalization, prodDistTemp, 1, foundPureComps, bPureComp, ref newProdDistTemp, ref ProdDistYield, ref ProdDistNum);
 
-                // The loop runs only over the hypothetical-cut count, so with pure cuts present it
-                // rescales the first rows, which are the pure ones.
+                // The loop runs only over the hypothetical-cut count and rescales the
+                // hypothetical rows, which follow the pure ones.
                 if (weightSum > 0)
                 {
                     for (int i = 0; i < wtYield.Count(); i++)
                     {
-                        for (int j = 0; j < prodDistTemp[i].Count(); j++)
-                            prodDistTemp[i][j] = prodDistTemp[i][j] * weightSum;
-                        myYieldTotal[i] = myYieldTotal[i] * weightSum;
+                        int r = i + numOfPureCut;
+                        for (int j = 0; j < prodDistTemp[r].Count(); j++)
+                            prodDistTemp[r][j] = prodDistTemp[r][j] * weightSum;
+                        myYieldTotal[r] = myYieldTotal[r] * weightSum;
                     }
                 }
             }
