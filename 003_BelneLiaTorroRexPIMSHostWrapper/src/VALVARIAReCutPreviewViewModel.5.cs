@@ -287,9 +287,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
                         for (int k = 0; k < num_cut; k++)
                         {
-                            // Basis 1 is passed here, while `yields` uses yieldBasis. These values
+                            // Basis 2 is passed here, while `yields` uses yieldBasis. These values
                             // go into the engine call as yieldsVol.
-                            yieldsVol[k] = this.GetSharpSeparationYieldForProductCut(assay, prod_cuts[k], 1) / 100.0;
+                            yieldsVol[k] = this.GetSharpSeparationYieldForProductCut(assay, prod_cuts[k], 2) / 100.0;
                         }
 
                         double[] comp_frac = new double[num_comp_cutmap_rows];
@@ -469,8 +469,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                             else if (string.Equals(propName.ToLowerInvariant(), "cutyieldbywt"))
                             {
                                 // Volume flows are converted to mass percent using the densities.
-                                // Both bases are 0 here, so this is a plain copy as well.
-                                this.CutYieldCalculation(0, 0, density_in_out, comp_flow, propMass, num_comp_cutmap_rows, num_comp_cutmap_rows + num_cut); // As mass % of feed
+                                // The input basis is volume and the output basis is mass.
+                                this.CutYieldCalculation(1, 0, density_in_out, comp_flow, propMass, num_comp_cutmap_rows, num_comp_cutmap_rows + num_cut); // As mass % of feed
 
                                 for (int k = 0; k < num_cut; k++)
                                 {
