@@ -63,10 +63,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
                         foreach (var assay in assays)
                         {
-                            // In path re-cut mode, when the first assay's fluid package is
-                            // invalid, every assay in the group is skipped and ExportCase gets an
-                            // empty name list. The check reads first, not the current assay.
-                            if (options.RunMode == VALVARIARunMode.PIMSPathReCutMode && first.RefsysFluidPkg.IsValid == false)
+                            // In path re-cut mode, an assay whose fluid package is invalid is
+                            // skipped and left out of the name list passed to ExportCase.
+                            if (options.RunMode == VALVARIARunMode.PIMSPathReCutMode && assay.RefsysFluidPkg.IsValid == false)
                                 continue;
 
                             // Sets OverWriteType to -1 on every assay that is exported, before the
