@@ -212,7 +212,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                                         state.Stop();
                                         // Parallel branches can reach this line at the same time,
                                         // and List<int> is not synchronized.
-                                        stopIndexList.Add(indexkvp.Key);
+                                        lock (stopIndexList)
+                                        {
+                                            stopIndexList.Add(indexkvp.Key);
+                                        }
                                     }
                                     else
                                     {
