@@ -188,9 +188,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     VM.BuildData();
                 }
             }
-            // Unlike BuildData, this raises the event without a null check, so it needs at least
-            // one subscriber.
-            this.OnReBuildValvariaTempleHeatCutEvent(this, new EventArgs());
+            // Like BuildData, this raises the event only when there is at least one subscriber.
+            if (this.OnReBuildValvariaTempleHeatCutEvent != null)
+            {
+                this.OnReBuildValvariaTempleHeatCutEvent(this, new EventArgs());
+            }
         }
 
         private void SetReturnToPimsButtonVisibility()
