@@ -119,12 +119,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             CutCrudeObject.SetupList.AddRange(retainedList);
             foreach (var tag in crudeTagList)
             {
-                // Processing stops at the first tag with no recut entry. Tags after it keep their
-                // recut entries and result values.
+                // A tag with no recut entry is skipped. Tags after it are still processed.
                 var recutObject = RecutList.Find(x => x.SetupInfo.PIMSCrudeCode.Equals(tag));
                 if (recutObject == null)
                 {
-                   return;
+                   continue;
                 }
                 RecutList.Remove(recutObject);
                 foreach (var item in CutCrudeObject.ResultList.Results)
