@@ -122,12 +122,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 			if (ActionUpdateAndAddPscCrudes == null || ActionUpdateAndAddPscCrudes.Count() == 0)
 				return;
 
-			// A crude with no cut list ends the whole loop with return, not continue, so the
-			// crudes after it are skipped.
+			// A crude with no cut list is skipped, and the loop goes on with the crudes after it.
 			foreach (var crude in ActionUpdateAndAddPscCrudes)
 			{
 				if (crude.Cuts == null)
-					return;
+					continue;
 				foreach (var cut in crude.Cuts)
 				{
 					if (!tagIsCheckedDic.ContainsKey(cut.Name))
@@ -427,16 +426,16 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 			foreach (var crude in ActionUpdateAndAddPscCrudes)
 			{
 				// As in AddMissingProperties, a crude without cuts, a loss cut or loss-cut
-				// properties stops processing of all remaining crudes.
+				// properties is skipped, and the remaining crudes are still processed.
 				if (crude.Cuts == null)
-					return;
+					continue;
 
 				var lossCut = crude.Cuts.FirstOrDefault(x=>PimsRecutHelper.IsLossCut(x.Name, CutCrudeObject));
 				if (lossCut == null)
-					return;
+					continue;
 
 				if (lossCut.Properties == null)
-					return;
+					continue;
 				foreach (var p in lossCut.Properties)
 				{
 					// Every loss-cut property outside BalPropCodes is prefixed with "*", so only
