@@ -412,6 +412,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
             int progress = 0;
             List<int> stopIndexList = new List<int>();
+            List<int> completedIndexList = new List<int>();
             var stopTokenSource = VALVARIAProgressWindowHelp.GetStopSource();
             if (stopTokenSource != null)
             {
@@ -432,9 +433,17 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     if (options.CancellationToken.IsCancellationRequested)
                     {
                         state.Stop();
-                        // stopIndexList is a plain List that is written from parallel bodies.
-                        stopIndexList.Add(indexkvp.Key);
+                        // stopIndexList is a plain List, so writes from parallel bodies take a lock.
+                        lock (stopIndexList)
+                        {
+                            stopIndexList.Add(indexkvp.Key);
+                        }
                         return;
+                    }
+
+                    lock (stopIndexList)
+                    {
+                        completedIndexList.Add(indexkvp.Key);
                     }
 
                     foreach (var assay in indexkvp.Value)
@@ -446,7 +455,16 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     }
                 });
             }
-            catch (OperationCanceledException) { };
+            catch (OperationCanceledException)
+            {
+                foreach (var key in assayListDic.Keys)
+                {
+                    if (!completedIndexList.Contains(key) && !stopIndexList.Contains(key))
+                    {
+                        stopIndexList.Add(key);
+                    }
+                }
+            }
 
             // Progress is read after the loop, so it counts only the assays from groups that
             // finished.
@@ -596,13 +614,21 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
             #region Get Crude code for recut.
             var names = ViewModel.GetCrudeCodes(ViewModel.GetUpdateAndAddAssays());
-            if (names == null) return;
+            if (names == null)
+            {
+                VALVARIAProgressWindowHelp.CloseProgressWindow();
+                return;
+            }
             
             // The result list is initialised only once per view model. Later runs only update it.
             if (!ViewModel.HasBeenRecut)
             {
                 var initializeCodes = ViewModel.GetInitializeCrudeCodes();
-                if (initializeCodes == null) return;    
+                if (initializeCodes == null)
+                {
+                    VALVARIAProgressWindowHelp.CloseProgressWindow();
+                    return;
+                }
                 ViewModel.CutCrudeObject.ResultList.Intialize(ViewModel.MappedPropertyTags, ViewModel.CutTags, initializeCodes);
                 ViewModel.HasBeenRecut = true;
             }
@@ -681,7 +707,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             string runningText = VALVARIABasicScreensResource.ProgressWindow_PreviewPromptText;
             VALVARIAProgressWindowHelp.Initialize(null);
             VALVARIAProgressWindowHelp.InitializeProgressWindow(
-                string.Format(runningText, ViewModel.Parent.Parent.Name),
+                string.Format(runningText, ViewModel.Parent != null ? ViewModel.Parent.Parent.Name : string.Empty),
                 assays.Count());
             VALVARIAProgressWindowHelp.StartWorkThread(new ParameterizedThreadStart(ViewModel.CalculateInWorkThread), assays);
             VALVARIAProgressWindowHelp.ShowProgressWindow();
@@ -750,8 +776,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
 
             // After a run, the flag for the current mode is cleared and the flag for the other
-            // mode is set, so that switching modes forces a recut. RecutList is not null-checked
-            // here.
+            // mode is set, so that switching modes forces a recut. A null RecutList is skipped.
+            if (ViewModel.RecutList != null)
             foreach (VALVARIAPimsCutCrudesSetupInfo recutsetup in ViewModel.RecutList)
             {
                 if (ViewModel.IsSharpSeparation())
