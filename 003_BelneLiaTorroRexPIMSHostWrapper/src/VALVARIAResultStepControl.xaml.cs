@@ -120,6 +120,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 var newValue = e.NewValue as IValvariaViewModel;
 
                 control.OnViewModelChanged(oldValue, newValue);
+                if (control._tableResultUI != null && control.ResultPresenter.Content == control._tableResultUI)
+                    control._tableResultUI.ViewModel = newValue;
                 control.InitializeCustomizedButtons();
             }
         }
@@ -144,6 +146,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 {
                     newValue.RunCommand("SetCurrentTower", towerList.First());
                     newValue.RunCommand("UpdateContext", towerList.First());
+                    SelectorCombobox.SelectionChanged -= SelectorCombobox_SelectionChanged;
+                    SelectorCombobox.SelectedIndex = 0;
+                    SelectorCombobox.SelectionChanged += SelectorCombobox_SelectionChanged;
                 }
             }
 
