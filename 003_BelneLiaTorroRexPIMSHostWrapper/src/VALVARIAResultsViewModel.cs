@@ -415,9 +415,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             if (!string.IsNullOrEmpty(_CurrencyUnit))
             {
                 // This keeps the text before the first slash as the currency symbol, e.g. "$/bbl"
-                // gives "$". A non-empty unit with no slash makes IndexOf return -1, so Substring
-                // throws.
-                _EconomicCurrencyUnit = _CurrencyUnit.Substring(0, _CurrencyUnit.IndexOf("/"));
+                // gives "$". A non-empty unit with no slash is used whole.
+                int slashIdx = _CurrencyUnit.IndexOf("/");
+                _EconomicCurrencyUnit = slashIdx >= 0 ? _CurrencyUnit.Substring(0, slashIdx) : _CurrencyUnit;
             }
 
             // When the proxy returns false, nothing below runs, so the table and IsPositiveResult
@@ -458,7 +458,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     breokevenPrice = FormatCommaDoubleNumber(breokevenPrice);
                     // Example: "$" + "1,234.50" + " " + "/bbl" gives "$1,234.50 /bbl". The part
                     // after the slash is taken from the first slash of the price unit.
-                    this.EconomicSummary.BreokevenPrice = _EconomicCurrencyUnit + breokevenPrice + " " + _CurrencyUnit.Substring(_CurrencyUnit.IndexOf("/"));
+                    this.EconomicSummary.BreokevenPrice = _EconomicCurrencyUnit + breokevenPrice + " " + (_CurrencyUnit.IndexOf("/") < 0 ? string.Empty : _CurrencyUnit.Substring(_CurrencyUnit.IndexOf("/")));
                 }
                 if (!string.IsNullOrEmpty(tradePotential))
                 {
@@ -470,8 +470,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 this.EconomicSummaryTable = BuildBindingData_EconomicSummary();
 
                 double dEvaluationCrudePrice = Convert.ToDouble((this.Parent as VALVARIAEvaluationViewModel).SetupEvaluationViewModel.CrudePriceString);
-                var dBreokevenPrice = Convert.ToDouble(breokevenPrice);
-                if (dEvaluationCrudePrice <= dBreokevenPrice)
+                double dBreokevenPrice;
+                if (double.TryParse(breokevenPrice, out dBreokevenPrice) && dEvaluationCrudePrice <= dBreokevenPrice)
                 {
                     this.IsPositiveResult = true;
                 }
