@@ -129,7 +129,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         public List<String> GetCrudeTags()
         {
             List<String> crudeTageList = null;
-            if (_cutCrudes.SetupList != null)
+            if (_cutCrudes != null && _cutCrudes.SetupList != null)
             {
                 crudeTageList = _cutCrudes.SetupList.Select(x => x.PIMSCrudeCode).ToList();
             }
@@ -281,15 +281,17 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 isHypo = true;
             }
 
-            // A tag found in neither list also reaches this branch and is treated the same as a
-            // pure component here, taking the whole-crude description.
-            if (isHypo == false)
+            // A tag found in neither list reaches this branch and takes the whole-crude
+            // description.
+            if (isHypo == false && !PureComponentTags.Contains(cutTag))
             {
                 VALVARIACutDescriptionInformation cutInformation = GetCutDescriptionInformation();
+                AddCutDescriptionToAssayTable(assayTable, cutInformation);
                 return;
             }
 
             VALVARIACutDescriptionInformation cutDescriptionInformation = GetCutDescriptionInformation(isHypo, cutTag);
+            AddCutDescriptionToAssayTable(assayTable, cutDescriptionInformation);
         }
 
         /// <summary>
