@@ -421,6 +421,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 var bcc = afacase.PIMSTables.CreatePIMSTableAssay(branchName).CutCrudes;
             }
+            UpdateSeparationType(afacase, mapping);
             UpdateCrudeMap(afacase, mapping);
             UpdateCutMap(afacase, mapping);
             UpdatePropertyMap(afacase, mapping);
