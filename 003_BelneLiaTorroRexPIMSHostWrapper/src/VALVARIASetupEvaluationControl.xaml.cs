@@ -263,7 +263,23 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
             InitializeSelectitem(PeriodComboEditor, (this.ViewModel as VALVARIASetupEvaluationViewModel).Period);
 
-            InitializeSelectitem(CrudeUnitcomboEditor, (this.ViewModel as VALVARIASetupEvaluationViewModel).SelectedCrudeUnits);
+            InitializeSelectitems(CrudeUnitcomboEditor, (this.ViewModel as VALVARIASetupEvaluationViewModel).SelectedCrudeUnits);
+        }
+
+        private void InitializeSelectitems(XamComboEditor comboEditor, string selectValue)
+        {
+            if (string.IsNullOrEmpty(selectValue) || comboEditor.ItemsSource == null)
+            {
+                return;
+            }
+            var names = selectValue.Split(';');
+            foreach (var item in comboEditor.ItemsSource.Cast<ObjectWrapper>().Where(w => names.Contains(w.Name)).ToList())
+            {
+                if (!comboEditor.SelectedItems.Contains(item))
+                {
+                    comboEditor.SelectedItems.Add(item);
+                }
+            }
         }
 
         /// <summary>
