@@ -1256,12 +1256,13 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 return;
             }
 
-            if (current.Assays != null && current.Assays.Count() > 0)
+            IValvariaAssay selectedAssay = current.Assays == null ? null : current.Assays.FirstOrDefault(u => u.uuid.Equals((Parent as VALVARIAEvaluationViewModel).FindCrudeViewModel.PreviousUseAssayID));
+            if (selectedAssay != null)
             {
                 // The current assay is the one whose uuid equals the parent's
-                // FindCrudeViewModel.PreviousUseAssayID. If none matches, CurrentAssay is null and
-                // the next line throws.
-                this._CurrentAssay = current.Assays.FirstOrDefault(u => u.uuid.Equals((Parent as VALVARIAEvaluationViewModel).FindCrudeViewModel.PreviousUseAssayID));
+                // FindCrudeViewModel.PreviousUseAssayID. If none matches, the assay fields are
+                // left as they were.
+                this._CurrentAssay = selectedAssay;
                 this.AssayDescription = this.CurrentAssay.Description;
 
                 this.CrudeID = this.AssayDescription == null ? null : this.AssayDescription.Description;
