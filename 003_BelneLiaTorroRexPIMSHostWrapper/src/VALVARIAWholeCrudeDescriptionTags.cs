@@ -94,6 +94,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 return true;
             }
 
+            if (wholeCrudeDescriptionTag == ChemicalClass)
+            {
+                return true;
+            }
+
             if (wholeCrudeDescriptionTag == SampleYear)
             {
                 return true;
