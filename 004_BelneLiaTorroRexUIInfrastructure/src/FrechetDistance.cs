@@ -30,16 +30,16 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             foreach (Point point in p)
             {
                 Point np = new Point();
-                np.X = 100 * (point.X - space.X1) / space.Width;
-                np.Y = 100 * (point.Y - space.Y1) / space.Height;
+                np.X = space.Width == 0 ? 0 : 100 * (point.X - space.X1) / space.Width;
+                np.Y = space.Height == 0 ? 0 : 100 * (point.Y - space.Y1) / space.Height;
                 pointsNew.Add(np);
             }
             List<Point> qointsNew = new List<Point>();
             foreach (Point point in q)
             {
                 Point np = new Point();
-                np.X = 100 * (point.X - space.X1) / space.Width;
-                np.Y = 100 * (point.Y - space.Y1) / space.Height;
+                np.X = space.Width == 0 ? 0 : 100 * (point.X - space.X1) / space.Width;
+                np.Y = space.Height == 0 ? 0 : 100 * (point.Y - space.Y1) / space.Height;
                 qointsNew.Add(np);
             }
             // Starts from the last pair of points; C fills the earlier cells it needs by
