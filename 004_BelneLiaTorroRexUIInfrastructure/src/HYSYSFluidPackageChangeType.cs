@@ -12,19 +12,19 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// <summary>
         /// Create is zero and so is the default; None is not the default.
         /// </summary>
-        [EnumMember(Value = "None")]
+        [EnumMember(Value = "Create")]
         [Description("")]
         Create,
-        [EnumMember(Value = "None")]
+        [EnumMember(Value = "Update")]
         [Description("FluidPackageChanged_Update")]
         Update,
-        [EnumMember(Value = "None")]
+        [EnumMember(Value = "Remove")]
         [Description("FluidPackageChanged_Remove")]
         Remove,
         [EnumMember(Value = "None")]
         [Description("")]
         None,
-        [EnumMember(Value = "None")]
+        [EnumMember(Value = "Rename")]
         [Description("FluidPackageChanged_Rename")]
         Rename
     }
