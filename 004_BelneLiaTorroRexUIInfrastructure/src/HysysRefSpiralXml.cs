@@ -6,6 +6,7 @@ using Microsoft.Practices.Composite.Presentation.Events;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 
@@ -200,9 +201,11 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                     }
                 }
 
+                strError += CreateBulkPropertyInstances(xmlAssay, table);
+                AddSpecialPropertyValues(specialNaphthaPropertyNodes, table);
+
                 // Runs after all groups are parsed because lstBulkPureComNodes is filled by
-                // CreateBulkPropertyInstances; when that method is not called for this assay the
-                // list stays empty after the Clear above and nothing is added.
+                // CreateBulkPropertyInstances above.
                 CreateBulkExceptionProperties(lstBulkPureComNodes, assay.ComponentData);
 
                 var nodeType = xmlAssay.SelectSingleNode("SourceType");
@@ -759,8 +762,12 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                             }
 
                             int nPropIndex = 0;
-                            // nodeProperties is dereferenced here even when the Properties child
-                            // is absent.
+                            // A cut without a Properties child keeps the created cut but gets
+                            // no values.
+                            if (nodeProperties == null)
+                            {
+                                continue;
+                            }
                             foreach (XmlNode xmlProp in nodeProperties.ChildNodes)
                             {
                                 nPropIndex++;
@@ -831,7 +838,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                                             {
                                                 var addedVal = table.CreateAt(cut, oTempProp);
                                                 double dDouble = double.NaN;
-                                                if (double.TryParse(inputNode.InnerText, out dDouble))
+                                                if (double.TryParse(inputNode.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dDouble))
                                                 {
                                                     addedVal.VType = ValvariaValueType.Real;
                                                     if (String.Equals(oTempProp.Property.Name, "StdLiquidDensity"))
@@ -941,6 +948,10 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             foreach (var item in cutNodes)
             {
                 var nodeProperties = ((XmlNode)item).SelectSingleNode("Properties");
+                if (nodeProperties == null)
+                {
+                    continue;
+                }
                 foreach (XmlNode xmlProp in nodeProperties.ChildNodes)
                 {
                     string strPropName = string.Empty;
@@ -1144,11 +1155,10 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                                         // instead of becoming compositions.
                                         if (RefSpiralMapValvariaHelper.IsSpecialProperty(pureStr))
                                         {
-                                            // Keys must be unique per assay; a second
+                                            // Keys are unique per assay; a later
                                             // pure-component property mapping to the same special
-                                            // name throws here, and the exception aborts the rest
-                                            // of this assay in the caller's catch.
-                                            specialNaphthaPropertyNodes.Add(pureStr, xmlProp);
+                                            // name replaces the earlier node.
+                                            specialNaphthaPropertyNodes[pureStr] = xmlProp;
                                         }
                                         else if (!string.IsNullOrEmpty(pureStr))
                                         {
