@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 
 namespace BelneLia.TorroRex.UI.Infrastructure.Pims
 {
@@ -6,11 +7,13 @@ namespace BelneLia.TorroRex.UI.Infrastructure.Pims
     /// List of Pims objects. 
     /// </summary>
     /// <typeparam name="T">The type of VALVARIA Pims item</typeparam>
+    [DataContract]
     public class VALVARIAPimsItemList<T>
     {
         /// <summary>
         /// Backing store
         /// </summary>
+        [DataMember]
         private List<T> _items = new List<T>();
 
         /// <summary>
