@@ -33,7 +33,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure {
 
         /// <summary>
         /// Looked up by exact key; "Dimensionless" maps to null, not empty, so callers must handle
-        /// both. Note that "ppmMass" maps to "Temperature" as written.
+        /// both. Note that "ppmMass" maps to "Mass", like "MassConc".
         /// </summary>
         static Dictionary<string, string> BulkDimensionTypeMaps = new Dictionary<string, string>()
         {
@@ -41,7 +41,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure {
             {"KinViscosity", "Kinematic Visc."},
             {"Acidity", "Acidity"},
             {"MassConc", "Mass"},
-            {"ppmMass", "Temperature"},
+            {"ppmMass", "Mass"},
             {"VolConc", "Volume"},
             {"Dimensionless", null}
         };
