@@ -131,13 +131,13 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                     double userFBP = 0.0;
                     VALVARIAComponentFormat component = new VALVARIAComponentFormat();
                     component.Lable = cut.Name;
-                    // The IBP/FBP tests here compare values in current units, while the skip test
-                    // above compares SI values against the same constants.
-                    if (Math.Abs(cut.LowerTemperature.ValueInCurrentUnits - VALVARIAPreDefineValue.IBP) <= VALVARIAPreDefineValue.TOL)
+                    // The IBP/FBP tests here compare SI values, as the skip test above does,
+                    // against the same constants.
+                    if (Math.Abs(cut.LowerTemperature.ValueSI - VALVARIAPreDefineValue.IBP) <= VALVARIAPreDefineValue.TOL)
                         component.Start = "IBP";
                     else
                         component.Start = cut.LowerTemperature.GetValueInUnits(uvTemp).ToString();
-                    if (Math.Abs(cut.UpperTemperature.ValueInCurrentUnits - VALVARIAPreDefineValue.FBP) <= VALVARIAPreDefineValue.TOL)
+                    if (Math.Abs(cut.UpperTemperature.ValueSI - VALVARIAPreDefineValue.FBP) <= VALVARIAPreDefineValue.TOL)
                     {
                         // use user entley FBP if available
                         if (assay.FinalBoilingPoint.VType == ValvariaValueType.Value)
@@ -223,12 +223,9 @@ namespace BelneLia.TorroRex.UI.Infrastructure
 
             IValvariaPropertiesForCutsTable componentData = assay.CreatePropertiesForCutsTable("ReCutTable");
 
-            // When the property was absent from the input table it is created on the re-cut table,
-            // so the lookup below uses an instance that exists there.
-            if (null == propInstance)
-            {
-                propInstance = componentData.Properties.CreatePropertyInstance(propName);
-            }
+            // The property is created on the re-cut table, so the lookup below uses an instance
+            // that exists there.
+            propInstance = componentData.Properties.CreatePropertyInstance(propName);
             IValvariaCutDescription newCut = componentData.Cuts.CreateCut();
             newCut.Name = cutDesc.Name;
             // The re-cut spans the same range as the input cut, copied in the cut's own
@@ -236,8 +233,8 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             newCut.LowerTemperature.SetValueInUnits(cutDesc.LowerTemperature.ValueInCurrentUnits, cutDesc.TemperatureUnit);
             newCut.UpperTemperature.SetValueInUnits(cutDesc.UpperTemperature.ValueInCurrentUnits, cutDesc.TemperatureUnit);
             assay.ReCut(componentData);
-            // The value is read with the original cut description as the row key, not with newCut.
-            propValue = componentData[cutDesc, propInstance];
+            // The value is read with newCut as the row key.
+            propValue = componentData[newCut, propInstance];
             if (null != propValue && propValue.VType == ValvariaValueType.Value)
             {
                 if (null == propUV)
