@@ -113,7 +113,18 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         public ObservableCollection<VALVARIADataRecord> DataRecords
         {
             get { return _dataRecords; }
-            set { _dataRecords = value; }
+            set
+            {
+                if (_dataRecords != null)
+                {
+                    _dataRecords.CollectionChanged -= new NotifyCollectionChangedEventHandler(DataRecords_CollectionChanged);
+                }
+                _dataRecords = value;
+                if (_dataRecords != null)
+                {
+                    _dataRecords.CollectionChanged += new NotifyCollectionChangedEventHandler(DataRecords_CollectionChanged);
+                }
+            }
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
