@@ -93,8 +93,14 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                 // Taking the write lock keeps the delete from running in the middle of an AddLine
                 // append.
                 _rwl.EnterWriteLock();
-                File.Delete(filepath);
-                _rwl.ExitWriteLock();
+                try
+                {
+                    File.Delete(filepath);
+                }
+                finally
+                {
+                    _rwl.ExitWriteLock();
+                }
             }
         }
 
