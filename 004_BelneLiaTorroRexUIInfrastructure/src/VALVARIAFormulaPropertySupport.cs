@@ -114,7 +114,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             // minvalue and maxvalue are passed as the start and end range here, and again later as
             // the lower and upper limits.
             IValvariaProperty newProp = VALVARIAFormulaPropertySupport.CreateFormulaProperty(formulaProp, pl,
-                propname, groupname, "1*CurveFitData", minvalue, maxvalue, independentpropertydic,
+                propname, groupname, "1*CurveFitData", minvalue, maxvalue, newIndPropList,
                     ValvariaValueType.Vector, string.Empty, double.Parse(curvefocount.ToString()));
             if (newProp == null)
             {
