@@ -46,7 +46,15 @@ namespace BelneLia.TorroRex.UI.Infrastructure
 
         public static VALVARIAResultCellData TryParse(string str)
         {
-            var readObj = JsonObject.Parse(str) as JsonObject;
+            JsonObject readObj = null;
+            try
+            {
+                readObj = JsonObject.Parse(str) as JsonObject;
+            }
+            catch
+            {
+                readObj = null;
+            }
             if (readObj != null)
             {
                 VALVARIAResultCellData readcell = new VALVARIAResultCellData();
@@ -68,8 +76,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             }
             else
             {
-                // Non-object JSON gives null; invalid JSON text makes Parse throw rather than
-                // return null.
+                // Non-object JSON and invalid JSON text both give null.
                 return null;
             }
         }
