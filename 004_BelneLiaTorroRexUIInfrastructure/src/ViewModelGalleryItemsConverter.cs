@@ -167,6 +167,10 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// </summary>
         private bool IsMCHasResult(IValvariaAssay assay)
         {
+            if (assay.MolChar == null)
+            {
+                return false;
+            }
             switch(assay.MolChar.RegStatusFlag)
             {
                 case 1:
