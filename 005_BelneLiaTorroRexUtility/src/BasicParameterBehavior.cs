@@ -22,8 +22,9 @@ namespace BelneLia.TorroRex.Utility {
                 this.UI.ParameterUnitComboBox.IsEnabled = true;
                 this.UI.SetParameterUnit(prop);
                 // Preselects the unit that the case's current unit set uses for the parameter's
-                // dimension; index is -1 when that unit is not in the list.
-                int index = this.UI.ParameterUnits.FindIndex(u => u.Name.Equals(this.UI.CurrentCase.CurrentUnits.GetUnitValueForDimension(prop.ParameterUnits.Name).Name));
+                // dimension; index is -1 when there is no such unit or it is not in the list.
+                IValvariaUnitValue caseunit = this.UI.CurrentCase == null ? null : this.UI.CurrentCase.CurrentUnits.GetUnitValueForDimension(prop.ParameterUnits.Name);
+                int index = caseunit == null ? -1 : this.UI.ParameterUnits.FindIndex(u => u.Name.Equals(caseunit.Name));
                 this.UI.SetParameterUnitIndex(index);
             } else {
                 this.UI.ParameterRow.IsEnabled = true;
@@ -35,14 +36,14 @@ namespace BelneLia.TorroRex.Utility {
             if(!string.IsNullOrEmpty(prop.ParameterName)) {
                 this.UI.ParameterValue.IsEnabled = true;
                 if(prop.ParameterUnits != null) {
-                    // Only this write checks tag; the branch below dereferences tag and
-                    // PropertyParameter without a check.
+                    // The branch below falls back to the default value when tag or
+                    // PropertyParameter is missing.
                     if(tag != null && tag.PropertyParameter != null) { 
                         tag.PropertyParameter.ParameterUnit = prop.ParameterUnits.Name;
                     }
                     // With no stored value, the property default fills the box and nothing is
                     // converted.
-                    if(!tag.PropertyParameter.ParameterValue.HasValue && prop.ParameterUnits != null) {
+                    if((tag == null || tag.PropertyParameter == null || !tag.PropertyParameter.ParameterValue.HasValue) && prop.ParameterUnits != null) {
                         this.UI.ParameterValue.Text = prop.ParameterDefaultValue.ToString();
                     } else if(tag.PropertyInstance.ParameterUnitValue != null) {
                         this.UI.ParameterValue.Text = tag.PropertyInstance.Parameter.GetValueInUnits(tag.PropertyInstance.ParameterUnitValue).ToString();
@@ -147,9 +148,9 @@ namespace BelneLia.TorroRex.Utility {
             if(!string.IsNullOrEmpty(tag.PropertyParameter.ParameterUnitValue)) {
                 int index = this.UI.ParameterUnits.FindIndex(u => u.Name.Equals(tag.PropertyParameter.ParameterUnitValue));
                 this.UI.SetParameterUnitIndex(index);
-                // Index 0 is treated like not found here, so the first unit yields no conversion
-                // and the SI value is shown.
-                if(index > 0) {
+                // Any found index, including the first unit, supplies the unit used for
+                // conversion.
+                if(index >= 0) {
                     ObjectWrapper ow = this.UI.ParameterUnits.ElementAtOrDefault(index);
                     if(ow != null && ow.Target != null) {
                         paramunitvalue = ow.Target as IValvariaUnitValue;
@@ -157,11 +158,10 @@ namespace BelneLia.TorroRex.Utility {
                 }
             } else if(this.UI.CurrentCase != null && curprop.ParameterUnits != null) {
                 IValvariaUnitValue paramunitvalue2 = this.UI.CurrentCase.CurrentUnits.GetUnitValueForDimension(curprop.ParameterUnits.Name);
-                // Throws if the case has no unit for the dimension, since paramunitvalue2 is
-                // dereferenced unchecked.
-                int index = this.UI.ParameterUnits.FindIndex(u => u.Name.Equals(paramunitvalue2.Name));
+                // index is -1 when the case has no unit for the dimension.
+                int index = paramunitvalue2 == null ? -1 : this.UI.ParameterUnits.FindIndex(u => u.Name.Equals(paramunitvalue2.Name));
                 this.UI.SetParameterUnitIndex(index);
-                if(index > 0) {
+                if(index >= 0) {
                     ObjectWrapper ow = this.UI.ParameterUnits.ElementAtOrDefault(index);
                     if(ow != null && ow.Target != null) {
                         paramunitvalue = ow.Target as IValvariaUnitValue;
@@ -232,9 +232,8 @@ namespace BelneLia.TorroRex.Utility {
                     // The property's own group overrides the group chosen above, including "All".
                     param.Group = property.GroupName;
                 }
-                // Throws if no property is selected, because property is used here without a null
-                // check.
-                if(property.Units != null && !property.UnitDimensionName.Equals("Unitless")) { 
+                // With no property selected, the dimension is cleared.
+                if(property != null && property.Units != null && !property.UnitDimensionName.Equals("Unitless")) { 
                     param.DimensionName = property.UnitDimensionName;
                 } else {
                     param.DimensionName = null;
