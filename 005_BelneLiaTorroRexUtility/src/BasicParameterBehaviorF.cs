@@ -20,7 +20,8 @@ namespace BelneLia.TorroRex.Utility
                 UI.SetParameterUnit(prop);
                 // The unit preselected is the one the current case's unit set uses for this
                 // parameter's dimension, not the one stored on the tag.
-                int index = UI.ParameterUnits.FindIndex(u => u.Name.Equals(UI.CurrentCase.CurrentUnits.GetUnitValueForDimension(prop.ParameterUnits.Name).Name));
+                var caseUnit = UI.CurrentCase == null ? null : UI.CurrentCase.CurrentUnits.GetUnitValueForDimension(prop.ParameterUnits.Name);
+                int index = caseUnit == null ? -1 : UI.ParameterUnits.FindIndex(u => u.Name.Equals(caseUnit.Name));
                 UI.SetParameterUnitIndex(index);
             }
             else
@@ -178,7 +179,7 @@ namespace BelneLia.TorroRex.Utility
                 UI.SetParameterUnitIndex(index);
 
                 //set propery parameter unit value into propery combo
-                if (index > 0)
+                if (index >= 0)
                 {
                     var item = UI.ParameterUnits.ElementAtOrDefault(index);
                     if (item != null && item.Target != null)
@@ -192,8 +193,8 @@ namespace BelneLia.TorroRex.Utility
                 var index = UI.ParameterUnits.FindIndex(u => u.Name.Equals(curprop.ParameterUnits.Name));
                 UI.SetParameterUnitIndex(index);
 
-                // As above, a match at position 0 selects the combo entry but leaves unit null.
-                if (index > 0)
+                // As above, a matching entry also supplies the unit used to show the value.
+                if (index >= 0)
                 {
                     var item = UI.ParameterUnits.ElementAtOrDefault(index);
                     if (item != null && item.Target != null)
@@ -291,8 +292,8 @@ namespace BelneLia.TorroRex.Utility
                 param.PropertyName = cprop.Name;
             }
 
-            // cprop is used here even when the SelectedItem cast above returned null.
-            if (cprop.Units != null)
+            // Without a selected property no dimension is stored.
+            if (cprop != null && cprop.Units != null)
             {
                 param.DimensionName = cprop.UnitDimensionName;
             }
