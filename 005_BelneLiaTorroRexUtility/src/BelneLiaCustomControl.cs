@@ -60,9 +60,8 @@ namespace BelneLia.TorroRex.Utility
             {
                 return _IsShowHightlightSelection;
             }
-            // The adorner is built before SelectionOpacity is set to 0, so the rectangle takes the
-            // opacity in effect at that moment, 0.2 the first time, while the native selection
-            // becomes invisible.
+            // The rectangle keeps a visible opacity, 0.2 once SelectionOpacity has been set to 0,
+            // while the native selection becomes invisible.
             set
             {
                 _IsShowHightlightSelection = value;
@@ -117,7 +116,7 @@ namespace BelneLia.TorroRex.Utility
             selectionHighlight.Width = (int)(end.Left - start.Left);
             selectionHighlight.Height = (int)start.Height;
             selectionHighlight.Fill = this.SelectionBrush;
-            selectionHighlight.Opacity = this.SelectionOpacity;
+            selectionHighlight.Opacity = this.SelectionOpacity > 0 ? this.SelectionOpacity : 0.2;
             
             // The translation moves the rectangle to the selection start, because the adorner
             // otherwise draws at the control's origin.
@@ -519,7 +518,7 @@ namespace BelneLia.TorroRex.Utility
             {
                 // Replaces only when oriPropStr occurs exactly at the double-clicked position. An
                 // equal string elsewhere in the text is left alone and false is returned.
-                int pos = Text.IndexOf(oriPropStr, qpp.Value);
+                int pos = qpp.Value <= Text.Length ? Text.IndexOf(oriPropStr, qpp.Value) : -1;
                 if (pos == qpp.Value)
                 {
                     string frontPropStr = Text.Substring(0, pos);
