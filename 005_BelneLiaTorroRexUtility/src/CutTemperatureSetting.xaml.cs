@@ -45,7 +45,7 @@ namespace BelneLia.TorroRex.Utility
 
         private void CutTemperatureSetting_Loaded(object sender, RoutedEventArgs e)
         {
-            IValvariaUnitValue unit = GetCutTemperatureUnit();
+            IValvariaUnitValue unit = (CutsTable != null) ? GetCutTemperatureUnit() : null;
 
             // With cuts present, the new cut's lower bound defaults to the last cut's upper bound,
             // so cuts chain without gaps.
