@@ -191,7 +191,7 @@ namespace BelneLia.TorroRex.Utility
                 param.Group = property.GroupName;
             }
 
-            if (property.Units != null && !property.UnitDimensionName.Equals("Unitless"))
+            if (property != null && property.Units != null && !property.UnitDimensionName.Equals("Unitless"))
             {
                 param.DimensionName = property.UnitDimensionName;
             }
