@@ -182,8 +182,8 @@ namespace BelneLia.TorroRex.Utility
                 param.PropertyName = prop.Name;
             }
 
-            // This dereferences prop even when the cast above gave null.
-            if (prop.Units != null)
+            // The dimension is taken only from a resolved property that has units.
+            if (prop != null && prop.Units != null)
             {
                 param.DimensionName = prop.UnitDimensionName;
             }
