@@ -77,7 +77,7 @@ namespace BelneLia.TorroRex.Utility
                             {
                                 // Rows past the end are appended with the current row count as the
                                 // insert index, so ElementAt below can reach the target row.
-                                if (i + e.StartRowIndex >= this.MainGrid.BoundRows.Count())
+                                while (i + e.StartRowIndex >= this.MainGrid.BoundRows.Count())
                                 {
                                     ViewModel.RunCommand("InsertSingleTableRow", this.MainGrid.BoundRows.Count());
                                 }
@@ -88,7 +88,7 @@ namespace BelneLia.TorroRex.Utility
                             }
                             else if (j + e.StartColumnIndex == 1)
                             {
-                                if (i + e.StartRowIndex >= this.MainGrid.BoundRows.Count())
+                                while (i + e.StartRowIndex >= this.MainGrid.BoundRows.Count())
                                 {
                                     ViewModel.RunCommand("InsertSingleTableRow", this.MainGrid.BoundRows.Count());
                                 }
