@@ -17,7 +17,7 @@ namespace BelneLia.TorroRex.Utility
             VALVARIADataTag tag = value as VALVARIADataTag;
             if (tag != null)
             {
-                if (tag.Property != null && tag.ComponentUOMRecord != null)
+                if (tag.Property != null && tag.ComponentUOMRecord != null && tag.UnitTable != null)
                 {
                     foreach (IValvariaUnitValue item in tag.UnitTable.FindDimension(tag.Property.UnitDimensionName).Values)
                     {
