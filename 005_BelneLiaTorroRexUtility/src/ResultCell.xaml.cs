@@ -79,12 +79,12 @@ namespace BelneLia.TorroRex.Utility
                 double oldValue = 0d;
 
                 bool isNewValueParsed = double.TryParse(
-                    mainValue.ToString(),
+                    mainValue == null ? string.Empty : mainValue.ToString(),
                     NumberStyles.Float,
                     CultureInfo.InvariantCulture,
                     out newValue);
                 bool isOldValueParsed = double.TryParse(
-                    minorValue.ToString(),
+                    minorValue == null ? string.Empty : minorValue.ToString(),
                     NumberStyles.Float,
                     CultureInfo.InvariantCulture,
                     out oldValue);
