@@ -406,7 +406,7 @@ namespace BelneLia.TorroRex.Utility
                             {
                                 CheckCol.IsChecked = null;
                             }
-                            break;
+                            continue;
                         }
                         if (check == true) { ++trueCount; }
                         else if (check == false) { ++falseCount; }
