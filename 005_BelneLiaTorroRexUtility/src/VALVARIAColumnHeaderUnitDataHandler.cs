@@ -55,6 +55,11 @@ namespace BelneLia.TorroRex.Utility
                 return false;
             }
 
+            if (null == unitvalue)
+            {
+                return false;
+            }
+
             bool commit = false;
 
             // Nothing is converted when both units share a name, and commit stays false.
