@@ -150,7 +150,8 @@ namespace BelneLia.TorroRex.Utility
                 propName = propName.Replace(" ", "").Replace("-", "");
                 if (!comp.ContainPropertyData(propName))
                 {
-                    // Unlike the other exits, this one keeps the previous _CurrentUnit.
+                    // Like the other exits, this one clears the current unit.
+                    _CurrentUnit = null;
                     return null;
                 }
 
