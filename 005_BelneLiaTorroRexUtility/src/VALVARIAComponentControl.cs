@@ -134,9 +134,13 @@ namespace BelneLia.TorroRex.Utility
                         }
                         else
                         {
+                            List<string> hiddenNames = GetCompNameList();
                             foreach (var comp in ComponentList.ComponentsByGroup(group))
                             {
-                                output.Add(comp);
+                                if (!hiddenNames.Contains(comp.Name))
+                                {
+                                    output.Add(comp);
+                                }
                             }
                         }
 
