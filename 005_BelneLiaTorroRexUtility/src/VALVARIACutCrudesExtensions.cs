@@ -97,6 +97,11 @@ namespace BelneLia.TorroRex.Utility
             // number.
             double maxBp = VALVARIAPreDefineValue.IBP;
 
+            if (cutCrudes == null || cutCrudes.CutInfoList == null)
+            {
+                return maxBp;
+            }
+
             // Get all pure cut assigned.
             var pureCutAssigned = cutCrudes.CutInfoList.Where(x => x.IsPureComponent).ToList();
             if (pureCutAssigned.Count == 0)
