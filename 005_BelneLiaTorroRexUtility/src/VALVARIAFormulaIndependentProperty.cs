@@ -78,6 +78,7 @@ namespace BelneLia.TorroRex.Utility
                         // ToString uses the current culture, so the text form can differ between
                         // machines while the binary form stays exact.
                         this.PropertyParameterValue = valueDouble.ToString();
+                        _PropertyParameterValueBinary = value;
                     }
                 }
             }
