@@ -162,7 +162,15 @@ namespace BelneLia.TorroRex.Utility
 
                     if (ins.UnitDimension != null)
                     {
-                        IValvariaUnitValue uvc = valvariaCase.CurrentUnits.GetUnitValueForDimension(ins.UnitDimensionName);
+                        IValvariaUnitValue uvc = ins.UnitValue;
+                        if (uvc == null)
+                        {
+                            uvc = valvariaCase.CurrentUnits.GetUnitValueForDimension(ins.UnitDimensionName);
+                            if (ins.Property.DefaultUnit != null)
+                            {
+                                uvc = ins.Property.DefaultUnit;
+                            }
+                        }
 
                         d = v.RelativeGetValueInUnits(uvc);
                     }
@@ -238,7 +246,11 @@ namespace BelneLia.TorroRex.Utility
 
                     if (ins.UnitDimension != null)
                     {
-                        IValvariaUnitValue uvc = valvariaCase.CurrentUnits.GetUnitValueForDimension(ins.UnitDimensionName);
+                        IValvariaUnitValue uvc = ins.UnitValue;
+                        if (uvc == null)
+                        {
+                            uvc = valvariaCase.CurrentUnits.GetUnitValueForDimension(ins.UnitDimensionName);
+                        }
 
                         d = v.RelativeGetValueInUnits(uvc);
                     }
