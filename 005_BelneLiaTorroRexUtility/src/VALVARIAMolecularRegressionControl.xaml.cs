@@ -41,7 +41,7 @@ namespace BelneLia.TorroRex.Utility
 
             // The mask accepts up to 16 characters of sign, digits, exponent letters and the
             // current UI culture's decimal separator, so values such as -1.2E3 can be typed.
-            // Parsing uses the current culture, which may differ from the UI culture.
+            // Apply and the text handler parse the bounds with the UI culture too.
             this.ubValue.Mask = "{char:16:-+0-9eE" + CultureInfo.CurrentUICulture.NumberFormat.NumberDecimalSeparator + "}";
             this.lbValue.Mask = "{char:16:-+0-9eE" + CultureInfo.CurrentUICulture.NumberFormat.NumberDecimalSeparator + "}";
             Loaded += VALVARIAPropertyParameterControl_Loaded;
@@ -250,8 +250,8 @@ namespace BelneLia.TorroRex.Utility
                 double newLower, newUpper;
                 // TryParse leaves 0 in the out value when the text is empty or not a number, so an
                 // unparsable bound is written back as zero rather than rejected.
-                double.TryParse(lbValue.Text, out newLower);
-                double.TryParse(ubValue.Text, out newUpper);
+                double.TryParse(lbValue.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentUICulture, out newLower);
+                double.TryParse(ubValue.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentUICulture, out newUpper);
 
                 // Equal bounds pass this check and are written back, although the text handler
                 // only enables Apply when the lower bound is strictly below the upper.
@@ -331,8 +331,8 @@ namespace BelneLia.TorroRex.Utility
                
                 double lb;
                 double ub;
-                bool lbParsed = double.TryParse(lbValue.Text, out lb);
-                bool ubParsed = double.TryParse(ubValue.Text, out ub);
+                bool lbParsed = double.TryParse(lbValue.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentUICulture, out lb);
+                bool ubParsed = double.TryParse(ubValue.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentUICulture, out ub);
                 // Apply is enabled only when both texts parse and lower is strictly below upper.
                 // For example 1.5 and 3 enables it, while 3 and 3 or 3 and 1.5 disables it and
                 // marks both fields red.
