@@ -47,9 +47,8 @@ namespace BelneLia.TorroRex.Utility
             };
 
             // A null options value would make the main screen lose the tab settings that are built
-            // into eventArgs above. When options is null here, the After check at line 82 sees the
-            // replacement, whose CreateNewTab is true, so the After command is skipped even though
-            // Before ran.
+            // into eventArgs above. The After check below uses the options the caller passed.
+            var callerOptions = options;
             if (options == null)
             {
                 options = new ShowScreenOptions()
@@ -88,7 +87,7 @@ namespace BelneLia.TorroRex.Utility
             }
             if (VALVARIANavigatorTreeNode.Mode == VALVARIARunMode.Normal)
             {
-                if (options == null || options.CreateNewTab == null || options.CreateNewTab == false)
+                if (callerOptions == null || callerOptions.CreateNewTab == null || callerOptions.CreateNewTab == false)
                 {
                     if (VALVARIANavigatorTreeNode.AfterPopupScreenCommand != null)
                     {
@@ -237,7 +236,7 @@ namespace BelneLia.TorroRex.Utility
 
         /// <summary>
         /// Lets the view model add its own items first, then appends the configured entries and
-        /// drops one trailing separator. This uses ViewModel.NodeConfig even when ViewModel is
+        /// drops one trailing separator. The configured entries are skipped when ViewModel is
         /// null.
         /// </summary>
         public override void OnContextMenuOpening(System.Windows.Controls.ContextMenuEventArgs e, System.Windows.Controls.ContextMenu contextMenuToShow)
@@ -249,6 +248,7 @@ namespace BelneLia.TorroRex.Utility
                     this.ViewModel.HandleNodeContextMenu(contextMenuToShow);
                 }
 
+                if (this.ViewModel != null)
                 foreach (var command in this.ViewModel.NodeConfig.MenuCommands)
                 {
                     Image image = null;
@@ -465,11 +465,14 @@ namespace BelneLia.TorroRex.Utility
                 if (!existflag)
                 {
                     var newnode = CreateNodeByViewModel(vm);
-                    // A view model without NodeConfig yields no node; idx still advances, so later
-                    // inserts can land one slot past their model position.
+                    // A view model without NodeConfig yields no node and does not advance idx.
                     if (newnode != null)
                     {
                         this.Children.Insert(idx, newnode);
+                    }
+                    else
+                    {
+                        continue;
                     }
                 }
                 idx++;
