@@ -345,6 +345,7 @@ namespace BelneLia.TorroRex.Utility
         /// </summary>
         public bool AddProperty(string propname, VALVARIAPropertyFilterCongiruration config)
         {
+            InitializePropertyFilter();
             if (_PropFilterDic.ContainsKey(propname))
             {
                 return false;
@@ -360,6 +361,7 @@ namespace BelneLia.TorroRex.Utility
         /// </summary>
         public void RemoveProperty(string propname)
         {
+            InitializePropertyFilter();
             if (_PropFilterDic.ContainsKey(propname))
             {
                 _PropFilterDic.Remove(propname);
@@ -373,6 +375,7 @@ namespace BelneLia.TorroRex.Utility
         /// </summary>
         public VALVARIAPropertyFilterCongiruration GetConfigByPropName(string propname)
         {
+            InitializePropertyFilter();
             VALVARIAPropertyFilterCongiruration RetFilterConFig = null;
             if (_PropFilterDic.TryGetValue(propname, out RetFilterConFig))
             {
