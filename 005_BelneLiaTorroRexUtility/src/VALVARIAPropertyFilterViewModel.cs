@@ -124,9 +124,9 @@ namespace BelneLia.TorroRex.Utility
         #region Build tabular data
         public override void BuildData()
         {
-            // With no filter items nothing is rebuilt, and the current table and rows are left as
-            // they are.
-            if ( _filterItemsInfo == null || !_filterItemsInfo.Any() )
+            // With no filter items dictionary nothing is rebuilt, and the current table and rows
+            // are left as they are.
+            if ( _filterItemsInfo == null )
                 return;
             // The table is built and assigned before formatting, because SetTableFormat pairs
             // table rows with RawData records.
@@ -510,7 +510,7 @@ namespace BelneLia.TorroRex.Utility
                 // The new item is inserted before the existing item at index pos. For A, B, C and
                 // pos 1 the order becomes A, new, B, C; a pos at or beyond the count appends it at
                 // the end.
-                if (index == pos)
+                if (index == pos && !_filterItemsInfo.ContainsKey(info[0]))
                 {
                     filterItemsInfo.Add( info[0], new List<string>() { info[1], info[2] } );
                 }
@@ -519,9 +519,7 @@ namespace BelneLia.TorroRex.Utility
                 index++;
             }
 
-            // If the name already exists and pos matched an index, the Add above has already
-            // thrown for the duplicate key. Otherwise the existing entry is kept with its old
-            // values.
+            // If the name already exists, the existing entry is kept with its old values.
             if (!filterItemsInfo.ContainsKey(info[0]))
             {
                 filterItemsInfo.Add( info[0], new List<string>() { info[1], info[2] } );
