@@ -47,6 +47,7 @@ namespace BelneLia.TorroRex.Utility
             // PropertyFilter starts empty, so FilterProperties keeps nothing until a class is
             // added. DispContext is set below to user-defined properties only.
             PropertyFilter = new List<ValvariaPropertyClass>();
+            TemperatureUnits = new ObservableCollection<string>();
             VALVARIADataTag tag = new VALVARIADataTag();
             tag.PropertyParameter = new VALVARIAPropertyParameter();
             // This tag becomes the DataContext that key handling and Property_SelectionChanged
