@@ -409,9 +409,10 @@ namespace BelneLia.TorroRex.Utility
                         {
                             reindex = PropertyUnits.FindIndex(u => u.Name.Equals(prop.DefaultUnit.Name));
                         }
-                        else
+                        else if (this.CurrentCase != null)
                         {
-                            reindex = PropertyUnits.FindIndex(u => u.Name.Equals(this.CurrentCase.CurrentUnits.GetUnitValueForDimension(prop.Units.Name).Name));
+                            var caseunit = this.CurrentCase.CurrentUnits.GetUnitValueForDimension(prop.Units.Name);
+                            reindex = caseunit == null ? -1 : PropertyUnits.FindIndex(u => u.Name.Equals(caseunit.Name));
                         }
                         SetPropertyUnitIndex(reindex);
                     }
@@ -612,6 +613,8 @@ namespace BelneLia.TorroRex.Utility
         {
             if (AdorningCell != null)
             {
+                AdorningCell.PreviewTextInput -= new TextCompositionEventHandler(AdorningCell_PreviewTextInput);
+                AdorningCell.PreviewKeyDown -= new KeyEventHandler(AdorningCell_PreviewKeyDown);
                 AdorningCell.PreviewTextInput += new TextCompositionEventHandler(AdorningCell_PreviewTextInput);
                 AdorningCell.PreviewKeyDown += new KeyEventHandler(AdorningCell_PreviewKeyDown);
 
@@ -896,7 +899,7 @@ namespace BelneLia.TorroRex.Utility
             var param = datatag.PropertyParameter;
 
             // Without any available properties, nothing is restored and the combos stay empty.
-            if (AvailableProperties == null || AvailableProperties.Count == 0)
+            if (param == null || AvailableProperties == null || AvailableProperties.Count == 0)
             {
                 return;
             }
