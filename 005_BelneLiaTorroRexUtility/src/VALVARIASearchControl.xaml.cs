@@ -321,7 +321,7 @@ namespace BelneLia.TorroRex.Utility
                     tabViewModel.Conditions.Clear();
                     var conditionItemFilter = propFilter.GetPropertyFilter();
 
-                    if (Region.SelectedValue != null)
+                    if (Region.SelectedValue != null && !Region.SelectedValue.ToString().Equals(Localization.VALVARIAShellResource.TextAllRegions))
                     {
                         VALVARIAItemFilterCondition regionFilter = new VALVARIAItemFilterCondition
                         {
@@ -332,7 +332,7 @@ namespace BelneLia.TorroRex.Utility
                         tabViewModel.Conditions.Add(regionFilter);
                     }
 
-                    if (Country.SelectedValue != null)
+                    if (Country.SelectedValue != null && !Country.SelectedValue.ToString().Equals(Localization.VALVARIAShellResource.TextAllCountries))
                     {
                         VALVARIAItemFilterCondition countryFilter = new VALVARIAItemFilterCondition
                         {
@@ -725,9 +725,9 @@ namespace BelneLia.TorroRex.Utility
                 var uiText = VALVARIALibraryConfiguration.GetUITextByLibraryName(libname);
                 if (!Library.Items.Contains(uiText))
                 {
-                    // Inserts at Count-2. With items [A, B, All], a new entry C ends up as [A, C,
-                    // B, All].
-                    Library.Items.Insert(Library.Items.Count-2, uiText);
+                    // Inserts at Count-1. With items [A, B, All], a new entry C ends up as [A, B,
+                    // C, All].
+                    Library.Items.Insert(Library.Items.Count-1, uiText);
                 }
             }
             ViewModel.BuildData();
