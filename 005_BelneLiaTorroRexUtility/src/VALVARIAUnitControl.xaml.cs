@@ -72,7 +72,7 @@ namespace BelneLia.TorroRex.Utility
         {
             if (currentselunit != null && AdorningCell != null)
             {
-                if (DataHandler == null)
+                if (DataHandler == null || DataHandler is VALVARIAColumnHeaderUnitDataHandler)
                 {
                     DataHandler = new VALVARIAUnitDataHandler();
                 }
@@ -90,10 +90,9 @@ namespace BelneLia.TorroRex.Utility
             }
             else if (currentselunit != null && this.AdorningControl != null)
             {
-                // DataHandler is typed as VALVARIAUnitDataHandler, so a header handler is only
-                // created here when none exists yet; an existing cell handler is reused for header
-                // conversion.
-                if (DataHandler == null)
+                // DataHandler is typed as VALVARIAUnitDataHandler, so a header handler is created
+                // here whenever the current handler is not already one.
+                if (!(DataHandler is VALVARIAColumnHeaderUnitDataHandler))
                 {
                     DataHandler = new VALVARIAColumnHeaderUnitDataHandler();
                 }
