@@ -55,6 +55,10 @@ namespace BelneLia.TorroRex.Utility
                 tag = GridControlCell.Cell.Tag as VALVARIADataTag;
                 propparam = tag.PropertyParameter;
                 tmpUnitsel = PropertyUnits.FirstOrDefault(u => u.Name.Equals(propparam.UnitValue));
+                if (tmpUnitsel == null)
+                {
+                    return false;
+                }
                 if (!tmpUnitsel.Name.Equals(currentselunit.Name))
                 {
                     double tvalue = 0;
