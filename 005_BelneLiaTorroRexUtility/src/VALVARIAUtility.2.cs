@@ -158,7 +158,7 @@ namespace BelneLia.TorroRex.Utility
             {
                 // Distillation properties keep their method as the curve type, all other groups
                 // keep it as Method; the same split is used when the description is built.
-                if (propinst.Property.GroupName.Equals("Distillation"))
+                if (propinst.Property.GroupName != null && propinst.Property.GroupName.Equals("Distillation"))
                 {
                     parameterinstance.CurveType = propinst.Method;
                 }
@@ -169,8 +169,8 @@ namespace BelneLia.TorroRex.Utility
             }
             else
             {
-                // GroupName is checked for null only in this branch; the branch above calls Equals
-                // on it directly.
+                // GroupName is checked for null before Equals is called on it, as in the branch
+                // above.
                 if (propinst.Property.GroupName != null && propinst.Property.GroupName.Equals("Distillation"))
                 {
                     parameterinstance.CurveType = null;
@@ -296,9 +296,8 @@ namespace BelneLia.TorroRex.Utility
                 if (!string.IsNullOrEmpty(param.ParameterUnit) && currentunitset != null)
                 {
                     IValvariaUnitValue unitvalue = currentunitset.GetUnitValueForDimension(param.ParameterUnit);
-                    // The unit set is expected to give a unit for ParameterUnit, since its Name is
-                    // read without a null check.
-                    string storeunitvalue = unitvalue.Name;
+                    // When the unit set gives no unit for ParameterUnit, no unit text is appended.
+                    string storeunitvalue = unitvalue != null ? unitvalue.Name : null;
                     if (!string.IsNullOrEmpty(storeunitvalue))
                     {
                         string storeUnitValue = string.Format(" ({0})", storeunitvalue);
@@ -455,7 +454,7 @@ namespace BelneLia.TorroRex.Utility
                         description.Append(toappend);
                     }
 
-                    string storeunitvalue = unitvalue.Name;
+                    string storeunitvalue = unitvalue != null ? unitvalue.Name : null;
                     if (!string.IsNullOrEmpty(storeunitvalue))
                     {
                         string storeUnitValue = string.Format(" ({0})", storeunitvalue);
@@ -902,7 +901,8 @@ namespace BelneLia.TorroRex.Utility
                 return VALVARIAPreDefineValue.FEMPTY;
             }
 
-            string currentUnit = CurrentUnits.GetUnitValueForDimension(dimension.Name).Name;
+            IValvariaUnitValue setUnit = CurrentUnits.GetUnitValueForDimension(dimension.Name);
+            string currentUnit = setUnit != null ? setUnit.Name : null;
             // The unit is looked up by name in the given dimension; the property default unit,
             // when given, replaces it.
             IValvariaUnitValue currentUnits = dimension.Values.FirstOrDefault(u => u.Name.Equals(currentUnit));
@@ -912,7 +912,7 @@ namespace BelneLia.TorroRex.Utility
                 //use the default unit of the property instead
                 currentUnits = PropertyDefaultUnit;
             }
-            return currentUnits.ConvertSIToThis(siVal);
+            return currentUnits != null ? currentUnits.ConvertSIToThis(siVal) : siVal;
         }
 
         /// <summary>
