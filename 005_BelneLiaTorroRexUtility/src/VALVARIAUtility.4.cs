@@ -256,7 +256,7 @@ namespace BelneLia.TorroRex.Utility
                 {
                     dblyield += dbltemp;
                 }
-                string strvalue = dblyield.ToString();
+                string strvalue = dblyield.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 if (valvariaHysysCutMap.ContainsKey(cut.uuid))
                 {
                     var xepropvaue = new XElement(valvariaHysysCutMap[cut.uuid], strvalue);
