@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Json;
@@ -592,6 +593,11 @@ namespace BelneLia.TorroRex.Utility
                                 double bp = double.NaN;
                                 if (refsysComp.IsHypo)
                                 {
+                                    if (cutDes == null)
+                                    {
+                                        strValue += csvSeparator;
+                                        continue;
+                                    }
                                     // For the cut whose upper bound is the predefined FBP, the
                                     // assay's own final boiling point is written instead.
                                     if (Math.Abs(cutDes.UpperTemperature.GetValueInUnits(knownTemperatureUnit) - VALVARIAPreDefineValue.FBP) <= VALVARIAPreDefineValue.TOL)
@@ -607,7 +613,7 @@ namespace BelneLia.TorroRex.Utility
                                 {
                                     bp = valvariaCompList.FindComponent(refsysComp.ValvariaName).BoilingPoint.GetValueInUnits(knownTemperatureUnit);
                                 }
-                                strValue += bp + csvSeparator;
+                                strValue += bp.ToString(CultureInfo.InvariantCulture) + csvSeparator;
                             }
                             else
                             {
@@ -651,7 +657,7 @@ namespace BelneLia.TorroRex.Utility
                                                 // written as empty cells.
                                                 if (Math.Abs(tempValue - VALVARIAPreDefineValue.FEMPTY) > VALVARIAPreDefineValue.TOL)
                                                 {
-                                                    strValue += tempValue + csvSeparator;
+                                                    strValue += tempValue.ToString(CultureInfo.InvariantCulture) + csvSeparator;
                                                 }
                                                 else
                                                 {
@@ -685,7 +691,7 @@ namespace BelneLia.TorroRex.Utility
                                             }
                                             if (!Double.IsNaN(tempValue) && Math.Abs(tempValue - VALVARIAPreDefineValue.FEMPTY) > VALVARIAPreDefineValue.TOL)
                                             {
-                                                strValue += tempValue + csvSeparator;
+                                                strValue += tempValue.ToString(CultureInfo.InvariantCulture) + csvSeparator;
                                             }
                                             else
                                             {
