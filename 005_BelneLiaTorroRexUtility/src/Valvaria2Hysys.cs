@@ -443,13 +443,13 @@ namespace BelneLia.TorroRex.Utility
                 case ValvariaValueType.Double:
                     if (ins.UnitDimension != null)
                     {
-                        // ToString uses the current culture, so the decimal separator depends on
-                        // the machine's locale.
-                        res = v.GetValueInUnits(ins.UnitValue).ToString();
+                        // ToString uses the invariant culture, so the decimal separator does not
+                        // depend on the machine's locale.
+                        res = v.GetValueInUnits(ins.UnitValue).ToString(System.Globalization.CultureInfo.InvariantCulture);
                     }
                     else
                     {
-                        res = v.ValueSI.ToString();
+                        res = v.ValueSI.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     }
                     break;
                 case ValvariaValueType.NotApplicable:
@@ -517,7 +517,7 @@ namespace BelneLia.TorroRex.Utility
             // An empty parameter, or a parameter without a unit dimension, yields an empty string.
             if (ins.Parameter != null && ins.Parameter.VType != ValvariaValueType.Empty && ins.Property.ParameterUnitDimensionName != null)
             {
-                res = ins.Parameter.GetValueInUnits(ins.ParameterUnitValue).ToString();
+                res = ins.Parameter.GetValueInUnits(ins.ParameterUnitValue).ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return res;
