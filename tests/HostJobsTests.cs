@@ -147,6 +147,16 @@ namespace VALVARIA.Tests
             Assert.Equal(new[] { "BR1", "BR2" }, rebuilt.Last());
             Assert.Single(tables.SetupList);
             Assert.Single(tables.CrdDistTable, r => r.CrdDistName == "ESTSPT");
+
+            // A crude the case does not hold leaves the crudes after it in the batch bought.
+            _container.Resolve<IValvariaDocument>().GetCurrentCase().CreateAssay("Spot2");
+            var mixed = new VALVARIAAddAssaysEventArgs();
+            mixed.Items.Add(new VALVARIAAddAssayItem { AssayCode = "gone", AssayName = "Gone" });
+            mixed.Items.Add(new VALVARIAAddAssayItem { AssayCode = "sp2", AssayName = "Spot2", Sce = new VALVARIAAddAssayItemSce { Quality = 30, Price = 60 } });
+            _events.GetEvent<VALVARIAAddAssaysEvent>().Publish(mixed);
+
+            IValvariaCutCrudesBuyTable second = tables.BuyTable.Single(b => b.PIMSAssayCode == "sp2");
+            Assert.Equal((30.0, 30.0, 60.0), (second.BuySpecify[VALVARIABuyKeys.Min], second.BuySpecify[VALVARIABuyKeys.Max], second.BuySpecify[VALVARIABuyKeys.Cost]));
         }
     }
 }
