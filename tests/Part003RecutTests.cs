@@ -208,6 +208,9 @@ namespace VALVARIA.Tests
             Assert.Equal(new[] { "D1", "D2" }, hn1.DBALCuts.Select(c => c.Tag));
             Assert.Equal(new[] { (Bp(80), Bp(110)), (Bp(110), Bp(150)) }, hn1.DBALCuts.Select(c => (c.NewIBP, c.NewFBP)));
             Assert.All(hn1.DBALCuts, c => Assert.Same(hn1, c.DeferredCut));
+            // The gravity of XX has no description, so it is listed as SPG, not SPGA.
+            host.Container.RegisterInstance<IValvariaPropertyList>(new InMemoryPropertyList(InMemoryUnitTable.CreateSI(new Dictionary<string, string>())));
+            Assert.Contains(service.GetUIPropertiesFromPIMS(), p => p.Tag == "SPG");
         }
 
         [Fact]
