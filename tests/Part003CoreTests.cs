@@ -272,8 +272,7 @@ namespace VALVARIA.Tests
             Assert.Equal(("NC1", BasisType.Volume), (supplies[0].NonCrudes.Single().Name, supplies[0].NonCrudes.Single().Basis));
             Assert.Equal("OTHER", supplies[1].Crudes.Single().Name);
 
-            // The distillation mirror is not written as XML: its CollectionDataContract attribute sits on a non-collection.
-            VALVARIACrdDistlXmlStructure distillation = VALVARIAPimsHostWrapperUtility.GetCrdDistlStructureFromPscDistillation(Distillation(assays));
+            VALVARIACrdDistlXmlStructure distillation = DataContractCopy(VALVARIAPimsHostWrapperUtility.GetCrdDistlStructureFromPscDistillation(Distillation(assays)));
             DistillationUnits units = VALVARIAPimsHostWrapperUtility.GetPscDistillationsFromValvariaCrdDistlStructure(distillation);
             Assert.Equal("BR1", Assert.Single(units).Name);
             Assert.Equal(("ATMT", "STEAM", 5.0, 2.0), (units[0].Atmospheric.Name, units[0].Atmospheric.Utilities[0].Name, units[0].Atmospheric.Utilities[0].Value, units[0].Vacuum.ModeValue));
