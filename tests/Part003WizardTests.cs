@@ -116,6 +116,34 @@ namespace VALVARIA.Tests
             Assert.Same(mc1, Ask("GetNextCutInfo", c3));
             Assert.Null(Ask("GetNextCutInfo", mc1));
         }
+
+        /// <summary>The micro-cut page with its rows reachable, as the grid edits them.</summary>
+        private class MicroCutPage : VALVARIACutInfoOfMicroCutViewModel
+        {
+            public MicroCutPage() : base(new EventAggregator())
+            {
+            }
+
+            public VALVARIADataCollection Rows => RawData;
+        }
+
+        [Fact]
+        public void ACutWithNoPropertyMapEntryCanBeRenamed()
+        {
+            var cutCrudes = new InMemoryCutCrudes();
+            IValvariaCutCrudesCutInfo mc1 = cutCrudes.CreateCutInfo("MC1");
+            var branch = new BranchParent { CutCrudes = cutCrudes };
+            branch.Children.Add(new BranchParent { Type = "VALVARIARecutPropertyCutMapViewModel" });
+            var page = new MicroCutPage { Parent = branch };
+            var row = new VALVARIADataRecord { Tag = new VALVARIADataTag { CustomizedObject = mc1 } };
+            row.DataColumns.Add("MC1");
+            page.Rows.DataRecords.Add(row);
+
+            row[0] = "MC9";
+
+            Assert.Equal("MC9", mc1.PIMSCutCode);
+            Assert.Empty(cutCrudes.PropertyCutTableInfoDic);
+        }
     }
 
     /// <summary>The finder reads the global container and the library configuration.</summary>
