@@ -397,9 +397,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                                     nextIBPStr = nextCut.NewFBP;
                                 }
 
-                                // FBPStr is this row's stored final point, not the next row's, so
-                                // a keyword there turns the check off.
-                                if (nextIBPStr != "FBP" && FBPStr != "FVT")
+                                // A keyword as the next cut's value sets no limit.
+                                if (nextIBPStr != "FBP" && nextIBPStr != "FVT")
                                 {
                                     double nextIBPInt = Double.NaN;
                                     if (!String.IsNullOrEmpty(nextIBPStr) && Double.TryParse(nextIBPStr, out nextIBPInt) && dValue > nextIBPInt)
