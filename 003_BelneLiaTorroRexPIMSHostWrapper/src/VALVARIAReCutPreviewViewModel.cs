@@ -187,6 +187,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
             ExportAssayByProcess(assaysbyprocsss, entryFolder);
             List<int> stopIndexList = new List<int>();
+            List<int> completedIndexList = new List<int>();
 
             // Without a stop source the loop cannot be cancelled, and opt.CancellationToken stays
             // the default token that is never cancelled.
@@ -219,6 +220,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                                     }
                                     else
                                     {
+                                        lock (stopIndexList)
+                                        {
+                                            completedIndexList.Add(indexkvp.Key);
+                                        }
                                         foreach (var assay in indexkvp.Value)
                                         {
                                             // Interlocked keeps the shared progress count exact
@@ -230,7 +235,13 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                                 });
             }
             catch (OperationCanceledException)
-            { }
+            {
+                foreach (var key in assaysbyprocsss.Keys)
+                {
+                    if (!completedIndexList.Contains(key) && !stopIndexList.Contains(key))
+                        stopIndexList.Add(key);
+                }
+            }
 
             VALVARIAProgressWindowHelp.RefreshProgress(VALVARIAPimsWrapperResource.TextPrepareData, progress);
             List<IValvariaAssay> availbleassays = assays.ToList();
