@@ -103,7 +103,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             base.OnClosing(args);
 
             // Mark the ViewModel of View (Screen) is closed so this data is not set to the property grid.
-            ViewModel.ScreenOpened = false;
+            if (ViewModel != null)
+                ViewModel.ScreenOpened = false;
 
             UnsubscribeEvents();
         }
