@@ -82,9 +82,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         {
             base.OnClosing(args);
 
-            // If initialization failed before the view model was assigned, ViewModel is null here
-            // and closing throws.
-            ViewModel.ScreenOpened = false;
+            // If initialization failed before the view model was assigned, ViewModel is null here.
+            if (ViewModel != null)
+                ViewModel.ScreenOpened = false;
         }
 
         public VALVARIAPimsTableViewModel ViewModel { get; set; }
