@@ -94,7 +94,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             base.OnClosing(args);
             // This runs after the base closing logic and clears the flag even if args.Cancel was
             // set.
-            ViewModel.ScreenOpened = false;
+            if (ViewModel != null)
+                ViewModel.ScreenOpened = false;
         }
 
 
