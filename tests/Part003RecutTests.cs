@@ -375,13 +375,15 @@ namespace VALVARIA.Tests
             loss.IsLossStream = true;
             loss.LossFraction = 0.004;
             cutCrudes.CreatePropertyCutTableInfo("LN1", "SPG").IsChecked = true;
-            var mode = Pims.Mode("BR1", Pims.Crude("AAA", Pims.Cut("LN1", Pims.P("ISPG", 0.72), Pims.P("VBAL", 0.1))));
+            var mode = Pims.Mode("BR1", Pims.Crude("AAA", Pims.Cut("LN1", Pims.P("ISPG", 0.72), Pims.P("VBAL", 0.1)), new Cut { Name = "HN1" }));
             var getter = new VALVARIAReCutPropertyValueGetter(new UnityContainer(), valvariaCase, cutCrudes);
 
             Assert.Equal(0.72, getter.GetCutPropertyValue(mode, "AAA", "LN1", "SPG"));
             Assert.Equal(0.1, getter.GetCutPropertyValue(mode, "AAA", "LN1", "VBAL"));
             Assert.Null(getter.GetCutPropertyValue(mode, "AAA", "LN1", "SUL"));
             Assert.Null(getter.GetCutPropertyValue(mode, "BBB", "LN1", "SPG"));
+            // A cut that PIMS sends with no property list has no values either.
+            Assert.Null(getter.GetCutPropertyValue(mode, "AAA", "HN1", "SPG"));
             Assert.Equal(0.004, getter.GetCutPropertyValue(assay, "LOSS", "VBAL"));
             Assert.Null(getter.GetCutPropertyValue(assay, "LOSS", "SPG"));
             Assert.True(getter.IsCutPropertyChecked("LN1", "SPG"));
