@@ -367,5 +367,18 @@ namespace VALVARIA.Tests
             Assert.Equal(new[] { "CRD Feed", "LN1 Product", "DS1 Ignored", "LOSS Empty" },
                 branch.TowerList.Find("ATM").CutList.Cuts.Select(c => c.Name + " " + c.Type));
         }
+
+        /// <summary>A host's new sharp-separation mapping makes its branch, a sharp-separation one.</summary>
+        [Fact]
+        public void AnAutomationHostsNewSharpSeparationMappingMakesASharpSeparationBranch()
+        {
+            IUnityContainer container = CreateContainer();
+            IValvariaCase valvariaCase = container.Resolve<IValvariaDocument>().GetCurrentCase();
+            var mapping = new VALVARIAServiceMapping { BranchName = "BASE", IsSharpSeparation = true };
+
+            container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(Part003Module.Command("CreatePimsDataMapping", valvariaCase, mapping));
+
+            Assert.True(valvariaCase.PIMSTables.GetCutCrudes("BASE").IsSharpSep);
+        }
     }
 }
