@@ -318,7 +318,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                         double dValue = 0;
                         // Text that does not parse leaves the volume and mass entries created but
                         // without a value set here.
-                        if (double.TryParse(valueNode.InnerText, out dValue))
+                        if (double.TryParse(valueNode.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dValue))
                         {
                             var defUnit = unitTable.FindDimension(massProp.Property.UnitDimensionName).FindValue("%");
                             // A unit starting with "vol" stores the number as volume percent and
@@ -371,7 +371,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                     var node1 = node.SelectSingleNode("InputValue/Value");
                     if (node1 != null)
                     {
-                        if (double.TryParse(node1.InnerText, out dValue))
+                        if (double.TryParse(node1.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dValue))
                         {
                             var propInstance = CreateSpiralPropInstance(table, strPropName);
                             var propValue = table[wholeCrudeCut, propInstance];
@@ -589,7 +589,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                                     }
 
                                     double dDouble = double.NaN;
-                                    if (double.TryParse(nodeValue.InnerText, out dDouble))
+                                    if (double.TryParse(nodeValue.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dDouble))
                                     {
                                         addedVal.SetValueInUnits(dDouble, unitController);
                                         if (strPropName == "SulfurByWt")
@@ -639,7 +639,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                         }
                         var unitController = unitTable.FindDimension("Standard Density").FindValue("API");
                         double dDouble = double.NaN;
-                        if (double.TryParse(nodeAPI.InnerText, out dDouble))
+                        if (double.TryParse(nodeAPI.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dDouble))
                         {
                             api.SetValueInUnits(dDouble, unitController);
                         }
@@ -664,7 +664,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                         }
                         var unitController = unitTable.FindDimension("Percent").FindValue("%");
                         double dDouble = double.NaN;
-                        if (double.TryParse(nodeKV.InnerText, out dDouble))
+                        if (double.TryParse(nodeKV.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dDouble))
                         {
                             kv.SetValueInUnits(dDouble, unitController);
                         }
@@ -719,7 +719,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                                     if (node != null)
                                     {
                                         var dTempD = 0.0;
-                                        if (double.TryParse(node.InnerText, out dTempD))
+                                        if (double.TryParse(node.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dTempD))
                                         {
                                             // Cut points at or below IBP are clamped to IBP and at
                                             // or above FBP to FBP, so for example a final cut
@@ -745,7 +745,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                                     if (node != null)
                                     {
                                         var dTempD = 0.0;
-                                        if (double.TryParse(node.InnerText, out dTempD))
+                                        if (double.TryParse(node.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dTempD))
                                         {
                                             if (dTempD >= VALVARIAPreDefineValue.FBP)
                                             {
@@ -828,7 +828,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                                                 if (hh != null)
                                                 {
                                                     double t = 0.0;
-                                                    if (double.TryParse(strQV, out t))
+                                                    if (double.TryParse(strQV, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out t))
                                                     {
                                                         oTempProp.Parameter.SetValueInUnits(t, hh);
                                                     }
@@ -970,7 +970,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                         var deInput = xmlProp.SelectSingleNode("InputValue/Value");
                         if (deInput != null)
                         {
-                            if (double.TryParse(deInput.InnerText, out value))
+                            if (double.TryParse(deInput.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                             {
                                 retVal.Add(value);
                             }
@@ -1028,7 +1028,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                         double para = double.NaN;
                         // A real parameter cannot match when no numeric value is given, so a new
                         // instance is created instead.
-                        if (!double.TryParse(paraValue, out para))
+                        if (!double.TryParse(paraValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out para))
                         {
                             continue;
                         }
@@ -1173,7 +1173,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                                             var volVal = table.CreateAt(cdWholeCrude, volProp);
 
                                             double dTDouble = 0.0;
-                                            if (double.TryParse(inputNode.InnerText, out dTDouble))
+                                            if (double.TryParse(inputNode.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dTDouble))
                                             {
                                                 var dDefUnit = unitTable.FindDimension("Percent").FindValue("%");
                                                 massVal.SetValueInUnits(dTDouble, dDefUnit);
