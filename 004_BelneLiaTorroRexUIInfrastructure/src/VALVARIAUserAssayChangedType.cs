@@ -9,17 +9,16 @@ namespace BelneLia.TorroRex.UI.Infrastructure
     public enum VALVARIAUserAssayChangedType
     {
         /// <summary>
-        /// New has no EnumMember value, so it is serialized by its name, while the others are
-        /// written as "Case".
+        /// New has no EnumMember value, so it is serialized by its name, like the others.
         /// </summary>
         New, 
-        [EnumMember(Value = "Case")]
+        [EnumMember(Value = "Delete")]
         [Description("End user generated the assay(s) in the Case by any means")]
         Delete,
-        [EnumMember(Value = "Case")]
+        [EnumMember(Value = "Rename")]
         [Description("End user rename the assay(s) in the Case by any means")]
         Rename,
-        [EnumMember(Value = "Case")]
+        [EnumMember(Value = "Update")]
         [Description("End user update the assay(s) in the Case by any means")]
         Update,
     }
