@@ -43,9 +43,8 @@ namespace BelneLia.TorroRex.Utility
                         tag.PropertyParameter.ParameterUnit = prop.ParameterUnits.Name;
                     }
 
-                    // tag is dereferenced here without the null check used on the line above, so
-                    // this branch relies on the tag and its PropertyParameter being present.
-                    if (!tag.PropertyParameter.ParameterValue.HasValue && prop.ParameterUnits != null)
+                    // The default value is shown when tag or PropertyParameter is missing.
+                    if ((tag == null || tag.PropertyParameter == null || !tag.PropertyParameter.ParameterValue.HasValue) && prop.ParameterUnits != null)
                     {
                         UI.ParameterValue.Text = prop.ParameterDefaultValue.ToString();
                     }
