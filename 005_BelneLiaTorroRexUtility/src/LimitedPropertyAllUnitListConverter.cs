@@ -63,16 +63,16 @@ namespace BelneLia.TorroRex.Utility
             
             if (tag != null)
             {
-                // The cast result is used without a null check, so the tag's CustomizedObject has
-                // to be an VALVARIALimitedCutPropertyVM.
+                // The result stays empty when the tag's CustomizedObject is not an
+                // VALVARIALimitedCutPropertyVM.
                 VALVARIALimitedCutPropertyVM vm = tag.CustomizedObject as VALVARIALimitedCutPropertyVM;
                 // Only CutProperty is null-checked, so its Property must be set whenever
                 // CutProperty is.
-                if (vm.CutProperty != null && vm.CutProperty.Property.UnitValue != null)
+                if (vm != null && vm.CutProperty != null && vm.CutProperty.Property.UnitValue != null)
                 {
                     selectedUnit = vm.CutProperty.Property.UnitValue.Name;
                 }
-                else
+                else if (vm != null)
                 {
                     selectedUnit = vm.PropUnitSelectItem;
                 }
