@@ -215,6 +215,8 @@ namespace BelneLia.TorroRex.Utility
         {
             if (AdorningCell != null)
             {
+                AdorningCell.PreviewTextInput -= AdorningCell_PreviewTextInput;
+                AdorningCell.PreviewKeyDown -= AdorningCell_PreviewKeyDown;
                 AdorningCell.PreviewTextInput += AdorningCell_PreviewTextInput;
                 AdorningCell.PreviewKeyDown += AdorningCell_PreviewKeyDown;
             }
