@@ -59,7 +59,7 @@ namespace VALVARIA.Tests
             var manager = _container.Resolve<IValvariaAssayLibraryManager>();
             manager.CreateUserLibrary(_folder, "Crudes");
             manager.RemoveUserLibrary(_folder, "Crudes");
-            var vm = _container.BuildUp(new Part001Tests.ManageViewModelWithoutGrid());
+            var vm = _container.BuildUp(new LibraryMigrationTests.ManageViewModelWithoutGrid());
             var config = new LibraryConfig { FilePath = _folder, FileName = "Crudes" };
             vm.RunCommand("add", config);
             IValvariaViewModel libraries = document.GetViewModelByType("VALVARIAAssayLibrarySummaryViewModel");
@@ -76,7 +76,7 @@ namespace VALVARIA.Tests
         /// <summary>The case with branches BR1 and BR2 (current), a buy row and an estimated-crude row from the model, and the sample library.</summary>
         private IValvariaPIMSTables PimsCase()
         {
-            HostStart.LoadLibraries(_container, Path.Combine(Part002And006Tests.SampleFolder(), "Libraries"));
+            HostStart.LoadLibraries(_container, Path.Combine(PlotAndDataGatherTests.SampleFolder(), "Libraries"));
             IValvariaPIMSTables tables = _container.Resolve<IValvariaDocument>().GetCurrentCase().PIMSTables;
             tables.CreatePIMSTableAssay("BR1");
             tables.CreatePIMSTableAssay("BR2");

@@ -27,9 +27,9 @@ namespace VALVARIA.Tests
     }
 
     /// <summary>
-    /// The host's start and close (HostStart) as the example runs them. 003's Module.Initialize names its WPF
-    /// screens and the library migration's Initialize its chooser window, so the tests register 003's services
-    /// as its module does (Part003Module) and hand the start the modules of 002 and 006.
+    /// The host's start and close (HostStart) as the example runs them. The PIMS wrapper's Module.Initialize names its WPF
+    /// screens and the library migration's Initialize its chooser window, so the tests register the PIMS wrapper's services
+    /// as its module does (PimsModule) and hand the start the modules of the plotter and the data gather.
     /// </summary>
     [Collection("Start")]
     public class StartTests : IDisposable
@@ -83,7 +83,7 @@ namespace VALVARIA.Tests
         private IUnityContainer CreateContainer()
         {
             IUnityContainer container = HostStart.CreateContainer(_customer);
-            Part003Module.Register(container);
+            PimsModule.Register(container);
             return container;
         }
 
@@ -208,7 +208,7 @@ namespace VALVARIA.Tests
             IValvariaCutCrudes branch = valvariaCase.PIMSTables.CreatePIMSTableAssay("BASE").CutCrudes;
             var events = container.Resolve<IEventAggregator>();
             var cutPoints = new VALVARIACutCrudesWizardDefineCutPointsViewModel(container, events);
-            var cutMap = new VALVARIACutCrudesCutMapViewModel(container, events) { RecutViewModel = Part003Module.Recut(container, "BASE"), Parent = cutPoints };
+            var cutMap = new VALVARIACutCrudesCutMapViewModel(container, events) { RecutViewModel = PimsModule.Recut(container, "BASE"), Parent = cutPoints };
             cutPoints.Children.Add(cutMap);
             // Old and new cut points alike, in the unit: LN1 up to the first end, DS1 to the second, RS1 to the crude's end
             // (the model's; the new one reads FVT).
@@ -248,7 +248,7 @@ namespace VALVARIA.Tests
                 Cuts = new List<MappingCut>(),
                 Properties = new List<MappingProperty> { Property("SUL", "SulfurByWt", "%"), Property("SPG", "StdLiquidDensity", "kg/m3"), Property("NIT", "NitrogenByWt", "%") }
             };
-            container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(Part003Module.Command("SetupPimsDataMapping", valvariaCase, mapping));
+            container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(PimsModule.Command("SetupPimsDataMapping", valvariaCase, mapping));
 
             Assert.Equal(new[] { "ARL", "BRT", "MAY" }, branch.SetupList.Select(s => s.PIMSCrudeCode));
             Assert.Equal(mapping.Assays.Select(a => a.AssaySource), branch.SetupList.Select(s => VALVARIARecutUIEngineService.Setup.GetUIAssaySourceFromEngine(s.Source)));
@@ -308,9 +308,9 @@ namespace VALVARIA.Tests
             mapping.PropCutMap.Items.AddRange(new[] { "LN1", "DS1", "RS1" }.Select(cut => new VALVARIAServicePropCutMapItem { CutTag = cut, PropTag = "SUL", IsChecked = true }));
             IValvariaServicer servicer = container.Resolve<IValvariaServicer>("VALVARIAServicer");
 
-            servicer.RunCommand(Part003Module.Command("UpdateMappingData", valvariaCase, mapping));
-            servicer.RunCommand(Part003Module.Command("Recut", valvariaCase, "BASE"));
-            VALVARIAServicerCommand read = Part003Module.Command("GetRecutResult", valvariaCase, "BASE");
+            servicer.RunCommand(PimsModule.Command("UpdateMappingData", valvariaCase, mapping));
+            servicer.RunCommand(PimsModule.Command("Recut", valvariaCase, "BASE"));
+            VALVARIAServicerCommand read = PimsModule.Command("GetRecutResult", valvariaCase, "BASE");
             servicer.RunCommand(read);
 
             var results = (VALVARIARecuttingResultList)read.Output.Parameters.Single();
@@ -361,7 +361,7 @@ namespace VALVARIA.Tests
             var mapping = new VALVARIAServiceMapping { BranchName = "BASE", TowerMap = new VALVARIAServiceMap<VALVARIAServiceTowerMapItem>() };
             mapping.TowerMap.Items.Add(tower);
 
-            container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(Part003Module.Command("UpdateMappingData", valvariaCase, mapping));
+            container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(PimsModule.Command("UpdateMappingData", valvariaCase, mapping));
 
             Assert.False(branch.IsSharpSep);
             Assert.Equal(new[] { "CRD Feed", "LN1 Product", "DS1 Ignored", "LOSS Empty" },
@@ -376,7 +376,7 @@ namespace VALVARIA.Tests
             IValvariaCase valvariaCase = container.Resolve<IValvariaDocument>().GetCurrentCase();
             var mapping = new VALVARIAServiceMapping { BranchName = "BASE", IsSharpSeparation = true };
 
-            container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(Part003Module.Command("CreatePimsDataMapping", valvariaCase, mapping));
+            container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(PimsModule.Command("CreatePimsDataMapping", valvariaCase, mapping));
 
             Assert.True(valvariaCase.PIMSTables.GetCutCrudes("BASE").IsSharpSep);
         }

@@ -24,11 +24,11 @@ namespace VALVARIA.Tests
     /// evaluation; then the result's economic summary, key constraints and crude activities.
     /// </summary>
     [Collection("PIMS proxy")]
-    public class Part003EvaluationTests : IDisposable
+    public class PimsEvaluationTests : IDisposable
     {
         private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
 
-        public Part003EvaluationTests()
+        public PimsEvaluationTests()
         {
             PimsHost.ResetProxy();
             AFAMPIMSServiceProxy.InitializeResults();
@@ -51,7 +51,7 @@ namespace VALVARIA.Tests
                 root = Path.GetDirectoryName(root);
             }
             IUnityContainer container = HostStart.CreateContainer(_folder);
-            Part003Module.Register(container);
+            PimsModule.Register(container);
             HostStart.Start(container, new Type[0], "net.pipe://localhost/" + Guid.NewGuid().ToString("N"), Path.Combine(root, "stubs", "SampleData"));
             var planning = container.Resolve<AssayManagerStandIn>();
             HostStart.StartPims(container);
@@ -59,7 +59,7 @@ namespace VALVARIA.Tests
             IValvariaCase valvariaCase = document.GetCurrentCase();
             IValvariaCutCrudes branch = valvariaCase.PIMSTables.CreatePIMSTableAssay("BASE").CutCrudes;
             // The recut screen asks its cut information step whether the cuts it lists are valid.
-            Part003Module.Recut(container, "BASE").GetChildByType("VALVARIAReCutCutInfoViewModel").RunCommand("GetIsValidHeartCut", new VALVARIACommandGeneralResult());
+            PimsModule.Recut(container, "BASE").GetChildByType("VALVARIAReCutCutInfoViewModel").RunCommand("GetIsValidHeartCut", new VALVARIACommandGeneralResult());
             // As the setup wizard's map properties step leaves it: the model's volume yield mapped, checked in every cut.
             IValvariaPropertyInstance yield = valvariaCase.CreatePropertyInstance("CutYieldByVol");
             yield.UnitValue = yield.UnitDimension.FindValue("fract.");

@@ -14,7 +14,7 @@ namespace VALVARIA.Tests
 {
     /// <summary>The library configuration and the global container are static: classes using them share one collection.</summary>
     [Collection("Library configuration")]
-    public class Part005Tests : IDisposable
+    public class UtilityTests : IDisposable
     {
         private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
 
@@ -99,7 +99,7 @@ namespace VALVARIA.Tests
             {
                 new LibraryConfig { Name = "Mine", LibraryText = "My library", FileName = "Mine", FilePath = _folder }
             };
-            HostStart.Start(container, new Type[0], null, Part002And006Tests.SampleFolder());
+            HostStart.Start(container, new Type[0], null, PlotAndDataGatherTests.SampleFolder());
             var manager = container.Resolve<IValvariaAssayLibraryManager>();
             // As the search control gets it; a property column is added through the grid's commands.
             var search = (VALVARIAAssayLibraryManagerViewModel)container.Resolve<IValvariaViewModel>("VALVARIAAssayLibraryManagerViewModel");

@@ -14,7 +14,7 @@ using Xunit;
 namespace VALVARIA.Tests
 {
     [Collection("PIMS proxy")]
-    public class Part003WizardTests : IDisposable
+    public class PimsWizardTests : IDisposable
     {
         /// <summary>The recut view model the micro-cut page asks for its branch.</summary>
         internal class BranchParent : VALVARIABasicViewModel
@@ -30,7 +30,7 @@ namespace VALVARIA.Tests
             }
         }
 
-        public Part003WizardTests()
+        public PimsWizardTests()
         {
             PimsHost.ResetProxy();
         }
@@ -148,7 +148,7 @@ namespace VALVARIA.Tests
 
     /// <summary>The finder reads the global container and the library configuration.</summary>
     [Collection("Library configuration")]
-    public class Part003AssayFinderTests : IDisposable
+    public class PimsAssayFinderTests : IDisposable
     {
         private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
 
@@ -163,7 +163,7 @@ namespace VALVARIA.Tests
         {
             IUnityContainer container = HostStart.CreateContainer(_folder);
             VALVARIALibraryConfiguration.Libraries = new LibraryConfigs<LibraryConfig>();
-            HostStart.LoadLibraries(container, Path.Combine(Part002And006Tests.SampleFolder(), "Libraries"));
+            HostStart.LoadLibraries(container, Path.Combine(PlotAndDataGatherTests.SampleFolder(), "Libraries"));
             var document = container.Resolve<IValvariaDocument>();
             IValvariaViewModel assaysNode = document.GetCurrentCaseModel().Children.Single();
             IValvariaCase valvariaCase = document.GetCurrentCase();

@@ -11,7 +11,7 @@ using Xunit;
 namespace VALVARIA.Tests
 {
     [Collection("Library configuration")]
-    public class Part004Tests : IDisposable
+    public class UIInfrastructureTests : IDisposable
     {
         private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
         private readonly IPredefineLibraryConfigService _service = VALVARIALibraryConfiguration.LibraryConfigService;
@@ -28,7 +28,7 @@ namespace VALVARIA.Tests
         public void ALibraryOfASellerIsAddedReadOnly()
         {
             IUnityContainer container = HostStart.CreateContainer(_folder);
-            VALVARIALibraryConfiguration.SetLibraryConfigService(new Part001Tests.WrittenConfiguration());
+            VALVARIALibraryConfiguration.SetLibraryConfigService(new LibraryMigrationTests.WrittenConfiguration());
             VALVARIALibraryConfiguration.Libraries = new LibraryConfigs<LibraryConfig>();
             var manager = container.Resolve<IValvariaAssayLibraryManager>();
             manager.CreateUserLibrary(_folder, "Bought");
@@ -37,7 +37,7 @@ namespace VALVARIA.Tests
             manager.RemoveUserLibrary(_folder, "Bought");
             var config = new LibraryConfig { FilePath = _folder, FileName = "Bought" };
 
-            container.BuildUp(new Part001Tests.ManageViewModelWithoutGrid()).RunCommand("add", config);
+            container.BuildUp(new LibraryMigrationTests.ManageViewModelWithoutGrid()).RunCommand("add", config);
 
             Assert.Same(config, VALVARIALibraryConfiguration.Libraries.Single());
             Assert.Equal((int)BelneLia.TorroRex.LibraryMigration.LibrarySourceType.AFAMLDirectory, config.SourceID);

@@ -13,7 +13,7 @@ using Xunit;
 namespace VALVARIA.Tests
 {
     [Collection("Library configuration")]
-    public class Part001Tests : IDisposable
+    public class LibraryMigrationTests : IDisposable
     {
         /// <summary>The grid table names WPF types, so the table is not built here; the rules are.</summary>
         internal class ManageViewModelWithoutGrid : LibraryManageViewModel

@@ -22,13 +22,13 @@ namespace VALVARIA.Tests
     /// WPF-free methods the commands call.
     /// </summary>
     [Collection("Library configuration")]
-    public class Part002And006Tests : IDisposable
+    public class PlotAndDataGatherTests : IDisposable
     {
         private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 
         private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
 
-        public Part002And006Tests()
+        public PlotAndDataGatherTests()
         {
             VALVARIALibraryConfiguration.Libraries = null;
         }

@@ -41,7 +41,7 @@ namespace VALVARIA.Tests
             Container.RegisterInstance<IValvariaOptions>(Options);
             Container.RegisterInstance<IValvariaCaseManager>(caseManager);
             Container.RegisterInstance<IValvariaDocument>(Document);
-            Part003Module.Register(Container);
+            PimsModule.Register(Container);
         }
 
         public static Property Prop(string name, double value, string text = null)
@@ -111,11 +111,11 @@ namespace VALVARIA.Tests
     }
 
     /// <summary>
-    /// 003's services as its Module.Initialize registers them. Initialize cannot run here: it names the
+    /// The PIMS wrapper's services as its Module.Initialize registers them. Initialize cannot run here: it names the
     /// navigator view and the screens, WPF types. Left out are the view models whose types name WPF (the
     /// PIMS tables node and its table screens, the recut and its preview).
     /// </summary>
-    internal static class Part003Module
+    internal static class PimsModule
     {
         /// <summary>A servicer command with its input parameters, in order.</summary>
         public static VALVARIAServicerCommand Command(string name, params object[] parameters)
@@ -160,9 +160,9 @@ namespace VALVARIA.Tests
         }
     }
 
-    /// <summary>Issue 7: the rules under the PIMS jobs: the service callback, the servicer's reset, the XML mirrors and PSC extensions.</summary>
+    /// <summary>The rules under the PIMS jobs: the service callback, the servicer's reset, the XML mirrors and PSC extensions.</summary>
     [Collection("PIMS proxy")]
-    public class Part003CoreTests : IDisposable
+    public class PimsCoreTests : IDisposable
     {
         private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
 
@@ -218,7 +218,7 @@ namespace VALVARIA.Tests
             host.Case.CreateAssay("Own").Description.FromSource = "Library";
             var files = new AssayExcelFiles { new AssayExcelFile { AssayName = "BR2", Workbook = "b.xlsx", Worksheet = "S1" } };
 
-            host.Container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(Part003Module.Command("ResetPimsData",
+            host.Container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(PimsModule.Command("ResetPimsData",
                 host.Container, host.Document, host.Case, files, new List<EntityBase>(), PimsHost.Assays(), PimsHost.Supplies(), new DistillationUnits(), "1"));
 
             Assert.Equal(new[] { "BR1", "EMPTY", "BR2" }, tables.PIMSTableAssays.Select(a => a.PIMSTableAssayName));

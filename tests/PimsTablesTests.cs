@@ -17,11 +17,11 @@ using Xunit;
 namespace VALVARIA.Tests
 {
     /// <summary>
-    /// Issue 8: the rules under the PIMS table screens. The screens' view models (crude map lookups,
+    /// The rules under the PIMS table screens. The screens' view models (crude map lookups,
     /// buy validation) hold WPF-typed members and are not reached here.
     /// </summary>
     [Collection("PIMS proxy")]
-    public class Part003TablesTests : IDisposable
+    public class PimsTablesTests : IDisposable
     {
         public void Dispose()
         {
@@ -127,18 +127,18 @@ namespace VALVARIA.Tests
     /// name WPF types; the WPF-free steps of the node are run as it runs them.
     /// </summary>
     [Collection("Start")]
-    public class Part003TablesFromTheStartTests : IDisposable
+    public class PimsTablesFromTheStartTests : IDisposable
     {
         private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
         private readonly IUnityContainer _container;
         private readonly IValvariaPIMSTables _tables;
 
-        public Part003TablesFromTheStartTests()
+        public PimsTablesFromTheStartTests()
         {
             VALVARIALibraryConfiguration.Libraries = null;
             _container = HostStart.CreateContainer(_folder);
-            Part003Module.Register(_container);
-            HostStart.Start(_container, new Type[0], "net.pipe://localhost/" + Guid.NewGuid().ToString("N"), Part002And006Tests.SampleFolder());
+            PimsModule.Register(_container);
+            HostStart.Start(_container, new Type[0], "net.pipe://localhost/" + Guid.NewGuid().ToString("N"), PlotAndDataGatherTests.SampleFolder());
             HostStart.StartPims(_container);
             _tables = _container.Resolve<IValvariaDocument>().GetCurrentCase().PIMSTables;
         }
@@ -189,7 +189,7 @@ namespace VALVARIA.Tests
             IValvariaOptions options = _container.Resolve<IValvariaOptions>();
             options.PimsModelPath = Directory.CreateDirectory(Path.Combine(_folder, "Pims")).FullName;
             string workbook = options.PimsModelPath + "\\Assays.xlsx";
-            File.Copy(Path.Combine(Part002And006Tests.SampleFolder(), "Pims", "Assays.xlsx"), workbook);
+            File.Copy(Path.Combine(PlotAndDataGatherTests.SampleFolder(), "Pims", "Assays.xlsx"), workbook);
             IValvariaPIMSTableAssays branch = _tables.CreatePIMSTableAssay("BASE");
             // Saved before PIMS dropped the workbook's sheet OLD and the workbook Gone.xlsx.
             branch.PIMSTableExcelSheets[workbook + "[OLD]"] = 0;

@@ -12,7 +12,7 @@ using Xunit;
 namespace VALVARIA.Tests
 {
     /// <summary>Job 17: the SCD calibration wizard's steps, without their window and grids.</summary>
-    public class Part003CalibrationTests : IDisposable
+    public class PimsCalibrationTests : IDisposable
     {
         private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
 

@@ -28,11 +28,11 @@ namespace VALVARIA.Tests
     }
 
     [Collection("PIMS proxy")]
-    public class Part003RecutTests : IDisposable
+    public class PimsRecutTests : IDisposable
     {
         private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
 
-        public Part003RecutTests()
+        public PimsRecutTests()
         {
             PimsHost.ResetProxy();
         }
@@ -102,8 +102,8 @@ namespace VALVARIA.Tests
             var (container, valvariaCase) = SampleBranch();
             IValvariaServicer servicer = container.Resolve<IValvariaServicer>("VALVARIAServicer");
 
-            servicer.RunCommand(Part003Module.Command("Recut", valvariaCase, "BR1"));
-            VALVARIAServicerCommand command = Part003Module.Command("GetRecutResult", valvariaCase, "BR1");
+            servicer.RunCommand(PimsModule.Command("Recut", valvariaCase, "BR1"));
+            VALVARIAServicerCommand command = PimsModule.Command("GetRecutResult", valvariaCase, "BR1");
             servicer.RunCommand(command);
 
             var results = (VALVARIARecuttingResultList)command.Output.Parameters.Single();
@@ -140,7 +140,7 @@ namespace VALVARIA.Tests
                 container.RegisterType<IValvariaViewModel, VALVARIABasicViewModel>(step);
             }
             // PIMS holds branch BR1 with the crudes' old gravities, the sample model's cuts and a cut the branch no longer has.
-            Mode sample = AssayManagerStandIn.Load(Path.Combine(Part002And006Tests.SampleFolder(), "Pims")).GetAssays().Single();
+            Mode sample = AssayManagerStandIn.Load(Path.Combine(PlotAndDataGatherTests.SampleFolder(), "Pims")).GetAssays().Single();
             Crude Old(string name) => new Crude { Name = name, Properties = new List<Property> { Pims.P("*APICRD", 30), Pims.P("*SPGCRD", 0.9) },
                 Cuts = sample.Crudes.Single(c => c.Name == name).Cuts.Append(Pims.Cut("HN1", Pims.P("*IFVT", 300), Pims.P("VBAL", 0.25))).ToList() };
             var planning = new AssayManagerStandIn();
@@ -398,7 +398,7 @@ namespace VALVARIA.Tests
 
     /// <summary>The fractionation step of a branch's recut screen, under the branch's recut view model.</summary>
     [Collection("PIMS proxy")]
-    public class Part003FractionationTests : IDisposable
+    public class PimsFractionationTests : IDisposable
     {
         private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
 
