@@ -50,7 +50,7 @@ namespace BelneLia.TorroRex.LibraryMigration
                 this.UpdateButton.IsEnabled = true;
                 this.ViewButton.IsEnabled = true;
             }
-            else if (configlsit.Any(x => x.SourceID == 8))
+            else if (configlsit.Any(x => x.SourceID == (int)LibrarySourceType.AFAMLDirectory))
             {
                 this.CreatorButton.IsEnabled = true;
                 this.AddButton.IsEnabled = true;
@@ -129,7 +129,7 @@ namespace BelneLia.TorroRex.LibraryMigration
             config.LibraryText = libraryName;
             config.NodeText = libraryName;
             config.ID = Guid.NewGuid();
-            config.SourceID = 4;
+            config.SourceID = (int)LibrarySourceType.AFAML;
         }
 
         private void CreateButton_Click(object sender, RoutedEventArgs e)
@@ -245,7 +245,7 @@ namespace BelneLia.TorroRex.LibraryMigration
                     // Every successful modify gives the library a new ID and sets SourceID to 4,
                     // as create and add do.
                     selectedConfig.ID = Guid.NewGuid();
-                    selectedConfig.SourceID = 4;
+                    selectedConfig.SourceID = (int)LibrarySourceType.AFAML;
                     // Privilege edits made in the dialog live on the clone and are copied back
                     // here.
                     selectedConfig.OtherPartPrivilege = cloneConfig.OtherPartPrivilege;
