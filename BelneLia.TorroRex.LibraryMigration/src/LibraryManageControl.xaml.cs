@@ -78,7 +78,6 @@ namespace BelneLia.TorroRex.LibraryMigration
                     {
                         this.ModifyButton.IsEnabled = false;
                     }
-                    //Bug 375932: VALVARIA - Modify Library goes to Error dialog instead of disable.
                     else if (!File.Exists(configlsit.First().FilePath + @"\" + configlsit.First().FileName + ".aal"))
                     {
                         this.ModifyButton.IsEnabled = false;
