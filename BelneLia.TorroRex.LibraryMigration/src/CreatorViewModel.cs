@@ -144,9 +144,9 @@ namespace BelneLia.TorroRex.LibraryMigration
             {
                 var xmlHelper = new VALVARIAXmlDataHelper();
 
-                var config = xmlHelper.ParseElement(Config.OtherPartPrivilege);
+                var rootElement = xmlHelper.ParseElement(Config.OtherPartPrivilege);
 
-                foreach (XmlNode currNode in config.ChildNodes)
+                foreach (XmlNode currNode in rootElement.ChildNodes)
                 {
                     // "User" nodes are not creators; the name match is case-sensitive.
                     if (string.Equals(currNode.Name, "User"))
