@@ -326,12 +326,12 @@ namespace BelneLia.TorroRex.LibraryMigration
             LibraryConfig info = vm.GetDataObject() as LibraryConfig;
             if (info.CanChange())
             {
-                List<string> list1 = null;
-                List<string> list2 = null;
-                PrivilegeStringHelper.GetCreator(info.OtherPartPrivilege, out list1, out list2);
+                List<string> creatorNames = null;
+                List<string> creatorPaths = null;
+                PrivilegeStringHelper.GetCreator(info.OtherPartPrivilege, out creatorNames, out creatorPaths);
 
                 int i = 0;
-                foreach (string creatorDomain in list2)
+                foreach (string creatorDomain in creatorPaths)
                 {
                     bool localAccount = PrivilegeStringHelper.CreatorIsLocalAccount(info.OtherPartPrivilege, creatorDomain);
                     if (ActiveDirectoryUtility.CurrentUserIsCreator(creatorDomain, localAccount) ||
