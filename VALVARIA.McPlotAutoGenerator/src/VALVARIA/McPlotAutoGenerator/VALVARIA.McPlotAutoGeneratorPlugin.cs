@@ -190,7 +190,7 @@ namespace VALVARIA.McPlotAutoGenerator
         private List<object> GetAttachDataForPlot(List<IValvariaAssay> assays, List<VALVARIADataTag> properties)
         {
             if (assays == null) return null;
-            var guids = assays.Select(x => (((IValvariaObject)x).uuid)).ToList();
+            var guids = assays.Select(x => x.uuid).ToList();
             return (new List<object>() { guids, properties });
         }
 
