@@ -112,8 +112,7 @@ namespace VALVARIA.McPlotAutoGenerator
             if (vm == null) return null;
             if (vm.Type == "VALVARIAAssayViewModel")
                 return vm;
-            var parent = vm.Parent;
-            return FindAssayViewModel(parent);
+            return FindAssayViewModel(vm.Parent);
         }
 
         private void ExecuteAutoPlotCommand(object args)
