@@ -122,8 +122,8 @@ namespace VALVARIA.McPlotAutoGenerator
             // dialog in the folder holding this assembly.
             if (string.IsNullOrEmpty(saveDlg.InitialDirectory))
             {
-                String workDir = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                saveDlg.InitialDirectory = Path.GetDirectoryName(workDir);
+                String assemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
+                saveDlg.InitialDirectory = Path.GetDirectoryName(assemblyPath);
             }
             saveDlg.Title = "Save plots";
             saveDlg.Filter = "Word document(*.doc)|*.doc";
