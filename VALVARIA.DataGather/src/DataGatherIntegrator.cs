@@ -237,13 +237,13 @@ namespace VALVARIA.DataGather
             // Builds the column list as the union of descriptions across all libraries, in
             // first-seen order, so every file shares one header.
             List<string > propNames = new List<string>();
-            foreach (var temppair in librayToAssayPropertyDictionary.Keys)
+            foreach (var libraryName in librayToAssayPropertyDictionary.Keys)
             {
-                foreach (var temppair2 in librayToAssayPropertyDictionary[temppair])
+                foreach (var assayValues in librayToAssayPropertyDictionary[libraryName])
                 {
-                    foreach (var temppair3 in temppair2.Values)
+                    foreach (var propertyValues in assayValues.Values)
                     {
-                        foreach (var x in temppair3.Keys)
+                        foreach (var x in propertyValues.Keys)
                         {
                             if (!propNames.Contains(x))
                             {
@@ -273,9 +273,9 @@ namespace VALVARIA.DataGather
 
 
                 fileRows.Add(header.ToString());
-                foreach (var tempDict in librayToAssayPropertyDictionary[libnames])
+                foreach (var assayValues in librayToAssayPropertyDictionary[libnames])
                 {
-                    foreach (var tempAssayName in tempDict.Keys)
+                    foreach (var tempAssayName in assayValues.Keys)
                     {
 
                         // The assay name is quoted so commas in it stay in one field. A quote
@@ -285,7 +285,7 @@ namespace VALVARIA.DataGather
 
                         foreach (var names in propNames)
                         {
-                            Dictionary<string, double> assayProps = tempDict[tempAssayName];
+                            Dictionary<string, double> assayProps = assayValues[tempAssayName];
 
 
                             if (assayProps.ContainsKey(names))
