@@ -197,10 +197,9 @@ namespace VALVARIA.DataGather
                             double? value = VALVARIAUtility.GetValidateValue(des.DetailBulkValue(props), props, document_case.CurrentUnits);
                             if (value != null)
                             {
-                                string tempstring = props.Description;
                                 // The key is the property's Description, not its name. A repeated
                                 // description would throw on Add and trigger the catch below.
-                                propvalue.Add(tempstring, (double)value);
+                                propvalue.Add(props.Description, (double)value);
                             }
 
                         }
