@@ -110,9 +110,9 @@ namespace VALVARIA.DataGather
             command.TabItemName = "VALVARIATabHome";
             command.GroupItemName = "Data";
             command.ControlItemName = "GatherData";
-            // Binds the ribbon button to the gather routine. StartMBScreenCommand is null until
+            // Binds the ribbon button to the gather routine. GatherDataCommand is null until
             // Initialize has run.
-            command.ImplementCommand = StartMBScreenCommand;
+            command.ImplementCommand = GatherDataCommand;
             command.sToolTip = descriptions;
             comand.Add(command);
 
@@ -126,13 +126,13 @@ namespace VALVARIA.DataGather
         public void InitializeCommands()
         {
            
-            this.StartMBScreenCommand = new DelegateCommand<object>(ExecuteStartMBScreenCommand, CanExecuteStartMBScreenCommand);
+            this.GatherDataCommand = new DelegateCommand<object>(ExecuteGatherDataCommand, CanExecuteGatherDataCommand);
      
         }
 
-        private ICommand StartMBScreenCommand { get; set; }
+        private ICommand GatherDataCommand { get; set; }
 
-        private void ExecuteStartMBScreenCommand(object args)
+        private void ExecuteGatherDataCommand(object args)
         {
 
             IValvariaAssayLibraryManager library_manager = _container.Resolve<IValvariaAssayLibraryManager>();
@@ -378,7 +378,7 @@ namespace VALVARIA.DataGather
             return inputTab;
         }
 
-        private bool CanExecuteStartMBScreenCommand(object args)
+        private bool CanExecuteGatherDataCommand(object args)
         {
             return true;
         }
