@@ -284,8 +284,8 @@ namespace BelneLia.TorroRex.LibraryMigration
                 var model = (from vm in UnityContainer.Resolve<IValvariaDocument>().Models where String.Equals(vm.Type, "VALVARIALibraryViewModel") select vm).FirstOrDefault();
                 if (model != null)
                 {
-                    var r = (from vm in model.Children where String.Equals(vm.Type, "VALVARIAAssayLibrarySummaryViewModel") select vm).FirstOrDefault();
-                    r.RunCommand("CheckLibrary", null);
+                    var assaylibrarysummaryvm = (from vm in model.Children where String.Equals(vm.Type, "VALVARIAAssayLibrarySummaryViewModel") select vm).FirstOrDefault();
+                    assaylibrarysummaryvm.RunCommand("CheckLibrary", null);
                 }
         }
 
