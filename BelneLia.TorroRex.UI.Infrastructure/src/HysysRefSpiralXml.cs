@@ -312,7 +312,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                         // Creating all three compositions and then clearing the unused ones leaves
                         // exactly one basis holding a value; mole is always cleared.
                         var volVal = table.CreateAt(wholeCrudeCut, volProp);
-                        var volComson = table.CreateAt(wholeCrudeCut, molProp);
+                        var molVal = table.CreateAt(wholeCrudeCut, molProp);
                         var massVal = table.CreateAt(wholeCrudeCut, massProp);
                         table[wholeCrudeCut, molProp] = null;
                         double dValue = 0;
@@ -440,17 +440,17 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                 // adds another cut.
                 var wholeCrudeCut = InputTable.Cuts.CreateCut();
                 wholeCrudeCut.Name = VALVARIABasicScreensResource.TextCutNameWholeCrude;
-                var rankineUnitController = unitTable.FindDimension("Temperature").FindValue("C");
-                wholeCrudeCut.LowerTemperature.SetValueInUnits(VALVARIAPreDefineValue.IBP, rankineUnitController);
-                wholeCrudeCut.UpperTemperature.SetValueInUnits(VALVARIAPreDefineValue.FBP, rankineUnitController);
+                var celsiusUnitController = unitTable.FindDimension("Temperature").FindValue("C");
+                wholeCrudeCut.LowerTemperature.SetValueInUnits(VALVARIAPreDefineValue.IBP, celsiusUnitController);
+                wholeCrudeCut.UpperTemperature.SetValueInUnits(VALVARIAPreDefineValue.FBP, celsiusUnitController);
 
                 // "Exists" means a value was parsed and stored; "NeedOverWrite" means an instance
                 // was already created for the whole-crude cut, so the fallback must reuse that
                 // cell instead of creating another.
                 bool bStdLiquidDensityExists = false;
                 bool bNeedOverWriteStdLiquidDensity = false;
-                bool bANBHotOilViscosityExists = false;
-                bool bNeedOverWriteANBHotOilViscosity = false;
+                bool bSulfurByWtExists = false;
+                bool bNeedOverWriteSulfurByWt = false;
 
                 var nodeProps = xmlAssay.SelectNodes("BulkProperties/BulkProperty");
                 if (nodeProps != null)
@@ -577,11 +577,10 @@ namespace BelneLia.TorroRex.UI.Infrastructure
 
                                     var addedVal = InputTable.CreateAt(wholeCrudeCut, newProp);
 
-                                    // The SulfurByWt flags are named after hot oil viscosity, but
-                                    // they track sulfur and feed the SulfurWeight fallback below.
+                                    // The SulfurByWt flags feed the SulfurWeight fallback below.
                                     if (strPropName == "SulfurByWt")
                                     {
-                                        bNeedOverWriteANBHotOilViscosity = true;
+                                        bNeedOverWriteSulfurByWt = true;
                                     }
                                     else if (strPropName == "StdLiquidDensity")
                                     {
@@ -594,7 +593,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                                         addedVal.SetValueInUnits(dDouble, unitController);
                                         if (strPropName == "SulfurByWt")
                                         {
-                                            bANBHotOilViscosityExists = true;
+                                            bSulfurByWtExists = true;
                                         }
                                         else if (strPropName == "StdLiquidDensity")
                                         {
@@ -647,26 +646,26 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                 }
                 // Same fallback for sulfur: SulfurWeight is read as mass percent when no
                 // SulfurByWt value was parsed.
-                if (!bANBHotOilViscosityExists)
+                if (!bSulfurByWtExists)
                 {
-                    var nodeKV = xmlAssay.SelectSingleNode("SulfurWeight/Value");
-                    if (nodeKV != null)
+                    var nodeSulfur = xmlAssay.SelectSingleNode("SulfurWeight/Value");
+                    if (nodeSulfur != null)
                     {
-                        var propKV = CreateSpiralPropInstance(InputTable, "SulfurByWt");
-                        IValvariaPropertyValue kv = null;
-                        if (!bNeedOverWriteANBHotOilViscosity)
+                        var propSulfur = CreateSpiralPropInstance(InputTable, "SulfurByWt");
+                        IValvariaPropertyValue sulfur = null;
+                        if (!bNeedOverWriteSulfurByWt)
                         {
-                            kv = InputTable.CreateAt(wholeCrudeCut, propKV);
+                            sulfur = InputTable.CreateAt(wholeCrudeCut, propSulfur);
                         }
                         else
                         {
-                            kv = InputTable[wholeCrudeCut, propKV];
+                            sulfur = InputTable[wholeCrudeCut, propSulfur];
                         }
                         var unitController = unitTable.FindDimension("Percent").FindValue("%");
                         double dDouble = double.NaN;
-                        if (double.TryParse(nodeKV.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dDouble))
+                        if (double.TryParse(nodeSulfur.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dDouble))
                         {
-                            kv.SetValueInUnits(dDouble, unitController);
+                            sulfur.SetValueInUnits(dDouble, unitController);
                         }
                     }
                 }
