@@ -14,10 +14,10 @@ namespace BelneLia.TorroRex.UI.Infrastructure
 {
     public class HysysRefSpiralXml
     {
-        public HysysRefSpiralXml(IUnityContainer con, IEventAggregator gat)
+        public HysysRefSpiralXml(IUnityContainer container, IEventAggregator eventAggregator)
         {
-            UnityContainer = con;
-            EventAggregator = gat;
+            UnityContainer = container;
+            EventAggregator = eventAggregator;
         }
         public IUnityContainer UnityContainer { get; set; }
         public IEventAggregator EventAggregator { get; set; }
@@ -172,10 +172,10 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                     {
                         index++;
                         var strGroupName = string.Empty;
-                        var node1 = xmlGroup.SelectSingleNode("PlantDataGroupName/Value");
-                        if (node1 != null)
+                        var nodeGroupName = xmlGroup.SelectSingleNode("PlantDataGroupName/Value");
+                        if (nodeGroupName != null)
                         {
-                            strGroupName = node1.InnerText;
+                            strGroupName = nodeGroupName.InnerText;
                         }
                         else if (xmlGroup.Attributes["Name"] != null)
                         {
@@ -368,10 +368,10 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                 {
                     var node = specialNaphthaPropertyNodes[strFieldName];
                     double dValue = 0;
-                    var node1 = node.SelectSingleNode("InputValue/Value");
-                    if (node1 != null)
+                    var inputNode = node.SelectSingleNode("InputValue/Value");
+                    if (inputNode != null)
                     {
-                        if (double.TryParse(node1.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dValue))
+                        if (double.TryParse(inputNode.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dValue))
                         {
                             var propInstance = CreateSpiralPropInstance(table, strPropName);
                             var propValue = table[wholeCrudeCut, propInstance];
@@ -571,8 +571,8 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                                     else if (!String.IsNullOrEmpty(newProp.Property.UnitDimensionName)
                                         && nodeUnit != null)
                                     {
-                                        var dStrtemp = RefSpiralMapValvariaHelper.GetMappedVALVARIAUnit(nodeUnit.InnerText);
-                                        unitController = unitTable.FindDimension(newProp.Property.UnitDimensionName).FindValue(dStrtemp);
+                                        var strMappedUnit = RefSpiralMapValvariaHelper.GetMappedVALVARIAUnit(nodeUnit.InnerText);
+                                        unitController = unitTable.FindDimension(newProp.Property.UnitDimensionName).FindValue(strMappedUnit);
                                     }
 
                                     var addedVal = InputTable.CreateAt(wholeCrudeCut, newProp);
@@ -710,52 +710,52 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                             var nodeProperties = xmlCut.SelectSingleNode("Properties");
                             if (nodeProperties != null)
                             {
-                                var tempNode = FindNodeWithName("Initial cut point", nodeProperties.ChildNodes);
-                                var temp2Node = FindNodeWithName("Final cut point", nodeProperties.ChildNodes);
-                                if (tempNode != null)
+                                var initialCutPointNode = FindNodeWithName("Initial cut point", nodeProperties.ChildNodes);
+                                var finalCutPointNode = FindNodeWithName("Final cut point", nodeProperties.ChildNodes);
+                                if (initialCutPointNode != null)
                                 {
-                                    var node = tempNode.SelectSingleNode("InputValue/Value");
+                                    var node = initialCutPointNode.SelectSingleNode("InputValue/Value");
                                     if (node != null)
                                     {
-                                        var dTempD = 0.0;
-                                        if (double.TryParse(node.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dTempD))
+                                        var cutPoint = 0.0;
+                                        if (double.TryParse(node.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out cutPoint))
                                         {
                                             // Cut points at or below IBP are clamped to IBP and at
                                             // or above FBP to FBP, so for example a final cut
                                             // point above FBP becomes FBP.
-                                            if (dTempD <= VALVARIAPreDefineValue.IBP)
+                                            if (cutPoint <= VALVARIAPreDefineValue.IBP)
                                             {
                                                 cut.LowerTemperature.SetValueInUnits(VALVARIAPreDefineValue.IBP, unit_C);
                                             }
                                             else
                                             {
-                                                cut.LowerTemperature.SetValueInUnits(dTempD, unit_C);
+                                                cut.LowerTemperature.SetValueInUnits(cutPoint, unit_C);
                                             }
                                         }
                                         // The cut point nodes are removed from the XML so the
                                         // property loop below does not treat them as ordinary
                                         // properties; this mutates the caller's document.
-                                        nodeProperties.RemoveChild(tempNode);
+                                        nodeProperties.RemoveChild(initialCutPointNode);
                                     }
                                 }
-                                if (temp2Node != null)
+                                if (finalCutPointNode != null)
                                 {
-                                    var node = temp2Node.SelectSingleNode("InputValue/Value");
+                                    var node = finalCutPointNode.SelectSingleNode("InputValue/Value");
                                     if (node != null)
                                     {
-                                        var dTempD = 0.0;
-                                        if (double.TryParse(node.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dTempD))
+                                        var cutPoint = 0.0;
+                                        if (double.TryParse(node.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out cutPoint))
                                         {
-                                            if (dTempD >= VALVARIAPreDefineValue.FBP)
+                                            if (cutPoint >= VALVARIAPreDefineValue.FBP)
                                             {
                                                 cut.UpperTemperature.SetValueInUnits(VALVARIAPreDefineValue.FBP, unit_C);
                                             }
                                             else
                                             {
-                                                cut.UpperTemperature.SetValueInUnits(dTempD, unit_C);
+                                                cut.UpperTemperature.SetValueInUnits(cutPoint, unit_C);
                                             }
                                         }
-                                        nodeProperties.RemoveChild(temp2Node);
+                                        nodeProperties.RemoveChild(finalCutPointNode);
                                     }
                                 }
                             }
@@ -771,14 +771,14 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                             {
                                 nPropIndex++;
                                 var strPropName = string.Empty;
-                                var tempNode = xmlProp.SelectSingleNode("PropertyName/Value");
+                                var propNameNode = xmlProp.SelectSingleNode("PropertyName/Value");
                                 if (xmlProp.Attributes["Name"] != null)
                                 {
                                     strPropName = xmlProp.Attributes["Name"].Value;
                                 }
-                                else if (tempNode != null)
+                                else if (propNameNode != null)
                                 {
-                                    strPropName = tempNode.InnerText;
+                                    strPropName = propNameNode.InnerText;
                                 }
                                 var inputNode = xmlProp.SelectSingleNode("InputValue/Value");
                                 if (!string.IsNullOrEmpty(strPropName))
@@ -815,57 +815,57 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                                                 strQV = nodeQualifierValue.InnerText;
                                             }
                                         }
-                                        var oTempProp = CreateSpiralPropInstance(table, valvariaPropName, null, null, strUnit, strQV);
-                                        if (oTempProp != null)
+                                        var propInstance = CreateSpiralPropInstance(table, valvariaPropName, null, null, strUnit, strQV);
+                                        if (propInstance != null)
                                         {
                                             // The parameter is set only when the unit is known for
                                             // the parameter dimension and the qualifier value
                                             // parses.
-                                            if (!String.IsNullOrEmpty(strUnit) && !String.IsNullOrEmpty(oTempProp.Property.ParameterUnitDimensionName))
+                                            if (!String.IsNullOrEmpty(strUnit) && !String.IsNullOrEmpty(propInstance.Property.ParameterUnitDimensionName))
                                             {
-                                                var hh = unitTable.FindDimension(oTempProp.Property.ParameterUnitDimensionName).FindValue(strUnit);
-                                                if (hh != null)
+                                                var parameterUnit = unitTable.FindDimension(propInstance.Property.ParameterUnitDimensionName).FindValue(strUnit);
+                                                if (parameterUnit != null)
                                                 {
                                                     double t = 0.0;
                                                     if (double.TryParse(strQV, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out t))
                                                     {
-                                                        oTempProp.Parameter.SetValueInUnits(t, hh);
+                                                        propInstance.Parameter.SetValueInUnits(t, parameterUnit);
                                                     }
                                                 }
                                             }
                                             if (inputNode != null)
                                             {
-                                                var addedVal = table.CreateAt(cut, oTempProp);
+                                                var addedVal = table.CreateAt(cut, propInstance);
                                                 double dDouble = double.NaN;
                                                 if (double.TryParse(inputNode.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dDouble))
                                                 {
                                                     addedVal.VType = ValvariaValueType.Real;
-                                                    if (String.Equals(oTempProp.Property.Name, "StdLiquidDensity"))
+                                                    if (String.Equals(propInstance.Property.Name, "StdLiquidDensity"))
                                                     {
                                                         // Density is stored only when given as "specific
                                                         // gravity", read as 60/60 SG; other density names
                                                         // leave the created cell without a value.
                                                         if (String.Equals(strPropName.ToLowerInvariant().Trim(), "specific gravity"))
                                                         {
-                                                            var hh = unitTable.FindDimension(oTempProp.Property.UnitDimensionName).FindValue("SG_60/60");
-                                                            addedVal.SetValueInUnits(dDouble, hh);
+                                                            var sgUnit = unitTable.FindDimension(propInstance.Property.UnitDimensionName).FindValue("SG_60/60");
+                                                            addedVal.SetValueInUnits(dDouble, sgUnit);
                                                         }
                                                     }
-                                                    else if (!String.IsNullOrEmpty(oTempProp.Property.UnitDimensionName))
+                                                    else if (!String.IsNullOrEmpty(propInstance.Property.UnitDimensionName))
                                                     {
-                                                        var strTempUnit = string.Empty;
+                                                        var strMappedUnit = string.Empty;
                                                         IValvariaUnitValue unitController = null;
                                                         // A unit on the input value is mapped to a unit
                                                         // name; without one the dimension default is used,
                                                         // and with neither the number is stored as SI.
                                                         if (unitNode != null)
                                                         {
-                                                            strTempUnit = RefSpiralMapValvariaHelper.GetMappedVALVARIAUnit(unitNode.InnerText);
-                                                            unitController = unitTable.FindDimension(oTempProp.Property.UnitDimensionName).FindValue(strTempUnit);
+                                                            strMappedUnit = RefSpiralMapValvariaHelper.GetMappedVALVARIAUnit(unitNode.InnerText);
+                                                            unitController = unitTable.FindDimension(propInstance.Property.UnitDimensionName).FindValue(strMappedUnit);
                                                         }
                                                         else
                                                         {
-                                                            unitController = GetDefaultUnitValue(oTempProp.Property.UnitDimensionName);
+                                                            unitController = GetDefaultUnitValue(propInstance.Property.UnitDimensionName);
                                                         }
                                                         if (unitController != null)
                                                         {
@@ -926,14 +926,14 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             }
             if (pInstance != null)
             {
-                var tempVal = table.CreateAt(cdCut, pInstance);
+                var addedVal = table.CreateAt(cdCut, pInstance);
                 table[cdCut, pInstance] = null; //remove linked item in composition table
                 var unitController = unitTable.FindDimension(pInstance.Property.UnitDimensionName).FindValue(string.Empty);
                 double dDouble = double.NaN;
 
                 if (double.TryParse(strValue, out dDouble) && pInstance.UnitValue != null)
                 {
-                    tempVal.SetValueInUnits(dDouble, unitController);
+                    addedVal.SetValueInUnits(dDouble, unitController);
                 }
             }
         }
@@ -954,22 +954,22 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                 foreach (XmlNode xmlProp in nodeProperties.ChildNodes)
                 {
                     string strPropName = string.Empty;
-                    var tempNode = xmlProp.SelectSingleNode("PropertyName/Value");
+                    var propNameNode = xmlProp.SelectSingleNode("PropertyName/Value");
                     if (xmlProp.Attributes["Name"] != null)
                     {
                         strPropName = xmlProp.Attributes["Name"].Value;
                     }
-                    else if (tempNode != null)
+                    else if (propNameNode != null)
                     {
-                        strPropName = tempNode.InnerText;
+                        strPropName = propNameNode.InnerText;
                     }
                     if (strPropName == name)
                     {
                         var value = double.NaN;
-                        var deInput = xmlProp.SelectSingleNode("InputValue/Value");
-                        if (deInput != null)
+                        var inputNode = xmlProp.SelectSingleNode("InputValue/Value");
+                        if (inputNode != null)
                         {
-                            if (double.TryParse(deInput.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
+                            if (double.TryParse(inputNode.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                             {
                                 retVal.Add(value);
                             }
@@ -1071,14 +1071,14 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                 foreach (XmlNode xmlProp in propNodes)
                 {
                     string strPropName = string.Empty;
-                    var tempNode = xmlProp.SelectSingleNode("PropertyName/Value");
+                    var propNameNode = xmlProp.SelectSingleNode("PropertyName/Value");
                     if (xmlProp.Attributes["Name"] != null)
                     {
                         strPropName = xmlProp.Attributes["Name"].Value;
                     }
-                    else if (tempNode != null)
+                    else if (propNameNode != null)
                     {
-                        strPropName = tempNode.InnerText;
+                        strPropName = propNameNode.InnerText;
                     }
                     if (strPropName == name)
                     {
@@ -1138,14 +1138,14 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                                 var inputNode = xmlProp.SelectSingleNode("InputValue/Value");
                                 if (inputNode != null)
                                 {
-                                    var tempNode = xmlProp.SelectSingleNode("PropertyName/Value");
+                                    var propNameNode = xmlProp.SelectSingleNode("PropertyName/Value");
                                     if (xmlProp.Attributes["Name"] != null)
                                     {
                                         strPropName = xmlProp.Attributes["Name"].Value;
                                     }
-                                    else if (tempNode != null)
+                                    else if (propNameNode != null)
                                     {
-                                        strPropName = tempNode.InnerText;
+                                        strPropName = propNameNode.InnerText;
                                     }
                                     if (!string.IsNullOrEmpty(strPropName))
                                     {
@@ -1246,10 +1246,10 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                         s += nodeQn.InnerText;
                     }
                     s += "   \t)(";
-                    var nN = node.SelectSingleNode("PropertyName/Value");
-                    if (nN != null)
+                    var nodeName = node.SelectSingleNode("PropertyName/Value");
+                    if (nodeName != null)
                     {
-                        s += nN.InnerText;
+                        s += nodeName.InnerText;
                     }
                     s += ")";
                 }
@@ -1269,46 +1269,46 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                 foreach (XmlNode xmlProp in propNodes)
                 {
                     string strPropName = string.Empty;
-                    var tempNode = xmlProp.SelectSingleNode("PropertyName/Value");
+                    var propNameNode = xmlProp.SelectSingleNode("PropertyName/Value");
                     if (xmlProp.Attributes["Name"] != null)
                     {
                         strPropName = xmlProp.Attributes["Name"].Value;
                     }
-                    else if (tempNode != null)
+                    else if (propNameNode != null)
                     {
-                        strPropName = tempNode.InnerText;
+                        strPropName = propNameNode.InnerText;
                     }
                     if (strPropName == nameSpiral)
                     {
-                        var node1 = xmlProp.SelectSingleNode("PropertyQualifierValue/Value");
-                        var node2 = xmlProp.SelectSingleNode("PropertyKey/Value");
+                        var nodeQualifierValue = xmlProp.SelectSingleNode("PropertyQualifierValue/Value");
+                        var nodeKey = xmlProp.SelectSingleNode("PropertyKey/Value");
                         if (opt == MapOptions.Parameter)
                         {
-                            if (node1 != null)
+                            if (nodeQualifierValue != null)
                             {
-                                aName = RefSpiralMapValvariaHelper.MapQualifierKey2ValvariaPureCom(node1.InnerText);
+                                aName = RefSpiralMapValvariaHelper.MapQualifierKey2ValvariaPureCom(nodeQualifierValue.InnerText);
                             }
-                            else if (node2 != null)
+                            else if (nodeKey != null)
                             {
-                                aName = RefSpiralMapValvariaHelper.MapQualifierKey2ValvariaPureCom(node2.InnerText);
+                                aName = RefSpiralMapValvariaHelper.MapQualifierKey2ValvariaPureCom(nodeKey.InnerText);
                             }
                             // Key "1526" with no mapping is returned as-is so it can still be
                             // handled downstream.
-                            if (node2 != null && string.IsNullOrEmpty(aName) && string.Equals(node2.InnerText, "1526"))
+                            if (nodeKey != null && string.IsNullOrEmpty(aName) && string.Equals(nodeKey.InnerText, "1526"))
                             {
-                                return node2.InnerText;
+                                return nodeKey.InnerText;
                             }
                         }
 
                         if (opt == MapOptions.Component)
                         {
-                            if (node2 != null)
+                            if (nodeKey != null)
                             {
-                                aName = RefSpiralMapValvariaHelper.MapPropertyKey2ValvariaPropName(node2.InnerText);
+                                aName = RefSpiralMapValvariaHelper.MapPropertyKey2ValvariaPropName(nodeKey.InnerText);
                             }
-                            else if (node1 != null)
+                            else if (nodeQualifierValue != null)
                             {
-                                aName = RefSpiralMapValvariaHelper.MapPropertyKey2ValvariaPropName(node1.InnerText);
+                                aName = RefSpiralMapValvariaHelper.MapPropertyKey2ValvariaPropName(nodeQualifierValue.InnerText);
                             }
                         }
                         break;
