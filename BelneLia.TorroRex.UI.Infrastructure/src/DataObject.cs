@@ -40,33 +40,33 @@ namespace BelneLia.TorroRex.UI.Infrastructure {
         /// the value themselves.
         /// </summary>
         [PreserveSig]
-        int GetData(ref FORMATETC pFormatEtc, ref STGMEDIUM b);
+        int GetData(ref FORMATETC pFormatEtc, ref STGMEDIUM pMedium);
 
         /// <summary>
         /// Without PreserveSig, a failing HRESULT from this call is raised as an exception.
         /// </summary>
-        void GetDataHere(ref FORMATETC pFormatEtc, ref STGMEDIUM b);
+        void GetDataHere(ref FORMATETC pFormatEtc, ref STGMEDIUM pMedium);
 
         [PreserveSig]
-        int QueryGetData(IntPtr a);
+        int QueryGetData(IntPtr pFormatEtc);
 
         [PreserveSig]
-        int GetCanonicalFormatEtc(IntPtr a, IntPtr b);
+        int GetCanonicalFormatEtc(IntPtr pFormatEtcIn, IntPtr pFormatEtcOut);
 
         [PreserveSig]
-        int SetData(IntPtr a, IntPtr b, int c);
+        int SetData(IntPtr pFormatEtc, IntPtr pMedium, int fRelease);
 
         [PreserveSig]
-        int EnumFormatEtc(UInt32 a, IntPtr b);
+        int EnumFormatEtc(UInt32 dwDirection, IntPtr ppEnumFormatEtc);
 
         [PreserveSig]
-        int DAdvise(IntPtr a, UInt32 b, IntPtr c, ref UInt32 d);
+        int DAdvise(IntPtr pFormatEtc, UInt32 advf, IntPtr pAdvSink, ref UInt32 pdwConnection);
 
         [PreserveSig]
-        int DUnadvise(UInt32 a);
+        int DUnadvise(UInt32 dwConnection);
 
         [PreserveSig]
-        int EnumDAdvise(IntPtr a);
+        int EnumDAdvise(IntPtr ppEnumAdvise);
     }
     #endregion
 }
