@@ -656,9 +656,9 @@ namespace BelneLia.TorroRex.UI.Infrastructure
         /// Returns the Euclidean length, the square root of the sum of squares. For example, [3, 4]
         /// gives sqrt(9 + 16) = 5.
         /// </summary>
-        public static double Distance(Vector a1)
+        public static double Distance(Vector vector)
         {
-            int dim = a1.Data.Count;
+            int dim = vector.Data.Count;
             // An empty vector yields NaN rather than 0, so callers must test for NaN.
             if (dim <= 0)
             {
@@ -667,7 +667,7 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             double area = 0;
             for (int i = 0; i < dim; i++)
             {
-                area = area + Math.Pow(a1.Data[i], 2);
+                area = area + Math.Pow(vector.Data[i], 2);
             }
             // The exponent is written as 1 / 2d so the division is done in floating point and
             // gives 0.5. Integer division 1 / 2 would give 0, and every result would be 1.
