@@ -29,7 +29,7 @@ namespace BelneLia.TorroRex.Utility
 
         void GenericWindow_Activated(object sender, EventArgs e)
         {
-            Keyboard.Focus((IInputElement)this);
+            Keyboard.Focus(this);
         }
 
         /// <summary>
