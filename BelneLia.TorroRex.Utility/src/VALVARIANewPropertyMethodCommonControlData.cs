@@ -85,8 +85,7 @@ namespace BelneLia.TorroRex.Utility
         }
         public IValvariaComponentList GetComponentList()
         {
-            IValvariaComponentList componentList = UnityContainer.Resolve<IValvariaComponentList>();
-            return componentList;
+            return UnityContainer.Resolve<IValvariaComponentList>();
         }
         public VALVARIADataTag Tag
         {

@@ -724,8 +724,7 @@ namespace BelneLia.TorroRex.Utility
                 return sivalue;
 
             //convert from SI to this value
-            var newval = unit.ConvertSIToThis(sivalue);
-            return newval;
+            return unit.ConvertSIToThis(sivalue);
         }
 
         #endregion
