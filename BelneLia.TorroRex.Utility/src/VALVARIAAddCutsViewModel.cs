@@ -529,7 +529,7 @@ namespace BelneLia.TorroRex.Utility
                 {
                     foreach (VALVARIADataRecord record in RawData.DataRecords)
                     {
-                        bool? check = record.DataColumns[0] as bool?;
+                        bool? check = record.DataColumns[_checkBoxIndex] as bool?;
                         if (check == true)
                         {
                             Object ibp = record.DataColumns[_IBPIndex];
@@ -570,11 +570,11 @@ namespace BelneLia.TorroRex.Utility
             VALVARIADataRecord recordTemp = null;
             foreach (VALVARIADataRecord record in RawData.DataRecords)
             {
-                bool? checkbox = record.DataColumns[0] as bool?;
+                bool? checkbox = record.DataColumns[_checkBoxIndex] as bool?;
                 if (checkbox == true)
                 {
                     i++;
-                    string name = record.DataColumns[1].ToString();
+                    string name = record.DataColumns[_cutNameIndex].ToString();
                     Object ibp = record.DataColumns[_IBPIndex];
                     Object fbp = record.DataColumns[_FBPIndex];
                     double IBPvalue = 0;
@@ -587,14 +587,14 @@ namespace BelneLia.TorroRex.Utility
                         int k = 0;
                         foreach (VALVARIADataRecord record1 in RawData.DataRecords)
                         {
-                            checkbox = record1.DataColumns[0] as bool?;
+                            checkbox = record1.DataColumns[_checkBoxIndex] as bool?;
                             if (checkbox == true)
                             {
                                 k++;
-                                string name1 = record1.DataColumns[1].ToString();
+                                string name1 = record1.DataColumns[_cutNameIndex].ToString();
                                 if (i != k && record != recordTemp)
                                 {
-                                    checkbox = record1.DataColumns[0] as bool?;
+                                    checkbox = record1.DataColumns[_checkBoxIndex] as bool?;
                                     if (checkbox == true)
                                     {
                                         Object ibp1 = record1.DataColumns[_IBPIndex];
@@ -634,7 +634,7 @@ namespace BelneLia.TorroRex.Utility
         {
             foreach (VALVARIADataRecord record in RawData.DataRecords)
             {
-                bool? checkbox = record.DataColumns[0] as bool?;
+                bool? checkbox = record.DataColumns[_checkBoxIndex] as bool?;
                 if (checkbox == true)
                 {
                     object ibp = record.DataColumns[_IBPIndex];
@@ -664,7 +664,7 @@ namespace BelneLia.TorroRex.Utility
         {
             foreach (VALVARIADataRecord record in RawData.DataRecords)
             {
-                bool? check = record.DataColumns[0] as bool?;
+                bool? check = record.DataColumns[_checkBoxIndex] as bool?;
                 if (check == true)
                 {
                     object obIBP = record.DataColumns[_IBPIndex];
@@ -686,7 +686,7 @@ namespace BelneLia.TorroRex.Utility
         {
             foreach (VALVARIADataRecord record in RawData.DataRecords)
             {
-                bool? check = record.DataColumns[0] as bool?;
+                bool? check = record.DataColumns[_checkBoxIndex] as bool?;
                 if (check == true)
                 {
                     object obFBP = record.DataColumns[_FBPIndex];
@@ -707,10 +707,10 @@ namespace BelneLia.TorroRex.Utility
         {
             foreach (VALVARIADataRecord record in RawData.DataRecords)
             {
-                bool? checkbox = record.DataColumns[0] as bool?;
+                bool? checkbox = record.DataColumns[_checkBoxIndex] as bool?;
                 if (checkbox == true)
                 {
-                    object name = record.DataColumns[1];
+                    object name = record.DataColumns[_cutNameIndex];
                     object ibp = record.DataColumns[_IBPIndex];
                     object fbp = record.DataColumns[_FBPIndex];
                     double sValueIBP = 0;
