@@ -429,15 +429,15 @@ namespace BelneLia.TorroRex.Utility
             }
             if (!start)
             {
-                string startnnnn = this.Text.Substring(0, this.SelectionStart);
+                string textBeforeSelection = this.Text.Substring(0, this.SelectionStart);
                 char startchar = '[';
                 char endchar = ']';
-                int sCount = startnnnn.Count(s => s == startchar);
-                int eCount = startnnnn.Count(s => s == endchar);
+                int sCount = textBeforeSelection.Count(s => s == startchar);
+                int eCount = textBeforeSelection.Count(s => s == endchar);
 
                 if (sCount > eCount)
                 {
-                    adjustSelectionStart = startnnnn.LastIndexOf(startchar);
+                    adjustSelectionStart = textBeforeSelection.LastIndexOf(startchar);
                     start = true;
                 }
                 else
@@ -447,14 +447,14 @@ namespace BelneLia.TorroRex.Utility
             }
             if (!end)
             {
-                string nnnnend = this.Text.Substring(this.SelectionStart + this.SelectionLength);
+                string textAfterSelection = this.Text.Substring(this.SelectionStart + this.SelectionLength);
                 char startchar = '[';
                 char endchar = ']';
-                int sCount = nnnnend.Count(s => s == startchar);
-                int eCount = nnnnend.Count(s => s == endchar);
+                int sCount = textAfterSelection.Count(s => s == startchar);
+                int eCount = textAfterSelection.Count(s => s == endchar);
                 if (sCount < eCount)
                 {
-                    int c = nnnnend.IndexOf(endchar);
+                    int c = textAfterSelection.IndexOf(endchar);
                     adjustSelectionEnd = this.SelectionLength + this.SelectionStart + c + 1;
                     end = true;
                 }

@@ -79,28 +79,28 @@ namespace BelneLia.TorroRex.Utility
         {
             if (e.Changes != null)
             {
-                double valueb = 0;
-                double valuea = 0;
-                string vtemp1 = InitialTempValue.Text.ToString();
-                string vtemp2 = FinalTempValue.Text.ToString();
+                double initialTemp = 0;
+                double finalTemp = 0;
+                string initialText = InitialTempValue.Text.ToString();
+                string finalText = FinalTempValue.Text.ToString();
                 // Add is enabled in three keyword cases, with a case-sensitive match. The first is
                 // both ends written as "IBP" and "FBP". The second is "IBP" with a final value
                 // above the IBP constant. The third is an initial value below the FBP constant
                 // with "FBP".
-                if ((String.Equals(vtemp1, "IBP") && String.Equals(vtemp2, "FBP")) ||
-                    (String.Equals(vtemp1, "IBP") && double.TryParse(vtemp2, out valuea) &&
-                    valuea > VALVARIAPreDefineValue.IBP) ||
-                    (double.TryParse(vtemp1, out valueb) && valueb < VALVARIAPreDefineValue.FBP &&
-                     String.Equals(vtemp2, "FBP")))
+                if ((String.Equals(initialText, "IBP") && String.Equals(finalText, "FBP")) ||
+                    (String.Equals(initialText, "IBP") && double.TryParse(finalText, out finalTemp) &&
+                    finalTemp > VALVARIAPreDefineValue.IBP) ||
+                    (double.TryParse(initialText, out initialTemp) && initialTemp < VALVARIAPreDefineValue.FBP &&
+                     String.Equals(finalText, "FBP")))
                 {
                     btnAdd.IsEnabled = true;
                     return;
                 }
                 // Two numbers must lie on the correct sides of the constants and strictly
                 // increase. Equal values such as 150 and 150 always disable Add.
-                if (double.TryParse(vtemp1, out valueb) &&
-                    double.TryParse(vtemp2, out valuea) &&
-                    (valueb < VALVARIAPreDefineValue.FBP && valuea > VALVARIAPreDefineValue.IBP) && valueb < valuea)
+                if (double.TryParse(initialText, out initialTemp) &&
+                    double.TryParse(finalText, out finalTemp) &&
+                    (initialTemp < VALVARIAPreDefineValue.FBP && finalTemp > VALVARIAPreDefineValue.IBP) && initialTemp < finalTemp)
                 {
                     btnAdd.IsEnabled = true;
                     return;

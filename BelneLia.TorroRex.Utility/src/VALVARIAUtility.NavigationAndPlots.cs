@@ -577,7 +577,7 @@ namespace BelneLia.TorroRex.Utility
         {
             // Returns null when the PIMS table, the branches node, the named branch or the recut
             // view model is missing.
-            IValvariaViewModel findredux = null;
+            IValvariaViewModel recutViewModel = null;
             //Find PIMS Table
             IValvariaViewModel pimsTable = container.Resolve<IValvariaDocument>().Models.FirstOrDefault(x => x.Type == "VALVARIAPimsTableViewModel");
             if (pimsTable != null)
@@ -591,11 +591,11 @@ namespace BelneLia.TorroRex.Utility
                     if (specBranch!=null)
                     {
                         //Find redux VM under specific branch
-                        findredux = specBranch.Children.FirstOrDefault(x => x.Type == "VALVARIAReCutViewModel");
+                        recutViewModel = specBranch.Children.FirstOrDefault(x => x.Type == "VALVARIAReCutViewModel");
                     }
                 }
             }
-            return findredux;
+            return recutViewModel;
         }
 
         public static void AddAssayViewModelToNavigationPane(IUnityContainer container, IValvariaAssay valvariaAssay)
