@@ -585,7 +585,7 @@ namespace BelneLia.TorroRex.Utility
                         var tempUnitTable = container.Resolve<IValvariaUnitTable>();
                         var doc = container.Resolve<IValvariaDocument>();
 
-                        var case1 = doc.GetCurrentCase();
+                        var currentCase = doc.GetCurrentCase();
                         foreach (string propDesc in addedProperty.Values)
                         {
                             if (String.Equals(propDesc, "Boiling Temperature"))
@@ -638,7 +638,7 @@ namespace BelneLia.TorroRex.Utility
                                                 }
                                                 else
                                                 {
-                                                    IValvariaUnitValue tempUnit = case1.CurrentUnits.GetUnitValueForDimension(ins.Property.UnitDimensionName);
+                                                    IValvariaUnitValue tempUnit = currentCase.CurrentUnits.GetUnitValueForDimension(ins.Property.UnitDimensionName);
                                                     string tempUnitName = GetCSVPropertyUnit(ins.Property.UnitDimensionName, ins.Property.Name);
                                                     // This overrides the case unit fetched just above;
                                                     // the CSV unit chosen for this property is the one
