@@ -11,9 +11,9 @@ namespace BelneLia.TorroRex.Utility
     {
         public int Compare(string x, string y)
         {
-            int x1 = x.Length;
+            int xLength = x.Length;
             int flag = 0;
-            for (int i = 0; i < x1; i++)
+            for (int i = 0; i < xLength; i++)
             {
                 if (i < y.Length)
                 {
@@ -44,7 +44,7 @@ namespace BelneLia.TorroRex.Utility
                 }
             }
             // y is a longer string that starts with x, so x comes first.
-            if (flag == 0 && y.Length > x1)
+            if (flag == 0 && y.Length > xLength)
             {
                 return -1;
             }

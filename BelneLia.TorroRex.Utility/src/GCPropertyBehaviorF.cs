@@ -243,10 +243,10 @@ namespace BelneLia.TorroRex.Utility
             SortedComponentNames.Sort();
             foreach (var sortedStr in SortedComponentNames)
             {
-                IValvariaComponent temp = ComponentList.FindComponent(sortedStr);
-                if (temp != null)
+                IValvariaComponent component = ComponentList.FindComponent(sortedStr);
+                if (component != null)
                 {
-                    SortedComponents.Add(temp);
+                    SortedComponents.Add(component);
                 }
             }
 
