@@ -56,7 +56,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
         private CrudeBasisType _crudeBasis = CrudeBasisType.Volume;
 
-        //Filtered property added for file feature 6359
+        //Filtered property
         List<string> filteredPropertiesList = new List<string>() { "*IFVT", "IFVT", "FVT", "IFBP", "FBP", "IIVT", "IVT", "IIBP", "IBP" };
 
         #endregion Properties
@@ -720,7 +720,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     if (!string.IsNullOrEmpty(mappingAssay.Source))
                     {
                         //If user saved a Currentmodel from a simulation then a psc file was saved that won't work
-                        //for a simulation ie from pims. Currently only saving one PSC file. FS 6359 & FS 5971
+                        //for a simulation ie from pims. Currently only saving one PSC file.
                         if (String.Equals(mappingAssay.Source, VALVARIAPimsAssayFinder.CurrentModelSource))
                         {
                             var assayFoundInCurrentModel = currentModelAssays.Find(x => String.Equals(x.AssayName, mappingAssay.AssayName));
@@ -794,7 +794,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         {
                             var tag = crude.Name;
 
-                            // 6359 Filter out simulation inputs as buy streams
+                            // Filter out simulation inputs as buy streams
                             if (!tag.Contains("!"))
                             {
                                 var assayName = GetAssayNameFromCrude(tag, crude);
@@ -1721,7 +1721,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
 
 
-            // 6868-LA reset description and units from PropertyMapDictionary
+            // reset description and units from PropertyMapDictionary
             foreach (var uiProperty in uiProperties)
             {
                 if (PropertyMapDictionary.ContainsKey(uiProperty.Tag))
@@ -2104,7 +2104,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
 
 
-            // FS 6359
             if (uiProperty.PropertyInstance != null && uiProperty.PropertyInstance.Property != null)
             {
                 // These compare the property object with strings, so only the SpecialPropertyTags

@@ -628,7 +628,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
                                         }
                                         else if (j < dbalCuts.Count - 1)
                                         {
-                                            // bug 417623 - replace cut made the IBP incorrect when one dbal is seperate into two.
+                                            // replace cut made the IBP incorrect when one dbal is seperate into two.
                                             lastDBALIndex = j + 1;
                                         }
                                         else
@@ -2647,7 +2647,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
             }
         }
 
-        //for bug 417635, need exit the std crude name in PIMS structure by the given tag.
+        //need exit the std crude name in PIMS structure by the given tag.
         public static string GetPimsCrudeNameFromTag(string crudeTag, IValvariaOptions option)
         {
             #region Find Pims Crude Name by given Tag Of PIMS Structure
