@@ -10,7 +10,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
     {
         public VALVARIAPimsAssayBranchesGridControl()
         {
-            Loaded += VALVARIABasicCrudePropertyGridControl_Loaded;
+            Loaded += VALVARIAPimsAssayBranchesGridControl_Loaded;
         }
 
         /// <summary>
@@ -18,7 +18,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// data grid exists; otherwise the defaults stay. WPF can raise Loaded more than once, so
         /// these assignments must stay repeatable.
         /// </summary>
-        private void VALVARIABasicCrudePropertyGridControl_Loaded(object sender, RoutedEventArgs e)
+        private void VALVARIAPimsAssayBranchesGridControl_Loaded(object sender, RoutedEventArgs e)
         {
             if (MainGrid._dataGrid != null)
             {
@@ -43,11 +43,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 // A view model of another type makes this null, so the binding below gets a null
                 // source.
-                var basicCrudePropertyGridVM = newValue as VALVARIAPimsAssayBranchesGridControlViewModel;
+                var assayBranchesGridVM = newValue as VALVARIAPimsAssayBranchesGridControlViewModel;
                 // Binding to the view model's Table property replaces any earlier DataSource
                 // binding.
                 BindingOperations.SetBinding(MainGrid, BelneLia.TorroRex.GridControls.GridControl.DataSourceProperty, 
-                    new Binding {Path = new PropertyPath("Table"), Source = basicCrudePropertyGridVM});
+                    new Binding {Path = new PropertyPath("Table"), Source = assayBranchesGridVM});
             }
         }
     }

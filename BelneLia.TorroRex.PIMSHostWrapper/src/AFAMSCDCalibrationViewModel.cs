@@ -40,8 +40,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             // name.
             if (commandname == "RunCalibration")
             {
-                var slateName = args as string;
-                RunCalibration(slateName);
+                var branchName = args as string;
+                RunCalibration(branchName);
             }
         }
 

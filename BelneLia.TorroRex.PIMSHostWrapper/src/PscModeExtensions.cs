@@ -38,12 +38,12 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 return null;
             }
 
-            foreach (Crude m in pscMode.Crudes)
+            foreach (Crude crude in pscMode.Crudes)
             {
-                List<Property> rt = m.GetProperties(propTag);
+                List<Property> crudeProperties = crude.GetProperties(propTag);
                 // Crudes that return null, for example because they have no cuts, contribute
                 // nothing.
-                rt?.ForEach(p =>
+                crudeProperties?.ForEach(p =>
                 {
                     props.Add(p);
                 });

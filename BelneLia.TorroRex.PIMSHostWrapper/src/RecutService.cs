@@ -1831,8 +1831,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
             foreach (VALVARIAMode mode in PIMSStructure.Modes)
             {
-                int VBALPropertyIndex = -1;
-                int WBALPropertyIndex = -1;
+                int spgaPropertyIndex = -1;
+                int spgPropertyIndex = -1;
                 // A mode with a null Crudes list is skipped.
                 if (mode.Crudes == null)
                 {
@@ -1866,24 +1866,24 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                                                 if (!string.IsNullOrEmpty(property.Description) && property.Description.Contains(Air1) && spgaExists == -1)
                                                 {
                                                     AddUIPropertyFromPims(uiProperties, property, valvariaPropertyTag + "A");
-                                                    VBALPropertyIndex = uiProperties.Count - 1;
-                                                    if (WBALPropertyIndex >= 0)
+                                                    spgaPropertyIndex = uiProperties.Count - 1;
+                                                    if (spgPropertyIndex >= 0)
                                                     {
-                                                        AFAMUIProperty uiProperty = uiProperties[VBALPropertyIndex];
-                                                        uiProperties.RemoveAt(VBALPropertyIndex);
-                                                        uiProperties.Insert(WBALPropertyIndex + 1, uiProperty);
+                                                        AFAMUIProperty uiProperty = uiProperties[spgaPropertyIndex];
+                                                        uiProperties.RemoveAt(spgaPropertyIndex);
+                                                        uiProperties.Insert(spgPropertyIndex + 1, uiProperty);
                                                     }
                                                 }
                                                 else if ((string.IsNullOrEmpty(property.Description) || !property.Description.Contains(Air1)) && spgaNonAirExists == -1)
                                                 {
                                                     AddUIPropertyFromPims(uiProperties, property, valvariaPropertyTag);
-                                                    WBALPropertyIndex = uiProperties.Count - 1;
-                                                    if (VBALPropertyIndex >= 0)
+                                                    spgPropertyIndex = uiProperties.Count - 1;
+                                                    if (spgaPropertyIndex >= 0)
                                                     {
-                                                        AFAMUIProperty uiProperty = uiProperties[VBALPropertyIndex];
-                                                        uiProperties.RemoveAt(VBALPropertyIndex);
+                                                        AFAMUIProperty uiProperty = uiProperties[spgaPropertyIndex];
+                                                        uiProperties.RemoveAt(spgaPropertyIndex);
                                                         uiProperties.Add(uiProperty);
-                                                        VBALPropertyIndex = uiProperties.Count - 1;
+                                                        spgaPropertyIndex = uiProperties.Count - 1;
                                                     }
                                                 }
                                             }
@@ -2257,8 +2257,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// </summary>
         private void AddPropertyDBAL()
         {
-            var tagsFromPIMS = GetUIPropertiesFromPIMS();
-            int indexDBAL = tagsFromPIMS.FindIndex(x => String.Equals(x.Tag, DBAL));
+            var propertiesFromPIMS = GetUIPropertiesFromPIMS();
+            int indexDBAL = propertiesFromPIMS.FindIndex(x => String.Equals(x.Tag, DBAL));
             if (indexDBAL != -1)
             {
                 if (!PropertyMapDictionary.ContainsKey(DBAL))
@@ -2268,7 +2268,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
                 string baseTag = String.Empty;
                 // WBAL Base?
-                if (tagsFromPIMS.FindIndex(x => string.Equals(x.Tag, WBAL)) != -1)
+                if (propertiesFromPIMS.FindIndex(x => string.Equals(x.Tag, WBAL)) != -1)
                 {
                     baseTag = WBAL;
                 }
@@ -2276,19 +2276,19 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 {
                     baseTag = VBAL;
                 }
-                var baseInstance = PropertyMapDictionary[DBAL];
-                baseInstance.Tag = DBAL;
-                baseInstance.Descrption = VALVARIABasicScreensResource.TextDeferredCut;
+                var dbalProperty = PropertyMapDictionary[DBAL];
+                dbalProperty.Tag = DBAL;
+                dbalProperty.Descrption = VALVARIABasicScreensResource.TextDeferredCut;
                 AFAMUIProperty baseProperty = null;
                 if (PropertyMapDictionary.TryGetValue(baseTag, out baseProperty))
                 {
-                    baseInstance.PropertyName = baseProperty.PropertyName;
-                    baseInstance.PropertyUnit = baseProperty.PropertyUnit;
-                    baseInstance.ParameterValue = baseProperty.ParameterValue;
-                    baseInstance.ParameterUnit = baseProperty.ParameterUnit;
-                    baseInstance.Digit = baseProperty.Digit;
-                    baseInstance.Accuracy = baseProperty.Accuracy;
-                    baseInstance.PropertyInstance = this.CreatePropertyInstanceByTag(baseInstance.Tag);
+                    dbalProperty.PropertyName = baseProperty.PropertyName;
+                    dbalProperty.PropertyUnit = baseProperty.PropertyUnit;
+                    dbalProperty.ParameterValue = baseProperty.ParameterValue;
+                    dbalProperty.ParameterUnit = baseProperty.ParameterUnit;
+                    dbalProperty.Digit = baseProperty.Digit;
+                    dbalProperty.Accuracy = baseProperty.Accuracy;
+                    dbalProperty.PropertyInstance = this.CreatePropertyInstanceByTag(dbalProperty.Tag);
                 }
             }
         }

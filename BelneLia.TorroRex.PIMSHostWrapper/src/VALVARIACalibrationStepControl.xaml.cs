@@ -99,16 +99,16 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 //fill up grid data for Input weight check
                 InputWeightGrid.ViewModel = newValue as IValvariaViewModel;
 
-                var initialCtrl = newValue.GetChildByType("VALVARIAInitialParametersViewModel");
-                if (initialCtrl != null)
+                var initialParametersViewModel = newValue.GetChildByType("VALVARIAInitialParametersViewModel");
+                if (initialParametersViewModel != null)
                 {
                    // The initial-parameter view model is given the same first tower, so both grids
                    // show data for the tower that starts out current.
                    if (towerlist != null && towerlist.Count > 0)
-                       initialCtrl.RunCommand("SetCurrentTower", towerlist.First());
-                   initialCtrl.BuildData();
+                       initialParametersViewModel.RunCommand("SetCurrentTower", towerlist.First());
+                   initialParametersViewModel.BuildData();
                 }
-                InititalParameterGrid.ViewModel = initialCtrl as IValvariaViewModel;
+                InititalParameterGrid.ViewModel = initialParametersViewModel as IValvariaViewModel;
             }
         }
 
@@ -152,12 +152,12 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             VALVARIACommandGeneralResult args = new VALVARIACommandGeneralResult();
             ViewModel.RunCommand("GenerateInitialValues", null);
 
-            var initialCtrl = ViewModel.GetChildByType("VALVARIAInitialParametersViewModel");
-            if (initialCtrl != null)
+            var initialParametersViewModel = ViewModel.GetChildByType("VALVARIAInitialParametersViewModel");
+            if (initialParametersViewModel != null)
             {
                 // The initial-parameter data is rebuilt after new initial values are generated, so
                 // its grid shows them.
-                initialCtrl.BuildData();
+                initialParametersViewModel.BuildData();
             }
         }
 
@@ -196,28 +196,28 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         {
             // Each of the three boxes gets its validation rules replaced by a single non-negative
             // rule. A box with no binding on Text is skipped.
-            Binding bidingExpression = BindingOperations.GetBinding(ConvTolTextBox, TextBox.TextProperty);
+            Binding binding = BindingOperations.GetBinding(ConvTolTextBox, TextBox.TextProperty);
 
-            if (bidingExpression != null)
+            if (binding != null)
             {
-                bidingExpression.ValidationRules.Clear();
-                bidingExpression.ValidationRules.Add(new SlicenceNonNegativeRule());
+                binding.ValidationRules.Clear();
+                binding.ValidationRules.Add(new SlicenceNonNegativeRule());
             }
 
-            bidingExpression = BindingOperations.GetBinding(MaxIterationTextBox, TextBox.TextProperty);
+            binding = BindingOperations.GetBinding(MaxIterationTextBox, TextBox.TextProperty);
 
-            if (bidingExpression != null)
+            if (binding != null)
             {
-                bidingExpression.ValidationRules.Clear();
-                bidingExpression.ValidationRules.Add(new SlicenceNonNegativeRule());
+                binding.ValidationRules.Clear();
+                binding.ValidationRules.Add(new SlicenceNonNegativeRule());
             }
 
-            bidingExpression = BindingOperations.GetBinding(CreepStepSizeTextBox, TextBox.TextProperty);
+            binding = BindingOperations.GetBinding(CreepStepSizeTextBox, TextBox.TextProperty);
 
-            if (bidingExpression != null)
+            if (binding != null)
             {
-                bidingExpression.ValidationRules.Clear();
-                bidingExpression.ValidationRules.Add(new SlicenceNonNegativeRule());
+                binding.ValidationRules.Clear();
+                binding.ValidationRules.Add(new SlicenceNonNegativeRule());
             }
         }
 

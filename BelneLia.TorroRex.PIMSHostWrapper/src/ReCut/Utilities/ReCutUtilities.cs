@@ -934,9 +934,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
 
             // The predefined value is taken as Celsius, converted to SI, and then converted to the
             // requested unit. An unknown dimension or unit fails inside the lookup chain.
-            IValvariaUnitValue siUV = GetUnitValue("Temperature", "C", unitTable);
+            IValvariaUnitValue celsiusUV = GetUnitValue("Temperature", "C", unitTable);
             IValvariaUnitValue currentUV = GetUnitValue("Temperature", currentUnit, unitTable);
-            double siValue = siUV.ConvertToSI(value);
+            double siValue = celsiusUV.ConvertToSI(value);
             return (currentUV.ConvertSIToThis(siValue)).ToString();
         }
 
@@ -950,9 +950,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
         {
             double value = VALVARIAPreDefineValue.IBP;
 
-            IValvariaUnitValue siUV = GetUnitValue("Temperature", "C", unitTable);
+            IValvariaUnitValue celsiusUV = GetUnitValue("Temperature", "C", unitTable);
             IValvariaUnitValue currentUV = GetUnitValue("Temperature", currentUnit, unitTable);
-            double siValue = siUV.ConvertToSI(value);
+            double siValue = celsiusUV.ConvertToSI(value);
             return (currentUV.ConvertSIToThis(siValue)).ToString();
         }
 
