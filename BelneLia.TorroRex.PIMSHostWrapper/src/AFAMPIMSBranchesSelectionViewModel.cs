@@ -174,24 +174,24 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
         }
 
-        private void SetCheckColValue(bool? ret)
+        private void SetCheckColValue(bool? isChecked)
         {
             // The handler is detached while the header value is written, so mirroring the rows'
             // state into the header does not feed back through Checkcol_PropertyChanged into every
             // row and then round again through RawData_PropertyChanged.
             _checkCol.PropertyChanged -= new PropertyChangedEventHandler(Checkcol_PropertyChanged);
-            CheckCol.IsChecked = ret;
+            CheckCol.IsChecked = isChecked;
             _checkCol.PropertyChanged += new PropertyChangedEventHandler(Checkcol_PropertyChanged);
         }
 
-        private void SendOperation(string v)
+        private void SendOperation(string status)
         {
             // The Status field carries a keyword such as "ShowIndicatorWait" for subscribers, not
             // display text.
             EventAggregator.GetEvent<VALVARIAUpdateAllPIMSTablesEvent>().Publish(new VALVARIAUpdateAllPIMSTablesEventArgs() 
             {
                 Operation = OperationType.NextStep,
-                Status = v,
+                Status = status,
             });
         }
 
@@ -915,13 +915,13 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
                     break;
                 case "EnableGridControl":
-                    BindingDataTable table1 = (BindingDataTable)Table;
+                    BindingDataTable table = (BindingDataTable)Table;
                     for (int i = 0; i < Table.Rows.Count; i++)
                     {
-                        table1.Rows[i][0].IsReadOnly = false;
+                        table.Rows[i][0].IsReadOnly = false;
                     }
 
-                    table1.Columns[0].IsReadOnly = false;
+                    table.Columns[0].IsReadOnly = false;
                     break;
             }
         }

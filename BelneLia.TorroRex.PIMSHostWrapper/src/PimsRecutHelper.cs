@@ -124,9 +124,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     {
                         XmlElement cutNode = xmlDocument.CreateElement("Cut");
                         mapsNode.AppendChild(cutNode);
-                        XmlAttribute attrib2 = xmlDocument.CreateAttribute("Name");
-                        attrib2.Value = item.Key;
-                        cutNode.Attributes.Append(attrib2);
+                        XmlAttribute cutAttrib = xmlDocument.CreateAttribute("Name");
+                        cutAttrib.Value = item.Key;
+                        cutNode.Attributes.Append(cutAttrib);
                         foreach (var prop in item.Value)
                         {
                             XmlElement propNode = xmlDocument.CreateElement("Prop");

@@ -39,8 +39,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             // Modes whose lookup yields null are skipped, so the result may be empty.
             foreach (Mode m in pscAssays)
             {
-                List<Property> temp = m.GetProperties(propTag);
-                temp?.ForEach(p =>
+                List<Property> modeProperties = m.GetProperties(propTag);
+                modeProperties?.ForEach(p =>
                 {
                     props.Add(p);
                 });

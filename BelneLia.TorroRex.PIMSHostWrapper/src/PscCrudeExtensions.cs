@@ -25,10 +25,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
             // Copying then reassigning keeps the same pattern as the other add helpers, and a null
             // cut is still appended.
-            List<Cut> temp = pscCrude.Cuts.ToList();
-            temp.Add(pscCut);
+            List<Cut> cuts = pscCrude.Cuts.ToList();
+            cuts.Add(pscCut);
 
-            pscCrude.Cuts = temp;
+            pscCrude.Cuts = cuts;
         }
 
         /// <summary>
@@ -197,9 +197,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         {
             // Throws when Properties is null, unlike the crude and cut add helpers, which check
             // their arguments first.
-            List<Property> temp = src.Properties.ToList();
-            temp.Add(prop);
-            src.Properties = temp;
+            List<Property> properties = src.Properties.ToList();
+            properties.Add(prop);
+            src.Properties = properties;
         }
 
         /// <summary>

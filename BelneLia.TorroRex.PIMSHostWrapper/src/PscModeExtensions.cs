@@ -72,10 +72,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
             // The list is rebuilt and reassigned rather than added to in place, so the setter
             // always receives a new list.
-            List<Crude> temp = mode.Crudes.ToList();
-            temp.Add(crude);
+            List<Crude> crudes = mode.Crudes.ToList();
+            crudes.Add(crude);
 
-            mode.Crudes = temp;
+            mode.Crudes = crudes;
         }
     }
 }

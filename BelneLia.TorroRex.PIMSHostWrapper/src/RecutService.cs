@@ -689,11 +689,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 // Empty tags never match, so current-model assays without a PIMS tag cannot
                 // overwrite PIMS entries.
-                AFAMUIAssay test = currentModelAssays.Find(x => !string.IsNullOrEmpty(x.Tag) && string.Equals(x.Tag, assaypims.Tag));
-                if (test != null)
+                AFAMUIAssay currentModelAssay = currentModelAssays.Find(x => !string.IsNullOrEmpty(x.Tag) && string.Equals(x.Tag, assaypims.Tag));
+                if (currentModelAssay != null)
                 {
-                    assaypims.AssayName = test.AssayName;
-                    assaypims.Source = test.Source;
+                    assaypims.AssayName = currentModelAssay.AssayName;
+                    assaypims.Source = currentModelAssay.Source;
                 }
             }
 

@@ -71,8 +71,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 }
                 else
                 {
-                    var unitval1 = VALVARIAUtility.GetUnitValueFromUnitDimensionNameAndUnitValueName(valvariaUnitTable, olePropInst.UnitDimensionName, unitval);
-                    value = propValue.GetValueInUnits(unitval1);
+                    var unitValue = VALVARIAUtility.GetUnitValueFromUnitDimensionNameAndUnitValueName(valvariaUnitTable, olePropInst.UnitDimensionName, unitval);
+                    value = propValue.GetValueInUnits(unitValue);
                 }
             }
 

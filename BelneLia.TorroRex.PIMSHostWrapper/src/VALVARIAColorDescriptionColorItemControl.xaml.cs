@@ -100,11 +100,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             var xmldoc = new XElement(presentationNamespace + "DataTemplate");
             // "{Binding Path=.}" binds to the whole content object, so the description's ToString
             // text is shown in red at size 30.
-            var temp = new XElement(presentationNamespace + "TextBlock",
+            var textBlock = new XElement(presentationNamespace + "TextBlock",
                 new XAttribute("Text", "{Binding Path=.}"),
                 new XAttribute("Foreground", "Red"),
                 new XAttribute("FontSize", "30"));
-            xmldoc.Add(temp);
+            xmldoc.Add(textBlock);
             // The "as" cast yields null if the parsed root is not a DataTemplate, and null would
             // then become the property default.
             var textTemplate = XamlReader.Load(xmldoc.CreateReader()) as DataTemplate;

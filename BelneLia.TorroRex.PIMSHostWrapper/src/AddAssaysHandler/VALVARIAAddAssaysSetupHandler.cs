@@ -167,8 +167,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.AddAssaysHandler
 
             // If even one item is for all branches, every branch is rebuilt; otherwise only the
             // current branch is.
-            var sItem = e.Items.FirstOrDefault(x => x.IsAddedToAllBranches);
-            if (sItem == null)
+            var allBranchesItem = e.Items.FirstOrDefault(x => x.IsAddedToAllBranches);
+            if (allBranchesItem == null)
             {
                 EventAggregator.GetEvent<VALVARIABuildSetupEvent>().Publish(new VALVARIABuildSetupEventArgs
                 {

@@ -2323,9 +2323,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
             {
                 string cutName = cutInformation.CutName;
 
-                IValvariaCutDescription temCut = assayTable.Cuts.CreateCut();
+                IValvariaCutDescription cut = assayTable.Cuts.CreateCut();
 
-                temCut.Name = cutName;
+                cut.Name = cutName;
 
                 // A hypothetical cut is defined by a temperature range. Any other cut is defined
                 // by a component name.
@@ -2336,12 +2336,12 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
                     string unitStrng = cutInformation.Unit;
 
                     IValvariaUnitValue uv = VALVARIAUtility.GetUnitValueFromDimensionAndUnit(valvariaUnitTable, "Temperature", unitStrng);
-                    temCut.LowerTemperature.SetValueInUnits(lowerTemper, uv);
-                    temCut.UpperTemperature.SetValueInUnits(upperTemper, uv);
+                    cut.LowerTemperature.SetValueInUnits(lowerTemper, uv);
+                    cut.UpperTemperature.SetValueInUnits(upperTemper, uv);
                 }
                 else
                 {
-                    temCut.ComponentName = cutInformation.ComponentName;
+                    cut.ComponentName = cutInformation.ComponentName;
                 }
             }
         }
@@ -2656,19 +2656,19 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
             string pimsCrudeName = crudeTag;
 
             //Find Pims Crude Name By PIMS Structure in Assay
-            string pimsCrudeName1 = FindPimsCrudeNameByPimsStructure(crudeTag, option);
+            string structureCrudeName = FindPimsCrudeNameByPimsStructure(crudeTag, option);
 
-            if (!String.IsNullOrEmpty(pimsCrudeName1))
+            if (!String.IsNullOrEmpty(structureCrudeName))
             {
-                pimsCrudeName = pimsCrudeName1;
+                pimsCrudeName = structureCrudeName;
             }
             #endregion
 
             #region Find Pims Crude Name By given Tag Of PIMS Buy Structure
-            string pimsCrudeName2 = FindPimsCrudeNameFromBuyStructure(crudeTag);
-            if (!String.IsNullOrEmpty(pimsCrudeName2))
+            string buyCrudeName = FindPimsCrudeNameFromBuyStructure(crudeTag);
+            if (!String.IsNullOrEmpty(buyCrudeName))
             {
-                pimsCrudeName = pimsCrudeName2;
+                pimsCrudeName = buyCrudeName;
             }
             #endregion
 
