@@ -409,8 +409,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         {
             List<BindingDataColumn> columns = new List<BindingDataColumn>();
             // Binding paths are built from the same indices used to read DataColumns, so changing
-            // an index moves both together. The literal column 0 used for locking in Go and
-            // "EnableGridControl" must stay equal to _isCheckedIndex.
+            // an index moves both together.
             VALVARIADataColumnWithSetting isSelectable = new VALVARIADataColumnWithSetting("[" + _isCheckedIndex + "]")
             {
                 DefaultDataType = DataRow.BooleanType,
@@ -684,10 +683,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             BindingDataTable table = (BindingDataTable)Table;
             for (int i = 0; i < Table.Rows.Count; i++)
             {
-                table.Rows[i][0].IsReadOnly = true;
+                table.Rows[i][_isCheckedIndex].IsReadOnly = true;
             }
 
-            table.Columns[0].IsReadOnly = true;
+            table.Columns[_isCheckedIndex].IsReadOnly = true;
 
             List<string> completedBranches = new List<string>();
             foreach (VALVARIADataRecord record in RawData.DataRecords)
@@ -918,10 +917,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     BindingDataTable table = (BindingDataTable)Table;
                     for (int i = 0; i < Table.Rows.Count; i++)
                     {
-                        table.Rows[i][0].IsReadOnly = false;
+                        table.Rows[i][_isCheckedIndex].IsReadOnly = false;
                     }
 
-                    table.Columns[0].IsReadOnly = false;
+                    table.Columns[_isCheckedIndex].IsReadOnly = false;
                     break;
             }
         }

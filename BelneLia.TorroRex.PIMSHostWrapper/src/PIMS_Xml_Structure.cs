@@ -1,3 +1,4 @@
+using BelneLia.TorroRex.UI.Infrastructure;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
@@ -326,7 +327,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// Defaults to 1e30 rather than 0, so a property whose Value was never set is not read as a
         /// real zero.
         /// </summary>
-        double _value = 1e30;
+        double _value = VALVARIAPreDefineValue.PimsEmptyValue;
 
         [DataMember]
         public double Value

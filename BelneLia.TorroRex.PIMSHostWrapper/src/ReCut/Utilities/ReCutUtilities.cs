@@ -24,11 +24,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
     public static class ReCutUtilities
     {
         /// <summary>
-        /// define the number 1.0E+30
-        /// </summary>
-        private const double d1E30 = 1e+30;
-
-        /// <summary>
         /// the dbal property name
         /// </summary>
         private const string DBALPropertyName = "DBAL";
@@ -1600,7 +1595,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
             // while -32765 is returned unchanged.
             if (dv <= -32766)
             {
-                dv = d1E30;//for anything <= -32766, coerce to 1.0E30
+                dv = VALVARIAPreDefineValue.PimsEmptyValue;//for anything <= -32766, coerce to 1.0E30
             }
             return dv;
         }
