@@ -97,7 +97,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 }
 
                 //fill up grid data for Input weight check
-                InputWeightGrid.ViewModel = newValue as IValvariaViewModel;
+                InputWeightGrid.ViewModel = newValue;
 
                 var initialParametersViewModel = newValue.GetChildByType("VALVARIAInitialParametersViewModel");
                 if (initialParametersViewModel != null)
@@ -108,7 +108,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                        initialParametersViewModel.RunCommand("SetCurrentTower", towerlist.First());
                    initialParametersViewModel.BuildData();
                 }
-                InititalParameterGrid.ViewModel = initialParametersViewModel as IValvariaViewModel;
+                InititalParameterGrid.ViewModel = initialParametersViewModel;
             }
         }
 
