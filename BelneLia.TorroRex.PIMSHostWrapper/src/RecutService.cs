@@ -2568,8 +2568,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
         public List<AFAMUIPropertyCutMap> GetUIPropertyCutMap()
         {
-            var output = GetUIPropertyCutMapFromRecutMapping();
-            return output;
+            return GetUIPropertyCutMapFromRecutMapping();
         }
 
         public List<AFAMUIPropertyCutMap> GetUIPropertyCutMapFromRecutMapping()

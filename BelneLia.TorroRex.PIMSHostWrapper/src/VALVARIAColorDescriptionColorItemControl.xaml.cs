@@ -107,8 +107,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             xmldoc.Add(textBlock);
             // The "as" cast yields null if the parsed root is not a DataTemplate, and null would
             // then become the property default.
-            var textTemplate = XamlReader.Load(xmldoc.CreateReader()) as DataTemplate;
-            return textTemplate;
+            return XamlReader.Load(xmldoc.CreateReader()) as DataTemplate;
         }
         public object Description
         {

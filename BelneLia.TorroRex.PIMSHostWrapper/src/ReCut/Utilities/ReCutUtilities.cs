@@ -2105,8 +2105,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
             switch (paramType)
             {
                 case ValvariaValueType.Integer:
-                    int paramIntVaue = insSource.Parameter.IntegerValue;
-                    insDestination.Parameter.IntegerValue = paramIntVaue;
+                    insDestination.Parameter.IntegerValue = insSource.Parameter.IntegerValue;
                     // Non-Real parameters are copied as they are and marked Valid, whatever state
                     // they had in the source.
                     insDestination.Parameter.State = ValvariaValueState.Valid;
@@ -2144,14 +2143,12 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
                     break;
 
                 case ValvariaValueType.Boolean:
-                    bool paramBoolValue = insSource.Parameter.BooleanValue;
-                    insDestination.Parameter.BooleanValue = paramBoolValue;
+                    insDestination.Parameter.BooleanValue = insSource.Parameter.BooleanValue;
                     insDestination.Parameter.State = ValvariaValueState.Valid;
                     break;
 
                 case ValvariaValueType.DateTime:
-                    DateTime paramDateValue = insSource.Parameter.DateTimeValue;
-                    insDestination.Parameter.DateTimeValue = paramDateValue;
+                    insDestination.Parameter.DateTimeValue = insSource.Parameter.DateTimeValue;
                     insDestination.Parameter.State = ValvariaValueState.Valid;
                     break;
 
