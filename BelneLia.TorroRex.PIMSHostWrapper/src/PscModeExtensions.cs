@@ -38,12 +38,12 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 return null;
             }
 
-            foreach (Crude m in pscMode.Crudes)
+            foreach (Crude crude in pscMode.Crudes)
             {
-                List<Property> rt = m.GetProperties(propTag);
+                List<Property> crudeProperties = crude.GetProperties(propTag);
                 // Crudes that return null, for example because they have no cuts, contribute
                 // nothing.
-                rt?.ForEach(p =>
+                crudeProperties?.ForEach(p =>
                 {
                     props.Add(p);
                 });
@@ -72,10 +72,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
             // The list is rebuilt and reassigned rather than added to in place, so the setter
             // always receives a new list.
-            List<Crude> temp = mode.Crudes.ToList();
-            temp.Add(crude);
+            List<Crude> crudes = mode.Crudes.ToList();
+            crudes.Add(crude);
 
-            mode.Crudes = temp;
+            mode.Crudes = crudes;
         }
     }
 }

@@ -56,7 +56,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
         private CrudeBasisType _crudeBasis = CrudeBasisType.Volume;
 
-        //Filtered property added for file feature 6359
+        //Filtered property
         List<string> filteredPropertiesList = new List<string>() { "*IFVT", "IFVT", "FVT", "IFBP", "FBP", "IIVT", "IVT", "IIBP", "IBP" };
 
         #endregion Properties
@@ -689,11 +689,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 // Empty tags never match, so current-model assays without a PIMS tag cannot
                 // overwrite PIMS entries.
-                AFAMUIAssay test = currentModelAssays.Find(x => !string.IsNullOrEmpty(x.Tag) && string.Equals(x.Tag, assaypims.Tag));
-                if (test != null)
+                AFAMUIAssay currentModelAssay = currentModelAssays.Find(x => !string.IsNullOrEmpty(x.Tag) && string.Equals(x.Tag, assaypims.Tag));
+                if (currentModelAssay != null)
                 {
-                    assaypims.AssayName = test.AssayName;
-                    assaypims.Source = test.Source;
+                    assaypims.AssayName = currentModelAssay.AssayName;
+                    assaypims.Source = currentModelAssay.Source;
                 }
             }
 
@@ -720,7 +720,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     if (!string.IsNullOrEmpty(mappingAssay.Source))
                     {
                         //If user saved a Currentmodel from a simulation then a psc file was saved that won't work
-                        //for a simulation ie from pims. Currently only saving one PSC file. FS 6359 & FS 5971
+                        //for a simulation ie from pims. Currently only saving one PSC file.
                         if (String.Equals(mappingAssay.Source, VALVARIAPimsAssayFinder.CurrentModelSource))
                         {
                             var assayFoundInCurrentModel = currentModelAssays.Find(x => String.Equals(x.AssayName, mappingAssay.AssayName));
@@ -794,7 +794,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         {
                             var tag = crude.Name;
 
-                            // 6359 Filter out simulation inputs as buy streams
+                            // Filter out simulation inputs as buy streams
                             if (!tag.Contains("!"))
                             {
                                 var assayName = GetAssayNameFromCrude(tag, crude);
@@ -1721,7 +1721,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
 
 
-            // 6868-LA reset description and units from PropertyMapDictionary
+            // reset description and units from PropertyMapDictionary
             foreach (var uiProperty in uiProperties)
             {
                 if (PropertyMapDictionary.ContainsKey(uiProperty.Tag))
@@ -1831,8 +1831,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
             foreach (VALVARIAMode mode in PIMSStructure.Modes)
             {
-                int VBALPropertyIndex = -1;
-                int WBALPropertyIndex = -1;
+                int spgaPropertyIndex = -1;
+                int spgPropertyIndex = -1;
                 // A mode with a null Crudes list is skipped.
                 if (mode.Crudes == null)
                 {
@@ -1866,24 +1866,24 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                                                 if (!string.IsNullOrEmpty(property.Description) && property.Description.Contains(Air1) && spgaExists == -1)
                                                 {
                                                     AddUIPropertyFromPims(uiProperties, property, valvariaPropertyTag + "A");
-                                                    VBALPropertyIndex = uiProperties.Count - 1;
-                                                    if (WBALPropertyIndex >= 0)
+                                                    spgaPropertyIndex = uiProperties.Count - 1;
+                                                    if (spgPropertyIndex >= 0)
                                                     {
-                                                        AFAMUIProperty uiProperty = uiProperties[VBALPropertyIndex];
-                                                        uiProperties.RemoveAt(VBALPropertyIndex);
-                                                        uiProperties.Insert(WBALPropertyIndex + 1, uiProperty);
+                                                        AFAMUIProperty uiProperty = uiProperties[spgaPropertyIndex];
+                                                        uiProperties.RemoveAt(spgaPropertyIndex);
+                                                        uiProperties.Insert(spgPropertyIndex + 1, uiProperty);
                                                     }
                                                 }
                                                 else if ((string.IsNullOrEmpty(property.Description) || !property.Description.Contains(Air1)) && spgaNonAirExists == -1)
                                                 {
                                                     AddUIPropertyFromPims(uiProperties, property, valvariaPropertyTag);
-                                                    WBALPropertyIndex = uiProperties.Count - 1;
-                                                    if (VBALPropertyIndex >= 0)
+                                                    spgPropertyIndex = uiProperties.Count - 1;
+                                                    if (spgaPropertyIndex >= 0)
                                                     {
-                                                        AFAMUIProperty uiProperty = uiProperties[VBALPropertyIndex];
-                                                        uiProperties.RemoveAt(VBALPropertyIndex);
+                                                        AFAMUIProperty uiProperty = uiProperties[spgaPropertyIndex];
+                                                        uiProperties.RemoveAt(spgaPropertyIndex);
                                                         uiProperties.Add(uiProperty);
-                                                        VBALPropertyIndex = uiProperties.Count - 1;
+                                                        spgaPropertyIndex = uiProperties.Count - 1;
                                                     }
                                                 }
                                             }
@@ -2104,7 +2104,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
 
 
-            // FS 6359
             if (uiProperty.PropertyInstance != null && uiProperty.PropertyInstance.Property != null)
             {
                 // These compare the property object with strings, so only the SpecialPropertyTags
@@ -2258,8 +2257,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// </summary>
         private void AddPropertyDBAL()
         {
-            var tagsFromPIMS = GetUIPropertiesFromPIMS();
-            int indexDBAL = tagsFromPIMS.FindIndex(x => String.Equals(x.Tag, DBAL));
+            var propertiesFromPIMS = GetUIPropertiesFromPIMS();
+            int indexDBAL = propertiesFromPIMS.FindIndex(x => String.Equals(x.Tag, DBAL));
             if (indexDBAL != -1)
             {
                 if (!PropertyMapDictionary.ContainsKey(DBAL))
@@ -2269,7 +2268,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
                 string baseTag = String.Empty;
                 // WBAL Base?
-                if (tagsFromPIMS.FindIndex(x => string.Equals(x.Tag, WBAL)) != -1)
+                if (propertiesFromPIMS.FindIndex(x => string.Equals(x.Tag, WBAL)) != -1)
                 {
                     baseTag = WBAL;
                 }
@@ -2277,19 +2276,19 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 {
                     baseTag = VBAL;
                 }
-                var baseInstance = PropertyMapDictionary[DBAL];
-                baseInstance.Tag = DBAL;
-                baseInstance.Descrption = VALVARIABasicScreensResource.TextDeferredCut;
+                var dbalProperty = PropertyMapDictionary[DBAL];
+                dbalProperty.Tag = DBAL;
+                dbalProperty.Descrption = VALVARIABasicScreensResource.TextDeferredCut;
                 AFAMUIProperty baseProperty = null;
                 if (PropertyMapDictionary.TryGetValue(baseTag, out baseProperty))
                 {
-                    baseInstance.PropertyName = baseProperty.PropertyName;
-                    baseInstance.PropertyUnit = baseProperty.PropertyUnit;
-                    baseInstance.ParameterValue = baseProperty.ParameterValue;
-                    baseInstance.ParameterUnit = baseProperty.ParameterUnit;
-                    baseInstance.Digit = baseProperty.Digit;
-                    baseInstance.Accuracy = baseProperty.Accuracy;
-                    baseInstance.PropertyInstance = this.CreatePropertyInstanceByTag(baseInstance.Tag);
+                    dbalProperty.PropertyName = baseProperty.PropertyName;
+                    dbalProperty.PropertyUnit = baseProperty.PropertyUnit;
+                    dbalProperty.ParameterValue = baseProperty.ParameterValue;
+                    dbalProperty.ParameterUnit = baseProperty.ParameterUnit;
+                    dbalProperty.Digit = baseProperty.Digit;
+                    dbalProperty.Accuracy = baseProperty.Accuracy;
+                    dbalProperty.PropertyInstance = this.CreatePropertyInstanceByTag(dbalProperty.Tag);
                 }
             }
         }
@@ -2569,8 +2568,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
         public List<AFAMUIPropertyCutMap> GetUIPropertyCutMap()
         {
-            var output = GetUIPropertyCutMapFromRecutMapping();
-            return output;
+            return GetUIPropertyCutMapFromRecutMapping();
         }
 
         public List<AFAMUIPropertyCutMap> GetUIPropertyCutMapFromRecutMapping()

@@ -24,11 +24,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
     public static class ReCutUtilities
     {
         /// <summary>
-        /// define the number 1.0E+30
-        /// </summary>
-        private const double d1E30 = 1e+30;
-
-        /// <summary>
         /// the dbal property name
         /// </summary>
         private const string DBALPropertyName = "DBAL";
@@ -628,7 +623,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
                                         }
                                         else if (j < dbalCuts.Count - 1)
                                         {
-                                            // bug 417623 - replace cut made the IBP incorrect when one dbal is seperate into two.
+                                            // replace cut made the IBP incorrect when one dbal is seperate into two.
                                             lastDBALIndex = j + 1;
                                         }
                                         else
@@ -934,9 +929,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
 
             // The predefined value is taken as Celsius, converted to SI, and then converted to the
             // requested unit. An unknown dimension or unit fails inside the lookup chain.
-            IValvariaUnitValue siUV = GetUnitValue("Temperature", "C", unitTable);
+            IValvariaUnitValue celsiusUV = GetUnitValue("Temperature", "C", unitTable);
             IValvariaUnitValue currentUV = GetUnitValue("Temperature", currentUnit, unitTable);
-            double siValue = siUV.ConvertToSI(value);
+            double siValue = celsiusUV.ConvertToSI(value);
             return (currentUV.ConvertSIToThis(siValue)).ToString();
         }
 
@@ -950,9 +945,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
         {
             double value = VALVARIAPreDefineValue.IBP;
 
-            IValvariaUnitValue siUV = GetUnitValue("Temperature", "C", unitTable);
+            IValvariaUnitValue celsiusUV = GetUnitValue("Temperature", "C", unitTable);
             IValvariaUnitValue currentUV = GetUnitValue("Temperature", currentUnit, unitTable);
-            double siValue = siUV.ConvertToSI(value);
+            double siValue = celsiusUV.ConvertToSI(value);
             return (currentUV.ConvertSIToThis(siValue)).ToString();
         }
 
@@ -1600,7 +1595,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
             // while -32765 is returned unchanged.
             if (dv <= -32766)
             {
-                dv = d1E30;//for anything <= -32766, coerce to 1.0E30
+                dv = VALVARIAPreDefineValue.PimsEmptyValue;//for anything <= -32766, coerce to 1.0E30
             }
             return dv;
         }
@@ -2110,8 +2105,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
             switch (paramType)
             {
                 case ValvariaValueType.Integer:
-                    int paramIntVaue = insSource.Parameter.IntegerValue;
-                    insDestination.Parameter.IntegerValue = paramIntVaue;
+                    insDestination.Parameter.IntegerValue = insSource.Parameter.IntegerValue;
                     // Non-Real parameters are copied as they are and marked Valid, whatever state
                     // they had in the source.
                     insDestination.Parameter.State = ValvariaValueState.Valid;
@@ -2149,14 +2143,12 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
                     break;
 
                 case ValvariaValueType.Boolean:
-                    bool paramBoolValue = insSource.Parameter.BooleanValue;
-                    insDestination.Parameter.BooleanValue = paramBoolValue;
+                    insDestination.Parameter.BooleanValue = insSource.Parameter.BooleanValue;
                     insDestination.Parameter.State = ValvariaValueState.Valid;
                     break;
 
                 case ValvariaValueType.DateTime:
-                    DateTime paramDateValue = insSource.Parameter.DateTimeValue;
-                    insDestination.Parameter.DateTimeValue = paramDateValue;
+                    insDestination.Parameter.DateTimeValue = insSource.Parameter.DateTimeValue;
                     insDestination.Parameter.State = ValvariaValueState.Valid;
                     break;
 
@@ -2323,9 +2315,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
             {
                 string cutName = cutInformation.CutName;
 
-                IValvariaCutDescription temCut = assayTable.Cuts.CreateCut();
+                IValvariaCutDescription cut = assayTable.Cuts.CreateCut();
 
-                temCut.Name = cutName;
+                cut.Name = cutName;
 
                 // A hypothetical cut is defined by a temperature range. Any other cut is defined
                 // by a component name.
@@ -2336,12 +2328,12 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
                     string unitStrng = cutInformation.Unit;
 
                     IValvariaUnitValue uv = VALVARIAUtility.GetUnitValueFromDimensionAndUnit(valvariaUnitTable, "Temperature", unitStrng);
-                    temCut.LowerTemperature.SetValueInUnits(lowerTemper, uv);
-                    temCut.UpperTemperature.SetValueInUnits(upperTemper, uv);
+                    cut.LowerTemperature.SetValueInUnits(lowerTemper, uv);
+                    cut.UpperTemperature.SetValueInUnits(upperTemper, uv);
                 }
                 else
                 {
-                    temCut.ComponentName = cutInformation.ComponentName;
+                    cut.ComponentName = cutInformation.ComponentName;
                 }
             }
         }
@@ -2647,7 +2639,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
             }
         }
 
-        //for bug 417635, need exit the std crude name in PIMS structure by the given tag.
+        //need exit the std crude name in PIMS structure by the given tag.
         public static string GetPimsCrudeNameFromTag(string crudeTag, IValvariaOptions option)
         {
             #region Find Pims Crude Name by given Tag Of PIMS Structure
@@ -2656,19 +2648,19 @@ namespace BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities
             string pimsCrudeName = crudeTag;
 
             //Find Pims Crude Name By PIMS Structure in Assay
-            string pimsCrudeName1 = FindPimsCrudeNameByPimsStructure(crudeTag, option);
+            string structureCrudeName = FindPimsCrudeNameByPimsStructure(crudeTag, option);
 
-            if (!String.IsNullOrEmpty(pimsCrudeName1))
+            if (!String.IsNullOrEmpty(structureCrudeName))
             {
-                pimsCrudeName = pimsCrudeName1;
+                pimsCrudeName = structureCrudeName;
             }
             #endregion
 
             #region Find Pims Crude Name By given Tag Of PIMS Buy Structure
-            string pimsCrudeName2 = FindPimsCrudeNameFromBuyStructure(crudeTag);
-            if (!String.IsNullOrEmpty(pimsCrudeName2))
+            string buyCrudeName = FindPimsCrudeNameFromBuyStructure(crudeTag);
+            if (!String.IsNullOrEmpty(buyCrudeName))
             {
-                pimsCrudeName = pimsCrudeName2;
+                pimsCrudeName = buyCrudeName;
             }
             #endregion
 
