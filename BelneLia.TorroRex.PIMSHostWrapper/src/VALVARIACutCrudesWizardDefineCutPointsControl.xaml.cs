@@ -99,10 +99,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             if (assayBranchNames == null || assayBranchNames.Count() == 0)
                 return;
 
-            // mb drives the grid's visibility and mb1 the notice's. Each holds one binding per
-            // tab, so exactly one of the two is shown.
-            MultiBinding mb = new MultiBinding();
-            MultiBinding mb1 = new MultiBinding();
+            // gridVisibility drives the grid's visibility and noticeVisibility the notice's. Each
+            // holds one binding per tab, so exactly one of the two is shown.
+            MultiBinding gridVisibility = new MultiBinding();
+            MultiBinding noticeVisibility = new MultiBinding();
 
             foreach (string assayBranchName in assayBranchNames)
             {
@@ -131,11 +131,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
                 // Each tab contributes its CutMapTable as read here, bound as the object itself.
                 // The converters total its rows with those of every other tab.
-                Binding binding = new Binding {Source = cutMapControl.CutMapTable, Path = new PropertyPath(".")};
-                mb.Bindings.Add(binding);
+                Binding gridTableBinding = new Binding {Source = cutMapControl.CutMapTable, Path = new PropertyPath(".")};
+                gridVisibility.Bindings.Add(gridTableBinding);
                 
-                Binding binding1 = new Binding {Source = cutMapControl.CutMapTable, Path = new PropertyPath(".")};
-                mb1.Bindings.Add(binding1);
+                Binding noticeTableBinding = new Binding {Source = cutMapControl.CutMapTable, Path = new PropertyPath(".")};
+                noticeVisibility.Bindings.Add(noticeTableBinding);
                 
                 tcDefineCutPoints.Items.Add(tabItem);
 
@@ -149,13 +149,13 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             // Converters are assigned after the loop, once every tab's table is in the bindings.
             // Example: tables with 0 and 4 rows total 4, so the grid is visible and the notice
             // collapsed; all empty gives the reverse.
-            mb.Converter = new VALVARIADataSourcesToVisibilityConverter();
+            gridVisibility.Converter = new VALVARIADataSourcesToVisibilityConverter();
             
-            BindingOperations.SetBinding(DefineCutPointsGrid, VisibilityProperty, mb);
+            BindingOperations.SetBinding(DefineCutPointsGrid, VisibilityProperty, gridVisibility);
             
-            mb1.Converter = new VALVARIADataSourcesToNoExcelTextBlockVisibilityConverter();
+            noticeVisibility.Converter = new VALVARIADataSourcesToNoExcelTextBlockVisibilityConverter();
             
-            BindingOperations.SetBinding(NoExcelTextBlock, VisibilityProperty, mb1);
+            BindingOperations.SetBinding(NoExcelTextBlock, VisibilityProperty, noticeVisibility);
         }
 
 
