@@ -595,10 +595,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 string strFBP = rd[FBPIndex].ToString();
                 if (!String.Equals(strFBP, "FBP"))
                 {
-                    double m_val = double.NaN;
-                    if (GetDoubleValue(strFBP, out m_val))
+                    double parsedValue = double.NaN;
+                    if (GetDoubleValue(strFBP, out parsedValue))
                     {
-                        value = m_val;
+                        value = parsedValue;
                     }
                 }
             }
@@ -613,10 +613,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             if (rd[IBPIndex] != null)
             {
                 string strIBP = rd[IBPIndex].ToString();
-                double m_val = double.NaN;
-                if (GetDoubleValue(strIBP, out m_val))
+                double parsedValue = double.NaN;
+                if (GetDoubleValue(strIBP, out parsedValue))
                 {
-                    value = m_val;
+                    value = parsedValue;
                 }
             }
             return value;

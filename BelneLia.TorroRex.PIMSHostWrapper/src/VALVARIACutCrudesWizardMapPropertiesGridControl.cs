@@ -824,10 +824,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     UpdateValvariaDataTagToRecord(uiProperty, record);
                 }
                 int index = VALVARIACutCrudesWzdMapPropertiesIndexes.AMProperty;
-                var tag1 = record.Tag as VALVARIADataTag;
-                if (tag1 != null)
+                var recordTag = record.Tag as VALVARIADataTag;
+                if (recordTag != null)
                 {
-                    record[index] = VALVARIAUtility.GetDescriptionStringFromParameter(tag1.PropertyParameter, vm.ValvariaCase.CurrentUnits);
+                    record[index] = VALVARIAUtility.GetDescriptionStringFromParameter(recordTag.PropertyParameter, vm.ValvariaCase.CurrentUnits);
                 }
             }
         }

@@ -963,12 +963,12 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     UpdateValvariaDataTagToRecord(uiProperty, record);
                 }
                 int col = VALVARIACutCrudesWzdMapPropertiesIndexes.AMProperty;
-                VALVARIADataTag tempTag = record.Tag as VALVARIADataTag;
-                if (tempTag != null)
+                VALVARIADataTag recordTag = record.Tag as VALVARIADataTag;
+                if (recordTag != null)
                 {
                     // The displayed text is rebuilt from the tag, even when no UI property was
                     // updated.
-                    record[col] = VALVARIAUtility.GetDescriptionStringFromParameter(tempTag.PropertyParameter, vm.ValvariaCase.CurrentUnits);
+                    record[col] = VALVARIAUtility.GetDescriptionStringFromParameter(recordTag.PropertyParameter, vm.ValvariaCase.CurrentUnits);
                 }
             }
         }

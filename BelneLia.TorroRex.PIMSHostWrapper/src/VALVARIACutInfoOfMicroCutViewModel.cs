@@ -119,10 +119,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     VALVARIACommandGeneralResult result = new VALVARIACommandGeneralResult();
                     this.Parent.RunCommand("GetCutUnit", result);
 
-                    ComponentPropertyValueAndUnit tmp = result.Result as ComponentPropertyValueAndUnit;
-                    if (tmp != null)
+                    ComponentPropertyValueAndUnit cutUnit = result.Result as ComponentPropertyValueAndUnit;
+                    if (cutUnit != null)
                     {
-                        this._cutUnit = tmp;
+                        this._cutUnit = cutUnit;
                     }
                 }
 
