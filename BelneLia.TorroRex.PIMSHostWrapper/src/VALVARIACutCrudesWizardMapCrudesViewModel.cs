@@ -1003,8 +1003,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
         private void RemoveAssaysInList(List<string> fromPimsInCaseAssayNames)
         {
-            string assayDataType = "VALVARIACutCrudesWizardTransferDataViewModel";
-            VALVARIACutCrudesWizardTransferDataViewModel transDataVm = this.FindChildViewModel(assayDataType) as VALVARIACutCrudesWizardTransferDataViewModel;
+            string transferDataType = "VALVARIACutCrudesWizardTransferDataViewModel";
+            VALVARIACutCrudesWizardTransferDataViewModel transDataVm = this.FindChildViewModel(transferDataType) as VALVARIACutCrudesWizardTransferDataViewModel;
 
             if (transDataVm != null)
             {
@@ -1018,9 +1018,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 }
 
             });
-            var IValvariaWorkSpace = this.UnityContainer.Resolve<IValvariaDocument>().GetCurrentCaseModel();
-            if (IValvariaWorkSpace != null)
-                IValvariaWorkSpace.UpdateChildren();
+            var caseModel = this.UnityContainer.Resolve<IValvariaDocument>().GetCurrentCaseModel();
+            if (caseModel != null)
+                caseModel.UpdateChildren();
         }
 
         private void ChangeAssayDataSourceToCurrentModel(List<string> fromPimsInCaseAssayNames)
@@ -1613,8 +1613,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 else
                     OnAssayDataSourceChanged(record);
 
-                string assayDataType = "VALVARIACutCrudesWizardTransferDataViewModel";
-                VALVARIACutCrudesWizardTransferDataViewModel transDataVm = this.FindChildViewModel(assayDataType) as VALVARIACutCrudesWizardTransferDataViewModel;
+                string transferDataType = "VALVARIACutCrudesWizardTransferDataViewModel";
+                VALVARIACutCrudesWizardTransferDataViewModel transDataVm = this.FindChildViewModel(transferDataType) as VALVARIACutCrudesWizardTransferDataViewModel;
 
                 if (transDataVm != null)
                 {
