@@ -293,8 +293,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             ViewModel.RunCommand("IsNewFvtColumn", cmdResult);
             if (cmdResult.Result is bool)
             {
-                bool temp = (bool)cmdResult.Result;
-                result = temp;
+                result = (bool)cmdResult.Result;
             }
             return result;
         }
@@ -307,8 +306,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             ViewModel.RunCommand("IsCutCodeColumn", cmdResult);
             if (cmdResult.Result is bool)
             {
-                bool temp = (bool)cmdResult.Result;
-                result = temp;
+                result = (bool)cmdResult.Result;
             }
             return result;
         }
@@ -522,8 +520,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             ViewModel.RunCommand("IsCutDescriptionColumn", cmdResult);
             if (cmdResult.Result is bool)
             {
-                bool temp = (bool)cmdResult.Result;
-                result = temp;
+                result = (bool)cmdResult.Result;
             }
             return result;
         }
@@ -535,8 +532,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             ViewModel.RunCommand("IsPureComponentRow", cmdResult);
             if (cmdResult.Result is bool)
             {
-                bool temp = (bool)cmdResult.Result;
-                result = temp;
+                result = (bool)cmdResult.Result;
             }
             return result;
         }
