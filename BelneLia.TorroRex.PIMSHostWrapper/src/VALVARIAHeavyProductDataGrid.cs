@@ -287,7 +287,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     {
                         if (item is BindingDataColumn)
                         {
-                            VALVARIADataTag tag = ((item as BindingDataColumn) as DataColumn).Tag as VALVARIADataTag;
+                            VALVARIADataTag tag = item.Tag as VALVARIADataTag;
                             if (tag != null)
                             {
                                 // Unlike the row branch, MassFlow columns are not filtered out
