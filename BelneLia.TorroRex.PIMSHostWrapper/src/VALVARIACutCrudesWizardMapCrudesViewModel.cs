@@ -1605,7 +1605,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 // Choosing the library source opens a dialog. If the user cancels it,
                 // CheckLibraryAssayMap clears the source and returns false, and this handler then
                 // returns early, so _isChanged stays unset and no event is published.
-                if(string.Equals(record.DataColumns[3] as string,Localization.VALVARIABasicScreensResource.TextFromLibrarySource))
+                if(string.Equals(record.DataColumns[VALVARIACutCrudesWzdMapCrudesIndexes.AssayDataSource] as string,Localization.VALVARIABasicScreensResource.TextFromLibrarySource))
                 {
                     if (!CheckLibraryAssayMap(record))
                         return;
