@@ -384,7 +384,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                             int iRowIndex = e.Cell.Row.DataTable.Rows.IndexOf(e.Cell.Row);
                             if (IBPCol == IBPIndex)
                             {
-                                //#828442, HYSYS dll limits user to enter a IBP value which smaller than previous cut's IBP, only when the previous cut is a not cut case.
+                                //HYSYS dll limits user to enter a IBP value which smaller than previous cut's IBP, only when the previous cut is a not cut case.
                                 if (iRowIndex > 0)
                                 {
                                     VALVARIADataRecord preCutRd = (e.Cell.Row.DataTable.Rows[iRowIndex - 1] as BindingDataRow).DataItem as VALVARIADataRecord;
@@ -430,7 +430,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                             else if (IBPCol == FBPIndex)
                             {
 
-                                //#828444, HYSYS dll limit user enter a FBP which larger than next cut's FBP, only when next cut is not a cut case, excepct the top cut's FBP can be "FBP".
+                                //HYSYS dll limit user enter a FBP which larger than next cut's FBP, only when next cut is not a cut case, excepct the top cut's FBP can be "FBP".
                                 if (iRowIndex < e.Cell.Row.DataTable.Rows.Count - 1)
                                 {
                                     int nextRowIndex = iRowIndex + 1;

@@ -35,10 +35,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         private bool _AssayMapChangedInMappingDialog;
         Dictionary<string, string> _DuplicateAssayNameDic = new Dictionary<string, string>();
 
-        // Fix to Bug#216015 (An unhandled exception is throw when click "Cancel" button in setup wizard.)
+        // Fix: An unhandled exception is throw when click "Cancel" button in setup wizard.
         private List<string> _crudeTagsFromPims;
 
-        // Fix to bug#215974. (Should check if need move zero disabled columns or not)
+        // Fix: Should check if need move zero disabled columns or not
         private VALVARIADataColumnWithSetting _checkBoxCol;
 
         private bool _isChanged;
@@ -571,7 +571,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         }
 
         /// <summary>
-        /// Bug#203193 When run setup assistant to import an old case,all drop down list items and right bottom of the grid is empty.
+        /// When run setup assistant to import an old case,all drop down list items and right bottom of the grid is empty.
         /// In old case if a 'IValvariaCutCrudesSetUp' object created by engine, then the Sources property will be a empty list.
         /// We have to forcely add all the source kinds.
         /// </summary>
@@ -731,7 +731,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
         }
 
-        // Bug#216015 (An unhandled exception is throw when click "Cancel" button in setup wizard.)
+        // Fix: An unhandled exception is throw when click "Cancel" button in setup wizard.
         private List<string> CrudeTagsFromPims
         {
             get
@@ -810,7 +810,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
         }
 
-        // Fix to bug#215974. (Should check if need move zero disabled columns or not)
+        // Fix: Should check if need move zero disabled columns or not
         private VALVARIADataColumnWithSetting CheckBoxCol
         {
             get { return _checkBoxCol; }
@@ -1235,7 +1235,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             List<SelectorButtonItem> buttonItems = new List<SelectorButtonItem>();
             foreach (string curItem in assaySources)
             {
-                // Bug#203114, set "Library Assay" button'sSetIsEnabled to false
+                // Set "Library Assay" button'sSetIsEnabled to false
                 if (string.Equals(curItem, TextFromLibrarySource))
                 {
                     buttonItems.Add(new SelectorButtonItem(curItem, false, Localization.VALVARIABasicScreensResource.ToolTipMapLibraryAssay));
@@ -1481,7 +1481,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                             {
                                 IDataCell cell = row[column];
                                 List<string> items = FindItems(uiAssay, colIndex);
-                                // for "None", clear the ItemsSource completely, 'Bug#215111 Crude Type should set to None if it created from "Define Crude Assay Sources" step'.
+                                // for "None", clear the ItemsSource completely, 'Crude Type should set to None if it created from "Define Crude Assay Sources" step'.
                                 if (string.Equals(assayDataSource, TextNoneSource) && colIndex == VALVARIACutCrudesWzdMapCrudesIndexes.BranchOrLibCrude)
                                 {
                                     items.Clear();
@@ -1550,7 +1550,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 return false;
             });
 
-            // Fix to bug#215974. (Should check if need move zero disabled columns or not)
+            // Fix: Should check if need move zero disabled columns or not
             CheckBoxCol.PropertyChanged -= new PropertyChangedEventHandler(CheckBoxCol_PropertyChanged);
             // Zero rows, including an empty grid, gives false. All rows gives true, and anything
             // in between gives null, the mixed state.
@@ -1636,7 +1636,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             base.EventAggregator.GetEvent<VALVARIAPimsHandleAllBranchRecutListEvent>().Publish(eventArgs);
         }
 
-        //Bug#215338 Cannot type assay name if selected "Map Library Assay" from assay source combox box,findlibraryAssaysWindow coded here
+        //Fix: Cannot type assay name if selected "Map Library Assay" from assay source combox box,findlibraryAssaysWindow coded here
         private bool CheckLibraryAssayMap(VALVARIADataRecord record)
         {
             string mapAssayName = string.Empty;
@@ -2009,7 +2009,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     if (foundUiAssay != null)
                     {
                         IDataCell assayNameCell = row[assayNameColIndex];
-                        // Fix to bug#264108 (The default value of assay name is wrong in map crudes step)
+                        // Fix: The default value of assay name is wrong in map crudes step
                         List<string> assayNames = new List<string>();
                         if (foundUiAssay.AssayNames != null)
                         {
@@ -2155,7 +2155,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     string dataSource = record[dataSourceIndex] as string;
                     string branchOrLibCrudeName = record[branchOrLibCrudeIndex] as string;
 
-                    // Bug#216015 (An unhandled exception is throw when click "Cancel" button in setup wizard.)
+                    // Fix: An unhandled exception is throw when click "Cancel" button in setup wizard.
                     string strCurrentlyUsedInPims = CrudeTagsFromPims.Contains(tag) ? VALVARIAPimsRecutSetupSupport.CurrentlyUsedInPims.Yes : VALVARIAPimsRecutSetupSupport.CurrentlyUsedInPims.No;
 
                     string strActionDefault = VALVARIAPimsRecutSetupSupport.Action.GetDefaultAction(strCurrentlyUsedInPims, !string.IsNullOrEmpty(crudeName));
@@ -2193,7 +2193,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
                     if (Table != null)
                     {
-                        // Fix to bug#235731
                         DataRow row = Table.Rows.FirstOrDefault(r => r[tagIndex].Value as string == tag);
 
                         if (row != null)
@@ -2271,7 +2270,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 if (cutCrudesVm.CutCrudeObject != null && cutCrudesVm.CutCrudeObject.SetupList != null)
                 {
-                    // Bug#216998 - The assays create from others should not be cleared before the branch is selected. So move this line before ClearCrudeMap.
+                    // The assays create from others should not be cleared before the branch is selected. So move this line before ClearCrudeMap.
                     List<IValvariaCutCrudesSetUp> newAssaysSetUpList = GetSetupListForNewAssays(cutCrudesVm.CutCrudeObject.SetupList);
                     // Update the setup infos for the current cut crude show on in the panel.
                     // Here should do the following things:
@@ -2292,7 +2291,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         }
                     });
 
-                    // Bug#193213 - Added assays should be kept when switch branch in map crudes.
+                    // Added assays should be kept when switch branch in map crudes.
                     if (newAssaysSetUpList.Count > 0)
                     {
                         foreach (IValvariaCutCrudesSetUp newSetUp in newAssaysSetUpList)
@@ -2581,7 +2580,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 canBeNavigated = true;
             }
 
-            //Bug#217062 Click next button disabled
+            //Fix: Click next button disabled
             else if (string.Equals(oldStepType, transferDataType))
             {
                 canBeNavigated = true;
@@ -2609,7 +2608,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         }
 
         /// <summary>
-        /// Bug#215967 Should warning user when he choose a set of assays in Retrieve Property steps,but tempoorly not available from current model 
+        /// Should warning user when he choose a set of assays in Retrieve Property steps,but tempoorly not available from current model 
         /// (when VALVARIA get a set of assays from fixed pims branch such as recut1,but no assay avaiable in current model from this set)
         /// </summary>
         /// <param name="commandname"></param>

@@ -27,7 +27,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             if (MainGrid._dataGrid != null)
             {
                 //Now this control is not represented a really grid as its column header was still visible.
-                MainGrid._dataGrid.RowHeaderWidth = 130;//B3214366 Twweak the column width of summary for some zoom setting
+                MainGrid._dataGrid.RowHeaderWidth = 130;//Twweak the column width of summary for some zoom setting
                 // The style is cleared before the template is set, and a new style is applied only
                 // after that.
                 MainGrid._dataGrid.RowHeaderStyle = null;
