@@ -971,14 +971,14 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     VALVARIADataRecord rd = targetRow.DataItem as VALVARIADataRecord;
                     if (rd != null && !ReCutUtilities.IsBlankRow(rd))
                     {
-                        MenuItem _specificHeaderMenuItem = new MenuItem()
+                        MenuItem removeCutMenuItem = new MenuItem()
                         {
                             Command = RemoveCutCommand,
                             Header = VALVARIABasicScreensResource.MenuItem_RemoveCut,
                             CommandParameter = rd
                         };
-                        _specificHeaderMenuItem.HorizontalAlignment = HorizontalAlignment.Left;
-                        e.DefaultContextMenu.Items.Insert(0, _specificHeaderMenuItem);
+                        removeCutMenuItem.HorizontalAlignment = HorizontalAlignment.Left;
+                        e.DefaultContextMenu.Items.Insert(0, removeCutMenuItem);
                     }
                 }
             }

@@ -893,7 +893,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 return;
             }
 
-            IValvariaUnitSet _unitSet = vm.ValvariaCase.CurrentUnits;
+            IValvariaUnitSet unitSet = vm.ValvariaCase.CurrentUnits;
             if (!(dr.Tag is VALVARIADataTag))
             {
                 dr.Tag = new VALVARIADataTag();
@@ -908,7 +908,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 ins = UIProperty.PropertyInstance;
             }
             tag.PropertyInstance = ins;
-            tag.PropertyParameter = VALVARIAUtility.GetPropertyParameterFromInstance(ins, _unitSet);
+            tag.PropertyParameter = VALVARIAUtility.GetPropertyParameterFromInstance(ins, unitSet);
             tag.Case = vm.ValvariaCase;
             tag.PropertyParameter.Record = dr;
             if (UIProperty != null && UIProperty.PropertyInstance != null && UIProperty.PropertyInstance.Property != null)

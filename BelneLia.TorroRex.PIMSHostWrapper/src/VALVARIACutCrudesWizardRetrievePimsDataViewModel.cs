@@ -44,20 +44,20 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             // The constructor returns early when there is no current case or no PIMS tables,
             // leaving SelectedUnit empty and the warning state at its default, because the
             // commands are already built and the remaining code needs the case.
-            IValvariaDocument _mainDataModel = UnityContainer.Resolve<IValvariaDocument>();
-            if (_mainDataModel.GetCurrentCase() == null)
+            IValvariaDocument document = UnityContainer.Resolve<IValvariaDocument>();
+            if (document.GetCurrentCase() == null)
             {
                 return;
             }
-            IValvariaPIMSTables _pimstable = _mainDataModel.GetCurrentCase().PIMSTables;
-            if (_pimstable == null)
+            IValvariaPIMSTables pimsTable = document.GetCurrentCase().PIMSTables;
+            if (pimsTable == null)
             {
                 return;
             }
 
             // A unit set stored earlier in the case marks this step as completed at once. Because
             // of this, reopening the wizard does not ask for a unit again.
-            string unit = _pimstable.GetPIMSDataJson("UnitSet");
+            string unit = pimsTable.GetPIMSDataJson("UnitSet");
             if (!string.IsNullOrEmpty(unit))
             {
                 // Setting SelectedUnit here runs its setter, which calls OnWzdUnitSetChanged,

@@ -156,19 +156,19 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         {
             get
             {
-                List<String> _mappedPropertyTags = new List<String>();
+                List<String> mappedPropertyTags = new List<String>();
 
                 // Empty when the current case has no PIMS tables, so new cuts then get no property
                 // map entries.
                 if (PimsTable != null)
                 {
-                    _mappedPropertyTags = PimsTable.PropInfoList
+                    mappedPropertyTags = PimsTable.PropInfoList
                                         .Where(x => x.AssayManagerPropInstance != null)
                                         .Select(x => x.PIMSPropertyCode)
                                         .ToList();
                 }
 
-                return _mappedPropertyTags;
+                return mappedPropertyTags;
             }
         }
 
