@@ -142,8 +142,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         public void InitializeProperties(IValvariaCase valvariaCase)
         {
             var wizardVM = this.Parent as VALVARIAWizardViewModel;
-            var crudesVms = GetHostCutCrudesVms(wizardVM);
-            this.CutCrudesVms = crudesVms;
+            this.CutCrudesVms = GetHostCutCrudesVms(wizardVM);
         }
 
         private IValvariaViewModel GetPimsAssaysModel()

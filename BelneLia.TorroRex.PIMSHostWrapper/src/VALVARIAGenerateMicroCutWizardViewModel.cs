@@ -52,16 +52,14 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     // the base class.
                     if (args != null)
                     {
-                        string aCut = args.ToString();
-                        HelpId = aCut;
+                        HelpId = args.ToString();
                         return;
                     }
                     break;
                 case "SetHeaderText":
                     if (args != null)
                     {
-                        string aHeaderText = args.ToString();
-                        HeaderText = aHeaderText;
+                        HeaderText = args.ToString();
                         return;
                     }
                     break;
