@@ -384,7 +384,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                             int iRowIndex = e.Cell.Row.DataTable.Rows.IndexOf(e.Cell.Row);
                             if (IBPCol == IBPIndex)
                             {
-                                //#828442, HYSYS dll limits user to enter a IBP value which smaller than previous cut's IBP, only when the previous cut is a not cut case.
+                                //HYSYS dll limits user to enter a IBP value which smaller than previous cut's IBP, only when the previous cut is a not cut case.
                                 if (iRowIndex > 0)
                                 {
                                     VALVARIADataRecord preCutRd = (e.Cell.Row.DataTable.Rows[iRowIndex - 1] as BindingDataRow).DataItem as VALVARIADataRecord;
@@ -430,7 +430,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                             else if (IBPCol == FBPIndex)
                             {
 
-                                //#828444, HYSYS dll limit user enter a FBP which larger than next cut's FBP, only when next cut is not a cut case, excepct the top cut's FBP can be "FBP".
+                                //HYSYS dll limit user enter a FBP which larger than next cut's FBP, only when next cut is not a cut case, excepct the top cut's FBP can be "FBP".
                                 if (iRowIndex < e.Cell.Row.DataTable.Rows.Count - 1)
                                 {
                                     int nextRowIndex = iRowIndex + 1;
@@ -595,10 +595,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 string strFBP = rd[FBPIndex].ToString();
                 if (!String.Equals(strFBP, "FBP"))
                 {
-                    double m_val = double.NaN;
-                    if (GetDoubleValue(strFBP, out m_val))
+                    double parsedValue = double.NaN;
+                    if (GetDoubleValue(strFBP, out parsedValue))
                     {
-                        value = m_val;
+                        value = parsedValue;
                     }
                 }
             }
@@ -613,10 +613,10 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             if (rd[IBPIndex] != null)
             {
                 string strIBP = rd[IBPIndex].ToString();
-                double m_val = double.NaN;
-                if (GetDoubleValue(strIBP, out m_val))
+                double parsedValue = double.NaN;
+                if (GetDoubleValue(strIBP, out parsedValue))
                 {
-                    value = m_val;
+                    value = parsedValue;
                 }
             }
             return value;
@@ -971,14 +971,14 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     VALVARIADataRecord rd = targetRow.DataItem as VALVARIADataRecord;
                     if (rd != null && !ReCutUtilities.IsBlankRow(rd))
                     {
-                        MenuItem _specificHeaderMenuItem = new MenuItem()
+                        MenuItem removeCutMenuItem = new MenuItem()
                         {
                             Command = RemoveCutCommand,
                             Header = VALVARIABasicScreensResource.MenuItem_RemoveCut,
                             CommandParameter = rd
                         };
-                        _specificHeaderMenuItem.HorizontalAlignment = HorizontalAlignment.Left;
-                        e.DefaultContextMenu.Items.Insert(0, _specificHeaderMenuItem);
+                        removeCutMenuItem.HorizontalAlignment = HorizontalAlignment.Left;
+                        e.DefaultContextMenu.Items.Insert(0, removeCutMenuItem);
                     }
                 }
             }
