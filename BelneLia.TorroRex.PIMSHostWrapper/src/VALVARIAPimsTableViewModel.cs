@@ -525,7 +525,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 // instance is used instead.
                 if (_pimsTable == null)
                 {
-                    IValvariaDocument valvariaDoc = (IValvariaDocument)UnityContainer.Resolve<IValvariaDocument>();
+                    IValvariaDocument valvariaDoc = UnityContainer.Resolve<IValvariaDocument>();
                     IValvariaCase curCase = valvariaDoc.GetCurrentCase();
                     _pimsTable = curCase.PIMSTables;
 

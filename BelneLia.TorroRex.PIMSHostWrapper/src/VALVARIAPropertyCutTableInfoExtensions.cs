@@ -16,7 +16,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             object adjustmentValue = null;
             if (info.AdjustmentValue.HasValue)
             {
-                adjustmentValue = (double) info.AdjustmentValue.Value;
+                adjustmentValue = info.AdjustmentValue.Value;
             }
             else
             {

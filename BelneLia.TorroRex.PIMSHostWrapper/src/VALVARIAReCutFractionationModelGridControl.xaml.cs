@@ -115,8 +115,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             int TopIndex = VALVARIAPimsRecutFracModelColIndexes.SITop;
             int BottomIndex = VALVARIAPimsRecutFracModelColIndexes.SIBottom;
 
-            int IBPColIndex = (int)VALVARIAPimsRecutFracModelColIndexes.NewIBP;
-            int FBPColIndex = (int)VALVARIAPimsRecutFracModelColIndexes.NewFBP;
+            int IBPColIndex = VALVARIAPimsRecutFracModelColIndexes.NewIBP;
+            int FBPColIndex = VALVARIAPimsRecutFracModelColIndexes.NewFBP;
             int rowIndex = e.Cell.Row.DataTable.Rows.IndexOf(e.Cell.Row);
             DataRow dataRow = e.Cell.Row.DataTable.Rows[rowIndex];
             int totalCols = e.Cell.Row.DataTable.Columns.Count();

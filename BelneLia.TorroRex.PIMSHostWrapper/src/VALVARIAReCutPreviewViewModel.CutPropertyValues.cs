@@ -141,7 +141,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
                 if (assay.Description != null && assay.Description.Status == BelneLia.TorroRex.Infrastructure.ValvariaAssayStatus.Base)
                 {
-                    IValvariaPropertiesForCutsTable pTable = (IValvariaPropertiesForCutsTable)assay.CreatePropertiesForCutsTable("ReCutTable");
+                    IValvariaPropertiesForCutsTable pTable = assay.CreatePropertiesForCutsTable("ReCutTable");
 
                     foreach (string cut_tag in this.PureComponentTags)
                     {

@@ -63,7 +63,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// </summary>
         public object ButtonContent
         {
-            get { return (object)GetValue(ButtonContentProperty); }
+            get { return GetValue(ButtonContentProperty); }
             set { SetValue(ButtonContentProperty, value); }
         }
 
@@ -85,7 +85,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// </summary>
         public object ButtonToolTip
         {
-            get { return (object)GetValue(ButtonToolTipProperty); }
+            get { return GetValue(ButtonToolTipProperty); }
             set { SetValue(ButtonToolTipProperty, value); }
         }
 
@@ -140,7 +140,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// </summary>
         public object DropDownCommandParameter
         {
-            get { return (object)GetValue(DropDownCommandParameterProperty); }
+            get { return GetValue(DropDownCommandParameterProperty); }
             set { SetValue(DropDownCommandParameterProperty, value); }
         }
 
