@@ -1638,7 +1638,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         {
             // The empty-value marker is matched by exact equality. For example, 1e+30 becomes NaN,
             // while 9.99e+29 passes through unchanged.
-            if (pimsDoubleValue == 1e+30)
+            if (pimsDoubleValue == VALVARIAPreDefineValue.PimsEmptyValue)
             {
                 return double.NaN;
             }

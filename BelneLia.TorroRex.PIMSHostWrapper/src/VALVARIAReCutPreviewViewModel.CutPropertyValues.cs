@@ -165,7 +165,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
                         // -32767.0 marks a cut point that is not set. Cuts with either bound
                         // marked are not defined in the table.
-                        if (VALVARIAComparison.CompareDoubleValue(startPoint, -32767.0) || VALVARIAComparison.CompareDoubleValue(endPoint, -32767.0))
+                        if (VALVARIAComparison.CompareDoubleValue(startPoint, VALVARIAPreDefineValue.FEMPTY) || VALVARIAComparison.CompareDoubleValue(endPoint, VALVARIAPreDefineValue.FEMPTY))
                         {
                             continue;
                         }

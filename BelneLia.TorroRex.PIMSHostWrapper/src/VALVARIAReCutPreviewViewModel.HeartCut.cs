@@ -131,13 +131,13 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     // means the maximum boiling point of the crude, which keeps the cut open ended
                     // at the top.
                     double theActualYield = CutCrudeObject.CutInfoList[iSelIdx].NewIBP;
-                    double isbp = (Math.Abs(theActualYield - (-1000.000)) < VALVARIAPreDefineValue.TOL) ? CutCrudeObject.GetMaxBoilingPoint(UnityContainer) : theActualYield;
+                    double isbp = (Math.Abs(theActualYield - VALVARIAPreDefineValue.PC) < VALVARIAPreDefineValue.TOL) ? CutCrudeObject.GetMaxBoilingPoint(UnityContainer) : theActualYield;
                     double fsbp = CutCrudeObject.CutInfoList[iSelIdx].NewFBP;
 
                     // User input value is actually a fixed value. We should always propogate SI.
                     // Case data to be fetched in SI.
-                    if (!VALVARIAComparison.CompareDoubleValue(isbp, -32767.0) &&
-                        !VALVARIAComparison.CompareDoubleValue(fsbp, -32767.0))
+                    if (!VALVARIAComparison.CompareDoubleValue(isbp, VALVARIAPreDefineValue.FEMPTY) &&
+                        !VALVARIAComparison.CompareDoubleValue(fsbp, VALVARIAPreDefineValue.FEMPTY))
                     {
                         // Boiling points are passed with the cut's own temperature unit so that
                         // CheckCut can interpret them.
@@ -627,13 +627,13 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     // For now using PIMS Code as tag
                     string theCutTag = CutCrudeObject.CutInfoList[iSelIdx].PIMSCutCode;
                     double theActualYield = CutCrudeObject.CutInfoList[iSelIdx].NewIBP;
-                    double isbp = (Math.Abs(theActualYield - (-1000.000)) < VALVARIAPreDefineValue.TOL) ? CutCrudeObject.GetMaxBoilingPoint(UnityContainer) : theActualYield;
+                    double isbp = (Math.Abs(theActualYield - VALVARIAPreDefineValue.PC) < VALVARIAPreDefineValue.TOL) ? CutCrudeObject.GetMaxBoilingPoint(UnityContainer) : theActualYield;
                     double fsbp = CutCrudeObject.CutInfoList[iSelIdx].NewFBP;
 
                     // User input value is actually a fixed value. We should always propogate SI.
                     // Case data to be fetched in SI.
-                    if (!VALVARIAComparison.CompareDoubleValue(isbp, -32767.0) &&
-                        !VALVARIAComparison.CompareDoubleValue(fsbp, -32767.0))
+                    if (!VALVARIAComparison.CompareDoubleValue(isbp, VALVARIAPreDefineValue.FEMPTY) &&
+                        !VALVARIAComparison.CompareDoubleValue(fsbp, VALVARIAPreDefineValue.FEMPTY))
                     {
                         string theUnit = CutCrudeObject.CutInfoList[iSelIdx].TemperatureUnit;
 

@@ -643,7 +643,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     var newIbp = CutCrudeObject.CutInfoList[j].NewIBP;
                     // A stored IBP of -1000 (within TOL) is replaced by the crude object's maximum
                     // boiling point instead of being used as a temperature.
-                    IBP = Math.Abs(newIbp - (-1000.0)) < VALVARIAPreDefineValue.TOL
+                    IBP = Math.Abs(newIbp - VALVARIAPreDefineValue.PC) < VALVARIAPreDefineValue.TOL
                         ? CutCrudeObject.GetMaxBoilingPoint(UnityContainer)
                         : newIbp;
                     FBP = CutCrudeObject.CutInfoList[j].NewFBP;

@@ -394,7 +394,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         VALVARIAProperty property = crude.Properties.Find(x => string.Equals(x.Name, EST));
                         if (property != null)
                         {
-                            property.Value = 1e+30;
+                            property.Value = VALVARIAPreDefineValue.PimsEmptyValue;
                         }
                     }
                 }

@@ -209,7 +209,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                             // A NaN value becomes 1e+30 before the lookup. An Inlined assay can
                             // then overwrite it with its bulk value.
                             if (double.IsNaN(newProp.Value))
-                                newProp.Value = 1e+30;
+                                newProp.Value = VALVARIAPreDefineValue.PimsEmptyValue;
                             if (!string.IsNullOrEmpty(propCode))
                             {
                                 if (PimsTable != null && PimsTable.PropInfoList != null)
@@ -406,7 +406,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                    var propCode = VALVARIAReCutBulkPropertyName.GetPropertyPimsCode(p.Name);
                    // NaN becomes 1e+30 even when the name has no PIMS code and the loop returns
                    // early on the next line.
-                   if (double.IsNaN(p.Value)) p.Value = 1e+30;
+                   if (double.IsNaN(p.Value)) p.Value = VALVARIAPreDefineValue.PimsEmptyValue;
                    if (string.IsNullOrEmpty(propCode)) return;
                    if (PimsTable != null && PimsTable.PropInfoList != null)
                    {
