@@ -107,23 +107,23 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             ArrayList tbp = new ArrayList();
             Dictionary<string, double[]> powerDictionary = new Dictionary<string, double[]>();
 
-            int NoAssaysv1 = assays.Count();
-            int jv1 = -1;
-            for (int ix = 0; ix < NoAssaysv1; ix++)
+            int NoAssays = assays.Count();
+            int assayCounter = -1;
+            for (int ix = 0; ix < NoAssays; ix++)
             {
                 // tbp is cleared for each assay but is not passed on anywhere.
                 tbp.Clear();
                 powerDictionary.Clear();
 
                 // Call SCD for Each Assay.
-                jv1++;
+                assayCounter++;
                 IValvariaAssay assay = assays.ElementAt(ix);
                 VALVARIAReCutAssayValue assayvalue = this.ViewModel.AssayValueList.CreateAssayValue(assay);
                 Dictionary<string, double[]> dict = new Dictionary<string, double[]>();
 
                 string name = assay.Name;
                 string engineassaytag = this.ViewModel.FindAssayTagByAssayName(assay.Name);
-                VALVARIAProgressWindowHelp.RefreshProgress(name, jv1 + 1);
+                VALVARIAProgressWindowHelp.RefreshProgress(name, assayCounter + 1);
 
                 if (assay.Description != null && assay.Description.Status == ValvariaAssayStatus.SampleReady)
                 {
@@ -132,40 +132,40 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
                     string[] AllProdcutTag = this.ViewModel.GetAllProdcutTag();
 
-                    for (int MMMX = 0; MMMX < NoTower; MMMX++)
+                    for (int towerIndex = 0; towerIndex < NoTower; towerIndex++)
                     {
                         // bp and powerDictionary are reset for each tower, so no state from the
                         // previous tower leaks into this simulation.
                         if (bp.Count != 0) { bp.Clear(); }
                         if (powerDictionary.Count != 0) { powerDictionary.Clear(); }
-                        IValvariaCutCrudesTower jij = this.ViewModel.CutCrudeObject.TowerList.Towers.ElementAt(MMMX);
-                        List<string> cutlist1 = new List<string>();
-                        List<string> cutlist2 = new List<string>();
-                        List<string> cutlist240 = new List<string>();
-                        List<string> cutlist402 = new List<string>();
-                        List<string> stu = new List<string>();
+                        IValvariaCutCrudesTower tower = this.ViewModel.CutCrudeObject.TowerList.Towers.ElementAt(towerIndex);
+                        List<string> singularCuts = new List<string>();
+                        List<string> hypoCuts = new List<string>();
+                        List<string> lightInitialPointCuts = new List<string>();
+                        List<string> pureCuts = new List<string>();
+                        List<string> lossCuts = new List<string>();
                         List<string> swingcut = new List<string>();
                         // Cuts are sorted by type, and names are deduplicated within each list.
-                        // Singular cuts are split further into pure-component cuts (cutlist402)
-                        // and the rest (cutlist2).
-                        foreach (IValvariaCutCrudesTowerCut cc in jij.CutList.Cuts)
+                        // Singular cuts are split further into pure-component cuts (pureCuts)
+                        // and the rest (hypoCuts).
+                        foreach (IValvariaCutCrudesTowerCut cc in tower.CutList.Cuts)
                         {
                             VALVARIACutCrudesTowerCutType ccType = VALVARIAReCutFractionationViewModel.GetCalculationCutType(cc.Type);
                             if (ccType == VALVARIACutCrudesTowerCutType.LightInitialPoint)
                             {
-                                if (!cutlist240.Contains(cc.Name))
-                                    cutlist240.Add(cc.Name);
+                                if (!lightInitialPointCuts.Contains(cc.Name))
+                                    lightInitialPointCuts.Add(cc.Name);
                             }
                             if (ccType == VALVARIACutCrudesTowerCutType.SingularCut)
                             {
-                                if (!cutlist1.Contains(cc.Name))
+                                if (!singularCuts.Contains(cc.Name))
                                 {
-                                    cutlist1.Add(cc.Name);
+                                    singularCuts.Add(cc.Name);
                                     if (this.ViewModel.PureComponentTags.Contains(cc.Name))
-                                        cutlist402.Add(cc.Name);
+                                        pureCuts.Add(cc.Name);
                                     else
                                     {
-                                        cutlist2.Add(cc.Name);
+                                        hypoCuts.Add(cc.Name);
                                     }
                                 }
                             }
@@ -178,14 +178,14 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                             } 
                             if (ccType == VALVARIACutCrudesTowerCutType.LossCut)
                             {
-                                if (!stu.Contains(cc.Name))
+                                if (!lossCuts.Contains(cc.Name))
                                 {
-                                    stu.Add(cc.Name);
+                                    lossCuts.Add(cc.Name);
                                 }
                             }
                         }
                         // A tower with no singular cuts is skipped entirely.
-                        if (cutlist1.Count() != 0)
+                        if (singularCuts.Count() != 0)
                         {
                             bool swmode = false;
                             if (swingcut.Count() > 0)
@@ -207,7 +207,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                                     ViewModel.SCDSimulation_SwingUpDown(swingcut_name, "UP");
                                 }
 
-                                this.ViewModel.SCDwithHeartCut_OOMF_MultiTower(assay, cutlist1, cutlist240, cutlist2, cutlist402, stu, AllProdcutTag, componentlist, curvetable, valvariaCalculateAssay, dict, powerDictionary, bp);
+                                this.ViewModel.SCDwithHeartCut_OOMF_MultiTower(assay, singularCuts, lightInitialPointCuts, hypoCuts, pureCuts, lossCuts, AllProdcutTag, componentlist, curvetable, valvariaCalculateAssay, dict, powerDictionary, bp);
                                 IValvariaPropertiesForCutsTable curvetableswingcut1 = assay.CreatePropertiesForCutsTable("ReCutTableSwingPrevious");
                                 curvetableswingcut1.MergeAndOverwrite(curvetable);
                                 // Temperatures are restored before the down passes, so each pass
@@ -242,13 +242,13 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
                                     // Recalculation
                                     IValvariaPropertiesForCutsTable curvetableswingcut2 = assay.CreatePropertiesForCutsTable("ReCutTableSwingDown");
-                                    this.ViewModel.SCDwithHeartCut_OOMF_MultiTower(assay, cutlist1, cutlist240, cutlist2, cutlist402, stu, AllProdcutTag, componentlist, curvetableswingcut2, valvariaCalculateAssay, dict, powerDictionary, bp);
+                                    this.ViewModel.SCDwithHeartCut_OOMF_MultiTower(assay, singularCuts, lightInitialPointCuts, hypoCuts, pureCuts, lossCuts, AllProdcutTag, componentlist, curvetableswingcut2, valvariaCalculateAssay, dict, powerDictionary, bp);
                                     ViewModel.SCDSimulation_SetCutCrudeObjectCutTemp(SCDSimulation_storeCutTempUp, SCDSimulation_storeCutTempDown);
 
                                     // The swing cut's property comes from the difference between
                                     // the previous table and the table just computed. The new
                                     // table then becomes the previous one for the next cut.
-                                    ViewModel.SCDSimulation_CalcSwingCutProperty(swingcut_name, jij, curvetable, curvetableswingcut2, curvetableswingcut1);
+                                    ViewModel.SCDSimulation_CalcSwingCutProperty(swingcut_name, tower, curvetable, curvetableswingcut2, curvetableswingcut1);
                                     curvetableswingcut1.Reset();
                                     curvetableswingcut1.MergeAndOverwrite(curvetableswingcut2);
                                     curvetableswingcut2.Reset();
@@ -256,7 +256,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                             }
                             else
                             {
-                                 this.ViewModel.SCDwithHeartCut_OOMF_MultiTower(assay, cutlist1, cutlist240, cutlist2, cutlist402, stu, AllProdcutTag, componentlist, curvetable, valvariaCalculateAssay, dict, powerDictionary, bp);
+                                 this.ViewModel.SCDwithHeartCut_OOMF_MultiTower(assay, singularCuts, lightInitialPointCuts, hypoCuts, pureCuts, lossCuts, AllProdcutTag, componentlist, curvetable, valvariaCalculateAssay, dict, powerDictionary, bp);
                             }
                             
                         }
