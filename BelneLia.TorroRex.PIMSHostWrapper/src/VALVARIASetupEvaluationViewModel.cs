@@ -1434,7 +1434,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 DataColumnWidth = ColumnWidthSetting[0];
             }
-            BindingDataColumn c_0 = new BindingDataColumn("[0]")
+            BindingDataColumn propertyColumn = new BindingDataColumn("[0]")
             {
                 Header = VALVARIABasicScreensResource.TextPropertyColumn,
                 DefaultDataType = DataRow.StringType,
@@ -1445,7 +1445,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 CanChangeVisibility = false
             };
 
-            ret.Add(c_0);
+            ret.Add(propertyColumn);
             #endregion
 
             #region 1 column
@@ -1454,7 +1454,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 DataColumnWidth = ColumnWidthSetting[1];
             }
-            BindingDataColumn c_1 = new BindingDataColumn("[1]")
+            BindingDataColumn predictedValueColumn = new BindingDataColumn("[1]")
             {
                 Header = VALVARIABasicScreensResource.ColumnHeaderPredictedvalue,
                 DefaultDataType = DataRow.DoubleType,
@@ -1465,7 +1465,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 CellContentHorizontalAlignment = HorizontalAlignment.Right
             };
 
-            ret.Add(c_1);
+            ret.Add(predictedValueColumn);
             #endregion
 
             #region min column
@@ -1474,7 +1474,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 DataColumnWidth = ColumnWidthSetting[_minvalueindex];
             }
-            BindingDataColumn c_3 = new BindingDataColumn("[" + _minvalueindex.ToString() + "]")
+            BindingDataColumn minColumn = new BindingDataColumn("[" + _minvalueindex.ToString() + "]")
             {
                 Header = VALVARIABasicScreensResource.ColumnHeaderMin,
                 DefaultDataType = DataRow.DoubleType,
@@ -1485,7 +1485,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 CellContentHorizontalAlignment = HorizontalAlignment.Right
             };
 
-            ret.Add(c_3);
+            ret.Add(minColumn);
             #endregion
 
             #region max column
@@ -1494,7 +1494,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 DataColumnWidth = ColumnWidthSetting[_maxvalueindex];
             }
-            BindingDataColumn c_4 = new BindingDataColumn("[" + _maxvalueindex.ToString() + "]")
+            BindingDataColumn maxColumn = new BindingDataColumn("[" + _maxvalueindex.ToString() + "]")
             {
                 Header = VALVARIABasicScreensResource.ColumnHeaderMax,
                 DefaultDataType = DataRow.DoubleType,
@@ -1505,7 +1505,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 CellContentHorizontalAlignment = HorizontalAlignment.Right
             };
 
-            ret.Add(c_4);
+            ret.Add(maxColumn);
             #endregion
 
             #region unitindex column
@@ -1514,7 +1514,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 DataColumnWidth = ColumnWidthSetting[_unitindex];
             }
-            BindingDataColumn c_5 = new BindingDataColumn("[" + _unitindex.ToString() + "]")
+            BindingDataColumn unitColumn = new BindingDataColumn("[" + _unitindex.ToString() + "]")
             {
                 Header = VALVARIABasicScreensResource.ColumnHeaderUnit,
                 DefaultDataType = DataRow.StringType,
@@ -1525,7 +1525,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 CellContentHorizontalAlignment = HorizontalAlignment.Right
             };
 
-            ret.Add(c_5);
+            ret.Add(unitColumn);
             #endregion
 
             return ret;
@@ -1546,7 +1546,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             // second set of rows.
             LibraryAssayPropertyRawData.Clear();
 
-            VALVARIADataRecord r_0 = new VALVARIADataRecord();
+            VALVARIADataRecord apiRecord = new VALVARIADataRecord();
             VALVARIADataTag TagAPI = new VALVARIADataTag
             {
                 DataType = VALVARIADataColumnType.Property,
@@ -1555,28 +1555,28 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             //docked issue bug:DOCKED-3213
             if (FilterTable == null || FilterTable.Rows.Count < 1)
             {
-                r_0.DataColumns.Add(VALVARIAPropertyDisplayName.GetDisplayNameFromPropName(TagAPI.Property.Name));
-                r_0.DataColumns.Add(null);
-                r_0.DataColumns.Add(null);
-                r_0.DataColumns.Add(null);
+                apiRecord.DataColumns.Add(VALVARIAPropertyDisplayName.GetDisplayNameFromPropName(TagAPI.Property.Name));
+                apiRecord.DataColumns.Add(null);
+                apiRecord.DataColumns.Add(null);
+                apiRecord.DataColumns.Add(null);
             }
             else
             {
                 VALVARIADataRecord filterRec = (FilterTable.Rows[0] as BindingDataRow).DataItem as VALVARIADataRecord;
-                r_0.DataColumns.Add(filterRec.DataColumns[0]);
+                apiRecord.DataColumns.Add(filterRec.DataColumns[0]);
                 // Filter record columns are read as 0 name, 1 min, 2 max and 3 unit. The unit text
                 // picks the unit the computed value is returned in.
                 double? apivalue = GetWholeCutPropertyValueByRecut(CurrentAssay, TagAPI.Property.Name, filterRec.DataColumns[3].ToString());
-                r_0.DataColumns.Add(apivalue);
-                r_0.DataColumns.Add(filterRec.DataColumns[1]);
-                r_0.DataColumns.Add(filterRec.DataColumns[2]);
-                r_0.DataColumns.Add(filterRec.DataColumns[3]);
+                apiRecord.DataColumns.Add(apivalue);
+                apiRecord.DataColumns.Add(filterRec.DataColumns[1]);
+                apiRecord.DataColumns.Add(filterRec.DataColumns[2]);
+                apiRecord.DataColumns.Add(filterRec.DataColumns[3]);
             }
-            r_0.Tag = TagAPI;
+            apiRecord.Tag = TagAPI;
 
-            LibraryAssayPropertyRawData.DataRecords.Add(r_0);
+            LibraryAssayPropertyRawData.DataRecords.Add(apiRecord);
 
-            VALVARIADataRecord r_1 = new VALVARIADataRecord();
+            VALVARIADataRecord sulRecord = new VALVARIADataRecord();
             VALVARIADataTag TagSUL = new VALVARIADataTag
             {
                 DataType = VALVARIADataColumnType.Property,
@@ -1585,26 +1585,26 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             //docked issue bug:DOCKED-3213
             if (FilterTable == null || FilterTable.Rows.Count < 2)
             {
-                r_1.DataColumns.Add(VALVARIAPropertyDisplayName.GetDisplayNameFromPropName(TagSUL.Property.Name));
-                r_1.DataColumns.Add(null);
-                r_1.DataColumns.Add(null);
-                r_1.DataColumns.Add(null);
+                sulRecord.DataColumns.Add(VALVARIAPropertyDisplayName.GetDisplayNameFromPropName(TagSUL.Property.Name));
+                sulRecord.DataColumns.Add(null);
+                sulRecord.DataColumns.Add(null);
+                sulRecord.DataColumns.Add(null);
             }
             else
             {
                 VALVARIADataRecord filterRec = (FilterTable.Rows[1] as BindingDataRow).DataItem as VALVARIADataRecord;
-                r_1.DataColumns.Add(filterRec.DataColumns[0]);
+                sulRecord.DataColumns.Add(filterRec.DataColumns[0]);
                 double? sulvalue = GetWholeCutPropertyValueByRecut(CurrentAssay, TagSUL.Property.Name, filterRec.DataColumns[3].ToString());
-                r_1.DataColumns.Add(sulvalue);
-                r_1.DataColumns.Add(filterRec.DataColumns[1]);
-                r_1.DataColumns.Add(filterRec.DataColumns[2]);
-                r_1.DataColumns.Add(filterRec.DataColumns[3]);
+                sulRecord.DataColumns.Add(sulvalue);
+                sulRecord.DataColumns.Add(filterRec.DataColumns[1]);
+                sulRecord.DataColumns.Add(filterRec.DataColumns[2]);
+                sulRecord.DataColumns.Add(filterRec.DataColumns[3]);
             }
-            r_1.Tag = TagSUL;
+            sulRecord.Tag = TagSUL;
 
-            LibraryAssayPropertyRawData.DataRecords.Add(r_1);
+            LibraryAssayPropertyRawData.DataRecords.Add(sulRecord);
 
-            VALVARIADataRecord r_2 = new VALVARIADataRecord();
+            VALVARIADataRecord viscRecord = new VALVARIADataRecord();
             VALVARIADataTag TagVISC = new VALVARIADataTag
             {
                 DataType = VALVARIADataColumnType.Property,
@@ -1613,26 +1613,26 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             //docked issue bug:DOCKED-3213
             if (FilterTable == null || FilterTable.Rows.Count < 3)
             {
-                r_2.DataColumns.Add(VALVARIAPropertyDisplayName.GetDisplayNameFromPropName(TagVISC.Property.Name));
-                r_2.DataColumns.Add(null);
-                r_2.DataColumns.Add(null);
-                r_2.DataColumns.Add(null);
+                viscRecord.DataColumns.Add(VALVARIAPropertyDisplayName.GetDisplayNameFromPropName(TagVISC.Property.Name));
+                viscRecord.DataColumns.Add(null);
+                viscRecord.DataColumns.Add(null);
+                viscRecord.DataColumns.Add(null);
             }
             else
             {
                 VALVARIADataRecord filterRec = (FilterTable.Rows[2] as BindingDataRow).DataItem as VALVARIADataRecord;
-                r_2.DataColumns.Add(filterRec.DataColumns[0]);
+                viscRecord.DataColumns.Add(filterRec.DataColumns[0]);
                 double? viscvalue = GetWholeCutPropertyValueByRecut(CurrentAssay, TagVISC.Property.Name, filterRec.DataColumns[3].ToString());
-                r_2.DataColumns.Add(viscvalue);
-                r_2.DataColumns.Add(filterRec.DataColumns[1]);
-                r_2.DataColumns.Add(filterRec.DataColumns[2]);
-                r_2.DataColumns.Add(filterRec.DataColumns[3]);
+                viscRecord.DataColumns.Add(viscvalue);
+                viscRecord.DataColumns.Add(filterRec.DataColumns[1]);
+                viscRecord.DataColumns.Add(filterRec.DataColumns[2]);
+                viscRecord.DataColumns.Add(filterRec.DataColumns[3]);
             }
-            r_2.Tag = TagVISC;
+            viscRecord.Tag = TagVISC;
 
-            LibraryAssayPropertyRawData.DataRecords.Add(r_2);
+            LibraryAssayPropertyRawData.DataRecords.Add(viscRecord);
 
-            VALVARIADataRecord r_3 = new VALVARIADataRecord();
+            VALVARIADataRecord tanRecord = new VALVARIADataRecord();
             VALVARIADataTag TagTAN = new VALVARIADataTag
             {
                 DataType = VALVARIADataColumnType.Property,
@@ -1641,26 +1641,26 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             //docked issue bug:DOCKED-3213
             if (FilterTable == null || FilterTable.Rows.Count < 4)
             {
-                r_3.DataColumns.Add(VALVARIAPropertyDisplayName.GetDisplayNameFromPropName(TagTAN.Property.Name));
-                r_3.DataColumns.Add(null);
-                r_3.DataColumns.Add(null);
-                r_3.DataColumns.Add(null);
+                tanRecord.DataColumns.Add(VALVARIAPropertyDisplayName.GetDisplayNameFromPropName(TagTAN.Property.Name));
+                tanRecord.DataColumns.Add(null);
+                tanRecord.DataColumns.Add(null);
+                tanRecord.DataColumns.Add(null);
             }
             else
             {
                 VALVARIADataRecord filterRec = (FilterTable.Rows[3] as BindingDataRow).DataItem as VALVARIADataRecord;
-                r_3.DataColumns.Add(filterRec.DataColumns[0]);
+                tanRecord.DataColumns.Add(filterRec.DataColumns[0]);
                 double? tanvalue = GetWholeCutPropertyValueByRecut(CurrentAssay, TagTAN.Property.Name, filterRec.DataColumns[3].ToString());
-                r_3.DataColumns.Add(tanvalue);
-                r_3.DataColumns.Add(filterRec.DataColumns[1]);
-                r_3.DataColumns.Add(filterRec.DataColumns[2]);
-                r_3.DataColumns.Add(filterRec.DataColumns[3]);
+                tanRecord.DataColumns.Add(tanvalue);
+                tanRecord.DataColumns.Add(filterRec.DataColumns[1]);
+                tanRecord.DataColumns.Add(filterRec.DataColumns[2]);
+                tanRecord.DataColumns.Add(filterRec.DataColumns[3]);
             }
-            r_3.Tag = TagTAN;
+            tanRecord.Tag = TagTAN;
 
-            LibraryAssayPropertyRawData.DataRecords.Add(r_3);
+            LibraryAssayPropertyRawData.DataRecords.Add(tanRecord);
 
-            VALVARIADataRecord r_4 = new VALVARIADataRecord();
+            VALVARIADataRecord ppRecord = new VALVARIADataRecord();
             VALVARIADataTag TagPP = new VALVARIADataTag
             {
                 DataType = VALVARIADataColumnType.Property,
@@ -1670,24 +1670,24 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             //docked issue bug:DOCKED-3213
             if (FilterTable == null || FilterTable.Rows.Count < 5)
             {
-                r_4.DataColumns.Add(VALVARIAPropertyDisplayName.GetDisplayNameFromPropName(TagPP.Property.Name));
-                r_4.DataColumns.Add(null);
-                r_4.DataColumns.Add(null);
-                r_4.DataColumns.Add(null);
+                ppRecord.DataColumns.Add(VALVARIAPropertyDisplayName.GetDisplayNameFromPropName(TagPP.Property.Name));
+                ppRecord.DataColumns.Add(null);
+                ppRecord.DataColumns.Add(null);
+                ppRecord.DataColumns.Add(null);
             }
             else
             {
                 VALVARIADataRecord filterRec = (FilterTable.Rows[4] as BindingDataRow).DataItem as VALVARIADataRecord;
-                r_4.DataColumns.Add(filterRec.DataColumns[0]);
+                ppRecord.DataColumns.Add(filterRec.DataColumns[0]);
                 double? ppvalue = GetWholeCutPropertyValueByRecut(CurrentAssay, TagPP.Property.Name, filterRec.DataColumns[3].ToString());
-                r_4.DataColumns.Add(ppvalue);
-                r_4.DataColumns.Add(filterRec.DataColumns[1]);
-                r_4.DataColumns.Add(filterRec.DataColumns[2]);
-                r_4.DataColumns.Add(filterRec.DataColumns[3]);
+                ppRecord.DataColumns.Add(ppvalue);
+                ppRecord.DataColumns.Add(filterRec.DataColumns[1]);
+                ppRecord.DataColumns.Add(filterRec.DataColumns[2]);
+                ppRecord.DataColumns.Add(filterRec.DataColumns[3]);
             }
-            r_4.Tag = TagPP;
+            ppRecord.Tag = TagPP;
 
-            LibraryAssayPropertyRawData.DataRecords.Add(r_4);
+            LibraryAssayPropertyRawData.DataRecords.Add(ppRecord);
 
             ret.ItemsSource = LibraryAssayPropertyRawData.DataRecords;
             return ret;
