@@ -1125,7 +1125,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     newCutInfo.NewFBP = cutInfo.NewFBP;
                     newCutInfo.NewIBP = cutInfo.NewIBP;
                     temperatureUnit = newCutInfo.TemperatureUnit;
-                    var temp1 = VALVARIAUtility.getCompNameByDisplayName(UnityContainer, newCutInfo.PIMSCutDescription);
+                    var compName = VALVARIAUtility.getCompNameByDisplayName(UnityContainer, newCutInfo.PIMSCutDescription);
                     IValvariaComponent comp = VALVARIAUtility.GetValvariaComponent(UnityContainer, newCutInfo.PIMSCutDescription);
                     var unitValue = VALVARIAUtility.GetUnitValueFromUnitDimensionNameAndUnitValueName(unitTable, "Temperature", temperatureUnit);
                     // The boiling point is read in the cut's temperature unit. maxPc starts from

@@ -274,7 +274,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     for (int cut = 0; cut < numCol; cut++)
                     {
                         int nYieldPoint = 0;
-                        double[] yyy = null;
+                        double[] distTemp = null;
                         double[] tsimP = null;
                         // With no stored yield curves, the standard numYield points are used.
                         // Otherwise the point count and array come from the stored curve for this
@@ -282,7 +282,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         if (ProdDistYield == null || ProdDistYield.Count() == 0)
                         {
                             nYieldPoint = numYield;
-                            yyy = new double[nYieldPoint];
+                            distTemp = new double[nYieldPoint];
                             tsimP = new double[nYieldPoint];
                             for (int n = 0; n < numYield; n++)
                             {
@@ -293,7 +293,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         {
                             nYieldPoint = ProdDistNum[colName[cut]];
                             tsimP = ProdDistYield[assayName + colName[cut]];
-                            yyy = new double[nYieldPoint];
+                            distTemp = new double[nYieldPoint];
                         }
                         // Yield points are stored in percent and passed to the engine as
                         // fractions, for example 50 becomes 0.5.
@@ -302,8 +302,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                             tsimP[n] = YieldPoints31[n] / 100.0;
                         }
 
-                        pWrapper.GetColumnProductDistCurve(colName[cut], 1, tsimP, yyy, nYieldPoint);
-                        ProdDistTemp.Add(assayName + colName[cut], yyy);
+                        pWrapper.GetColumnProductDistCurve(colName[cut], 1, tsimP, distTemp, nYieldPoint);
+                        ProdDistTemp.Add(assayName + colName[cut], distTemp);
                     }
                     // Standard liquid densities per cut fill wSI_tmp after the pure-component
                     // densities, so CutYieldCalculation sees one density per slot.
