@@ -467,7 +467,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
                     newMappingAssay.AssayName = assay.AssayName;
 
-                    // AssayNames array #2392
+                    // AssayNames array
                     if (newMappingAssay.AssayNames == null)
                     {
                         newMappingAssay.AssayNames = new List<string>();

@@ -1552,7 +1552,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 DataType = VALVARIADataColumnType.Property,
                 Property = proplist.Find("StdLiquidDensity")
             };
-            //docked issue bug:DOCKED-3213
             if (FilterTable == null || FilterTable.Rows.Count < 1)
             {
                 apiRecord.DataColumns.Add(VALVARIAPropertyDisplayName.GetDisplayNameFromPropName(TagAPI.Property.Name));
@@ -1582,7 +1581,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 DataType = VALVARIADataColumnType.Property,
                 Property = proplist.Find("SulfurByWt")
             };
-            //docked issue bug:DOCKED-3213
             if (FilterTable == null || FilterTable.Rows.Count < 2)
             {
                 sulRecord.DataColumns.Add(VALVARIAPropertyDisplayName.GetDisplayNameFromPropName(TagSUL.Property.Name));
@@ -1610,7 +1608,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 DataType = VALVARIADataColumnType.Property,
                 Property = proplist.Find("KinematicViscosity")
             };
-            //docked issue bug:DOCKED-3213
             if (FilterTable == null || FilterTable.Rows.Count < 3)
             {
                 viscRecord.DataColumns.Add(VALVARIAPropertyDisplayName.GetDisplayNameFromPropName(TagVISC.Property.Name));
@@ -1638,7 +1635,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 DataType = VALVARIADataColumnType.Property,
                 Property = proplist.Find("TotalAcidNumber")
             };
-            //docked issue bug:DOCKED-3213
             if (FilterTable == null || FilterTable.Rows.Count < 4)
             {
                 tanRecord.DataColumns.Add(VALVARIAPropertyDisplayName.GetDisplayNameFromPropName(TagTAN.Property.Name));
@@ -1667,7 +1663,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 Property = proplist.Find("PourPoint")
             };
 
-            //docked issue bug:DOCKED-3213
             if (FilterTable == null || FilterTable.Rows.Count < 5)
             {
                 ppRecord.DataColumns.Add(VALVARIAPropertyDisplayName.GetDisplayNameFromPropName(TagPP.Property.Name));
@@ -1693,7 +1688,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             return ret;
         }
 
-        private double? GetWholeCutPropertyValueByRecut(IValvariaAssay assay, string propName, string UnitStr)//DOCKED-2452, uncertainty issue on cr26: All the properties value should be computed in the cut, not the property matrix, the wholecut cut also need to be redefined first before computing the value.
+        private double? GetWholeCutPropertyValueByRecut(IValvariaAssay assay, string propName, string UnitStr)//All the properties value should be computed in the cut, not the property matrix, the wholecut cut also need to be redefined first before computing the value.
         {
             // Returns null for an empty property name or an assay whose status is not OK. The
             // assay itself must not be null.
@@ -1769,7 +1764,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             // Returns if the reference cases are already loaded, so the service is asked only once
             // per view model. This also stops the period list below from being filled twice, since
             // it is appended to rather than replaced.
-            if (RefCaseList.Count > 0) { return; } //DOCKED-3570
+            if (RefCaseList.Count > 0) { return; }
 
             if (AFAMPIMSServiceProxy.GetServiceProxy() != null)
             {
@@ -1866,14 +1861,14 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             }
 
             // For example, "A B" is checked as "AB".
-            string strcode = code.Replace(" ", "");//DOCKED-2208, don't consider the blank space for the latter two characters of PIMS Code.
+            string strcode = code.Replace(" ", "");//don't consider the blank space for the latter two characters of PIMS Code.
 
             if (string.IsNullOrEmpty(strcode))
             {
                 return retVal;
             }
 
-            if (VALVARIAUtility.isValidPropertyPIMSCode(strcode, false))//DOCKED-2208 & user could input other characters if input "!" as the first charcter
+            if (VALVARIAUtility.isValidPropertyPIMSCode(strcode, false))//user could input other characters if input "!" as the first charcter
             {
                 // The lookup uses the upper-cased code, so "abc" counts as a duplicate when the
                 // list holds "ABC". A well-formed duplicate returns false and sets
@@ -2012,7 +2007,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             DistillationUnits _distilUnitData = new DistillationUnits();
             Supplies _suppliesData = new Supplies();
             Cases _caseInfoData = new Cases();
-            Periods _PeriodData = new Periods();//Period issue DOCKED-2702
+            Periods _PeriodData = new Periods();
 
             Units _unitsData = new Units();
 
@@ -2196,7 +2191,6 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// </summary>
         public void RestoreAssayManagerInformation()
         {
-            // DOCKED-3093 
             AFAMPIMSServiceProxy.Proxy.SetAssays((Parent as VALVARIAEvaluationViewModel).AssayManagerAssays);
             AFAMPIMSServiceProxy.Proxy.SetSupplies((Parent as VALVARIAEvaluationViewModel).AssayManagerSupplies);
             AFAMPIMSServiceProxy.Proxy.SetDistUnits((Parent as VALVARIAEvaluationViewModel).AssayManagerDistUnits);
