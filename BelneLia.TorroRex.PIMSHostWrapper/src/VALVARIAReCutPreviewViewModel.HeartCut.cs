@@ -127,11 +127,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 {
                     // For now using PIMS Code as tag
                     string theCutTag = CutCrudeObject.CutInfoList[iSelIdx].PIMSCutCode;
-                    // Despite its name, this holds the new initial boiling point. The value -1000
+                    // This holds the new initial boiling point. The value -1000
                     // means the maximum boiling point of the crude, which keeps the cut open ended
                     // at the top.
-                    double theActualYield = CutCrudeObject.CutInfoList[iSelIdx].NewIBP;
-                    double isbp = (Math.Abs(theActualYield - VALVARIAPreDefineValue.PC) < VALVARIAPreDefineValue.TOL) ? CutCrudeObject.GetMaxBoilingPoint(UnityContainer) : theActualYield;
+                    double theNewIBP = CutCrudeObject.CutInfoList[iSelIdx].NewIBP;
+                    double isbp = (Math.Abs(theNewIBP - VALVARIAPreDefineValue.PC) < VALVARIAPreDefineValue.TOL) ? CutCrudeObject.GetMaxBoilingPoint(UnityContainer) : theNewIBP;
                     double fsbp = CutCrudeObject.CutInfoList[iSelIdx].NewFBP;
 
                     // User input value is actually a fixed value. We should always propogate SI.
@@ -197,28 +197,28 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             if (PureProductCuts.Count() == 0)  // no pure comps are found and only hypo cuts
                 foundPureComps = false;
 
-            // Despite its name, this is the total number of products (pure plus hypothetical),
+            // The total number of products (pure plus hypothetical),
             // used to size the per-product arrays.
-            int intRecoveryRate = numOfPureCut + numOfHypoCut;
+            int numOfProducts = numOfPureCut + numOfHypoCut;
 
             double[] mySCDYrecov = new double[numOfHypoCut];
             double[] woYield = new double[numOfHypoCut];
             double[] wtYield = new double[numOfHypoCut];
-            double[] myYieldTotal = new double[intRecoveryRate];
+            double[] myYieldTotal = new double[numOfProducts];
 
             // Holds the sharp-separation yield fraction of each pure component, used as the fixed
             // bulk-component input to the OOMF run and later as the recorded pure yield.
             double[] DCTempKnot = new double[numOfPureCut];
 
-            double[][] prodDistTemp = new double[intRecoveryRate][];
-            string[] ProdNameTemp = new string[intRecoveryRate]; // actual component or cut name
-            string[] ProdCutTag = new string[intRecoveryRate]; // cut tag
-            bool[] bPureComp = new bool[intRecoveryRate];
+            double[][] prodDistTemp = new double[numOfProducts][];
+            string[] ProdNameTemp = new string[numOfProducts]; // actual component or cut name
+            string[] ProdCutTag = new string[numOfProducts]; // cut tag
+            bool[] bPureComp = new bool[numOfProducts];
 
 
             // Builds product names and tags in the combined order: pure cuts first, then
             // hypothetical cuts.
-            for (int i = 0; i < intRecoveryRate; i++)
+            for (int i = 0; i < numOfProducts; i++)
             {
                 prodDistTemp[i] = new double[NumPseudocomp];
 
@@ -278,7 +278,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             if (isRE)
             {
                 // run OOMF to produce output
-                famCalculateAssay.RunOOMFWithSCD_Wrapper(assay, string.Empty, null, thePathName, theModelName, CutCrudeObject, numOfPureCut, intRecoveryRate, pureCompName, pureCutTag, ProdNameTemp, ProdCutTag, mySCDBpLower, mySCDBpUpper, myDCTuningParameter, myDCTopIndex, DCTempKnot, mySCDYrecov, myYieldTotal, wtYield, prodDistTemp, 1, foundPureComps, bPureComp, ref newProdDistTemp, ref ProdDistYield, ref ProdDistNum);
+                famCalculateAssay.RunOOMFWithSCD_Wrapper(assay, string.Empty, null, thePathName, theModelName, CutCrudeObject, numOfPureCut, numOfProducts, pureCompName, pureCutTag, ProdNameTemp, ProdCutTag, mySCDBpLower, mySCDBpUpper, myDCTuningParameter, myDCTopIndex, DCTempKnot, mySCDYrecov, myYieldTotal, wtYield, prodDistTemp, 1, foundPureComps, bPureComp, ref newProdDistTemp, ref ProdDistYield, ref ProdDistNum);
             }
             else
             {
@@ -351,7 +351,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     for (int i = 0; i < wtYield.Count(); i++)
                         weightSumNormalization[i] = (wtYield[i] / weightSum);
                 }
-                famCalculateAssay.RunOOMFWithSCD_Wrapper(assay, recutTag, productComp, thePathName, theModelName, CutCrudeObject, numOfPureCut, intRecoveryRate, pureCompName, pureCutTag, ProdNameTemp, ProdCutTag, mySCDBpLower, mySCDBpUpper, myDCTuningParameter, myDCTopIndex, DCTempKnot, mySCDYrecov, myYieldTotal, weightSumNormalization, prodDistTemp, 1, foundPureComps, bPureComp, ref newProdDistTemp, ref ProdDistYield, ref ProdDistNum);
+                famCalculateAssay.RunOOMFWithSCD_Wrapper(assay, recutTag, productComp, thePathName, theModelName, CutCrudeObject, numOfPureCut, numOfProducts, pureCompName, pureCutTag, ProdNameTemp, ProdCutTag, mySCDBpLower, mySCDBpUpper, myDCTuningParameter, myDCTopIndex, DCTempKnot, mySCDYrecov, myYieldTotal, weightSumNormalization, prodDistTemp, 1, foundPureComps, bPureComp, ref newProdDistTemp, ref ProdDistYield, ref ProdDistNum);
 
                 // The loop runs only over the hypothetical-cut count and rescales the
                 // hypothetical rows, which follow the pure ones.
@@ -626,8 +626,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 {
                     // For now using PIMS Code as tag
                     string theCutTag = CutCrudeObject.CutInfoList[iSelIdx].PIMSCutCode;
-                    double theActualYield = CutCrudeObject.CutInfoList[iSelIdx].NewIBP;
-                    double isbp = (Math.Abs(theActualYield - VALVARIAPreDefineValue.PC) < VALVARIAPreDefineValue.TOL) ? CutCrudeObject.GetMaxBoilingPoint(UnityContainer) : theActualYield;
+                    double theNewIBP = CutCrudeObject.CutInfoList[iSelIdx].NewIBP;
+                    double isbp = (Math.Abs(theNewIBP - VALVARIAPreDefineValue.PC) < VALVARIAPreDefineValue.TOL) ? CutCrudeObject.GetMaxBoilingPoint(UnityContainer) : theNewIBP;
                     double fsbp = CutCrudeObject.CutInfoList[iSelIdx].NewFBP;
 
                     // User input value is actually a fixed value. We should always propogate SI.

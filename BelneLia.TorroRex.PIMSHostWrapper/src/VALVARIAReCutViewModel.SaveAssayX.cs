@@ -662,9 +662,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 }
             }
 
-            // Despite the name, this holds the crude names that already exist in the current mode.
+            // The crude names that already exist in the current mode.
             // A code is new only when it is missing from this list.
-            List<string> assaysNotAdded = new List<string>();
+            List<string> existingCrudeNames = new List<string>();
             // Throws if PimsAssays is null, and likewise when a matching mode has a null Crudes
             // list.
             foreach (var mode in PimsAssays)
@@ -673,9 +673,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 {
                     foreach (var crude in mode.Crudes)
                     {
-                        if (!assaysNotAdded.Contains(crude.Name))
+                        if (!existingCrudeNames.Contains(crude.Name))
                         {
-                            assaysNotAdded.Add(crude.Name);
+                            existingCrudeNames.Add(crude.Name);
                         }
                     }
                 }
@@ -684,7 +684,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             List<string> toBeAddedCrudeCodes = new List<string>();
             foreach (var updateOrAddCrudeCodeItem in updateOrAddCrudeCode)
             {
-                if (!assaysNotAdded.Contains(updateOrAddCrudeCodeItem))
+                if (!existingCrudeNames.Contains(updateOrAddCrudeCodeItem))
                 {
                     toBeAddedCrudeCodes.Add(updateOrAddCrudeCodeItem);
                 }
