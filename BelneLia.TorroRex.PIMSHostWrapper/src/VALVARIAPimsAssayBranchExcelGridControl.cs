@@ -11,13 +11,13 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
    {
       public VALVARIAPimsAssayBranchExcelGridControl()
       {
-         this.Loaded += VALVARIABasicCrudePropertyGridControl_Loaded; 
+         this.Loaded += VALVARIAPimsAssayBranchExcelGridControl_Loaded; 
       }
       /// <summary>
       /// Grid settings are applied on Loaded because the inner data grid may not exist earlier; if
       /// it is still null, none of them apply.
       /// </summary>
-      private void VALVARIABasicCrudePropertyGridControl_Loaded(object sender, RoutedEventArgs e)
+      private void VALVARIAPimsAssayBranchExcelGridControl_Loaded(object sender, RoutedEventArgs e)
       {
          if (this.MainGrid._dataGrid != null)
          {

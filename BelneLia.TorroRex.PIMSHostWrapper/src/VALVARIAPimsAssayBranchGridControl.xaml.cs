@@ -11,13 +11,13 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
    {
       public VALVARIAPimsAssayBranchGridControl()
       {
-         this.Loaded += VALVARIABasicCrudePropertyGridControl_Loaded; 
+         this.Loaded += VALVARIAPimsAssayBranchGridControl_Loaded; 
       }
       /// <summary>
       /// Applied on Loaded, once the inner data grid exists; a null inner grid leaves every default
       /// in place.
       /// </summary>
-      private void VALVARIABasicCrudePropertyGridControl_Loaded(object sender, RoutedEventArgs e)
+      private void VALVARIAPimsAssayBranchGridControl_Loaded(object sender, RoutedEventArgs e)
       {
          if (this.MainGrid._dataGrid != null)
          {
