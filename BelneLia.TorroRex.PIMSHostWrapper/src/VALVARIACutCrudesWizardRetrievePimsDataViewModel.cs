@@ -308,12 +308,20 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// </summary>
         private void RetrievePimsDataInWorkThread()
         {
-            // CloseProgressWindow and the cursor restore run in a finally block, so the window is
-            // closed even if RetrievePimsData throws; the error is shown in a message box.
+            RunAndCloseProgressWindow(RetrievePimsData);
+        }
+
+        /// <summary>
+        /// Runs the work of a work thread. CloseProgressWindow and the cursor restore run in a
+        /// finally block, so the window is closed even if the work throws; the error is shown in a
+        /// message box.
+        /// </summary>
+        private void RunAndCloseProgressWindow(Action work)
+        {
             Cursor previousCursor = VALVARIAUtility.GetCurrentCursor();
             try
             {
-                RetrievePimsData();
+                work();
             }
             catch (Exception ex)
             {
@@ -778,22 +786,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         /// </summary>
         private void RefreshDataWithoutReturnValue()
         {
-            // This has the same close-in-finally pattern as RetrievePimsDataInWorkThread. The
+            // Like RetrievePimsDataInWorkThread, this closes the window in a finally block. The
             // boolean result of RefreshData is dropped.
-            Cursor previousCursor = VALVARIAUtility.GetCurrentCursor();
-            try
-            {
-                RefreshData();
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show(ex.Message, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
-            }
-            finally
-            {
-                VALVARIAUtility.SetCurrentCursor(previousCursor);
-                VALVARIAProgressWindowHelp.CloseProgressWindow();
-            }
+            RunAndCloseProgressWindow(() => RefreshData());
         }
 
         /// <summary>
