@@ -816,6 +816,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     ValvariaCase.RemoveAssay(assay);
                 }
             });
+
+            // Listeners are told after the removal, so they see the case without the assays.
+            EventAggregator.GetEvent<VALVARIAAssayChangeEvent>().Publish(delArgs);
         }
     }
 }

@@ -15,6 +15,7 @@ using BelneLia.TorroRex.PIMSHostWrapper.ReCut.Utilities;
 using BelneLia.TorroRex.Localization;
 
 using PSCAssayContract;
+using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Unity;
 
 namespace BelneLia.TorroRex.PIMSHostWrapper
@@ -254,7 +255,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     curcase.RemoveAssay(assay);
                 }
             });
-            
+
+            // Listeners are told after the removal, so they see the case without the assays.
+            Container.Resolve<IEventAggregator>().GetEvent<VALVARIAAssayChangeEvent>().Publish(delArgs);
         }
 
         private void ClearPimsTable(IValvariaCase curcase)
