@@ -942,8 +942,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                     SetStyle();
                     break;
                 case VALVARIAPimsCrudeMapUpdateType.AssayPIMSTagChanged:
-                    // The code is renamed without revalidating or restyling the table. The grid
-                    // row's tag and column 0 still hold the old code.
+                    // The code is renamed in the buy row and its grid row without revalidating or
+                    // restyling the table.
                     OnAssayPIMSTagChanged(e);
                     break;
                 default:
@@ -955,7 +955,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
         /// <summary>
         /// Rows are matched by their text to the assay name, because the code itself is what is
-        /// changing here.
+        /// changing here. The grid row is found by the old code and given the new one, so later
+        /// edits of the row still find its buy row.
         /// </summary>
         private void OnAssayPIMSTagChanged(VALVARIAPimsCrudeMapUpdatedEventArgs e)
         {
@@ -968,7 +969,13 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         return;
                     }
 
+                    var dr = RawData.DataRecords.FirstOrDefault(r => String.Equals(buyInfo.PIMSAssayCode, r.DataColumns[0].ToString()));
                     buyInfo.PIMSAssayCode = item.CrudeCode;
+                    if (dr != null)
+                    {
+                        dr[VALVARIAPimsBuyTableColIndexes.Tag] = item.CrudeCode;
+                        dr.Tag = new VALVARIADataTag { CustomizedObject = item.CrudeCode };
+                    }
                 }
             );
         }
@@ -1072,7 +1079,17 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 }
                 VALVARIADataTag tag = new VALVARIADataTag { CustomizedObject = buyInfo.PIMSAssayCode };
                 tempRecord.Tag = tag;
-                RawData.DataRecords.Add(tempRecord);
+                // A grid row already shown for the code is replaced in place, so the row is not
+                // shown twice.
+                var oldRecord = RawData.DataRecords.FirstOrDefault(r => String.Equals(buyInfo.PIMSAssayCode, r.DataColumns[0].ToString()));
+                if (oldRecord != null)
+                {
+                    RawData.DataRecords[RawData.DataRecords.IndexOf(oldRecord)] = tempRecord;
+                }
+                else
+                {
+                    RawData.DataRecords.Add(tempRecord);
+                }
 
                 #endregion
             });
