@@ -622,8 +622,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             {
                 this.BuildUIForDelink();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.Windows.MessageBox.Show(ex.Message, VALVARIAShellResource.Shell_ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
             }
             finally
             {
