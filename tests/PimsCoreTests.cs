@@ -214,9 +214,12 @@ namespace VALVARIA.Tests
             tables.CreateSetup("OLD1");
             tables.CreateBuyTable("OLD1");
             tables.CreateCrdDistTable("ESTOLD1", true);
-            host.Case.CreateAssay("From PIMS").Description.FromSource = VALVARIABasicScreensResource.Text_AssaySource_PIMSTable;
+            IValvariaAssay pims = host.Case.CreateAssay("From PIMS");
+            pims.Description.FromSource = VALVARIABasicScreensResource.Text_AssaySource_PIMSTable;
             host.Case.CreateAssay("Own").Description.FromSource = "Library";
             var files = new AssayExcelFiles { new AssayExcelFile { AssayName = "BR2", Workbook = "b.xlsx", Worksheet = "S1" } };
+            var told = new List<VALVARIAAssayChangeEventArgs>();
+            host.Events.GetEvent<VALVARIAAssayChangeEvent>().Subscribe(told.Add);
 
             host.Container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(PimsModule.Command("ResetPimsData",
                 host.Container, host.Document, host.Case, files, new List<EntityBase>(), PimsHost.Assays(), PimsHost.Supplies(), new DistillationUnits(), "1"));
@@ -226,6 +229,8 @@ namespace VALVARIA.Tests
             Assert.Empty(tables.BuyTable);
             Assert.Empty(tables.CrdDistTable);
             Assert.Equal(new[] { "Own" }, host.Case.Assays.Select(a => a.Name));
+            VALVARIAAssayChangeEventArgs deleted = Assert.Single(told);
+            Assert.Equal((VALVARIAAssayChangedType.Delete, pims.uuid, "From PIMS"), (deleted.ChangedType, Assert.Single(deleted.AssaysID), Assert.Single(deleted.NameItemList.Items).AssayName));
             Assert.True(host.Container.Resolve<IValvariaPimsServicer>("VALVARIAPimsServicer").IsDataRetrieved);
         }
 

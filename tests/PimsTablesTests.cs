@@ -119,27 +119,6 @@ namespace VALVARIA.Tests
             setup.IsUsedInPIMSTable = true;
             Assert.Equal(VALVARIAPimsCrdDistlBranchUseType.FromPims, row.GetBranchUseType("BR1", tables, null));
         }
-
-        /// <summary>A PIMS reset (tables node not open) tells the other views that the case's PIMS assays are deleted.</summary>
-        [Fact]
-        public void ResetPublishesTheDeletionOfThePimsAssays()
-        {
-            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
-            var host = new PimsHost(folder);
-            AFAMPIMSServiceProxy.Doc = host.Document;
-            IValvariaAssay pims = host.Case.CreateAssay("From PIMS");
-            pims.Description.FromSource = VALVARIABasicScreensResource.Text_AssaySource_PIMSTable;
-            host.Case.CreateAssay("Own").Description.FromSource = "Library";
-            var told = new List<VALVARIAAssayChangeEventArgs>();
-            host.Events.GetEvent<VALVARIAAssayChangeEvent>().Subscribe(told.Add);
-
-            host.Container.Resolve<IValvariaServicer>("VALVARIAServicer").RunCommand(PimsModule.Command("ResetPimsData",
-                host.Container, host.Document, host.Case, new AssayExcelFiles(), new List<EntityBase>(), PimsHost.Assays(), PimsHost.Supplies(), new DistillationUnits(), "1"));
-
-            VALVARIAAssayChangeEventArgs deleted = Assert.Single(told);
-            Assert.Equal((VALVARIAAssayChangedType.Delete, pims.uuid, "From PIMS"), (deleted.ChangedType, Assert.Single(deleted.AssaysID), Assert.Single(deleted.NameItemList.Items).AssayName));
-            Directory.Delete(folder, true);
-        }
     }
 
     /// <summary>
