@@ -12,8 +12,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
     public partial class VALVARIAFindCrudeControl : UserControl
     {
         /// <summary>
-        /// Set once the first view model has been handled, so a later DataContext change never
-        /// builds up or re-initializes the search control again.
+        /// Set once the search control has been set up for a view model, so a later DataContext
+        /// change never builds up or re-initializes it again.
         /// </summary>
         private bool _isInitialized = false;
 
@@ -28,8 +28,8 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
         }
         
         /// <summary>
-        /// Runs on every DataContext change; only the first change that brings a
-        /// VALVARIAFindCrudeViewModel does the setup.
+        /// Runs on every DataContext change; each change that brings a VALVARIAFindCrudeViewModel
+        /// does the setup until it has once succeeded.
         /// </summary>
         private void VALVARIAFindCrudeControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
@@ -49,15 +49,14 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                         viewmodel.UnityContainer.BuildUp(this.SearchControl);
                         SearchControl.SetSelectionMode(DataGridSelectionMode.Single);
                     }
-                    // Any exception from build-up or library loading is swallowed, and the control
-                    // is still marked initialized, so setup is not retried.
+                    // Any exception from build-up or library loading is swallowed; the control is
+                    // marked initialized only when setup succeeded, so a later change retries it.
                     SearchControl.InitializeLibrary();
+                    _isInitialized = true;
                 }
                 catch
                 {
                 }
-
-            _isInitialized = true;
             }
         }
 
