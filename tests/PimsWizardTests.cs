@@ -186,6 +186,8 @@ namespace VALVARIA.Tests
             Assert.Null(document.GetAssayViewModelByUUID(copied.uuid));
 
             Assert.Null(finder.FindAssay("ARL", "ARL", VALVARIAPimsAssayFinder.FromLibrarySource, "No such library"));
+            Assert.Equal(new[] { "Crude A", "ARL" }, valvariaCase.Assays.Select(a => a.Name));
+            Assert.Null(finder.FindAssay("XYZ", "No such crude", VALVARIAPimsAssayFinder.FromLibrarySource, "SampleCrudes"));
         }
     }
 }

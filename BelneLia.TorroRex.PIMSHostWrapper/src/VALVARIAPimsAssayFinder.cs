@@ -123,6 +123,13 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
             IValvariaAssay assay = null;
             IValvariaAssayLibraryManager libraryManager = UnityContainer.Resolve<IValvariaAssayLibraryManager>();
 
+            var libraryNameForEngine = VALVARIALibraryConfiguration.GetLibraryNameByUIText(libraryName);
+            IValvariaAssayLibrary libraryInStorage = VALVARIALibraryConfiguration.GetEngineLibraryObjectByLibraryName(libraryManager, libraryNameForEngine);
+            if (libraryInStorage == null)
+            {
+                return null;
+            }
+
             //try to remove before add to prevent conflict
             var assayInValvariaCase = ValvariaCase.FindAssay(assayNameInLibrary);
             if (assayInValvariaCase != null)
@@ -130,20 +137,11 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                 ValvariaCase.RemoveAssay(assayInValvariaCase);
                 VALVARIAUtility.RemoveAssayViewModelFromNavigationPane(UnityContainer, assayInValvariaCase);
             }
-
-            var libraryNameForEngine = VALVARIALibraryConfiguration.GetLibraryNameByUIText(libraryName);
-            IValvariaAssayLibrary libraryInStorage = VALVARIALibraryConfiguration.GetEngineLibraryObjectByLibraryName(libraryManager, libraryNameForEngine);
-            if (libraryInStorage == null)
-            {
-                return null;
-            }
             //Should not set up assay name to be the user assay name, because it maybe duplicated.
             assay = libraryInStorage.CopyToCase(assayNameInLibrary, ValvariaCase, assayNameInLibrary);
-            // Runs before the null check, so the navigation pane helper receives null when the
-            // copy fails.
-            VALVARIAUtility.AddAssayViewModelToNavigationPane(UnityContainer, assay);
             if (assay != null)
             {
+                VALVARIAUtility.AddAssayViewModelToNavigationPane(UnityContainer, assay);
                 // Assays from the user library are labelled as custom-library sources; all others
                 // keep the UI library name.
                 if (string.Equals(libraryNameForEngine, VALVARIABasicScreensResource.TextUserAssayLibrary))
