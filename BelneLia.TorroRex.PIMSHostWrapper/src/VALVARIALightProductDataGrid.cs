@@ -1018,7 +1018,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
                 if (paramObjs != null && paramObjs.Count > 0)
                 {
-                    foreach ( object obj in paramObjs)
+                    foreach ( object obj in paramObjs.ToList())
                     {
                         if (obj is IValvariaPropertyInstance)
                         {
@@ -1029,11 +1029,9 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
                                 ins.Property.Name == "CutYieldByWt" ||
                                 ins.Property.Name == "MassFlow")
                             {
-                                // The loop breaks right after Remove because changing the list
-                                // during foreach would throw; as a result only the first protected
-                                // row is dropped.
+                                // The loop runs over a copy, so every protected row is dropped
+                                // from the list.
                                 paramObjs.Remove(obj);
-                                break;
                             }
                         }
                     }
