@@ -186,8 +186,8 @@ namespace VALVARIA.Tests
             Assert.Null(document.GetAssayViewModelByUUID(copied.uuid));
 
             Assert.Null(finder.FindAssay("ARL", "ARL", VALVARIAPimsAssayFinder.FromLibrarySource, "No such library"));
+            Assert.Null(finder.FindAssay("AAA", "Crude A", VALVARIAPimsAssayFinder.FromLibrarySource, "SampleCrudes"));
             Assert.Equal(new[] { "Crude A", "ARL" }, valvariaCase.Assays.Select(a => a.Name));
-            Assert.Null(finder.FindAssay("XYZ", "No such crude", VALVARIAPimsAssayFinder.FromLibrarySource, "SampleCrudes"));
         }
     }
 }

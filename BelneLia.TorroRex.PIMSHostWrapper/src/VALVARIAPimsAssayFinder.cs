@@ -125,7 +125,7 @@ namespace BelneLia.TorroRex.PIMSHostWrapper
 
             var libraryNameForEngine = VALVARIALibraryConfiguration.GetLibraryNameByUIText(libraryName);
             IValvariaAssayLibrary libraryInStorage = VALVARIALibraryConfiguration.GetEngineLibraryObjectByLibraryName(libraryManager, libraryNameForEngine);
-            if (libraryInStorage == null)
+            if (libraryInStorage == null || !libraryInStorage.AssayNames.Contains(assayNameInLibrary))
             {
                 return null;
             }
