@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -40,6 +41,10 @@ namespace VALVARIA.Tests
 
             VALVARIAUtility.GetIndependentPropertyDetailInfo("Density:kg/m3:15:C", out name, out unit, out parameter, out parameterUnit, out method);
             Assert.All(new[] { name, unit, parameter, parameterUnit, method }, Assert.Empty);
+
+            // A user method's property element is read the same way: a short one gives empty fields.
+            var userMethod = VALVARIAUtility.GetUserMethodInformation("M@[a]@[a]@Density:kg/m3");
+            Assert.Empty(userMethod.IndependentProperties.Single().PropertyName);
         }
 
         [Fact]
@@ -49,6 +54,22 @@ namespace VALVARIA.Tests
             Assert.False(VALVARIAUtility.EqualsCutTemp("350", 350 + VALVARIAPreDefineValue.TOL * 2, "FBP"));
             Assert.True(VALVARIAUtility.EqualsCutTemp("IBP", VALVARIAPreDefineValue.IBP, "IBP"));
             Assert.False(VALVARIAUtility.EqualsCutTemp("IBP", VALVARIAPreDefineValue.IBP, "FBP"));
+        }
+
+        [Fact]
+        public void ImportedCutKeepsItsNameAndAFixedParameterIsShownFromItsOwnUnit()
+        {
+            var units = InMemoryUnitTable.CreateSI(new Dictionary<string, string> { { "Temperature", "K" } });
+            var catalogue = new InMemoryPropertyList(units);
+            var table = new InMemoryPropertiesForCutsTable(catalogue);
+            new VALVARIACutDescriptionInformation("Naphtha", "C", "80", "180").CreatEngineCut(table, units);
+            Assert.Equal("Naphtha", table.Cuts.Cuts.Single().Name);
+
+            catalogue.Add(new InMemoryProperty("Viscosity") { ParameterName = "T", ParameterUnitDimensionName = "Temperature", ParameterUnits = units.FindDimension("Temperature") });
+            IValvariaPropertyInstance viscosity = table.Properties.CreatePropertyInstance("Viscosity");
+            viscosity.ParameterUnitValue = units.FindDimension("Temperature").FindValue("C");
+            viscosity.Parameter.ValueSI = 323.15;
+            Assert.Equal(new[] { "Viscosity @ 323.15 K" }, VALVARIAUtility.GetPropertyDescriptionForFixedPropertyInstanceInLibrary(viscosity, null, units));
         }
 
         [Fact]

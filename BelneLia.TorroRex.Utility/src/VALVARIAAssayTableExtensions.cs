@@ -134,6 +134,8 @@ namespace BelneLia.TorroRex.Utility
 
             var newEngineCut = egineTable.Cuts.CreateCut();
 
+            newEngineCut.Name = cut.Name;
+
             // The unit is looked up in the engine's Temperature dimension. Both bounds are then
             // stored in the unit as given in the file.
             var tempUnitValue = unitTable.FindDimension("Temperature").FindValue(cut.Unit);

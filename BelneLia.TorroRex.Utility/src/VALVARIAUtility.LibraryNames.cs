@@ -172,9 +172,9 @@ namespace BelneLia.TorroRex.Utility
                 {
                     IValvariaUnitValue sourceValue = prop.Property.ParameterUnits.FindValue(prop.ParameterUnitValue.Name);
                     IValvariaUnitValue destValue = i;
-                    // The value is read in default units but converted from the instance's own
-                    // parameter unit.
-                    double sourceDouble = prop.Parameter.ValueInDefaultUnits;
+                    // The value is read in the instance's own parameter unit, the unit it is
+                    // converted from.
+                    double sourceDouble = prop.Parameter.GetValueInUnits(prop.ParameterUnitValue);
                     double destDouble = ConvertValueBetweenUnits(sourceValue, destValue, sourceDouble);
                     // Fahrenheit and percent are shown with no decimals and all others with two;
                     // for example 650.456 F becomes "650" and 1.234 kPa becomes "1.23".

@@ -495,28 +495,33 @@ namespace BelneLia.TorroRex.Utility
                 string parameterUnit = string.Empty;
                 string method = string.Empty;
 
-                // Each property element is read up to index 4, so it needs at least five
-                // colon-separated fields. An empty field leaves that value as an empty string.
+                // Each property element is read only when it has at least five colon-separated
+                // fields; a shorter element leaves every value empty, as in
+                // GetIndependentPropertyDetailInfo. An empty field leaves that value as an empty
+                // string.
                 string[] parameterdetail = methodElements[i].Split(new char[] { ':' });
-                if (!string.IsNullOrEmpty(parameterdetail[0]))
+                if (parameterdetail.Count() >= 5)
                 {
-                    propertyName = parameterdetail[0].Trim();
-                }
-                if (!string.IsNullOrEmpty(parameterdetail[1]))
-                {
-                    propertyUnit = parameterdetail[1].Trim();
-                }
-                if (!string.IsNullOrEmpty(parameterdetail[2]))
-                {
-                    parameterValue = parameterdetail[2].Trim();
-                }
-                if (!string.IsNullOrEmpty(parameterdetail[3]))
-                {
-                    parameterUnit = parameterdetail[3].Trim();
-                }
-                if (!string.IsNullOrEmpty(parameterdetail[4]))
-                {
-                    method = parameterdetail[4].Trim();
+                    if (!string.IsNullOrEmpty(parameterdetail[0]))
+                    {
+                        propertyName = parameterdetail[0].Trim();
+                    }
+                    if (!string.IsNullOrEmpty(parameterdetail[1]))
+                    {
+                        propertyUnit = parameterdetail[1].Trim();
+                    }
+                    if (!string.IsNullOrEmpty(parameterdetail[2]))
+                    {
+                        parameterValue = parameterdetail[2].Trim();
+                    }
+                    if (!string.IsNullOrEmpty(parameterdetail[3]))
+                    {
+                        parameterUnit = parameterdetail[3].Trim();
+                    }
+                    if (!string.IsNullOrEmpty(parameterdetail[4]))
+                    {
+                        method = parameterdetail[4].Trim();
+                    }
                 }
                 VALVARIAPropertyInstanceInformation information = new VALVARIAPropertyInstanceInformation
                 {
