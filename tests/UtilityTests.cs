@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
 using System.Xml.Serialization;
 using BelneLia.TorroRex.GridControls.Filter;
 using BelneLia.TorroRex.Infrastructure;
@@ -70,6 +72,24 @@ namespace VALVARIA.Tests
             viscosity.ParameterUnitValue = units.FindDimension("Temperature").FindValue("C");
             viscosity.Parameter.ValueSI = 323.15;
             Assert.Equal(new[] { "Viscosity @ 323.15 K" }, VALVARIAUtility.GetPropertyDescriptionForFixedPropertyInstanceInLibrary(viscosity, null, units));
+        }
+
+        [Fact]
+        public void HysysExportYieldsAreCumulativeWithoutTheWholeCrudeCut()
+        {
+            var catalogue = new InMemoryPropertyList(InMemoryUnitTable.CreateSI(new Dictionary<string, string> { { "Temperature", "K" } }));
+            catalogue.Add(new InMemoryProperty("CutYieldByVol"));
+            var assay = new InMemoryAssay(new InMemoryAssayDescription("Crude A", catalogue) { Description = "A", Country = "", Region = "" });
+            IValvariaPropertyInstance yield = assay.Characterization.Properties.CreatePropertyInstance("CutYieldByVol");
+            foreach (var (lower, upper, value) in new[] { (VALVARIAPreDefineValue.IBP, VALVARIAPreDefineValue.FBP, 100.0), (300.0, 400.0, 10.0), (400.0, 500.0, 20.0) })
+            {
+                IValvariaCutDescription cut = assay.Characterization.Cuts.CreateCut();
+                (cut.Name, cut.LowerTemperature.ValueSI, cut.UpperTemperature.ValueSI) = ("Cut" + upper, lower, upper);
+                assay.Characterization.CreateAt(cut, yield).ValueSI = value;
+            }
+            var root = new XElement("Crudes");
+            typeof(VALVARIAUtility).GetMethod("AddAssayToRoot", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { assay, "Crude A", root });
+            Assert.Equal(new[] { "P1:10", "P2:30" }, root.Descendants("Yield").Single().Elements().Select(e => e.Name + ":" + e.Value));
         }
 
         [Fact]

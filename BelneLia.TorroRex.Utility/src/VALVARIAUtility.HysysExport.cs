@@ -245,14 +245,22 @@ namespace BelneLia.TorroRex.Utility
             // and 45.
             double dblyield = 0.0;
             // This loops over every cut, even those left out of the map, so unmapped cuts still
-            // add to the total. That keeps later mapped cuts cumulative over the whole table.
+            // add to the total. That keeps later mapped cuts cumulative over the whole table. The
+            // whole-crude cut (IBP to FBP) is the exception: it holds the whole crude, so it is
+            // skipped.
             foreach (var cut in table.Cuts.Cuts)
             {
+                if (cut.LowerTemperature != null && cut.LowerTemperature.ValueSI == VALVARIAPreDefineValue.IBP &&
+                    cut.UpperTemperature != null && cut.UpperTemperature.ValueSI == VALVARIAPreDefineValue.FBP)
+                {
+                    continue;
+                }
                 var yieldpropvalue = table[cut, yieldIns];
                 double dbltemp = Valvaria2Hysys.GetHysysYieldPropertyValue(yieldpropvalue, yieldIns);
-                // Only value-typed yields add to the sum. An empty or non-value cut still gets a
-                // tag, but it carries the running total unchanged.
-                if (yieldpropvalue.VType == ValvariaValueType.Value)
+                // Only yields that convert to a number (GetHysysYieldPropertyValue gives NaN for
+                // any other) add to the sum. An empty or non-number cut still gets a tag, but it
+                // carries the running total unchanged.
+                if (!double.IsNaN(dbltemp))
                 {
                     dblyield += dbltemp;
                 }
