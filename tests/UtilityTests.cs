@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
 using System.Xml.Serialization;
 using BelneLia.TorroRex.GridControls.Filter;
 using BelneLia.TorroRex.Infrastructure;
@@ -40,6 +43,10 @@ namespace VALVARIA.Tests
 
             VALVARIAUtility.GetIndependentPropertyDetailInfo("Density:kg/m3:15:C", out name, out unit, out parameter, out parameterUnit, out method);
             Assert.All(new[] { name, unit, parameter, parameterUnit, method }, Assert.Empty);
+
+            // A user method's property element is read the same way: a short one gives empty fields.
+            var userMethod = VALVARIAUtility.GetUserMethodInformation("M@[a]@[a]@Density:kg/m3");
+            Assert.Empty(userMethod.IndependentProperties.Single().PropertyName);
         }
 
         [Fact]
@@ -49,6 +56,40 @@ namespace VALVARIA.Tests
             Assert.False(VALVARIAUtility.EqualsCutTemp("350", 350 + VALVARIAPreDefineValue.TOL * 2, "FBP"));
             Assert.True(VALVARIAUtility.EqualsCutTemp("IBP", VALVARIAPreDefineValue.IBP, "IBP"));
             Assert.False(VALVARIAUtility.EqualsCutTemp("IBP", VALVARIAPreDefineValue.IBP, "FBP"));
+        }
+
+        [Fact]
+        public void ImportedCutKeepsItsNameAndAFixedParameterIsShownFromItsOwnUnit()
+        {
+            var units = InMemoryUnitTable.CreateSI(new Dictionary<string, string> { { "Temperature", "K" } });
+            var catalogue = new InMemoryPropertyList(units);
+            var table = new InMemoryPropertiesForCutsTable(catalogue);
+            new VALVARIACutDescriptionInformation("Naphtha", "C", "80", "180").CreatEngineCut(table, units);
+            Assert.Equal("Naphtha", table.Cuts.Cuts.Single().Name);
+
+            catalogue.Add(new InMemoryProperty("Viscosity") { ParameterName = "T", ParameterUnitDimensionName = "Temperature", ParameterUnits = units.FindDimension("Temperature") });
+            IValvariaPropertyInstance viscosity = table.Properties.CreatePropertyInstance("Viscosity");
+            viscosity.ParameterUnitValue = units.FindDimension("Temperature").FindValue("C");
+            viscosity.Parameter.ValueSI = 323.15;
+            Assert.Equal(new[] { "Viscosity @ 323.15 K" }, VALVARIAUtility.GetPropertyDescriptionForFixedPropertyInstanceInLibrary(viscosity, null, units));
+        }
+
+        [Fact]
+        public void HysysExportYieldsAreCumulativeWithoutTheWholeCrudeCut()
+        {
+            var catalogue = new InMemoryPropertyList(InMemoryUnitTable.CreateSI(new Dictionary<string, string> { { "Temperature", "K" } }));
+            catalogue.Add(new InMemoryProperty("CutYieldByVol"));
+            var assay = new InMemoryAssay(new InMemoryAssayDescription("Crude A", catalogue) { Description = "A", Country = "", Region = "" });
+            IValvariaPropertyInstance yield = assay.Characterization.Properties.CreatePropertyInstance("CutYieldByVol");
+            foreach (var (lower, upper, value) in new[] { (VALVARIAPreDefineValue.IBP, VALVARIAPreDefineValue.FBP, 100.0), (300.0, 400.0, 10.0), (400.0, 500.0, 20.0) })
+            {
+                IValvariaCutDescription cut = assay.Characterization.Cuts.CreateCut();
+                (cut.Name, cut.LowerTemperature.ValueSI, cut.UpperTemperature.ValueSI) = ("Cut" + upper, lower, upper);
+                assay.Characterization.CreateAt(cut, yield).ValueSI = value;
+            }
+            var root = new XElement("Crudes");
+            typeof(VALVARIAUtility).GetMethod("AddAssayToRoot", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { assay, "Crude A", root });
+            Assert.Equal(new[] { "P1:10", "P2:30" }, root.Descendants("Yield").Single().Elements().Select(e => e.Name + ":" + e.Value));
         }
 
         [Fact]
