@@ -279,13 +279,16 @@ namespace BelneLia.TorroRex.LibraryMigration
 
         private void CheckLibrary()
         {
-                // Nothing runs when there is no library view model. The summary child is looked up
-                // by its type name.
+                // Nothing runs when there is no library view model or it has no summary child. The
+                // summary child is looked up by its type name.
                 var model = (from vm in UnityContainer.Resolve<IValvariaDocument>().Models where String.Equals(vm.Type, "VALVARIALibraryViewModel") select vm).FirstOrDefault();
                 if (model != null)
                 {
                     var assaylibrarysummaryvm = (from vm in model.Children where String.Equals(vm.Type, "VALVARIAAssayLibrarySummaryViewModel") select vm).FirstOrDefault();
-                    assaylibrarysummaryvm.RunCommand("CheckLibrary", null);
+                    if (assaylibrarysummaryvm != null)
+                    {
+                        assaylibrarysummaryvm.RunCommand("CheckLibrary", null);
+                    }
                 }
         }
 
