@@ -72,5 +72,30 @@ namespace VALVARIA.Tests
             Assert.False(PrivilegeStringHelper.CurrentUserIsUser(privilege));
             Assert.Equal(UserAccessType.ReadWrite, PrivilegeStringHelper.GetAccessType(privilege));
         }
+
+        /// <summary>The spiral import's pure-component group, then its bulk water, into a table with no cuts.</summary>
+        [Fact]
+        public void PureComponentsAndBulkWaterShareOneWholeCrudeCutInCelsius()
+        {
+            IUnityContainer container = HostStart.CreateContainer(_folder);
+            var catalogue = (InMemoryPropertyList)container.Resolve<IValvariaPropertyList>();
+            foreach (string name in new[] { "MassComposition", "MoleComposition", "VolumeComposition" })
+            {
+                catalogue.Add(new InMemoryProperty(name) { UnitDimensionName = "Fraction", ParameterName = "Component" });
+            }
+            var import = new HysysRefSpiralXml(container, container.Resolve<Microsoft.Practices.Composite.Events.IEventAggregator>());
+            var table = container.Resolve<IValvariaDocument>().GetCurrentCase().CreateAssay("Spiral").CreateRawDataTable("Components");
+            var xml = new System.Xml.XmlDocument();
+            xml.LoadXml("<A><PlantDataGroup><Properties/><Cuts><Cut/></Cuts></PlantDataGroup><BulkProp><Name><Value>Water</Value></Name><Value><Value>0.5</Value><Unit>wt%</Unit></Value></BulkProp></A>");
+
+            import.CreatePureComponentTable(table, xml.SelectSingleNode("A/PlantDataGroup"), "Pure components");
+            import.CreateBulkExceptionProperties(new System.Collections.Generic.List<System.Xml.XmlNode> { xml.SelectSingleNode("A/BulkProp") }, table);
+
+            var cut = table.Cuts.Cuts.Single();
+            var celsius = container.Resolve<IValvariaUnitTable>().FindDimension("Temperature").FindValue("C");
+            Assert.Equal(VALVARIAPreDefineValue.IBP, cut.LowerTemperature.GetValueInUnits(celsius), 6);
+            Assert.Equal(VALVARIAPreDefineValue.FBP, cut.UpperTemperature.GetValueInUnits(celsius), 6);
+            Assert.Single(table.ValuesForCut(cut));
+        }
     }
 }

@@ -397,21 +397,20 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             }
         }
         /// <summary>
-        /// Finds a cut whose bounds match IBP and FBP within TOL in current units, or creates one;
+        /// Finds a cut whose bounds match IBP and FBP within TOL in degrees C, or creates one;
         /// the created cut's bounds are set in degrees C.
         /// </summary>
         private static IValvariaCutDescription GetWholeCrudeCut(IValvariaPropertiesForCutsTable table, IValvariaUnitTable unitTable)
         {
-            IValvariaUnitValue unitController;
+            IValvariaUnitValue unitController = unitTable.FindDimension("Temperature").FindValue("C");
             foreach (var cut in table.Cuts.Cuts)
             {
-                // The comparison uses current display units while creation uses C, so a match
-                // depends on the current temperature unit being C.
-                if (Math.Abs(cut.LowerTemperature.ValueInCurrentUnits - VALVARIAPreDefineValue.IBP) > VALVARIAPreDefineValue.TOL)
+                // Compared in C, the unit the whole-crude cuts are created in.
+                if (Math.Abs(cut.LowerTemperature.GetValueInUnits(unitController) - VALVARIAPreDefineValue.IBP) > VALVARIAPreDefineValue.TOL)
                 {
                     continue;
                 }
-                if (Math.Abs(cut.UpperTemperature.ValueInCurrentUnits - VALVARIAPreDefineValue.FBP) > VALVARIAPreDefineValue.TOL)
+                if (Math.Abs(cut.UpperTemperature.GetValueInUnits(unitController) - VALVARIAPreDefineValue.FBP) > VALVARIAPreDefineValue.TOL)
                 {
                     continue;
                 }
@@ -419,7 +418,6 @@ namespace BelneLia.TorroRex.UI.Infrastructure
             }
             var retVal = table.Cuts.CreateCut();
             retVal.Name = VALVARIABasicScreensResource.TextCutNameWholeCrude;
-            unitController = unitTable.FindDimension("Temperature").FindValue("C");
             retVal.LowerTemperature.SetValueInUnits(VALVARIAPreDefineValue.IBP, unitController);
             retVal.UpperTemperature.SetValueInUnits(VALVARIAPreDefineValue.FBP, unitController);
             return retVal;
@@ -1112,10 +1110,10 @@ namespace BelneLia.TorroRex.UI.Infrastructure
                     {
                         cdWholeCrude = table.Cuts.CreateCut();
                         cdWholeCrude.Name = VALVARIABasicScreensResource.TextCutNameWholeCrude;
-                        // Bounds here are written as SI values, unlike the C unit used elsewhere
-                        // for IBP and FBP.
-                        cdWholeCrude.LowerTemperature.ValueSI = VALVARIAPreDefineValue.IBP;
-                        cdWholeCrude.UpperTemperature.ValueSI = VALVARIAPreDefineValue.FBP;
+                        // Bounds are set in C, as for the other whole-crude cuts.
+                        var celsiusUnitController = unitTable.FindDimension("Temperature").FindValue("C");
+                        cdWholeCrude.LowerTemperature.SetValueInUnits(VALVARIAPreDefineValue.IBP, celsiusUnitController);
+                        cdWholeCrude.UpperTemperature.SetValueInUnits(VALVARIAPreDefineValue.FBP, celsiusUnitController);
                     }
                     else
                     {
