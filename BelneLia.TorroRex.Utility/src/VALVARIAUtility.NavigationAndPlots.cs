@@ -489,40 +489,11 @@ namespace BelneLia.TorroRex.Utility
 
             for (int i = 3; i < methodElements.Count(); i++)
             {
-                string propertyName = string.Empty;
-                string propertyUnit = string.Empty;
-                string parameterValue = string.Empty;
-                string parameterUnit = string.Empty;
-                string method = string.Empty;
+                string propertyName, propertyUnit, parameterValue, parameterUnit, method;
 
-                // Each property element is read only when it has at least five colon-separated
-                // fields; a shorter element leaves every value empty, as in
-                // GetIndependentPropertyDetailInfo. An empty field leaves that value as an empty
-                // string.
-                string[] parameterdetail = methodElements[i].Split(new char[] { ':' });
-                if (parameterdetail.Count() >= 5)
-                {
-                    if (!string.IsNullOrEmpty(parameterdetail[0]))
-                    {
-                        propertyName = parameterdetail[0].Trim();
-                    }
-                    if (!string.IsNullOrEmpty(parameterdetail[1]))
-                    {
-                        propertyUnit = parameterdetail[1].Trim();
-                    }
-                    if (!string.IsNullOrEmpty(parameterdetail[2]))
-                    {
-                        parameterValue = parameterdetail[2].Trim();
-                    }
-                    if (!string.IsNullOrEmpty(parameterdetail[3]))
-                    {
-                        parameterUnit = parameterdetail[3].Trim();
-                    }
-                    if (!string.IsNullOrEmpty(parameterdetail[4]))
-                    {
-                        method = parameterdetail[4].Trim();
-                    }
-                }
+                // Each property element is read as GetIndependentPropertyDetailInfo reads it: an
+                // element with fewer than five colon-separated fields leaves every value empty.
+                GetIndependentPropertyDetailInfo(methodElements[i], out propertyName, out propertyUnit, out parameterValue, out parameterUnit, out method);
                 VALVARIAPropertyInstanceInformation information = new VALVARIAPropertyInstanceInformation
                 {
                     PropertyName = propertyName,
